@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class FTUEStepIdByLevelNumber {
+    public int levelNumber;
+    public int times = 1;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds no behaviour of its own.
+/// </summary>
+public class InterstitialPopupView : MonoBehaviour
+{
+}

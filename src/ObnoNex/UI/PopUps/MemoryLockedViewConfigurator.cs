@@ -1,0 +1,9 @@
+using ObnoNex.AppManager;
+using UnityEngine;
+
+namespace ObnoNex.UI.PopUps
+{
+	public class MemoryLockedViewConfigurator : WindowViewConfigurator
+	{
+	}
+}

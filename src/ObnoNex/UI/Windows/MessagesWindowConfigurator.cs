@@ -1,0 +1,16 @@
+namespace ObnoNex.UI.Windows
+{
+	/// <summary>
+	/// Takes no dynamic configuration.
+	/// </summary>
+	public class MessagesWindowConfigurator : WindowViewConfigurator
+	{
+		#region Protected Methods
+
+		protected override void DynamicConfigure(WindowViewConfiguration configuration)
+		{
+		}
+
+		#endregion Protected Methods
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+
+using ElmeNex.Core.Pooling;
+using ElmeNex.Core.Managers;
+using ElmeNex.Core.Utils;
+using MovementEffects;
+using UnityEngine;
+using UnityEngine.UI;
+using Fabric;
+
+using ObnoNex.DroidBay;
+using ElmeNex.Core.Localizator;
+using ObnoNex.AppManager;
+using ObnoNex.Tutorials;
+
+/// <summary>
+/// Pairs a power-up key with the level that unlocks it; serializable so lists of these can be
+/// edited in the inspector.
+/// </summary>
+[System.Serializable]
+public class PowerUpsUnlockInfo
+{
+	public string powerUpKey;
+	public int unlockLevel;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+
+/// <summary>
+/// Special tile audio library.
+/// </summary>
+public class SpecialTileAudioLibrary : BasicTileAudioLibrary {
+
+}

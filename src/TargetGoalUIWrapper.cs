@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using ObnoNex.Utils;
+using UnityEngine;
+
+
+/// <summary>
+/// Fills the goal panel from the BlackBoard goals for a board.
+/// </summary>
+[RequireComponent(typeof(TargetGoalUIConfigurator))]
+public class TargetGoalUIWrapper : MonoBehaviour
+{
+    private const string GOAL_TYPE_SINGLE = "single";
+    private const string GOAL_TYPE_MULTI = "multi";
+
+    public bool showGoalsOnAwake = true;
+    private TargetGoalUIConfigurator goalsConfigurator;
+
+    private List<int> quantities;
+    private int quantityIndex;
+
+
+
+
+    private void Init(int boardIndex)
+    {
+    }
+
+    /// <summary>
+    /// boardIndex must be a valid index into BlackBoard goals; there is no range check.
+    /// </summary>
+    public void ShowGoals(int boardIndex = 0)
+    {
+        this.goalsConfigurator = this.GetComponent<TargetGoalUIConfigurator>();
+        if (this.goalsConfigurator == null)
+        {
+            return;
+        }
+
+        // The title text depends on whether the board has more than one goal.
+        this.goalsConfigurator.SetGoalTranslation(Singleton<BlackBoard>.Instance.goals[boardIndex].Count > 1);
+        foreach (var goal in Singleton<BlackBoard>.Instance.goals[boardIndex])
+        {
+            List<QuantitySprite> itemsData = new List<QuantitySprite>();
+            QuantitySprite quantitySprite;
+
+            // index counts the items within this goal; it drives the level-specific overrides
+            // below.
+            int index = 0;
+            foreach (var quantity in goal.goals)
+            {
+                quantitySprite = new QuantitySprite();
+
+                // testing allerta HARDCODED 14 PARA QUE AVANCE
+                if (Singleton<BlackBoard>.Instance.LevelNumber == 27 && Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap() == "Takodana" && boardIndex == 0 && index == 0)
+                {
+                    index++;
+                    quantitySprite.quantity = "14";
+                }
+                // testing allerta HARDCODED 9 PARA QUE AVANCE
+                else if (Singleton<BlackBoard>.Instance.LevelNumber == 27 && Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap() == "Takodana" && boardIndex == 0 && index == 2)
+                {
+                    index++;
+                    quantitySprite.quantity = "9";
+                }
+                else
+                {
+                    index++;
+                    // Quantities stay strings from here to the view; empty ones are filtered out
+                    // later by TargetGoalUIBundleItem.
+                    quantitySprite.quantity = quantity.quantity;
+                }
+
+                quantitySprite.sprite = quantity.sprite;
+                itemsData.Add(quantitySprite);
+            }
+
+            this.goalsConfigurator.AddGoalType(goal.id, goal.title, itemsData);
+        }
+    }
+}

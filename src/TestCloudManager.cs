@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class TestCloudManager : MonoBehaviour {
+
+	IFileDownloader cloudDownloader;
+
+	void Awake()
+	{
+		Debug.LogError("------DEVTEST. Create cloudDownloader: "+cloudDownloader);
+	}
+
+	public void LoadFromCloud()
+	{
+		Debug.LogError("------DEVTEST. LoadFile");
+		// No code here assigns the downloader, so the test buttons depend on it being set some
+		// other way.
+		StartCoroutine(cloudDownloader.LoadFile("fileTest", HandleLoadFile));
+	}
+
+	public void SaveInCloud()
+	{
+		// The saved text includes the current time, so each save writes different content.
+		StartCoroutine(cloudDownloader.SaveFile("fileTest", "test "+System.DateTime.Now.ToString(), HandleSaveFile));
+	}
+
+	private void HandleLoadFile(bool success, string fileConent, LoadErrorType errorType)
+	{
+		Debug.LogError("------DEVTEST. HandleLoadFile: success = "+success + ". fileContent = "+fileConent);
+	}
+
+	private void HandleSaveFile(bool success)
+	{
+		Debug.LogError("------DEVTEST. HandleSaveFile: success = "+success);
+	}
+}

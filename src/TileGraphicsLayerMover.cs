@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Saves the GameObject layer of each renderer under a tile so ChangeLayers can move them all
+/// temporarily and ResetLayers can put them back.
+/// </summary>
+public class TileGraphicsLayerMover {
+
+	public AbstractTile tile;
+
+	private SpriteRenderer[] sprs;
+	private MeshRenderer[] meshes;
+	private SkinnedMeshRenderer[] skinnedMeshes;
+	private ParticleSystem[] parts;
+	
+	private  List<string> originalSpritesLayers;
+	private  List<string> originalMeshesLayers;
+	private  List<string> originalSkinnedMeshesLayers;
+	private  List<string> originalParticlesLayers;
+
+	//constructor
+	public TileGraphicsLayerMover(AbstractTile _tile){
+
+		this.tile = _tile;
+
+		// Inactive children are included, so their layers are saved and restored too.
+		this.sprs = tile.GetComponentsInChildren<SpriteRenderer>(true);
+		this.meshes = tile.GetComponentsInChildren<MeshRenderer>(true);
+		this.skinnedMeshes = tile.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+		this.parts = tile.GetComponentsInChildren<ParticleSystem>(true);
+
+		//initialize lists
+		this.originalSpritesLayers = new List<string>();
+		this.originalMeshesLayers = new List<string>();
+		this.originalSkinnedMeshesLayers = new List<string>();
+		this.originalParticlesLayers = new List<string>();
+
+		//store original layers
+		foreach(SpriteRenderer sr in sprs){
+			originalSpritesLayers.Add(LayerMask.LayerToName(sr.gameObject.layer));
+		}
+		foreach(MeshRenderer mr in meshes){
+			originalMeshesLayers.Add(LayerMask.LayerToName(mr.gameObject.layer));
+		}
+		foreach(SkinnedMeshRenderer skmr in skinnedMeshes){
+			originalSkinnedMeshesLayers.Add(LayerMask.LayerToName(skmr.gameObject.layer));
+		}
+
+		Renderer rend = null;
+		foreach(ParticleSystem partsys in parts){ 
+			rend = partsys.GetComponent<Renderer>();
+			originalParticlesLayers.Add(LayerMask.LayerToName(rend.gameObject.layer));
+		}
+			
+	}
+
+	/// <summary>
+	/// Moves sprites, meshes, skinned meshes and particles to one layer; the layer is set on each
+	/// renderer's own GameObject, not on the tile root.
+	/// </summary>
+	public void ChangeLayers(string layer){
+		ChangeLayerOnSprites(layer);
+		ChangeLayerOnMeshes(layer);
+		ChangeLayerOnParticles(layer);
+	}
+
+	private void ChangeLayerOnSprites(string layer){
+		foreach(SpriteRenderer sr in sprs){
+			if(sr != null){
+				// NameToLayer returns -1 for a name that is not defined.
+				sr.gameObject.layer = LayerMask.NameToLayer(layer);
+			}
+		}
+	}
+	private void ChangeLayerOnMeshes(string layer){
+		foreach(MeshRenderer mr in meshes){
+			if(mr != null){
+				mr.gameObject.layer = LayerMask.NameToLayer(layer);
+			} 
+		}
+		foreach(SkinnedMeshRenderer skmr in skinnedMeshes){
+			if(skmr != null){
+				skmr.gameObject.layer = LayerMask.NameToLayer(layer);
+			} 
+		}
+	}
+	private void ChangeLayerOnParticles(string layer){
+		
+		Renderer rend = null;
+		foreach(ParticleSystem partsys in parts){
+			if(partsys != null){
+				rend = partsys.GetComponent<Renderer>(); 
+				rend.gameObject.layer = LayerMask.NameToLayer(layer);
+			}
+		}
+	}
+
+
+	/// <summary>
+	/// Puts each renderer's GameObject back on the layer it had when this mover was built.
+	/// </summary>
+	public void ResetLayers(){
+		
+		int cnt = 0;
+		foreach(SpriteRenderer sr in sprs){
+			if(sr != null){
+				sr.gameObject.layer = LayerMask.NameToLayer(originalSpritesLayers[cnt]);
+			}
+			// The counter advances for destroyed renderers as well, keeping each saved layer
+			// aligned with its array slot.
+			cnt++;
+		}
+		cnt = 0;
+		foreach(MeshRenderer mr in meshes){
+			if(mr != null){
+				mr.gameObject.layer = LayerMask.NameToLayer(originalMeshesLayers[cnt]);
+			}
+			cnt++;
+		}
+		cnt = 0;
+		foreach(SkinnedMeshRenderer skmr in skinnedMeshes){
+			if(skmr != null){
+				skmr.gameObject.layer = LayerMask.NameToLayer(originalSkinnedMeshesLayers[cnt]);
+			}
+			cnt++;
+		}
+		Renderer rend = null;
+		cnt = 0;
+		foreach(ParticleSystem partsys in parts){ 
+			if(partsys != null){
+				rend = partsys.GetComponent<Renderer>();
+				rend.gameObject.layer = LayerMask.NameToLayer(originalParticlesLayers[cnt]);
+			}
+			cnt++;
+		}	
+	}
+}
