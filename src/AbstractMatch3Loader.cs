@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ElmeNex.Core.Attributes;
 using UnityEngine;
 using System;
 

@@ -1,4 +1,3 @@
-using MasterAudio.Asset;
 using ObnoNex.Utils;
 using UnityEngine;
 

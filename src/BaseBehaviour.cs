@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using ElmeNex.Core.Utils;
 using ElmeNex.Core;
-using ElmeNex.StatesMachine.FSM;
+using static ElmeNex.StatesMachine.FSM;
 using UnityEngine;
 using Core.Json.Levels.CharactersSerializer;
 using DG.Tweening;

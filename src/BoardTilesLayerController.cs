@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using ObnoNex.Game.Match3Engine.BoardMechanics;
 using ElmeNex.Core.Utils;
 
 /// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ObnoNex.AppManager;
-using ObnoNex.Data;
-using ElmeNex.Analytics;
 using ElmeNex.Core.Utils;
 using DG.Tweening;
 

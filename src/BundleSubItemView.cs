@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Data;
 using DG.Tweening;
 
 

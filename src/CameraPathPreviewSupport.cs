@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEditor;
 
 /// <summary>
 /// This class stores preview support information.

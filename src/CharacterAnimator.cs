@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Match3;
 using ObnoNex.Utils;
 
 public class AnimatorMethod : Attribute

@@ -1,9 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DebugScripts;
 using ElmeNex.Core.Utils;
-using Localization;
+using static Localization;
 using ObnoNex.AppManager;
 using ObnoNex.DroidBay;
 using ObnoNex.Game.Match3Engine.GameFlow;

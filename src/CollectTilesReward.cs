@@ -5,12 +5,10 @@ using ObnoNex.AppManager;
 using ObnoNex.UI.Windows;
 using ObnoNex.blackBoard;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.TileObjects.Enums;
 using ObnoNex.Maps;
 using ObnoNex.Maps.Bases.Abstract;
 using ObnoNex.Missions;
 using ObnoNex.Missions.Data;
-using Match3;
 
 /// <summary>
 /// Handles the collect tiles reward animation

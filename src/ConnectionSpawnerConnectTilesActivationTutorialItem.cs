@@ -2,7 +2,6 @@ using UnityEngine;
 using DuloGames.UI;
 using ObnoNex;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Animation;
 
 public class ConnectionSpawnerConnectTilesActivationTutorialItem : AbstractTutorialItem 
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ElmeNex.Core.Utils;
-using TMDebugTools;
 using ObnoNex.AppManager;
 using ObnoNex.DroidBay;
 using ObnoNex.Missions.Data;

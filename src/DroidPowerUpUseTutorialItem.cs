@@ -1,7 +1,6 @@
 using UnityEngine;
 using DuloGames.UI;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Animation;
 
 public class DroidPowerUpUseTutorialItem : AbstractTutorialItem
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using ObnoNex.Game;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.Match3Engine.Logics.WinConditions.Types.DropWinCondition;
 
 /// <summary>
 /// This class is intended to be used with <see cref="SpawnTileAtBaseBehaviourHelper"/> to control the ammount of drops spawned on board

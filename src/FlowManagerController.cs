@@ -1,5 +1,4 @@
 using ElmeNex.Core.Utils;
-using ObnoNex.Maps.CustomActionEnterMapListener;
 using ObnoNex.Utils;
 using System.Collections.Generic;
 using System.Linq;

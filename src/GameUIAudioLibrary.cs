@@ -1,6 +1,5 @@
 using ObnoNex.Game;
 using ObnoNex.AppManager;
-using ObnoNex.Overlay;
 using ElmeNex.Core.Utils;
 using UnityEngine;
 

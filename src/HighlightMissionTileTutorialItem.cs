@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using ObnoNex;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Animation;
 
 public class HighlightMissionTileTutorialItem : AbstractTutorialItem
 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ObnoNex.Utils;
-using ElmeNex.Core.Audio;
 using ElmeNex.Core.Utils;
 using DG.Tweening;
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Events;
-using ElmeNex.Core.StateMachines;
 using ObnoNex.Game.Match3Engine.GameFlow;
 
 public class IrregularCagePanel : MonoBehaviour

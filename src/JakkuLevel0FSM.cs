@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory;
 using ElmeNex.Core.Utils;
 using ElmeNex.StatesMachine;
-using ElmeNex.Utils;
 using ObnoNex.Utils;
 using ObnoNex.Game.WorldRepresentation.Layout;
 

@@ -1,7 +1,6 @@
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
 using ElmeNex.Core.Utils.Json;
-using ElmeNex.Window.Bases;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using UnityEngine;

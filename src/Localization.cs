@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using LanleLio.DebugG;
 using ElmeNex.Core.Utils;
 using System.Text;
 using ObnoNex.AppManager;

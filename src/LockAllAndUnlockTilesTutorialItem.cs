@@ -1,6 +1,5 @@
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Animation;
 
 public class LockAllAndUnlockTilesTutorialItem : AbstractTutorialItem
 {

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DuloGames.UI;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Animation;
-using ObnoNex.AppManager.Items;
-using ObnoNex.Other.Math;
 
 public class MatchBoardTutorialItem : AbstractBoardTutorialItem
 {

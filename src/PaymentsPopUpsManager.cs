@@ -1,14 +1,11 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using ObnoNex.UI.Windows.TripleFusion;
 using ObnoNex.UI.Windows;
 using ElmeNex.Core.Utils;
 using ObnoNex.UI.Windows.Store;
-using ObnoNex.UI.Windows.BuyBoosterPopUps;
 using ElmeNex.Core;
 using ObnoNex.AppManager;
-using ObnoNex.Game.Match3Engine.Hud;
 using Core.Json;
 
 /// <summary>

@@ -1,11 +1,9 @@
-using ElmeNex.Core.UI;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine.LevelControllers;
 using ObnoNex.UI;
 using UnityEngine;
 using DG.Tweening;
-using ObnoNex.Game.Match3Engine.ScriptableObjects.ConditionsSO;
 
 [RequireComponent(typeof(GenericCounter))]
 public class PipeCounterController : SpecialTileCounterController

@@ -1,4 +1,3 @@
-using ObnoNex.DroidBay.MapElements;
 using System;
 using ObnoNex.UI.Windows;
 using ObnoNex.DroidBay;

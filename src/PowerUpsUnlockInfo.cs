@@ -1,7 +1,5 @@
 using System;
 
-using ElmeNex.Core.Pooling;
-using ElmeNex.Core.Managers;
 using ElmeNex.Core.Utils;
 using MovementEffects;
 using UnityEngine;
@@ -9,9 +7,7 @@ using UnityEngine.UI;
 using Fabric;
 
 using ObnoNex.DroidBay;
-using ElmeNex.Core.Localizator;
 using ObnoNex.AppManager;
-using ObnoNex.Tutorials;
 
 /// <summary>
 /// Pairs a power-up key with the level that unlocks it; serializable so lists of these can be

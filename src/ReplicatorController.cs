@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ObnoNex.Utils;
-using ElmeNex.Core.MessageBus;
 using ElmeNex.Core.Utils;
-using ElmeNex.G2D.HUD;
 
 /// <summary>
 /// Counts moves each replication group goes untouched and, once a group reaches its threshold,

@@ -5,7 +5,6 @@ using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.Effects;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine.LevelControllers;
-using ObnoNex.Game.Match3Engine.Powerups;
 using ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles;
 using ObnoNex.Game.WorldRepresentation.Characters;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;

@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using ObnoNex.Utils;
-using ObnoNex.Game.Quests;
 using UnityEngine;
 using ElmeNex;
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.AI;
 using DG.Tweening;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using System.Collections;
 using ObnoNex.Game.Match3Engine;
 using DebugG;
-using ObnoNex.Game.Match3Engine.UI;
 
 public class SWDestroyEffect_BezierCrystalBomb : AbstractSWDestroyEffect_CrystalBomb
 {

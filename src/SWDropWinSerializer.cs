@@ -4,8 +4,6 @@ using UnityEngine;
 using Core.Json.Levels;
 using Core.Json.Levels.WinConditionsSerializer;
 using ElmeNex.Core.Utils;
-using Tile;
-using SW.Tile;
 using Log = DebugLogger.Log;
 using ObnoNex.AppManager;
 

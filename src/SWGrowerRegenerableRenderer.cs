@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ObnoNex.Assets;
 using ObnoNex.AppManager;
 
 /// <summary>

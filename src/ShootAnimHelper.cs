@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using MasterAudio.Data;
-using MasterAudio.Group;
-using MasterAudio.SkinnedData;
 using UnityEngine;
 
 using Object = UnityEngine.Object;

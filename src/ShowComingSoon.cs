@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using ObnoNex.Requests.Map;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using DebugTools;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ObnoNex.Requests.Map;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using DebugTools;
@@ -10,7 +9,6 @@ using ObnoNex.Maps;
 using ObnoNex.Maps.Bases;
 using ObnoNex.blackBoard;
 using ObnoNex.UI.Windows;
-using ObnoNex.UI.Popups;
 
 /// <summary>
 /// Offers the next planet after the final level of a chapter is won, unless the coming-soon popup

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Tracking;
 using ObnoNex.AppManager;
 
 /// <summary>

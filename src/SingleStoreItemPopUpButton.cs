@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ObnoNex.AppManager;
-using ObnoNex.Data;
 using ElmeNex.Core.Utils;
 using DG.Tweening;
 

@@ -2,7 +2,7 @@ using BlackBoard = ObnoNex.blackBoard.BlackBoard;
 using Task = ObnoNex.Utils.Task;
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using ElmeNex.StatesMachine.FSM;
+using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;

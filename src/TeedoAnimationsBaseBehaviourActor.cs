@@ -4,7 +4,6 @@ using DG.Tweening;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.GameLogic;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using UnityEngine;
 

@@ -6,11 +6,6 @@ using DG.Tweening.Core;
 using DG.Tweening.Plugins.Core.PathCore;
 using DG.Tweening.Plugins.Options;
 using ElmeNex.Core.Utils;
-using MasterAudio;
-using MasterAudio.Asset;
-using MasterAudio.SkinnedData;
-using Match3;
-using MonsterLove.StateMachine;
 using UnityEngine;
 
 using Object = UnityEngine.Object;

@@ -1,7 +1,7 @@
 using Core.Json.Levels.CharactersSerializer;
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using ElmeNex.StatesMachine.FSM;
+using static ElmeNex.StatesMachine.FSM;
 using System;
 using System.Collections;
 using System.Collections.Generic;

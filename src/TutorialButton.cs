@@ -1,5 +1,4 @@
 using ElmeNex.Core.Utils;
-using OptimizedInteractionsSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ObnoNex.Game.Scoring;
 using ElmeNex.Core.Utils;
 
 public class TutorialController : AbstractBoardController

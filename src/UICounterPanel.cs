@@ -1,10 +1,8 @@
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using ElmeNex.Logger.API;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine.LevelControllers;
 using ObnoNex.Game.WorldRepresentation.Layout;
-using ObnoNex.Logger.API;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,9 +1,7 @@
 using ElmeNex.Core.Utils;
-using ElmeNex.Logger.API;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine.LevelControllers;
 using ObnoNex.Game.WorldRepresentation.Layout;
-using ObnoNex.Logger.API;
 using ObnoNex.UI;
 using System;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using ElmeNex.Core.Utils;
 using UnityEngine;
 using ObnoNex.UI.PopUps;
-using ObnoNex.UI.Panels;
 using ObnoNex.UI.Windows;
 
 /// <summary>

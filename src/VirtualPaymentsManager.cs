@@ -1,10 +1,7 @@
 using UnityEngine;
 using ObnoNex.AppManager;
-using ObnoNex.VirtualPayments;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.PowerUp;
 using Core.Json.Areas;
-using Core.Json.Rewards;
 using ObnoNex.Game.Match3Engine;
 using ElmeNex.Core.Utils;
 using Core.Json.Levels;

@@ -1,8 +1,5 @@
 using ElmeNex.Core.Utils;
-using ObnoNex.Map;
 using ObnoNex.Maps.Bases.Abstract;
-using ObnoNex.Tiles.Effects.DestroyEffects;
-using ObnoNex.Tiles.Effects.DestroyEffects.Abstract;
 using UnityEngine;
 
 /// <summary>

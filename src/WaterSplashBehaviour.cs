@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
-using ObnoNex.Core.Json.Levels.CharactersSerializer;
+using Core.Json.Levels.CharactersSerializer;
 using ObnoNex.blackBoard;
 using ObnoNex.Game.WorldRepresentation.Characters.Conditions;
 using ElmeNex.Core.Utils;

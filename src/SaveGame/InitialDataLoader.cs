@@ -3,7 +3,6 @@ namespace SaveGame
     using Core.Json;
     using ElmeNex.Core.Utils;
     using ObnoNex.AppManager;
-    using ObnoNex.ItemController;
     using System.Collections.Generic;
 
     /// <summary>

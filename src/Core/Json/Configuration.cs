@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Gameplay;
 using ObnoNex.FTUESystem;
 using ElmeNex;
-using ElmeNex.Core.Localization;
-using ObnoNex.DravaFen;
 using ObnoNex.AppManager;
 using ElmeNex.Core.Utils;
-using GameModes.SweetTrip.Rewards;
-using ObnoNex.Rewards;
 
 namespace Core.Json
 {

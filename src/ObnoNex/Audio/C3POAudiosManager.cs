@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using Localization;
+using static Localization;
 using ObnoNex.AppManager;
 using ObnoNex.Maps.Bases.Abstract;
 using ObnoNex.UI.Windows;

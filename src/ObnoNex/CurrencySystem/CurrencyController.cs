@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using ElmeNex.Core.Managers;
 using Fabric;
 using ElmeNex.Core.Utils;
-using ObnoNex.DataLayer;
 using ObnoNex.AppManager;
 
 namespace ObnoNex.CurrencySystem

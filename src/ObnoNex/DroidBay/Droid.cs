@@ -1,12 +1,8 @@
 using System;
 using UnityEngine;
-using ElmeNex.Core.Pooling;
 using ElmeNex.Core.Utils;
 using Fabric;
-using ElmeNex.Core.Managers;
 using DG.Tweening;
-using ElmeNex.Core.Interface;
-using ElmeNex.Core.Localizator;
 
 namespace ObnoNex.DroidBay
 {

@@ -6,7 +6,7 @@ using ElmeNex.Engine.Splashes;
 using SaveGame.Slots;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
-using ObnoNex.Core.Json;
+using Core.Json;
 using ObnoNex.DroidBay;
 using ObnoNex.Maps;
 using ObnoNex.UI.Windows;

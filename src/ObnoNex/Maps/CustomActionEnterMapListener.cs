@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using ElmeNex.Core.Utils;
 using ObnoNex.FTUESystem;
-using ObnoNex.Core.Json;
+using Core.Json;
 using ObnoNex.Maps.Bases.Abstract;
 using ObnoNex.UI.Windows;
 using ObnoNex.AppManager;

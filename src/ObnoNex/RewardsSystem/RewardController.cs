@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.UI.Session;
 using ObnoNex.UI.Windows;
 using Core.Json;
 

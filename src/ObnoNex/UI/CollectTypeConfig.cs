@@ -1,4 +1,3 @@
-using ObnoNex.Overlay;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ObnoNex.Game;
 using ObnoNex.AppManager;
-using ObnoNex.Overlay;
 using ElmeNex.Core.Utils;
 using UnityEngine;
 using UnityEngine.UI;

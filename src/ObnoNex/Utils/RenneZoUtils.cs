@@ -12,16 +12,10 @@ using ObnoNex.AppManager;
 using ObnoNex.Audio;
 using ObnoNex.blackBoard;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.WorldRepresentation.Board;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using ObnoNex.Game.WorldRepresentation.Layout;
-using ObnoNex.Localization;
-using ObnoNex.LogicRepresentation;
 using ObnoNex.Menu.Loading;
-using ObnoNex.Menu.Store;
 using ObnoNex.RewardsSystem;
-using ObnoNex.Server;
-using ObnoNex.SoundSystem;
 using UnityEngine;
 
 namespace ObnoNex.Utils {

@@ -1,12 +1,9 @@
-using Core.Json.Achievements;
 using Core.Json.Levels;
 using Core.Performance.Scalability;
 using ElmeNex;
 using ElmeNex.Core.Utils;
 using ObnoNex;
 using ObnoNex.AppManager;
-using ObnoNex.Hyperlinks;
-using ObnoNex.Model;
 using ObnoNex.Utils;
 using System.Collections.Generic;
 using System.Linq;

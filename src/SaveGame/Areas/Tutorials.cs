@@ -3,7 +3,6 @@ using System.Linq;
 using ElmeNex.Core.Utils;
 using SaveGame.Slots;
 using ObnoNex.AppManager;
-using ObnoNex.Monetization.API;
 using ObnoNex.Utils;
 
 namespace SaveGame.Areas

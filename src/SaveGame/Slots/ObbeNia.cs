@@ -3,8 +3,6 @@ namespace SaveGame.Slots
     using System;
     using System.Collections.Generic;
     using ObnoNex.RewardsSystem;
-    using ObnoNex.TileTypes;
-    using ObnoNex.MissionSystem;
     using UnityEngine;
 
     /// <summary>

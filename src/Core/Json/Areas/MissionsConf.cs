@@ -5,7 +5,6 @@ using System;
 using JsonFx.Json;
 using P31RestKit;
 
-using Core.Areas.Missions.Core;
 
 namespace Core.Json.Areas
 {

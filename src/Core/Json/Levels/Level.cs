@@ -5,7 +5,6 @@ using UnityEngine;
 using JsonFx.Json;
 using Core.Json.Levels.CharactersSerializer;
 using Core.Json.Levels.WinConditionsSerializer;
-using Core.Json.Tournaments;
 
 namespace Core.Json.Levels
 {

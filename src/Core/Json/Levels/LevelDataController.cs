@@ -6,8 +6,6 @@ using ObnoNex.AppManager;
 using ObnoNex.RewardsSystem;
 using Core.Json.Levels.CharactersSerializer;
 using Core.Json.Levels.WinConditionsSerializer;
-using Core.Json.Levels.TrophySerializer;
-using Core.Json.Tournaments;
 using UnityEngine;
 
 namespace Core.Json.Levels

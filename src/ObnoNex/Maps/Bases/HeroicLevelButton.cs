@@ -6,11 +6,7 @@ using ElmeNex.Core.Utils;
 using System.Collections.Generic;
 using ObnoNex.blackBoard;
 using ObnoNex.AppManager;
-using ElmeNex.Window.Bases;
-using ObnoNex.Menu.Levels;
-using ObnoNex.Payment;
 using Core.Json.Levels;
-using ObnoNex.Payment.Bases;
 
 namespace ObnoNex.Maps.Bases
 {

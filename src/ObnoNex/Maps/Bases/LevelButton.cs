@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using ObnoNex.blackBoard;
 using ObnoNex.AppManager;
-using ElmeNex.Window.Bases;
 using System.Collections.Generic;
 using Core.Json.Levels;
 

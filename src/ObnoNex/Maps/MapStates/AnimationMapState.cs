@@ -1,16 +1,11 @@
 using UnityEngine;
 using System.Collections;
-using ElmeNex.StatesMachine.FSM;
-using ElmeNex.Core.Gui.Elements;
+using static ElmeNex.StatesMachine.FSM;
 using ElmeNex.Core.Utils;
 using ObnoNex.blackBoard;
 using ObnoNex.Maps.Bases;
 using ObnoNex.AppManager;
 using ObnoNex.UI.Windows;
-using ObnoNex.CasualClient.Client;
-using ObnoNex.StartUp;
-using ObnoNex.UI.Popup;
-using ObnoNex.Core.UI;
 
 namespace ObnoNex.Maps.MapStates
 {

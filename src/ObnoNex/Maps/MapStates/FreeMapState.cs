@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ElmeNex.StatesMachine.FSM;
+using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.DroidBay;
 using ElmeNex.Core.Utils;
 using ObnoNex.UI.Windows;

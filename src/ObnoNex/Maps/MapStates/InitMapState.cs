@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ElmeNex.StatesMachine.FSM;
-using ElmeNex.Core.Gui.Elements;
+using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.Menu.Loading;
 
 namespace ObnoNex.Maps.MapStates

@@ -8,10 +8,7 @@ using ObnoNex.blackBoard;
 using ObnoNex.DroidBay;
 using ObnoNex.Maps.Bases;
 using ObnoNex.Maps.Bases.Abstract;
-using ObnoNex.StartUp;
-using ObnoNex.UI.Popup;
 using ObnoNex.UI.Windows;
-using ObnoNex.MasterAudio;
 using ObnoNex.Missions.Data;
 using UnityEngine;
 

@@ -8,32 +8,18 @@ using UnityEngine.EventSystems;
 using System;
 using DG.Tweening;
 using ElmeNex.Core.Utils;
-using Logic;
-using Logic.Controllers;
-using Logic.Masks.Character;
-using Match3;
-using Service;
-using SwCore.Game.Match3Engine.Map;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using ObnoNex.DroidBay;
-using ObnoNex.DroidBay.GetReady;
-using ObnoNex.DroidBay.HUD;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Game.Match3Engine.InputManager;
-using ObnoNex.Game.Match3Engine.InputManagerInput;
 using ObnoNex.Maps;
 using ObnoNex.Maps.Bases.Abstract;
 using ObnoNex.Missions;
 using ObnoNex.Missions.Data;
-using ObnoNex.UI.Popups;
 using ObnoNex.UI.Windows;
-using SwCore.Abilities;
 using ElmeNex;
 using ObnoNex.Missions.Data;
-using Logic.Util;
 using AssetBundles;
-using ObnoNex.UI.Popups.ReadyToBattle;
 
 namespace ObnoNex.Menu.Loading
 {

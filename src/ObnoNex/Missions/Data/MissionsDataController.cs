@@ -8,7 +8,6 @@ using Core.Json.Areas;
 using ObnoNex.AppManager;
 using ObnoNex.RewardsSystem;
 using ElmeNex.Core.Utils;
-using ObnoNex.ResourcesManagement;
 using SaveGame.Areas;
 using SaveGame.Slots;
 

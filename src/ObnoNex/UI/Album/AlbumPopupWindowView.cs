@@ -1,6 +1,5 @@
 namespace ObnoNex.UI.Album
 {
-    using ElmeNex.Core.Animators;
     using ElmeNex.Core.Utils;
     using UnityEngine;
     using ObnoNex.UI.Windows;

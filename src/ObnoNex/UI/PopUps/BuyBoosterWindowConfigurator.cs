@@ -1,6 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.ExternalCurrencies.Logic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,10 +1,8 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ObnoNex.Controllers;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.SkinSystem;
 using ObnoNex.UI.Windows;
 
 namespace ObnoNex.UI.PopUps

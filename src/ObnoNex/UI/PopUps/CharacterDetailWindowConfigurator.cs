@@ -1,6 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.AudioManager;
 using ObnoNex.RewardsSystem;
 using ObnoNex.UI.Album;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.SkinSystem;
 using ObnoNex.UI.Windows;
 using ObnoNex.Missions.Data;
 using UnityEngine;

@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using ElmeNex.Core.Utils;
 using ObnoNex.UI.Windows;
 using UnityEngine;
-using ObnoNex.Animations;
 using ObnoNex.AppManager;
 using ObnoNex.Utils;
 using System.Collections;
-using ObnoNex.SkinSystem;
-using ObnoNex.AudioManager;
 using ObnoNex.Missions.Data;
 
 namespace ObnoNex.UI.PopUps

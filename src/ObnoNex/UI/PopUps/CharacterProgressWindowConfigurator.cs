@@ -8,7 +8,6 @@ using ElmeNex.Core.Utils;
 
 using ObnoNex.Missions.Data;
 
-using ObnoNex.UI.Localization;
 
 using TMPro;
 using DG.Tweening;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using ElmeNex.Core;
 using ElmeNex.Core.Utils;
-using ObnoNex.UI.Localization;
 using ObnoNex.UI.PopUps;
 using ObnoNex.UI.Windows;
 

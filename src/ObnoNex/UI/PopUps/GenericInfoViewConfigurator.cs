@@ -1,9 +1,6 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Game.Match3Engine.Entities;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.Services.Data;
-using RenneZo.Utils;
 using UnityEngine;
 
 namespace ObnoNex.UI.PopUps

@@ -1,6 +1,4 @@
 using ObnoNex.AppManager;
-using ObnoNex.SoundSystem;
-using ObnoNex.UI.Choose.BattleScreen;
 using ElmeNex.Core;
 using ElmeNex.Core.Utils;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ElmeNex.Core.Utils;
 using UnityEngine.UI;
-using ObnoNex.Controllers.ItemModifier;
 
 namespace ObnoNex.UI.PopUps
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.UI.Windows;
-using ObnoNex.Localization;
 using UnityEngine.Events;
 
 namespace ObnoNex.UI.PopUps

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using ElmeNex.Assets.Scripts.GUI.Buttons;
 using ElmeNex.Core.Utils;
-using ObnoNex.Managers;
 using ObnoNex.UI.PopUps;
 
 namespace ObnoNex.UI.Windows

@@ -1,10 +1,7 @@
-using ElmeNex.Core.Audio;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using System.Collections;
 using UnityEngine;
-using ObnoNex.Blackboard;
-using ObnoNex.UI.Sound;
 using UnityEngine.UI;
 
 namespace ObnoNex.UI.Windows

@@ -2,8 +2,6 @@ using System;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.blackBoard;
-using ObnoNex.Blackboard;
-using ObnoNex.UI.Sound;
 using UnityEngine;
 
 namespace ObnoNex.UI.Windows

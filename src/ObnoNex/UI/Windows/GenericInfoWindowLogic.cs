@@ -1,4 +1,3 @@
-using ObnoNex.UI.Sound;
 using UnityEngine;
 using Logger = ElmeNex.Core.Utils.Logger;
 

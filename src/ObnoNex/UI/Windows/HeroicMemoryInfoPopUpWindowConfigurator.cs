@@ -1,15 +1,10 @@
 using System.Linq;
-using ObnoNex.Core;
-using ObnoNex.Core.Skills;
 using ElmeNex.Core;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Configuration;
 using ObnoNex.Maps;
 using UnityEngine;
 using UnityEngine.UI;
-using ElmeNex.Core.UI;
-using ObnoNex.Game.Components;
 using System;
 
 namespace ObnoNex.UI.Windows

@@ -6,7 +6,6 @@ namespace ObnoNex.UI.Windows
     using ObnoNex.AppManager;
     using ObnoNex.DroidBay;
     using ObnoNex.Maps;
-    using ObnoNex.UI.Windows.TutorialsToBeRemoved;
     using ObnoNex.Utils;
     using System;
     using System.Collections;

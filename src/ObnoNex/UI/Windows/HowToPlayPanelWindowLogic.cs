@@ -1,12 +1,7 @@
-using ElmeNex.Core.Audio;
-using ElmeNex.Core.GUI;
 using ElmeNex.Core.Utils;
-using ObnoNex.Blackboard;
 using ObnoNex.blackBoard;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.UI.Windows;
-using ObnoNex.UI.Sound;
-using RenneZo.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Logger = ElmeNex.Core.Utils.Logger;

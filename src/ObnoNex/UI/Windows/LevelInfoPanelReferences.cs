@@ -6,9 +6,6 @@ namespace ObnoNex.UI.Windows
     using ObnoNex.Maps;
     using ObnoNex.AppManager;
     using ObnoNex.UI.Planet;
-    using ObnoNex.UI.Levels;
-    using ObnoNex.UI.Levels.Components;
-    using ObnoNex.Bulkhead;
 
     /// <summary>
     /// Serialized set of UI references for one panel of the level info popup. The id string names

@@ -3,7 +3,6 @@ using DG.Tweening;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine;
-using ObnoNex.Game.Match3Engine.Handlers;
 using UnityEngine;
 
 namespace ObnoNex.UI.Windows

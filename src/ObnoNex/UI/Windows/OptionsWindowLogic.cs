@@ -5,11 +5,7 @@ using ObnoNex.AppManager;
 using ObnoNex.Menu.Loading;
 using ObnoNex.blackBoard;
 using UnityEngine.Audio;
-using ObnoNex.FSM;
 using ObnoNex.DroidBay;
-using ObnoNex.Languages;
-using ObnoNex.Tutorial;
-using ObnoNex.Map3.ZoneRoom;
 using System;
 
 using UnityEngine.UI;

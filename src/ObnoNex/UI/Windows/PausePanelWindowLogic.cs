@@ -4,15 +4,10 @@ using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.AppManager;
 using ObnoNex.Menu.Loading;
-using ObnoNex.Map3.ZoneRoom;
-using ObnoNex.Map3;
-using ObnoNex.Languages;
 using ObnoNex.blackBoard;
 using UnityEngine.Audio;
 using ObnoNex.UI.PopUps;
-using ObnoNex.FSM;
 using Core.Performance.Scalability;
-using ElmeNex.Persistence;
 
 namespace ObnoNex.UI.Windows
 {

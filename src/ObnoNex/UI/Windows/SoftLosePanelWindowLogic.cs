@@ -4,15 +4,11 @@ using ElmeNex.Core.Utils;
 using System.Collections.Generic;
 using ObnoNex.AppManager;
 using ObnoNex.HealthSystem;
-using ObnoNex.SoundSystem;
 using UnityEngine;
 using System;
 using ObnoNex.Missions.Data;
-using ObnoNex.Missions.Logic;
 using ObnoNex.blackBoard;
 using ObnoNex.Game.Match3Engine.GameFlow;
-using ObnoNex.UI.Choose.WorldMap;
-using ObnoNex.SocialModule;
 using TMPro;
 
 namespace ObnoNex.UI.Windows

@@ -2,12 +2,10 @@ namespace ObnoNex.UI.Windows
 {
     using Core.Json.Levels;
     using ElmeNex.Core.Utils;
-    using Game.Match3Engine.GameFlow;
     using ObnoNex.AppManager;
     using ObnoNex.blackBoard;
     using ObnoNex.Game.Match3Engine;
     using ObnoNex.RewardsSystem;
-    using ObnoNex.Sound;
     using ObnoNex.Utils;
     using System;
     using System.Collections;

@@ -5,7 +5,6 @@ using Core.Json;
 using System.Linq;
 using ObnoNex.AppManager;
 using Core.Json.Levels;
-using ObnoNex.ShopSystem;
 
 namespace SaveGame.Areas.None
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
-using Tile;
-using SW.Tile;
 using ObnoNex.AppManager;
 
 

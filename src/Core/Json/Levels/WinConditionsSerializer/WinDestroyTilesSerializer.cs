@@ -4,8 +4,6 @@ using UnityEngine;
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
 using ObnoNex.blackBoard;
-using Tile;
-using SW.Tile;
 using ObnoNex.AppManager;
 
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using ElmeNex.Core.Utils;
-using ElmeNex.StatesMachine.FSM;
+using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.blackBoard;
 using Core.Json.Levels;
 

@@ -4,21 +4,16 @@ using System.Collections.Generic;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.WorldRepresentation.Characters;
 using ElmeNex.Core.Utils;
-using ObnoNex.HelperClasses;
 using ObnoNex.Game.Match3Engine.LevelControllers;
-using ObnoNex.Game.Match3Engine.LevelControllers.Logics;
 using ObnoNex;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using ObnoNex.Utils;
-using ObnoNex.Particles;
 using System.Linq;
 using System;
-using ObnoNex.Effects;
-using ObnoNex.Core.Json.Levels;
+using Core.Json.Levels;
 using ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory;
 using ObnoNex.PowerUps.Abstract;
 using ObnoNex.blackBoard;
-using ObnoNex.Game.WorldRepresentation.Props;
 using ObnoNex.AppManager;
 
 namespace ObnoNex.Game.WorldRepresentation.Layout

@@ -3,7 +3,6 @@ using System;
 using ElmeNex.Core.Utils;
 using ObnoNex.Utils;
 using DG.Tweening;
-using Global.Cinematic.TweenerExtras;
 using DG.Tweening.Core;
 
 namespace ObnoNex.Game.WorldRepresentation.Layout

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using ObnoNex.AppManager;
 using System.Collections.Generic;
-using ElmeNex.Window.Bases;
 
 namespace ObnoNex.Maps.Bases.Abstract
 {

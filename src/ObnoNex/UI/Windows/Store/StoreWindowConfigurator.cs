@@ -4,10 +4,6 @@ using UnityEngine.UI;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Utils;
-using ObnoNex.Data;
-using ObnoNex.Util;
-using Fortumo;
-using SWTool;
 
 namespace ObnoNex.UI.Windows.Store
 {

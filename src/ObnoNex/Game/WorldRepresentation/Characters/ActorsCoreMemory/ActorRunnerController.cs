@@ -2,7 +2,6 @@ using ElmeNex.StatesMachine;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine.LevelControllers;
 using ObnoNex.Game.WorldRepresentation.Layout;
-using ObnoNex.Game.WorldRepresentation.Layout.PathSetter;
 using ObnoNex.Utils;
 using System;
 using System.Collections;

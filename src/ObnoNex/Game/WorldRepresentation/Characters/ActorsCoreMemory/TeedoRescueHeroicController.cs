@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ObnoNex.Game.Match3Engine.LevelCreationToolControllers;
 using ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles;
 
 using static ObnoNex.Game.WorldRepresentation.Tutorial.TypeActor;

@@ -1,5 +1,5 @@
 using ElmeNex.Core.Utils;
-using ElmeNex.StatesMachine.FSM;
+using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;

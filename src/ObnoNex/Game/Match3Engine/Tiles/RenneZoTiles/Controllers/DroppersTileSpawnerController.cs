@@ -1,6 +1,4 @@
 using ObnoNex.AppManager;
-using ObnoNex.Analytics;
-using ObnoNex.Game.Match3Engine.UI;
 using ObnoNex.Missions.Data;
 using ObnoNex.Utils;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using EasyMobile;
-using Extensions.Match3Engine.Match3Code.Logic;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;

@@ -1,6 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Game.Events;
 using ObnoNex.Utils;
 using System;
 using System.Collections;

@@ -1,6 +1,5 @@
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
-using ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Data;
 using ObnoNex.Utils;
 using UnityEngine;
 

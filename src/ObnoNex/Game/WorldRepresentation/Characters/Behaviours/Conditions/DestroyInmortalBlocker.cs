@@ -2,14 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using ElmeNex;
 using ElmeNex.Core.Utils;
-using ObnoNex.Game.WorldRepresentation.Characters.Model;
-using ObnoNex.Core.Animation;
-using ObnoNex.Game.AnimationEvents;
 using ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory;  
-using ObnoNex.Core.Json.Levels.CharactersSerializer;
-using ObnoNex.Game.Match3Engine.BoardComponents.BoardComponents.CharacterState;
-using ObnoNex.Game.Match3Engine.Pieces;
-using ObnoNex.Game.WorldRepresentation.Characters.Behaviours.ConditionHolders.Abstract;
+using Core.Json.Levels.CharactersSerializer;
 using DG.Tweening;
 
 namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Conditions

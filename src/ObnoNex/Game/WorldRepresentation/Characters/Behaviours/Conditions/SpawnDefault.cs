@@ -1,4 +1,3 @@
-using ObnoNex.Game.WorldRepresentation.Characters.Behaviours.ConditionHolders.Abstract;
 using ElmeNex.Core.Utils;
 using System.Collections.Generic;
 
