@@ -33,6 +33,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serializer.InitDefaults(so);
             so.name = "";
             Messages.Call(so, "Awake");
             Messages.Call(so, "OnEnable");

@@ -177,6 +177,7 @@ namespace UnityEngine
                 }
             }
             var comp = (Component)Activator.CreateInstance(componentType, true);
+            Serializer.InitDefaults(comp);
             AttachComponent(comp);
             if (IsLive)
             {

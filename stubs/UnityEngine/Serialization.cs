@@ -135,6 +135,29 @@ namespace UnityEngine
         }
         #endregion
 
+        /// <summary>
+        /// As Unity's serializer does, fills the serialized fields left null: arrays and lists empty,
+        /// [Serializable] classes with a new instance.
+        /// </summary>
+        internal static void InitDefaults(object target, int depth = 0)
+        {
+            if (depth > 7 || target.GetType().Assembly == s_Stubs) return;
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                if (f.FieldType.IsValueType || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(string)) continue;
+                if (f.GetValue(target) != null) continue;
+                var t = f.FieldType;
+                if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (!t.IsAbstract && !t.IsInterface && IsSerializableType(t, 0))
+                {
+                    var value = New(t);
+                    InitDefaults(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         #region Instantiate
         internal static object CopyValue(object value, Type declared, Dictionary<Object, Object> remap, int depth)
         {
@@ -228,6 +251,7 @@ namespace UnityEngine
                     var type = TypeResolver.Find(typeName);
                     if (type == null) throw new UnityException("Prefab " + name + ": no component type " + typeName);
                     comp = (Component)Activator.CreateInstance(type, true);
+                    InitDefaults(comp);
                     go.AttachComponent(comp);
                 }
                 var obj = c as JObject;
@@ -257,6 +281,7 @@ namespace UnityEngine
             var type = TypeResolver.Find((string)json["type"]);
             if (type == null) throw new UnityException("Asset " + file + ": no type " + (string)json["type"]);
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            InitDefaults(so);
             so.name = defaultName;
             var fields = json["fields"] as JObject;
             if (fields != null) Fill(so, fields, null);
