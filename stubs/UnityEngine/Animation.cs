@@ -1,0 +1,674 @@
+// Stand-in for Unity's animation: Animator, AnimatorStateInfo, RuntimeAnimatorController, StateMachineBehaviour,
+// the legacy Animation/AnimationState, AnimationClip and Gradient, headless (nothing moves).
+// There are no controller assets, so the Animator keeps its parameters and the state it is told to play:
+// Play/CrossFade enter the named state at once; a trigger is consumed on the next frame, as Unity's animation
+// step does, entering a state of the trigger's name, which plays for its length and then returns to the
+// layer's default state (the one-shot pattern trigger-driven controllers use). A state's length is that of
+// the controller's clip of the same name, else 1 second (Unity's length for a state without motion).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+
+    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+
+    public class AnimatorControllerParameter
+    {
+        public string name;
+        public AnimatorControllerParameterType type;
+        public float defaultFloat;
+        public int defaultInt;
+        public bool defaultBool;
+        public int nameHash { get { return Animator.StringToHash(name); } }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int m_FullPath;
+        internal int m_ShortName;
+        internal float m_Length;
+        internal float m_NormalizedTime;
+        internal float m_Speed;
+        internal bool m_Loop;
+
+        public int fullPathHash { get { return m_FullPath; } }
+        public int nameHash { get { return m_FullPath; } }
+        public int shortNameHash { get { return m_ShortName; } }
+        public float normalizedTime { get { return m_NormalizedTime; } }
+        public float length { get { return m_Length; } }
+        public float speed { get { return m_Speed; } }
+        public float speedMultiplier { get { return 1f; } }
+        public int tagHash { get { return 0; } }
+        public bool loop { get { return m_Loop; } }
+
+        public bool IsName(string name)
+        {
+            int h = Animator.StringToHash(name);
+            return h == m_FullPath || h == m_ShortName;
+        }
+
+        public bool IsTag(string tag) { return false; }
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+        public float weight { get; internal set; }
+    }
+
+    public struct AnimatorTransitionInfo
+    {
+        public int fullPathHash { get { return 0; } }
+        public float normalizedTime { get { return 0f; } }
+    }
+
+    public class Motion : Object
+    {
+        public virtual float averageDuration { get { return 0f; } }
+        public bool isLooping { get; set; }
+    }
+
+    public struct AnimationEvent
+    {
+        public string functionName;
+        public string stringParameter;
+        public float floatParameter;
+        public int intParameter;
+        public Object objectReferenceParameter;
+        public float time;
+    }
+
+    public sealed class AnimationClip : Motion
+    {
+        public float length;
+        public float frameRate = 60f;
+        public WrapMode wrapMode;
+        public bool legacy;
+        AnimationEvent[] m_Events = new AnimationEvent[0];
+
+        public AnimationEvent[] events { get { return (AnimationEvent[])m_Events.Clone(); } set { m_Events = value ?? new AnimationEvent[0]; } }
+        public bool empty { get { return length <= 0f; } }
+        public override float averageDuration { get { return length; } }
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            var list = m_Events.ToList();
+            list.Add(evt);
+            m_Events = list.ToArray();
+        }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips = new AnimationClip[0];
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly Dictionary<string, AnimationClip> m_Overrides = new Dictionary<string, AnimationClip>();
+
+        public AnimatorOverrideController() { }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public AnimationClip this[string name]
+        {
+            get
+            {
+                AnimationClip c;
+                if (m_Overrides.TryGetValue(name, out c)) return c;
+                return runtimeAnimatorController == null ? null : runtimeAnimatorController.animationClips.FirstOrDefault(a => a != null && a.name == name);
+            }
+            set { m_Overrides[name] = value; }
+        }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
+    }
+
+    public class Animator : Behaviour
+    {
+        public const string DefaultState = "Default";
+
+        class LayerState
+        {
+            public string name = DefaultState;
+            public float time;
+            public bool oneShot;
+            public float weight = 1f;
+        }
+
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public Avatar avatar;
+        public bool applyRootMotion;
+        public AnimatorUpdateMode updateMode;
+        public AnimatorCullingMode cullingMode;
+        public bool keepAnimatorControllerStateOnDisable;
+        public bool logWarnings = true;
+        public bool fireEvents = true;
+        [SerializeField] float m_Speed = 1f;
+
+        [NonSerialized] readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+        [NonSerialized] readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
+        [NonSerialized] readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+        [NonSerialized] readonly List<KeyValuePair<int, int>> m_Triggers = new List<KeyValuePair<int, int>>();
+        [NonSerialized] readonly Dictionary<int, string> m_Names = new Dictionary<int, string>();
+        [NonSerialized] readonly Dictionary<int, LayerState> m_Layers = new Dictionary<int, LayerState>();
+        [NonSerialized] float m_LastTime = -1f;
+
+        /// <summary>Every state entered, in order, as "layer:name" (not a Unity API: for tests).</summary>
+        [NonSerialized] public readonly List<string> PlayedStates = new List<string>();
+
+        public float speed
+        {
+            get { Advance(); return m_Speed; }
+            set { Advance(); m_Speed = value; }
+        }
+
+        public bool isInitialized { get { return m_GameObject != null && m_GameObject.activeInHierarchy; } }
+        public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
+        public bool isHuman { get { return false; } }
+        public int layerCount { get { return Math.Max(1, m_Layers.Count == 0 ? 1 : m_Layers.Keys.Max() + 1); } }
+
+        public AnimatorControllerParameter[] parameters
+        {
+            get
+            {
+                var list = new List<AnimatorControllerParameter>();
+                foreach (var kv in m_Floats) list.Add(new AnimatorControllerParameter { name = NameOf(kv.Key), type = AnimatorControllerParameterType.Float, defaultFloat = kv.Value });
+                foreach (var kv in m_Ints) list.Add(new AnimatorControllerParameter { name = NameOf(kv.Key), type = AnimatorControllerParameterType.Int, defaultInt = kv.Value });
+                foreach (var kv in m_Bools) list.Add(new AnimatorControllerParameter { name = NameOf(kv.Key), type = AnimatorControllerParameterType.Bool, defaultBool = kv.Value });
+                return list.ToArray();
+            }
+        }
+
+        public int parameterCount { get { return parameters.Length; } }
+        public AnimatorControllerParameter GetParameter(int index) { return parameters[index]; }
+
+        #region Hash
+        static readonly uint[] s_Crc = MakeCrcTable();
+
+        static uint[] MakeCrcTable()
+        {
+            var table = new uint[256];
+            for (uint i = 0; i < 256; i++)
+            {
+                uint c = i;
+                for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+                table[i] = c;
+            }
+            return table;
+        }
+
+        /// <summary>Unity's name hash: the CRC-32 of the UTF-8 name.</summary>
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFFu;
+            foreach (var b in Encoding.UTF8.GetBytes(name ?? "")) crc = s_Crc[(crc ^ b) & 0xFF] ^ (crc >> 8);
+            return (int)(crc ^ 0xFFFFFFFFu);
+        }
+
+        int Hash(string name)
+        {
+            int h = StringToHash(name);
+            m_Names[h] = name;
+            return h;
+        }
+
+        string NameOf(int hash)
+        {
+            string n;
+            return m_Names.TryGetValue(hash, out n) ? n : hash.ToString();
+        }
+        #endregion
+
+        #region Parameters
+        public void SetFloat(string name, float value) { SetFloat(Hash(name), value); }
+        public void SetFloat(int id, float value) { m_Floats[id] = value; }
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
+        public void SetFloat(int id, float value, float dampTime, float deltaTime) { SetFloat(id, value); }
+        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+        public float GetFloat(int id) { float v; return m_Floats.TryGetValue(id, out v) ? v : 0f; }
+
+        public void SetInteger(string name, int value) { SetInteger(Hash(name), value); }
+        public void SetInteger(int id, int value) { m_Ints[id] = value; }
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public int GetInteger(int id) { int v; return m_Ints.TryGetValue(id, out v) ? v : 0; }
+
+        public void SetBool(string name, bool value) { SetBool(Hash(name), value); }
+        public void SetBool(int id, bool value) { m_Bools[id] = value; }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id)
+        {
+            bool v;
+            if (m_Bools.TryGetValue(id, out v)) return v;
+            Advance();
+            return m_Triggers.Any(t => t.Key == id);
+        }
+
+        /// <summary>Sets the trigger; the next frame's animation step consumes it (see the file's top).</summary>
+        public void SetTrigger(string name) { SetTrigger(Hash(name)); }
+
+        public void SetTrigger(int id)
+        {
+            Advance();
+            if (m_Triggers.Any(t => t.Key == id)) return;
+            m_Triggers.Add(new KeyValuePair<int, int>(id, Time.frameCount));
+        }
+
+        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+        public void ResetTrigger(int id) { m_Triggers.RemoveAll(t => t.Key == id); }
+
+        /// <summary>True while the trigger is set and not yet consumed (not a Unity API: for tests).</summary>
+        public bool IsTriggerSet(string name) { Advance(); return m_Triggers.Any(t => t.Key == StringToHash(name)); }
+        #endregion
+
+        #region States
+        LayerState Layer(int layer)
+        {
+            LayerState s;
+            if (!m_Layers.TryGetValue(layer < 0 ? 0 : layer, out s))
+            {
+                s = new LayerState();
+                m_Layers[layer < 0 ? 0 : layer] = s;
+            }
+            return s;
+        }
+
+        float LengthOf(string state)
+        {
+            var rac = runtimeAnimatorController;
+            AnimationClip clip = null;
+            var over = rac as AnimatorOverrideController;
+            if (over != null) clip = over[state];
+            else if (rac != null) clip = rac.animationClips.FirstOrDefault(c => c != null && c.name == state);
+            return clip != null && clip.length > 0f ? clip.length : 1f;
+        }
+
+        void Enter(int layer, string state, float normalizedTime, bool oneShot)
+        {
+            var s = Layer(layer);
+            s.name = state;
+            s.oneShot = oneShot;
+            s.time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * LengthOf(state);
+            Hash(state);
+            PlayedStates.Add(layer + ":" + state);
+        }
+
+        /// <summary>The animation step, run lazily: time passes for the states, triggers set in an earlier frame are consumed.</summary>
+        void Advance()
+        {
+            float now = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
+            if (m_LastTime < 0f || now < m_LastTime) m_LastTime = now;
+            bool running = enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+            if (!running)
+            {
+                m_LastTime = now;
+                return;
+            }
+            float dt = (now - m_LastTime) * m_Speed;
+            m_LastTime = now;
+            Step(dt);
+            while (m_Triggers.Count > 0 && m_Triggers[0].Value < Time.frameCount)
+            {
+                var t = m_Triggers[0];
+                m_Triggers.RemoveAt(0);
+                Enter(0, NameOf(t.Key), 0f, true);
+            }
+        }
+
+        void Step(float dt)
+        {
+            foreach (var kv in m_Layers.ToArray())
+            {
+                var s = kv.Value;
+                s.time += dt;
+                if (s.oneShot && s.time >= LengthOf(s.name)) Enter(kv.Key, DefaultState, 0f, false);
+            }
+        }
+
+        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            Advance();
+            string shortName = stateName.Contains(".") ? stateName.Substring(stateName.LastIndexOf('.') + 1) : stateName;
+            Enter(layer, shortName, normalizedTime, false);
+        }
+
+        public void Play(int stateNameHash) { Play(NameOf(stateNameHash), -1, float.NegativeInfinity); }
+        public void Play(int stateNameHash, int layer) { Play(NameOf(stateNameHash), layer, float.NegativeInfinity); }
+        public void Play(int stateNameHash, int layer, float normalizedTime) { Play(NameOf(stateNameHash), layer, normalizedTime); }
+
+        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f)
+        {
+            Play(stateName, layer, fixedTime / LengthOf(stateName));
+        }
+
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName, -1, 0f); }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer, 0f); }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { Play(stateName, layer, normalizedTimeOffset); }
+        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f) { Play(NameOf(stateHashName), layer, normalizedTimeOffset); }
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) { PlayInFixedTime(stateName, layer, fixedTimeOffset); }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            Advance();
+            var s = Layer(layerIndex);
+            float len = LengthOf(s.name);
+            string layerName = layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;
+            return new AnimatorStateInfo
+            {
+                m_FullPath = StringToHash(layerName + "." + s.name), m_ShortName = StringToHash(s.name), m_Length = len,
+                m_NormalizedTime = s.time / len, m_Speed = m_Speed, m_Loop = false
+            };
+        }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
+        public bool IsInTransition(int layerIndex) { return false; }
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return default(AnimatorTransitionInfo); }
+
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            var name = Layer(layerIndex).name;
+            var rac = runtimeAnimatorController;
+            var clip = rac == null ? null : rac.animationClips.FirstOrDefault(c => c != null && c.name == name);
+            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip, weight = 1f } };
+        }
+
+        public bool HasState(int layerIndex, int stateID) { return true; }
+
+        public float GetLayerWeight(int layerIndex) { return Layer(layerIndex).weight; }
+        public void SetLayerWeight(int layerIndex, float weight) { Layer(layerIndex).weight = weight; }
+        public string GetLayerName(int layerIndex) { return layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex; }
+        public int GetLayerIndex(string layerName) { return layerName == "Base Layer" ? 0 : -1; }
+
+        /// <summary>Advances the animator by deltaTime (scaled by speed) at once.</summary>
+        public void Update(float deltaTime)
+        {
+            Advance();
+            Step(deltaTime * m_Speed);
+        }
+
+        public void Rebind()
+        {
+            m_Layers.Clear();
+            m_Triggers.Clear();
+        }
+
+        public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }
+        #endregion
+    }
+
+    public class Avatar : Object
+    {
+        public bool isValid { get { return true; } }
+        public bool isHuman { get { return false; } }
+    }
+
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
+
+    public sealed class AnimationState
+    {
+        internal Animation m_Owner;
+        internal float m_StartTime;
+        internal bool m_Playing;
+        public AnimationClip clip { get; internal set; }
+        public string name { get; set; }
+        public bool enabled { get; set; }
+        public float weight { get; set; }
+        public WrapMode wrapMode { get; set; }
+        public float speed { get; set; }
+        public int layer { get; set; }
+        public AnimationBlendMode blendMode { get; set; }
+        public float length { get { return clip == null ? 0f : clip.length; } }
+
+        public float time
+        {
+            get { return m_Playing ? (Time.time - m_StartTime) * speed : 0f; }
+            set { m_StartTime = Time.time - value / (speed == 0f ? 1f : speed); }
+        }
+
+        public float normalizedTime
+        {
+            get { return length <= 0f ? 1f : time / length; }
+            set { time = value * length; }
+        }
+
+        internal bool Playing
+        {
+            get
+            {
+                if (!m_Playing) return false;
+                var mode = wrapMode == WrapMode.Default && clip != null ? clip.wrapMode : wrapMode;
+                if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever) return true;
+                if (time >= length) m_Playing = false;
+                return m_Playing;
+            }
+        }
+    }
+
+    /// <summary>The legacy Animation component: plays its clips by name for their length.</summary>
+    public sealed class Animation : Behaviour, IEnumerable
+    {
+        public AnimationClip clip;
+        public bool playAutomatically = true;
+        public WrapMode wrapMode;
+        public bool animatePhysics;
+        public AnimationCullingType cullingType;
+        [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
+        [NonSerialized] Dictionary<string, AnimationState> m_States;
+        [NonSerialized] readonly Queue<string> m_Queue = new Queue<string>();
+
+        Dictionary<string, AnimationState> States
+        {
+            get
+            {
+                if (m_States == null)
+                {
+                    m_States = new Dictionary<string, AnimationState>();
+                    if (clip != null) AddState(clip, clip.name);
+                    foreach (var c in m_Clips) if (c != null) AddState(c, c.name);
+                }
+                return m_States;
+            }
+        }
+
+        AnimationState AddState(AnimationClip c, string n)
+        {
+            var s = new AnimationState { m_Owner = this, clip = c, name = n, speed = 1f, weight = 1f, wrapMode = wrapMode };
+            m_States[n] = s;
+            return s;
+        }
+
+        public AnimationState this[string name]
+        {
+            get { AnimationState s; return States.TryGetValue(name, out s) ? s : null; }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                RunQueue();
+                return States.Values.Any(s => s.Playing);
+            }
+        }
+
+        public bool IsPlaying(string name)
+        {
+            RunQueue();
+            var s = this[name];
+            return s != null && s.Playing;
+        }
+
+        public int GetClipCount() { return States.Count; }
+        public AnimationClip GetClip(string name) { var s = this[name]; return s == null ? null : s.clip; }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            m_Clips.Add(clip);
+            AddState(clip, newName);
+        }
+
+        public void RemoveClip(string clipName)
+        {
+            States.Remove(clipName);
+        }
+
+        public bool Play() { return clip != null && Play(clip.name); }
+        public bool Play(PlayMode mode) { return Play(); }
+        public bool Play(string animation, PlayMode mode) { return Play(animation); }
+
+        public bool Play(string animation)
+        {
+            var s = this[animation];
+            if (s == null) return false;
+            foreach (var o in States.Values) o.m_Playing = false;
+            s.enabled = true;
+            s.m_Playing = true;
+            s.m_StartTime = Time.time;
+            return true;
+        }
+
+        public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers); }
+
+        public AnimationState PlayQueued(string animation, QueueMode queue)
+        {
+            var s = this[animation];
+            if (s == null) return null;
+            if (queue == QueueMode.PlayNow || !isPlaying) Play(animation);
+            else m_Queue.Enqueue(animation);
+            return s;
+        }
+
+        void RunQueue()
+        {
+            while (m_Queue.Count > 0 && !States.Values.Any(s => s.Playing)) Play(m_Queue.Dequeue());
+        }
+
+        public void CrossFade(string animation) { Play(animation); }
+        public void CrossFade(string animation, float fadeLength) { Play(animation); }
+        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
+
+        public void Stop()
+        {
+            m_Queue.Clear();
+            foreach (var s in States.Values) s.m_Playing = false;
+        }
+
+        public void Stop(string name)
+        {
+            var s = this[name];
+            if (s != null) s.m_Playing = false;
+        }
+
+        public void Rewind()
+        {
+            foreach (var s in States.Values) s.time = 0f;
+        }
+
+        public void Rewind(string name)
+        {
+            var s = this[name];
+            if (s != null) s.time = 0f;
+        }
+
+        public void Sample() { }
+
+        public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
+    }
+
+    public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
+
+    #region Gradient
+    public enum GradientMode { Blend = 0, Fixed = 1 }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color;
+        public float time;
+        public GradientColorKey(Color col, float time) { color = col; this.time = time; }
+    }
+
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+    }
+
+    /// <summary>Unity's Gradient: colour and alpha keys, evaluated by blending (or holding) between keys.</summary>
+    [Serializable]
+    public class Gradient
+    {
+        [SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+        [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+        public GradientMode mode;
+
+        public GradientColorKey[] colorKeys
+        {
+            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
+            set { m_ColorKeys = (value ?? new GradientColorKey[0]).OrderBy(k => k.time).ToArray(); }
+        }
+
+        public GradientAlphaKey[] alphaKeys
+        {
+            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
+            set { m_AlphaKeys = (value ?? new GradientAlphaKey[0]).OrderBy(k => k.time).ToArray(); }
+        }
+
+        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
+        {
+            this.colorKeys = colorKeys;
+            this.alphaKeys = alphaKeys;
+        }
+
+        public Color Evaluate(float time)
+        {
+            var c = Sample(m_ColorKeys.Select(k => new KeyValuePair<float, Color>(k.time, k.color)).ToArray(), time, Color.white);
+            var a = Sample(m_AlphaKeys.Select(k => new KeyValuePair<float, Color>(k.time, new Color(k.alpha, 0f, 0f))).ToArray(), time, Color.white);
+            return new Color(c.r, c.g, c.b, a.r);
+        }
+
+        Color Sample(KeyValuePair<float, Color>[] keys, float t, Color none)
+        {
+            if (keys.Length == 0) return none;
+            t = Mathf.Clamp01(t);
+            if (t <= keys[0].Key) return keys[0].Value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (t <= keys[i].Key)
+                {
+                    if (mode == GradientMode.Fixed) return keys[i].Value;
+                    float span = keys[i].Key - keys[i - 1].Key;
+                    return Color.LerpUnclamped(keys[i - 1].Value, keys[i].Value, span <= 0f ? 1f : (t - keys[i - 1].Key) / span);
+                }
+            }
+            return keys[keys.Length - 1].Value;
+        }
+    }
+    #endregion
+}
