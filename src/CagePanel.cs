@@ -4,7 +4,6 @@ using ElmeNex.Core.Utils;
 using ObnoNex.Utils;
 using ObnoNex.AppManager;
 using System.Collections;
-using Sirenix.OdinInspector;
 using System;
 using ObnoNex.blackBoard;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using DuloGames.UI;
 
 public class FinishTutorialItem : AbstractTutorialItem
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DuloGames.UI;
 using ObnoNex;
 using ElmeNex.Core.Utils;
 

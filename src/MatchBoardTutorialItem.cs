@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DuloGames.UI;
 using ElmeNex.Core.Utils;
 
 public class MatchBoardTutorialItem : AbstractBoardTutorialItem

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DuloGames.UI;
 using ElmeNex.Core.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 

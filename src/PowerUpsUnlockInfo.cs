@@ -1,10 +1,8 @@
 using System;
 
 using ElmeNex.Core.Utils;
-using MovementEffects;
 using UnityEngine;
 using UnityEngine.UI;
-using Fabric;
 
 using ObnoNex.DroidBay;
 using ObnoNex.AppManager;

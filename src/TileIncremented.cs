@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using ElmeNex.Core.Utils;
 using TMPro;
 using UnityEngine;

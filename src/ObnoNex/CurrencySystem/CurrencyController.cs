@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fabric;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 

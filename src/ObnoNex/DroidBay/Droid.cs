@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using ElmeNex.Core.Utils;
-using Fabric;
 using DG.Tweening;
 
 namespace ObnoNex.DroidBay

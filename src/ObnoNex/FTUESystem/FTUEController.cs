@@ -1,5 +1,4 @@
 using Core.Json;
-using Fabric;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using UnityEngine;

@@ -22,7 +22,6 @@ using ObnoNex.RewardsSystem.Rewards;
 using ObnoNex.SceneManagement;
 using ObnoNex.UI;
 using ObnoNex.Utils;
-using PathologicalGames;
 using DebugTools;
 using ElmeNex;
 using Debug = UnityEngine.Debug;

@@ -1,4 +1,3 @@
-using EasyMobile;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
