@@ -377,6 +377,13 @@ namespace DG.Tweening
             return t != null && t.active && t.isComplete;
         }
 
+        /// <summary>Length in seconds, delay excluded (a speed-based tween knows it once started).</summary>
+        public static float Duration(this Tween t, bool includeLoops = true)
+        {
+            if (t == null || !t.active) return 0f;
+            return includeLoops ? t.FullDuration : t.duration;
+        }
+
         /// <summary>Seconds played, delay excluded.</summary>
         public static float Elapsed(this Tween t, bool includeLoops = true)
         {
