@@ -1,6 +1,5 @@
 using Core.Json.Levels;
 using ElmeNex.Core.Utils;
-using ElmeNex.Core.Utils.Json;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Tune.Json;
 using System;
 
 namespace Core.Json.Areas

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Tune.Json;
 using UnityEngine;
 
 namespace Core.Json.Areas

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System;
 using JsonFx.Json;
-using P31RestKit;
 
 
 namespace Core.Json.Areas

@@ -1,6 +1,5 @@
 using System;
 using JsonFx.Json;
-using P31RestKit;
 
 using CoreUtils = ObnoNex.Utils.RenneZoUtils;
 using UnityEngine;

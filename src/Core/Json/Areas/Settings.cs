@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JsonFx.Json;
-using P31RestKit;
 
 using DebugTools;
 using ObnoNex.Utils;

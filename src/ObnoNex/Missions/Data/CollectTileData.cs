@@ -1,5 +1,4 @@
 using System;
-using SwrveUnity.GameConfiguration;
 using UnityEngine;
 
 namespace ObnoNex.Missions.Data
