@@ -35,7 +35,7 @@ public class AgeGateFSM : ElmeNex.Core.Utils.Singleton<AgeGateFSM>
         // The first scene to run initialises the window manager; later ones just navigate to their
         // window.
         if (!WindowManager.Instance.Initialized)
-            WindowManager.Instance.Init(WindowId.AgeConfirmMain, new UnityEngine.Vector3(0, 10000, 0), null, UnityEngine.ScreenOrientation.Portrait);
+            WindowManager.Instance.Init(WindowId.AgeConfirmMain, new UnityEngine.Vector3(0, 10000, 0), null, 1);
         else
             WindowManager.Instance.NavigateTo(WindowId.AgeConfirmMain, null, NavigationActionPriority.ExecuteIfReady);
     }

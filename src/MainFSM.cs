@@ -38,7 +38,7 @@ public class MainFSM : ElmeNex.Core.Utils.Singleton<MainFSM>
         DordaTo.Instance.configuration.assetBundles.AutoLoadBundles();
 
         if (!WindowManager.Instance.Initialized)
-            WindowManager.Instance.Init(WindowId.HomeMain, new UnityEngine.Vector3(0, 10000, 0), null, UnityEngine.ScreenOrientation.Portrait);
+            WindowManager.Instance.Init(WindowId.HomeMain, new UnityEngine.Vector3(0, 10000, 0), null, 1);
         else
             WindowManager.Instance.NavigateTo(WindowId.HomeMain, null, NavigationActionPriority.ExecuteIfReady);
     }

@@ -41,7 +41,7 @@ public class OnPopupShownInAfterWonLevelLauncher : AbstractTutorialLauncher
     {
         // Plays only when the configured window finishes its unload animation, i.e. after that
         // popup has closed.
-        if (window.WindowId == windowId && animation == GUIAnimationContext.ON_UNLOAD) {
+        if (window.WindowId == windowId && animation == GUIAnimationContext.Exit) {
             if (Singleton<WindowManager>.IsInstanceValid) {
                 Singleton<WindowManager>.Instance.OnWindowAnimationEnd -= HandleWindowAnimationEnd;
             }

@@ -57,7 +57,7 @@ public class OpenPopupTutorialItem : AbstractTutorialItem
     private void HandleWindowAnimationEnd(Window window, GUIAnimationContext animation)
     {
         // Only this window's show animation counts. Hide animations and other windows are ignored.
-        if (window.WindowId == windowId && animation == GUIAnimationContext.ShowContext)
+        if (window.WindowId == windowId && animation == GUIAnimationContext.Entry)
         {
             if (Singleton<WindowManager>.IsInstanceValid)
             {

@@ -356,7 +356,7 @@ public class RewardsPopupWindowView : PopupWindowView
     public void Exitpopups()
     {
         BackgroundPopUpWindowLogic.HideBackground();
-        Singleton<WindowManager>.Instance.Back(forceHideCurrentWindow: false, priority: NavigationActionPriority.ExecuteIfReady);
+        Singleton<WindowManager>.Instance.Back(force: false, navigationActionPriority: NavigationActionPriority.ExecuteIfReady);
         Singleton<MasterSoundManager>.Instance.audioMixerManager.ChangeToDefaultSnaposhot();
         Singleton<ObnoNex.DroidBay.DroidBayFSM>.Instance.PlayPlanetMusic();
     }

@@ -62,7 +62,7 @@ public class WaitingForPopupShown : AbstractTutorialItem
     /// </summary>
     private void HandleWindowAnimationEnd(Window window, GUIAnimationContext animation)
     {
-        if (window.WindowId == windowId && animation == GUIAnimationContext.ShowContext)
+        if (window.WindowId == windowId && animation == GUIAnimationContext.Entry)
         {
             if (Singleton<WindowManager>.IsInstanceValid)
             {

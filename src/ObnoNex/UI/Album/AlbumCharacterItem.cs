@@ -90,7 +90,7 @@ namespace ObnoNex.UI.Album
 
             // Assumes the album popup is the active window when cards are created; the reference
             // is kept so taps and presses can honour DisableCardInteraction.
-            albumPopupWindowLogic = WindowManager.Instance.GetActiveWindow(ObnoNex.UI.Windows.WindowId.AlbumPopup).GetWindowComponent<AlbumPopupWindowLogic>();
+            albumPopupWindowLogic = WindowManager.Instance.GetActiveWindow(WindowId.AlbumPopup).GetWindowComponent<AlbumPopupWindowLogic>();
             // Loading is deferred to Update, which waits for this flag, so the card can be placed
             // and parented before art is requested.
             isConfigured = true;

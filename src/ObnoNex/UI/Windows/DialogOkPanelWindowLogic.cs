@@ -29,7 +29,7 @@ namespace ObnoNex.UI.Windows
 
         // =============================================================================================================
         // overrides
-        protected override void WindowHidden (global::ElmeNex.Core.Window window)
+        protected override void WindowHidden (global::Window window)
 		{
 			base.WindowHidden (window);
 		}

@@ -178,7 +178,7 @@ namespace ObnoNex.UI.Windows
 
 		#region OVERRIDES
 
-		protected override void WindowHidden (global::ElmeNex.Core.Window window)
+		protected override void WindowHidden (global::Window window)
 		{
 			if (pendingAction != null) 
 			{

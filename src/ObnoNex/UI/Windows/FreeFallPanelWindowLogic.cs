@@ -57,7 +57,7 @@ namespace ObnoNex.UI.Windows
 
         protected override void WindowAnimationEnded(Window window, GUIAnimationContext guiAnimationContext)
         {
-            if (guiAnimationContext == GUIAnimationContext.Show)
+            if (guiAnimationContext == GUIAnimationContext.Entry)
             {
                 // The countdown starts only after the show animation finishes, so waitTime is
                 // measured from when the panel is fully visible.

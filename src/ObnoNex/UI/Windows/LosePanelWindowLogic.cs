@@ -57,7 +57,7 @@ namespace ObnoNex.UI.Windows
 				// scene is reloaded as a restart.
 				PaymentsManager.OnVirtualStoreClosed -= HandleVirtalStoreClosed_Lives;
 				Singleton<BlackBoard>.Instance.isRestart = true;
-				LoadingScreen.Instance.LoadScene(SceneManager.GetActiveScene().name, Screen.orientation, -1, showBlackscreen: true);
+				LoadingScreen.Instance.LoadScene(SceneManager.GetActiveScene().name, Screen.orientation, -1, _showTip: true);
 			});
 		}
 

@@ -95,7 +95,7 @@ namespace ObnoNex.UI.Windows
         protected override void WindowAnimationEnded(Window window, GUIAnimationContext guiAnimationContext)
         {
             // The countdown to auto-close only starts after the show animation has ended.
-            if (guiAnimationContext == GUIAnimationContext.ShowAnimation)
+            if (guiAnimationContext == GUIAnimationContext.Entry)
             {
                 StartCoroutine(DelayedBack());
             }

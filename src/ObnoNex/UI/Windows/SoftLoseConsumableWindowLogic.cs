@@ -149,7 +149,7 @@ namespace ObnoNex.UI.Windows
             Singleton<SWGame>.Instance.Logic.FinishOneActionLoseConditionReached(true);
             Singleton<SWGame>.Instance.Logic.AddActionLoseConditionReached(Singleton<SWGame>.Instance.UI.DelayedShowSoftLosePanel);
 
-            Singleton<WindowManager>.Instance.Back(forceHideCurrentWindow: true, priority: NavigationActionPriority.ExecuteIfReady);
+            Singleton<WindowManager>.Instance.Back(force: true, navigationActionPriority: NavigationActionPriority.ExecuteIfReady);
         }
         
         public override void Retry()
@@ -166,12 +166,12 @@ namespace ObnoNex.UI.Windows
             Singleton<SWGame>.Instance.Logic.FinishOneActionLoseConditionReached(false);
 
             // Close
-            Singleton<WindowManager>.Instance.Back(forceHideCurrentWindow: true, priority: NavigationActionPriority.ExecuteIfReady);
+            Singleton<WindowManager>.Instance.Back(force: true, navigationActionPriority: NavigationActionPriority.ExecuteIfReady);
         }
 
         public override void Exit()
         {
-            Singleton<WindowManager>.Instance.Back(forceHideCurrentWindow: true, priority: NavigationActionPriority.ExecuteIfReady);
+            Singleton<WindowManager>.Instance.Back(force: true, navigationActionPriority: NavigationActionPriority.ExecuteIfReady);
 
             // Acted on in WindowHidden: the lose popup opens only after this window is hidden.
             doLose = true;            

@@ -174,11 +174,11 @@ namespace ObnoNex.UI.Windows
             Singleton<SWGame>.Instance.Logic.FinishOneActionLoseConditionReached(false);
 
             // Close
-            Singleton<WindowManager>.Instance.Back(forceHideCurrentWindow: true, priority: NavigationActionPriority.ExecuteIfReady);
+            Singleton<WindowManager>.Instance.Back(force: true, navigationActionPriority: NavigationActionPriority.ExecuteIfReady);
         }
         public override void Exit()
         {
-            Singleton<WindowManager>.Instance.Back(forceHideCurrentWindow: true, priority: NavigationActionPriority.ExecuteIfReady);
+            Singleton<WindowManager>.Instance.Back(force: true, navigationActionPriority: NavigationActionPriority.ExecuteIfReady);
 
             string chapter = Singleton<BlackBoard>.Instance.chapterName;
             int chapterLevel = Singleton<BlackBoard>.Instance.LevelNumber;

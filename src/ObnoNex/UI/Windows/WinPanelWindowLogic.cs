@@ -509,7 +509,7 @@ namespace ObnoNex.UI.Windows
 
             if (pendingRetry)
             {
-                Singleton<WindowManager>.Instance.Back(removeFromHistory:true, actionPriority:NavigationActionPriority.ExecuteIfReady);
+                Singleton<WindowManager>.Instance.Back(force:true, navigationActionPriority:NavigationActionPriority.ExecuteIfReady);
             }
         }
 
@@ -527,7 +527,7 @@ namespace ObnoNex.UI.Windows
                 }
             };
 
-            Singleton<WindowManager>.Instance.Back(removeFromHistory:true, actionPriority:NavigationActionPriority.ExecuteIfReady);
+            Singleton<WindowManager>.Instance.Back(force:true, navigationActionPriority:NavigationActionPriority.ExecuteIfReady);
 
             // OnWinCustom fires only for custom exits, while OnWinExit fires on every exit.
             if (Singleton<SWGame>.Instance.haveCustomExit)

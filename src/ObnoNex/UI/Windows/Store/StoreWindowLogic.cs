@@ -85,7 +85,7 @@ namespace ObnoNex.UI.Windows.Store
                 {
                     case GUIAnimationContext.Exit:
                         break;
-                    case GUIAnimationContext.Enter:
+                    case GUIAnimationContext.Entry:
                         // If Continue arrived during the enter animation, the window goes back as
                         // soon as that animation ends.
                         if (pendingContinue)
