@@ -57,6 +57,11 @@ public class Debug
         Log(string.Format("<color=#{0}>{1}</color>", ColorToHex(color), message));
     }
 
+    public static void Log(object message, Color color)
+    {
+        Log(message, color, Priority.Low);
+    }
+
     public static void LogFormat(string format, params object[] args)
     {
         Log(string.Format(format, args));
