@@ -413,6 +413,9 @@ namespace UnityEngine
             m_Triggers.Clear();
         }
 
+        /// <summary>Leaves the recorder's playback mode; there is no recorder here, so the animator is never in it.</summary>
+        public void StopPlayback() { }
+
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }
         #endregion
