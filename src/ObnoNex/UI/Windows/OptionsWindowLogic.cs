@@ -9,7 +9,6 @@ using ObnoNex.DroidBay;
 using System;
 
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace ObnoNex.UI.Windows
 {
