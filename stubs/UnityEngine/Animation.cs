@@ -413,6 +413,9 @@ namespace UnityEngine
             m_Triggers.Clear();
         }
 
+        /// <summary>Leaves playback mode (a recording is never played back headless, so the state goes on as it was).</summary>
+        public void StopPlayback() { }
+
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }
         #endregion

@@ -153,6 +153,9 @@ namespace UnityEngine
         public static string cloudProjectId { get { return ""; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
+        public static bool isWebPlayer { get { return false; } }
+        public static bool isConsolePlatform { get { return false; } }
+        public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isFocused { get { return true; } }
         public static bool genuine { get { return true; } }
