@@ -1,6 +1,6 @@
 // Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener) and UnityEngine.Audio (AudioMixer,
 // AudioMixerGroup, AudioMixerSnapshot), headless: nothing sounds. The components keep what is set on them;
-// AudioSource plays for its clip's length (until Stop when the clip has no length or loops) and keeps a
+// AudioSource plays for its clip's length (and on becoming active when playOnAwake) (until Stop when the clip has no length or loops) and keeps a
 // record of what it was asked to play (Played: not a Unity API) for tests to check.
 using System;
 using System.Collections.Generic;
@@ -129,10 +129,13 @@ namespace UnityEngine
             set { if (clip != null) time = (float)value / clip.frequency; }
         }
 
-        void Awake()
+        /// <summary>Plays the clip when the source comes alive or is enabled (playOnAwake); stops when disabled, as Unity does.</summary>
+        internal override void OnHostEnable()
         {
-            if (playOnAwake && clip != null && isActiveAndEnabled) Play();
+            if (playOnAwake && clip != null) Play();
         }
+
+        internal override void OnHostDisable() { Stop(); }
 
         public void Play() { PlayAt(0f); }
         public void Play(ulong delay) { PlayAt(delay / 44100f); }

@@ -10,6 +10,12 @@ namespace UnityEngine
     {
         [NonSerialized] internal GameObject m_GameObject;
 
+        /// <summary>Hook for the stand-in's own engine components (not MonoBehaviours): their object became active, or they were enabled.</summary>
+        internal virtual void OnHostEnable() { }
+
+        /// <summary>Hook for the stand-in's own engine components: their object became inactive, or they were disabled.</summary>
+        internal virtual void OnHostDisable() { }
+
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject == null ? null : m_GameObject.m_Transform; } }
 
@@ -62,6 +68,10 @@ namespace UnityEngine
             {
                 if (m_Enabled == value) return;
                 m_Enabled = value;
+                if (!(this is MonoBehaviour) && m_GameObject != null && m_GameObject.IsLive && m_GameObject.activeInHierarchy)
+                {
+                    if (value) OnHostEnable(); else OnHostDisable();
+                }
                 var mb = this as MonoBehaviour;
                 if (mb == null || m_GameObject == null || !m_GameObject.IsLive || !mb.m_Awoken || !m_GameObject.activeInHierarchy) return;
                 if (value && !mb.m_OnEnableCalled)

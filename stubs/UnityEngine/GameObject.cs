@@ -125,6 +125,7 @@ namespace UnityEngine
             foreach (var c in m_Components.ToArray())
             {
                 var mb = c as MonoBehaviour;
+                if (mb == null && !c.m_Destroyed && activeInHierarchy && (!(c is Behaviour) || ((Behaviour)c).m_Enabled)) c.OnHostEnable();
                 if (mb == null || mb.m_Destroyed || !activeInHierarchy) continue;
                 if (!mb.m_Awoken)
                 {
@@ -144,6 +145,7 @@ namespace UnityEngine
             foreach (var c in m_Components.ToArray())
             {
                 var mb = c as MonoBehaviour;
+                if (mb == null && !c.m_Destroyed) c.OnHostDisable();
                 if (mb == null) continue;
                 Host.StopCoroutines(mb);
                 if (mb.m_OnEnableCalled)
@@ -182,6 +184,7 @@ namespace UnityEngine
             if (IsLive)
             {
                 var mb = comp as MonoBehaviour;
+                if (mb == null && activeInHierarchy) comp.OnHostEnable();
                 if (mb != null)
                 {
                     Host.RegisterBehaviour(mb);

@@ -74,6 +74,8 @@ namespace UnityEngine
             Application.ResetState();
             Exceptions.Clear();
             PlayerPrefs.Reload();
+            Input.ResetState();
+            AndroidJavaObject.Calls.Clear();
         }
     }
 

@@ -82,6 +82,13 @@ namespace UnityEngine
             s_Up.Clear();
         }
 
+        internal static void ResetState()
+        {
+            ResetInputAxes();
+            s_Touches = new Touch[0];
+            mousePosition = Vector3.zero;
+        }
+
         /// <summary>Not a Unity API: presses (down) or releases a key in the current frame.</summary>
         public static void SimulateKey(KeyCode key, bool down)
         {

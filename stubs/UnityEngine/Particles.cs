@@ -325,8 +325,6 @@ namespace UnityEngine
         [NonSerialized] bool m_Playing;
         [NonSerialized] bool m_Paused;
         [NonSerialized] bool m_Emitting;
-        [NonSerialized] bool m_Touched;
-        [NonSerialized] bool m_WasActive;
         [NonSerialized] float m_Time;
         [NonSerialized] float m_LastClock = -1f;
         [NonSerialized] float m_EmitDebt;
@@ -403,7 +401,6 @@ namespace UnityEngine
         void PlaySelf()
         {
             Advance();
-            m_Touched = true;
             if (m_Paused)
             {
                 m_Paused = false;
@@ -427,7 +424,6 @@ namespace UnityEngine
             foreach (var ps in Systems(withChildren))
             {
                 ps.Advance();
-                ps.m_Touched = true;
                 ps.m_Playing = false;
                 ps.m_Paused = false;
                 ps.m_Emitting = false;
@@ -442,7 +438,6 @@ namespace UnityEngine
             foreach (var ps in Systems(withChildren))
             {
                 ps.Advance();
-                ps.m_Touched = true;
                 if (ps.m_Playing || ps.m_Particles.Count > 0) ps.m_Paused = true;
             }
         }
@@ -466,7 +461,6 @@ namespace UnityEngine
             foreach (var ps in Systems(withChildren))
             {
                 ps.Advance();
-                ps.m_Touched = true;
                 if (restart)
                 {
                     ps.m_Particles.Clear();
@@ -515,31 +509,29 @@ namespace UnityEngine
         #endregion
 
         #region Simulation
+        /// <summary>Plays when its object comes alive (playOnAwake); stops and clears when it goes inactive, as Unity does.</summary>
+        internal override void OnHostEnable()
+        {
+            if (m_PlayOnAwake) PlaySelf();
+        }
+
+        internal override void OnHostDisable()
+        {
+            m_Playing = false;
+            m_Paused = false;
+            m_Emitting = false;
+            m_Particles.Clear();
+        }
+
         void Advance()
         {
             var go = gameObject;
             if (go == null) return;
             float clock = m_Unscaled ? Time.unscaledTime : Time.time;
-            bool active = go.activeInHierarchy;
             if (m_LastClock < 0f || clock < m_LastClock) m_LastClock = clock;
             float dt = (clock - m_LastClock) * m_SimulationSpeed;
             m_LastClock = clock;
-            if (active && !m_WasActive)
-            {
-                m_WasActive = true;
-                if (m_PlayOnAwake && (!m_Touched || !m_Playing))
-                {
-                    m_Touched = false;
-                    PlaySelf();
-                    m_Touched = false;
-                }
-            }
-            else if (!active)
-            {
-                m_WasActive = false;
-                return;
-            }
-            if (m_Paused || dt <= 0f) return;
+            if (!go.activeInHierarchy || m_Paused || dt <= 0f) return;
             while (dt > 1e-6f)
             {
                 float step = Math.Min(dt, 0.1f);
