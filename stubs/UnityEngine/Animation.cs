@@ -17,17 +17,6 @@ namespace UnityEngine
 
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-
-    public class AnimatorControllerParameter
-    {
-        public string name;
-        public AnimatorControllerParameterType type;
-        public float defaultFloat;
-        public int defaultInt;
-        public bool defaultBool;
-        public int nameHash { get { return Animator.StringToHash(name); } }
-    }
 
     public struct AnimatorStateInfo
     {
@@ -57,78 +46,20 @@ namespace UnityEngine
         public bool IsTag(string tag) { return false; }
     }
 
-    public struct AnimatorClipInfo
-    {
-        public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
-    }
-
-    public struct AnimatorTransitionInfo
-    {
-        public int fullPathHash { get { return 0; } }
-        public float normalizedTime { get { return 0f; } }
-    }
-
-    public class Motion : Object
-    {
-        public virtual float averageDuration { get { return 0f; } }
-        public bool isLooping { get; set; }
-    }
-
-    public struct AnimationEvent
-    {
-        public string functionName;
-        public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
-        public float time;
-    }
-
-    public sealed class AnimationClip : Motion
+    public sealed class AnimationClip : Object
     {
         public float length;
         public float frameRate = 60f;
         public WrapMode wrapMode;
         public bool legacy;
-        AnimationEvent[] m_Events = new AnimationEvent[0];
 
-        public AnimationEvent[] events { get { return (AnimationEvent[])m_Events.Clone(); } set { m_Events = value ?? new AnimationEvent[0]; } }
         public bool empty { get { return length <= 0f; } }
-        public override float averageDuration { get { return length; } }
 
-        public void AddEvent(AnimationEvent evt)
-        {
-            var list = m_Events.ToList();
-            list.Add(evt);
-            m_Events = list.ToArray();
-        }
     }
 
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips = new AnimationClip[0];
-    }
-
-    public class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        readonly Dictionary<string, AnimationClip> m_Overrides = new Dictionary<string, AnimationClip>();
-
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-
-        public AnimationClip this[string name]
-        {
-            get
-            {
-                AnimationClip c;
-                if (m_Overrides.TryGetValue(name, out c)) return c;
-                return runtimeAnimatorController == null ? null : runtimeAnimatorController.animationClips.FirstOrDefault(a => a != null && a.name == name);
-            }
-            set { m_Overrides[name] = value; }
-        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -155,7 +86,6 @@ namespace UnityEngine
         }
 
         public RuntimeAnimatorController runtimeAnimatorController;
-        public Avatar avatar;
         public bool applyRootMotion;
         public AnimatorUpdateMode updateMode;
         public AnimatorCullingMode cullingMode;
@@ -186,20 +116,6 @@ namespace UnityEngine
         public bool isHuman { get { return false; } }
         public int layerCount { get { return Math.Max(1, m_Layers.Count == 0 ? 1 : m_Layers.Keys.Max() + 1); } }
 
-        public AnimatorControllerParameter[] parameters
-        {
-            get
-            {
-                var list = new List<AnimatorControllerParameter>();
-                foreach (var kv in m_Floats) list.Add(new AnimatorControllerParameter { name = NameOf(kv.Key), type = AnimatorControllerParameterType.Float, defaultFloat = kv.Value });
-                foreach (var kv in m_Ints) list.Add(new AnimatorControllerParameter { name = NameOf(kv.Key), type = AnimatorControllerParameterType.Int, defaultInt = kv.Value });
-                foreach (var kv in m_Bools) list.Add(new AnimatorControllerParameter { name = NameOf(kv.Key), type = AnimatorControllerParameterType.Bool, defaultBool = kv.Value });
-                return list.ToArray();
-            }
-        }
-
-        public int parameterCount { get { return parameters.Length; } }
-        public AnimatorControllerParameter GetParameter(int index) { return parameters[index]; }
 
         #region Hash
         static readonly uint[] s_Crc = MakeCrcTable();
@@ -294,10 +210,7 @@ namespace UnityEngine
         float LengthOf(string state)
         {
             var rac = runtimeAnimatorController;
-            AnimationClip clip = null;
-            var over = rac as AnimatorOverrideController;
-            if (over != null) clip = over[state];
-            else if (rac != null) clip = rac.animationClips.FirstOrDefault(c => c != null && c.name == state);
+            var clip = rac == null ? null : rac.animationClips.FirstOrDefault(c => c != null && c.name == state);
             return clip != null && clip.length > 0f ? clip.length : 1f;
         }
 
@@ -383,15 +296,6 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
         public bool IsInTransition(int layerIndex) { return false; }
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return default(AnimatorTransitionInfo); }
-
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
-        {
-            var name = Layer(layerIndex).name;
-            var rac = runtimeAnimatorController;
-            var clip = rac == null ? null : rac.animationClips.FirstOrDefault(c => c != null && c.name == name);
-            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip, weight = 1f } };
-        }
 
         public bool HasState(int layerIndex, int stateID) { return true; }
 
@@ -419,12 +323,6 @@ namespace UnityEngine
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }
         #endregion
-    }
-
-    public class Avatar : Object
-    {
-        public bool isValid { get { return true; } }
-        public bool isHuman { get { return false; } }
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
@@ -478,7 +376,6 @@ namespace UnityEngine
         public bool playAutomatically = true;
         public WrapMode wrapMode;
         public bool animatePhysics;
-        public AnimationCullingType cullingType;
         [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
         [NonSerialized] Dictionary<string, AnimationState> m_States;
         [NonSerialized] readonly Queue<string> m_Queue = new Queue<string>();
@@ -602,7 +499,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
     }
 
-    public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
 
     #region Gradient
     public enum GradientMode { Blend = 0, Fixed = 1 }

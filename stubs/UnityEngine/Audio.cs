@@ -8,11 +8,8 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
 
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
 
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
     public sealed class AudioClip : Object
     {
@@ -25,7 +22,6 @@ namespace UnityEngine
         public int samples { get { return m_Samples; } }
         public int frequency { get { return m_Frequency; } }
         public int channels { get { return m_Channels; } }
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
         public bool preloadAudioData { get { return true; } }
 
         public bool LoadAudioData() { return true; }
@@ -85,7 +81,6 @@ namespace UnityEngine
         public float minDistance = 1f;
         public float maxDistance = 500f;
         public float dopplerLevel = 1f;
-        public AudioRolloffMode rolloffMode;
         public AudioMixerGroup outputAudioMixerGroup;
 
         [NonSerialized] bool m_Playing;
@@ -140,7 +135,6 @@ namespace UnityEngine
         public void Play() { PlayAt(0f); }
         public void Play(ulong delay) { PlayAt(delay / 44100f); }
         public void PlayDelayed(float delay) { PlayAt(delay); }
-        public void PlayScheduled(double time) { PlayAt((float)Math.Max(0.0, time - AudioSettings.dspTime)); }
 
         void PlayAt(float delay)
         {
@@ -191,11 +185,6 @@ namespace UnityEngine
         }
     }
 
-    public static class AudioSettings
-    {
-        public static double dspTime { get { return Time.unscaledTime; } }
-        public static int outputSampleRate { get { return 44100; } }
-    }
 }
 
 namespace UnityEngine.Audio

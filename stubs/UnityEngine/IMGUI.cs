@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin), used by the debug
+// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin), used by the debug
 // panels' OnGUI (the frame driver calls OnGUI), headless: nothing is drawn and nobody clicks, so buttons return
 // false, text fields and toolbars return the value they were given, scroll views keep their position.
 using System;
@@ -55,21 +55,6 @@ namespace UnityEngine
         public static implicit operator GUIStyle(string str) { return new GUIStyle { name = str }; }
     }
 
-    public class GUIContent
-    {
-        public string text = "";
-        public Texture image;
-        public string tooltip = "";
-
-        public GUIContent() { }
-        public GUIContent(string text) { this.text = text; }
-        public GUIContent(Texture image) { this.image = image; }
-        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-        public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-
-        public static GUIContent none { get { return new GUIContent(); } }
-    }
-
     public sealed class GUISkin : ScriptableObject
     {
         public Font font;
@@ -114,28 +99,15 @@ namespace UnityEngine
             set { s_Skin = value; }
         }
 
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Box(Rect position, string text) { }
-        public static void Box(Rect position, string text, GUIStyle style) { }
-        public static void DrawTexture(Rect position, Texture image) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
-        public static string TextField(Rect position, string text) { return text; }
-        public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static void FocusControl(string name) { }
     }
 
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption("Width", width); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption("Height", height); }
-        public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption("MinWidth", minWidth); }
         public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption("MinHeight", minHeight); }
         public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption("MaxWidth", maxWidth); }
         public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption("MaxHeight", maxHeight); }
         public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("ExpandWidth", expand); }
-        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption("ExpandHeight", expand); }
 
         public static void BeginArea(Rect screenRect) { }
         public static void BeginArea(Rect screenRect, GUIStyle style) { }
@@ -152,34 +124,18 @@ namespace UnityEngine
         public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { return scrollPosition; }
         public static void EndScrollView() { }
         public static void Space(float pixels) { }
-        public static void FlexibleSpace() { }
 
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Label(Texture image, params GUILayoutOption[] options) { }
-        public static void Label(GUIContent content, params GUILayoutOption[] options) { }
         public static void Box(string text, params GUILayoutOption[] options) { }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Box(Texture image, params GUILayoutOption[] options) { }
         public static bool Button(string text, params GUILayoutOption[] options) { return false; }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
-        public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-        public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
         public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
-        public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return selected; }
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
     }
 
-    public static class GUIUtility
-    {
-        public static int hotControl { get; set; }
-        public static int keyboardControl { get; set; }
-        public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return guiPoint; }
-        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return screenPoint; }
-    }
 }

@@ -2,7 +2,7 @@
 // HttpClient (and reads file:// URLs from disk); there is no network here, so a download fails the way an
 // offline phone's does (error set, isDone once the request has failed) and the code's offline paths run.
 // Ping sends nothing (no run may call a fixed address the code names): like a ping from an offline phone it
-// never completes. There are no asset bundles: loading one from a missing file gives null, as Unity does.
+// never completes. There are no asset bundles: the cache is empty and a manifest lists none.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,13 +90,8 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders { get { return m_Done ? m_ResponseHeaders : new Dictionary<string, string>(); } }
         public override bool keepWaiting { get { return !m_Done; } }
 
-        /// <summary>There are no asset bundles: none is ever downloaded.</summary>
-        public AssetBundle assetBundle { get { return null; } }
-
         public Texture2D texture { get { return new Texture2D(2, 2); } }
 
-        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
         public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s ?? ""); }
@@ -149,67 +144,6 @@ namespace UnityEngine
         public static bool IsVersionCached(string url, int version) { return false; }
     }
 
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        internal AssetBundle m_Bundle;
-        public AssetBundle assetBundle { get { return m_Bundle; } }
-    }
-
-    public class AssetBundleRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-        public Object asset { get { return m_Asset; } }
-        public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
-    }
-
-    /// <summary>No bundle files exist here, so none loads (null, as Unity answers for a missing file).</summary>
-    public sealed class AssetBundle : Object
-    {
-        public bool isStreamedSceneAssetBundle { get { return false; } }
-        public Object mainAsset { get { return null; } }
-
-        public static AssetBundle LoadFromFile(string path) { return null; }
-        public static AssetBundle LoadFromMemory(byte[] binary) { return null; }
-
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-        {
-            var r = new AssetBundleCreateRequest();
-            r.Complete();
-            return r;
-        }
-
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return LoadFromFileAsync(null); }
-
-        public bool Contains(string name) { return false; }
-        public string[] GetAllAssetNames() { return new string[0]; }
-        public string[] GetAllScenePaths() { return new string[0]; }
-        public Object LoadAsset(string name) { return null; }
-        public Object LoadAsset(string name, Type type) { return null; }
-        public T LoadAsset<T>(string name) where T : Object { return null; }
-        public Object[] LoadAllAssets() { return new Object[0]; }
-        public T[] LoadAllAssets<T>() where T : Object { return new T[0]; }
-
-        public AssetBundleRequest LoadAssetAsync(string name, Type type)
-        {
-            var r = new AssetBundleRequest();
-            r.Complete();
-            return r;
-        }
-
-        public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
-        public void Unload(bool unloadAllLoadedObjects) { }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
-    }
-
-    public struct Hash128
-    {
-        readonly string m_Hex;
-        internal Hash128(string hex) { m_Hex = hex; }
-        public bool isValid { get { return !string.IsNullOrEmpty(m_Hex); } }
-        public static Hash128 Parse(string hashString) { return new Hash128(hashString); }
-        public override string ToString() { return m_Hex ?? "00000000000000000000000000000000"; }
-    }
-
     /// <summary>The manifest of a bundle build: the bundles and their dependencies (none here).</summary>
     public class AssetBundleManifest : Object
     {
@@ -217,6 +151,5 @@ namespace UnityEngine
         public string[] GetAllAssetBundlesWithVariant() { return new string[0]; }
         public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
         public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
-        public Hash128 GetAssetBundleHash(string assetBundleName) { return default(Hash128); }
     }
 }

@@ -1,7 +1,6 @@
-// Stand-in for Unity's ParticleSystem (with the modules the game calls: main, emission, shape,
-// colorOverLifetime, sizeOverLifetime), ParticleSystemRenderer, Particle, MinMaxCurve and MinMaxGradient,
+// Stand-in for Unity's ParticleSystem (with the modules the game calls: main, emission), ParticleSystemRenderer, Particle, MinMaxCurve and MinMaxGradient,
 // headless: nothing is drawn, but the system keeps its settings and simulates its particles plainly
-// (emitted at the emitter by rate and bursts, moving at start speed along the emitter's forward axis, living
+// (emitted at the emitter by rate, moving at start speed along the emitter's forward axis, living
 // their start lifetime), so Play/Stop/Clear/isPlaying/particleCount/GetParticles/SetParticles behave as
 // Unity's do. The simulation runs lazily on the frame clock whenever the system is asked about.
 using System;
@@ -16,7 +15,6 @@ namespace UnityEngine
     public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
     public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
-    public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, Circle = 10, Edge = 12, Rectangle = 18 }
     public enum ParticleSystemRenderMode { Billboard = 0, Stretch = 1, HorizontalBillboard = 2, VerticalBillboard = 3, Mesh = 4, None = 5 }
     public enum ParticleSystemSortMode { None = 0, Distance = 1, OldestInFront = 2, YoungestInFront = 3 }
 
@@ -122,29 +120,6 @@ namespace UnityEngine
             public static implicit operator MinMaxGradient(Gradient gradient) { return new MinMaxGradient(gradient); }
         }
 
-        [Serializable]
-        public struct Burst
-        {
-            public float time;
-            public MinMaxCurve count;
-            public int cycleCount;
-            public float repeatInterval;
-
-            public Burst(float time, short count) : this(time, (float)count) { }
-            public Burst(float time, short minCount, short maxCount) : this(time, new MinMaxCurve(minCount, maxCount)) { }
-
-            public Burst(float time, MinMaxCurve count)
-            {
-                this.time = time;
-                this.count = count;
-                cycleCount = 1;
-                repeatInterval = 0.01f;
-            }
-
-            public short minCount { get { return (short)count.constantMin; } set { count.constantMin = value; } }
-            public short maxCount { get { return (short)count.constantMax; } set { count.constantMax = value; } }
-        }
-
         public struct Particle
         {
             public Vector3 position;
@@ -164,33 +139,8 @@ namespace UnityEngine
             public Color32 color { get { return startColor; } set { startColor = value; } }
             public float size { get { return startSize; } set { startSize = value; } }
 
-            public Color32 GetCurrentColor(ParticleSystem system)
-            {
-                float t = startLifetime <= 0f ? 1f : 1f - remainingLifetime / startLifetime;
-                Color c = startColor;
-                if (system.m_ColorOverLifetimeEnabled) c *= system.m_ColorOverLifetime.Evaluate(t);
-                return c;
-            }
-
-            public float GetCurrentSize(ParticleSystem system)
-            {
-                float t = startLifetime <= 0f ? 1f : 1f - remainingLifetime / startLifetime;
-                return system.m_SizeOverLifetimeEnabled ? startSize * system.m_SizeOverLifetime.Evaluate(t) : startSize;
-            }
         }
 
-        public struct EmitParams
-        {
-            internal bool m_HasPosition, m_HasVelocity, m_HasColor, m_HasSize, m_HasLifetime;
-            internal Vector3 m_Position, m_Velocity;
-            internal Color32 m_Color;
-            internal float m_Size, m_Lifetime;
-            public Vector3 position { get { return m_Position; } set { m_Position = value; m_HasPosition = true; } }
-            public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; m_HasVelocity = true; } }
-            public Color32 startColor { get { return m_Color; } set { m_Color = value; m_HasColor = true; } }
-            public float startSize { get { return m_Size; } set { m_Size = value; m_HasSize = true; } }
-            public float startLifetime { get { return m_Lifetime; } set { m_Lifetime = value; m_HasLifetime = true; } }
-        }
         #endregion
 
         #region Modules
@@ -233,53 +183,8 @@ namespace UnityEngine
             public float rateOverTimeMultiplier { get { return m_PS.m_RateOverTime.constant; } set { m_PS.m_RateOverTime.constant = value; } }
             public MinMaxCurve rateOverDistance { get { return m_PS.m_RateOverDistance; } set { m_PS.m_RateOverDistance = value; } }
             public MinMaxCurve rate { get { return rateOverTime; } set { rateOverTime = value; } }
-            public int burstCount { get { return m_PS.m_Bursts.Count; } set { } }
-            public void SetBursts(Burst[] bursts) { m_PS.m_Bursts = new List<Burst>(bursts ?? new Burst[0]); }
-            public void SetBursts(Burst[] bursts, int size) { m_PS.m_Bursts = (bursts ?? new Burst[0]).Take(size).ToList(); }
-            public int GetBursts(Burst[] bursts)
-            {
-                int n = Math.Min(bursts.Length, m_PS.m_Bursts.Count);
-                for (int i = 0; i < n; i++) bursts[i] = m_PS.m_Bursts[i];
-                return n;
-            }
-            public Burst GetBurst(int index) { return m_PS.m_Bursts[index]; }
-            public void SetBurst(int index, Burst burst) { m_PS.m_Bursts[index] = burst; }
         }
 
-        public struct ShapeModule
-        {
-            readonly ParticleSystem m_PS;
-            internal ShapeModule(ParticleSystem ps) { m_PS = ps; }
-
-            public bool enabled { get { return m_PS.m_ShapeEnabled; } set { m_PS.m_ShapeEnabled = value; } }
-            public ParticleSystemShapeType shapeType { get { return m_PS.m_ShapeType; } set { m_PS.m_ShapeType = value; } }
-            public float radius { get { return m_PS.m_ShapeRadius; } set { m_PS.m_ShapeRadius = value; } }
-            public float angle { get { return m_PS.m_ShapeAngle; } set { m_PS.m_ShapeAngle = value; } }
-            public float arc { get { return m_PS.m_ShapeArc; } set { m_PS.m_ShapeArc = value; } }
-            public Vector3 scale { get { return m_PS.m_ShapeScale; } set { m_PS.m_ShapeScale = value; } }
-            public Vector3 position { get { return m_PS.m_ShapePosition; } set { m_PS.m_ShapePosition = value; } }
-            public Vector3 rotation { get { return m_PS.m_ShapeRotation; } set { m_PS.m_ShapeRotation = value; } }
-            public Vector3 box { get { return m_PS.m_ShapeScale; } set { m_PS.m_ShapeScale = value; } }
-        }
-
-        public struct ColorOverLifetimeModule
-        {
-            readonly ParticleSystem m_PS;
-            internal ColorOverLifetimeModule(ParticleSystem ps) { m_PS = ps; }
-
-            public bool enabled { get { return m_PS.m_ColorOverLifetimeEnabled; } set { m_PS.m_ColorOverLifetimeEnabled = value; } }
-            public MinMaxGradient color { get { return m_PS.m_ColorOverLifetime; } set { m_PS.m_ColorOverLifetime = value; } }
-        }
-
-        public struct SizeOverLifetimeModule
-        {
-            readonly ParticleSystem m_PS;
-            internal SizeOverLifetimeModule(ParticleSystem ps) { m_PS = ps; }
-
-            public bool enabled { get { return m_PS.m_SizeOverLifetimeEnabled; } set { m_PS.m_SizeOverLifetimeEnabled = value; } }
-            public MinMaxCurve size { get { return m_PS.m_SizeOverLifetime; } set { m_PS.m_SizeOverLifetime = value; } }
-            public float sizeMultiplier { get { return m_PS.m_SizeOverLifetime.curveMultiplier; } set { m_PS.m_SizeOverLifetime.curveMultiplier = value; } }
-        }
         #endregion
 
         #region Settings (kept, copied by Instantiate)
@@ -304,19 +209,6 @@ namespace UnityEngine
         bool m_EmissionEnabled = true;
         MinMaxCurve m_RateOverTime = 10f;
         MinMaxCurve m_RateOverDistance = 0f;
-        List<Burst> m_Bursts = new List<Burst>();
-        bool m_ShapeEnabled = true;
-        ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
-        float m_ShapeRadius = 1f;
-        float m_ShapeAngle = 25f;
-        float m_ShapeArc = 360f;
-        Vector3 m_ShapeScale = Vector3.one;
-        Vector3 m_ShapePosition;
-        Vector3 m_ShapeRotation;
-        bool m_ColorOverLifetimeEnabled;
-        MinMaxGradient m_ColorOverLifetime = Color.white;
-        bool m_SizeOverLifetimeEnabled;
-        MinMaxCurve m_SizeOverLifetime = 1f;
         public bool useAutoRandomSeed = true;
         #endregion
 
@@ -328,15 +220,11 @@ namespace UnityEngine
         [NonSerialized] float m_Time;
         [NonSerialized] float m_LastClock = -1f;
         [NonSerialized] float m_EmitDebt;
-        [NonSerialized] int m_BurstsDone;
         [NonSerialized] uint m_Seed = 1;
         #endregion
 
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
-        public ShapeModule shape { get { return new ShapeModule(this); } }
-        public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
-        public SizeOverLifetimeModule sizeOverLifetime { get { return new SizeOverLifetimeModule(this); } }
 
         #region Old API (Unity 5.4 and before)
         public float duration { get { return m_Duration; } }
@@ -411,7 +299,6 @@ namespace UnityEngine
             m_Emitting = true;
             m_Time = -m_StartDelay.Evaluate(0f, Random.value);
             m_EmitDebt = 0f;
-            m_BurstsDone = 0;
             if (useAutoRandomSeed) m_Seed = (uint)Random.Range(1, int.MaxValue);
             if (m_Prewarm && m_Looping) Simulate(m_Duration, false, false);
         }
@@ -465,7 +352,6 @@ namespace UnityEngine
                 {
                     ps.m_Particles.Clear();
                     ps.m_Time = 0f;
-                    ps.m_BurstsDone = 0;
                     ps.m_EmitDebt = 0f;
                 }
                 bool wasPlaying = ps.m_Playing;
@@ -480,13 +366,7 @@ namespace UnityEngine
         public void Emit(int count)
         {
             Advance();
-            for (int i = 0; i < count; i++) Spawn(null);
-        }
-
-        public void Emit(EmitParams emitParams, int count)
-        {
-            Advance();
-            for (int i = 0; i < count; i++) Spawn(emitParams);
+            for (int i = 0; i < count; i++) Spawn();
         }
 
         public int GetParticles(Particle[] particles)
@@ -556,7 +436,6 @@ namespace UnityEngine
                 m_Particles[i] = p;
             }
             if (!m_Playing) return;
-            float before = m_Time;
             m_Time += dt;
             if (m_Time < 0f) return;
             if (m_Emitting && m_EmissionEnabled)
@@ -566,23 +445,7 @@ namespace UnityEngine
                 while (m_EmitDebt >= 1f)
                 {
                     m_EmitDebt -= 1f;
-                    Spawn(null);
-                }
-                for (int b = 0; b < m_Bursts.Count; b++)
-                {
-                    var burst = m_Bursts[b];
-                    int cycles = Math.Max(1, burst.cycleCount);
-                    for (int c = 0; c < cycles; c++)
-                    {
-                        float at = burst.time + c * burst.repeatInterval;
-                        float local = m_Looping && m_Duration > 0f ? Mathf.Repeat(m_Time, m_Duration) : m_Time;
-                        float localBefore = local - dt;
-                        if (at > localBefore && at <= local || (before <= 0f && at <= 0f && at <= local))
-                        {
-                            int n = (int)Math.Round(burst.count.Evaluate(0f, Random.value));
-                            for (int k = 0; k < n; k++) Spawn(null);
-                        }
-                    }
+                    Spawn();
                 }
             }
             if (!m_Looping && m_Time >= m_Duration)
@@ -604,7 +467,7 @@ namespace UnityEngine
             }
         }
 
-        void Spawn(EmitParams? ep)
+        void Spawn()
         {
             if (m_Particles.Count >= m_MaxParticles) return;
             float t = m_Duration <= 0f ? 0f : Mathf.Clamp01(m_Time / m_Duration);
@@ -621,15 +484,6 @@ namespace UnityEngine
                 rotation = m_StartRotation.Evaluate(t, Random.value),
                 randomSeed = (uint)Random.Range(1, int.MaxValue)
             };
-            if (ep.HasValue)
-            {
-                var e = ep.Value;
-                if (e.m_HasPosition) p.position = e.m_Position;
-                if (e.m_HasVelocity) p.velocity = e.m_Velocity;
-                if (e.m_HasColor) p.startColor = e.m_Color;
-                if (e.m_HasSize) p.startSize = e.m_Size;
-                if (e.m_HasLifetime) { p.startLifetime = e.m_Lifetime; p.remainingLifetime = e.m_Lifetime; }
-            }
             if (p.remainingLifetime > 0f) m_Particles.Add(p);
         }
         #endregion

@@ -3,24 +3,14 @@
 // real ray-box and ray-sphere maths (no simulation: nothing moves or collides by itself). LayerMask names
 // layers from a plain table: Unity's built-in layers, then each other name takes the next free user layer
 // (8..31) the first time it is asked for, as a project's layer settings would list them. Plane and
-// Rigidbody as called.
+// as called.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
 
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
 
     [Serializable]
     public struct LayerMask
@@ -87,7 +77,6 @@ namespace UnityEngine
         public Vector2 textureCoord { get { return Vector2.zero; } }
         public Collider collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-        public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
         public int triangleIndex { get { return -1; } }
     }
 
@@ -116,7 +105,6 @@ namespace UnityEngine
         public Collider collider { get { return m_Collider; } }
         public GameObject gameObject { get { return m_Collider == null ? null : m_Collider.gameObject; } }
         public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-        public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
         public int contactCount { get { return m_Contacts.Length; } }
         public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
@@ -124,23 +112,13 @@ namespace UnityEngine
         public ContactPoint GetContact(int index) { return m_Contacts[index]; }
     }
 
-    public class PhysicMaterial : Object
-    {
-        public float bounciness;
-        public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
-    }
-
     public class Collider : Component
     {
         [SerializeField] bool m_Enabled = true;
         public bool isTrigger;
-        public PhysicMaterial sharedMaterial;
         public float contactOffset = 0.01f;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public PhysicMaterial material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         /// <summary>The world-space axis-aligned bounds.</summary>
         public Bounds bounds { get { return WorldBounds; } }
@@ -262,58 +240,6 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public float height = 2f;
-        public int direction = 1;
-    }
-
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-        public bool convex;
-    }
-
-    public class Rigidbody : Component
-    {
-        public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
-        public bool useGravity = true;
-        public bool isKinematic;
-        public bool freezeRotation;
-        public RigidbodyConstraints constraints;
-        public RigidbodyInterpolation interpolation;
-        public CollisionDetectionMode collisionDetectionMode;
-        [NonSerialized] public Vector3 velocity;
-        [NonSerialized] public Vector3 angularVelocity;
-
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
-
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-        public bool IsSleeping() { return velocity == Vector3.zero; }
-    }
-
     public struct Plane
     {
         Vector3 m_Normal;
@@ -383,10 +309,10 @@ namespace UnityEngine
         }
 
         /// <summary>Every hit of the ray on the enabled colliders of active objects in the mask, nearest first.</summary>
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             var hits = new List<RaycastHit>();
-            bool triggers = queryTriggerInteraction == QueryTriggerInteraction.Collide || (queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            bool triggers = queriesHitTriggers;
             foreach (var c in Object.FindObjectsOfType<Collider>())
             {
                 if (!c.enabled || ((1 << c.gameObject.layer) & layerMask) == 0 || (c.isTrigger && !triggers)) continue;
@@ -401,9 +327,9 @@ namespace UnityEngine
             return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            var hits = RaycastAll(ray, maxDistance, layerMask, queryTriggerInteraction);
+            var hits = RaycastAll(ray, maxDistance, layerMask);
             hitInfo = hits.Length > 0 ? hits[0] : default(RaycastHit);
             return hits.Length > 0;
         }

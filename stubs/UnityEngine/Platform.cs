@@ -7,10 +7,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class AndroidJavaException : Exception
-    {
-        public AndroidJavaException(string message) : base(message) { }
-    }
 
     public class AndroidJavaObject : IDisposable
     {

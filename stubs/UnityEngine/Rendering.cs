@@ -44,7 +44,6 @@ namespace UnityEngine
         public bool allowHDR;
         public bool allowMSAA = true;
         public bool useOcclusionCulling = true;
-        public DepthTextureMode depthTextureMode;
         [NonSerialized] float m_Aspect = -1f;
 
         /// <summary>The first enabled camera tagged MainCamera, as Unity answers.</summary>
@@ -187,8 +186,6 @@ namespace UnityEngine
         }
     }
 
-    [Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
     #endregion
 
     #region Shader and Material
@@ -361,26 +358,6 @@ namespace UnityEngine
         public bool SetPass(int pass) { return true; }
     }
 
-    public sealed class MaterialPropertyBlock
-    {
-        readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
-
-        public bool isEmpty { get { return m_Values.Count == 0; } }
-        public void Clear() { m_Values.Clear(); }
-        public void SetFloat(string name, float value) { m_Values[name] = value; }
-        public void SetFloat(int nameID, float value) { SetFloat(Shader.NameOf(nameID), value); }
-        public void SetColor(string name, Color value) { m_Values[name] = value; }
-        public void SetColor(int nameID, Color value) { SetColor(Shader.NameOf(nameID), value); }
-        public void SetVector(string name, Vector4 value) { m_Values[name] = value; }
-        public void SetTexture(string name, Texture value) { m_Values[name] = value; }
-        public float GetFloat(string name) { object v; return m_Values.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-        public Color GetColor(string name) { object v; return m_Values.TryGetValue(name, out v) && v is Color ? (Color)v : Color.clear; }
-        internal void CopyTo(MaterialPropertyBlock other)
-        {
-            other.m_Values.Clear();
-            foreach (var kv in m_Values) other.m_Values[kv.Key] = kv.Value;
-        }
-    }
     #endregion
 
     #region Textures
@@ -799,9 +776,7 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         [SerializeField] protected Material[] m_Materials = new Material[0];
         [NonSerialized] bool m_Instanced;
-        [NonSerialized] MaterialPropertyBlock m_Block;
         public int sortingOrder;
-        public int sortingLayerID;
         [SerializeField] string m_SortingLayerName = "Default";
         public bool receiveShadows = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
@@ -818,7 +793,7 @@ namespace UnityEngine
         public string sortingLayerName
         {
             get { return m_SortingLayerName; }
-            set { m_SortingLayerName = value ?? "Default"; sortingLayerID = SortingLayer.NameToID(m_SortingLayerName); }
+            set { m_SortingLayerName = value ?? "Default"; }
         }
 
         public Material sharedMaterial
@@ -901,37 +876,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            if (properties == null) { m_Block = null; return; }
-            m_Block = new MaterialPropertyBlock();
-            properties.CopyTo(m_Block);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (m_Block != null) m_Block.CopyTo(dest);
-            else dest.Clear();
-        }
-    }
-
-    public static class SortingLayer
-    {
-        static readonly List<string> s_Layers = new List<string> { "Default" };
-
-        public static int NameToID(string name)
-        {
-            int i = s_Layers.IndexOf(name);
-            if (i < 0)
-            {
-                s_Layers.Add(name);
-                i = s_Layers.Count - 1;
-            }
-            return i;
-        }
-
-        public static string IDToName(int id) { return id >= 0 && id < s_Layers.Count ? s_Layers[id] : ""; }
-        public static int GetLayerValueFromName(string name) { return NameToID(name); }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -1017,80 +961,6 @@ namespace UnityEngine
         public void SetBlendShapeWeight(int index, float value) { }
     }
 
-    public enum LineAlignment { View = 0, Local = 1, TransformZ = 1 }
-    public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
-
-    public class LineRenderer : Renderer
-    {
-        [SerializeField] List<Vector3> m_Positions = new List<Vector3>();
-        public bool useWorldSpace = true;
-        public bool loop;
-        public float startWidth = 1f;
-        public float endWidth = 1f;
-        public float widthMultiplier = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public Gradient colorGradient = new Gradient();
-        public AnimationCurve widthCurve = new AnimationCurve();
-        public LineTextureMode textureMode;
-        public LineAlignment alignment;
-        public int numCornerVertices;
-        public int numCapVertices;
-
-        public int positionCount
-        {
-            get { return m_Positions.Count; }
-            set
-            {
-                while (m_Positions.Count < value) m_Positions.Add(Vector3.zero);
-                if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value);
-            }
-        }
-
-        public int numPositions { get { return positionCount; } set { positionCount = value; } }
-        public void SetVertexCount(int count) { positionCount = count; }
-        public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
-        public void SetPositions(Vector3[] positions) { m_Positions = new List<Vector3>(positions); }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Count);
-            for (int i = 0; i < n; i++) positions[i] = m_Positions[i];
-            return n;
-        }
-
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-
-        internal override Bounds LocalBounds
-        {
-            get
-            {
-                if (m_Positions.Count == 0) return new Bounds(Vector3.zero, Vector3.zero);
-                var b = new Bounds(m_Positions[0], Vector3.zero);
-                foreach (var p in m_Positions) b.Encapsulate(p);
-                return b;
-            }
-        }
-    }
-
-    public class TrailRenderer : Renderer
-    {
-        public float time = 5f;
-        public float startWidth = 1f;
-        public float endWidth = 1f;
-        public float widthMultiplier = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public Gradient colorGradient = new Gradient();
-        public bool autodestruct;
-        public bool emitting = true;
-        public float minVertexDistance = 0.1f;
-
-        public int positionCount { get { return 0; } }
-        public void Clear() { }
-    }
 
     /// <summary>A 3D text component: keeps its text and style.</summary>
     public sealed class TextMesh : Component

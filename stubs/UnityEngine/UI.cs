@@ -19,9 +19,7 @@ namespace UnityEngine
 
     public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
 
-    public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
 
-    public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
 
     public class Font : Object
     {
@@ -179,13 +177,6 @@ namespace UnityEngine.UI
         public FontStyle fontStyle;
         public TextAnchor alignment;
         public bool supportRichText = true;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10;
-        public int resizeTextMaxSize = 40;
-        public float lineSpacing = 1f;
-        public bool alignByGeometry;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
 
         public virtual string text
         {
@@ -193,18 +184,6 @@ namespace UnityEngine.UI
             set { m_Text = value ?? ""; }
         }
 
-        /// <summary>An estimate of the laid-out size: half an em per character, one line per text line.</summary>
-        public virtual float preferredWidth
-        {
-            get
-            {
-                int longest = 0;
-                foreach (var line in m_Text.Split('\n')) longest = Math.Max(longest, line.Length);
-                return longest * fontSize * 0.5f;
-            }
-        }
-
-        public virtual float preferredHeight { get { return m_Text.Split('\n').Length * fontSize * lineSpacing; } }
     }
 
     public class Image : MaskableGraphic
@@ -260,38 +239,6 @@ namespace UnityEngine.UI
         public override Texture mainTexture { get { return m_Texture; } }
     }
 
-    [Serializable]
-    public struct ColorBlock
-    {
-        public Color normalColor;
-        public Color highlightedColor;
-        public Color pressedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
-
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-                    pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
-                    colorMultiplier = 1f, fadeDuration = 0.1f
-                };
-            }
-        }
-    }
-
-    [Serializable]
-    public struct SpriteState
-    {
-        public Sprite highlightedSprite;
-        public Sprite pressedSprite;
-        public Sprite disabledSprite;
-    }
-
     public class Selectable : UIBehaviour
     {
         public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
@@ -299,8 +246,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Interactable = true;
         public Graphic targetGraphic;
         public Transition transition = Transition.ColorTint;
-        public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public SpriteState spriteState;
 
         public bool interactable
         {
@@ -369,42 +314,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : UIBehaviour
-    {
-        public bool allowSwitchOff;
-        [NonSerialized] internal readonly List<Toggle> m_Toggles = new List<Toggle>();
-
-        public void NotifyToggleOn(Toggle toggle)
-        {
-            foreach (var t in m_Toggles.ToArray())
-            {
-                if (t != toggle) t.isOn = false;
-            }
-        }
-
-        public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
-    }
-
     public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
         public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                if (m_Group != null) m_Group.m_Toggles.Remove(this);
-                m_Group = value;
-                if (m_Group != null) m_Group.m_Toggles.Add(this);
-            }
-        }
 
         public bool isOn
         {
@@ -413,52 +330,15 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (value && m_Group != null) m_Group.NotifyToggleOn(this);
                 if (graphic != null) graphic.canvasRenderer.SetAlpha(value ? 1f : 0f);
                 onValueChanged.Invoke(value);
             }
-        }
-
-        protected void Awake()
-        {
-            if (m_Group != null && !m_Group.m_Toggles.Contains(this)) m_Group.m_Toggles.Add(this);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (!IsActive() || !IsInteractable()) return;
             isOn = !isOn;
-        }
-    }
-
-    public class Slider : Selectable
-    {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
-
-        [SerializeField] float m_Value;
-        public float minValue;
-        public float maxValue = 1f;
-        public bool wholeNumbers;
-        public SliderEvent onValueChanged = new SliderEvent();
-
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
-                if (v == m_Value) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, m_Value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
         }
     }
 
@@ -533,13 +413,6 @@ namespace UnityEngine.UI
         public void StopMovement() { velocity = Vector2.zero; }
     }
 
-    public class Mask : UIBehaviour
-    {
-        public bool showMaskGraphic = true;
-    }
-
-    public class RectMask2D : UIBehaviour { }
-
     public abstract class BaseMeshEffect : UIBehaviour { }
 
     public class Shadow : BaseMeshEffect
@@ -548,8 +421,6 @@ namespace UnityEngine.UI
         public Vector2 effectDistance = new Vector2(1f, -1f);
         public bool useGraphicAlpha = true;
     }
-
-    public class Outline : Shadow { }
 
     public abstract class LayoutGroup : UIBehaviour
     {
@@ -562,33 +433,7 @@ namespace UnityEngine.UI
         public virtual void SetLayoutVertical() { }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-        public bool childForceExpandWidth = true;
-        public bool childForceExpandHeight = true;
-        public bool childControlWidth = true;
-        public bool childControlHeight = true;
-    }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-        public Vector2 cellSize = new Vector2(100f, 100f);
-        public Vector2 spacing;
-        public Constraint constraint;
-        public int constraintCount = 2;
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
-        public bool ignoreLayout;
-        public float minWidth = -1f, minHeight = -1f, preferredWidth = -1f, preferredHeight = -1f, flexibleWidth = -1f, flexibleHeight = -1f;
-    }
 
     public class ContentSizeFitter : UIBehaviour
     {
@@ -600,22 +445,5 @@ namespace UnityEngine.UI
         public virtual void SetLayoutVertical() { }
     }
 
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-        public ScaleMode uiScaleMode;
-        public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public ScreenMatchMode screenMatchMode;
-        public float matchWidthOrHeight;
-        public float scaleFactor = 1f;
-    }
 
-    public class GraphicRaycaster : BaseRaycaster { }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 }
