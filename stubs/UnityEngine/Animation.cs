@@ -317,7 +317,7 @@ namespace UnityEngine
             m_Triggers.Clear();
         }
 
-        /// <summary>Leaves playback mode (a recording is never played back headless, so the state goes on as it was).</summary>
+        /// <summary>Leaves the recorder's playback mode; there is no recorder here, so the animator is never in it.</summary>
         public void StopPlayback() { }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
