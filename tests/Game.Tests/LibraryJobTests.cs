@@ -13,7 +13,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Jobs of the first commit that run on the outside libraries' stand-ins: JSON saves (JsonFx),
-    /// CSV rows (NGUI's BetterList), flights to the UI (DOTween).
+    /// CSV rows (NGUI's BetterList), flights to the UI (DOTween), taps (FingerGestures).
     /// </summary>
     public class LibraryJobTests
     {
@@ -112,6 +112,42 @@ namespace Game.Tests
 
             HeadlessHost.Advance(0.5f);
             Assert.True(sender == null);
+        }
+
+        [Fact]
+        public void TapOnAnObjectReachesTheInputHubWithWhatWasHit()
+        {
+            TestHost.Fresh();
+            var cameraObject = new GameObject("Camera");
+            cameraObject.tag = "MainCamera";
+            cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+            cameraObject.AddComponent<Camera>();
+            var box = new GameObject("Box");
+            box.AddComponent<BoxCollider>();
+            var hub = new GameObject("Input");
+            hub.AddComponent<ScreenRaycaster>();
+            hub.AddComponent<TapRecognizer>();
+            BradeVan bradeVan = hub.AddComponent<BradeVan>();
+            var taps = new List<GameObject>();
+            var downs = new List<GameObject>();
+            bradeVan.Tap += args => taps.Add(args.gesture.Selection);
+            bradeVan.FingerDown += args => downs.Add(args.fingerEvent.Selection);
+
+            Tap(new Vector2(540f, 960f));
+            Tap(new Vector2(20f, 20f));
+
+            Assert.Equal(new[] { box }, taps);
+            Assert.Equal(new[] { box, null }, downs);
+        }
+
+        static void Tap(Vector2 position)
+        {
+            Input.SimulateTouches(new Touch { fingerId = 0, position = position, phase = TouchPhase.Began });
+            HeadlessHost.Step();
+            Input.SimulateTouches(new Touch { fingerId = 0, position = position, phase = TouchPhase.Ended });
+            HeadlessHost.Step();
+            Input.SimulateTouches();
+            HeadlessHost.Step();
         }
     }
 }
