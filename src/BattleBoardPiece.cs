@@ -48,7 +48,7 @@ public class BattleBoardPiece : Match3BoardPiece
     {
         base.HitPiece();
         // Without a battle controller this throws, since it is only assigned in DelayedInit.
-        if (battleController.turn == BattleController.TurnStates.playerMove)
+        if (battleController.turn == BattleController.TurnStates.playerTurn)
         {
             SetOwnedByPlayer();
         }
@@ -112,7 +112,7 @@ public class BattleBoardPiece : Match3BoardPiece
         // nor enemy leaves it unchanged.
         if (tile.BoardPiece == this)
         {
-            if (battleController.turn == BattleController.TurnStates.playerMove)
+            if (battleController.turn == BattleController.TurnStates.playerTurn)
             {
                 SetOwnedByPlayer();
             }

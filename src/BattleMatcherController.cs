@@ -110,7 +110,7 @@ public class BattleMatcherController : BattleController
 
     void HandleOnTurnChanged(TurnStates turn)
     {
-        if(turn == TurnStates.Player1Turn)
+        if(turn == TurnStates.playerTurn)
         {
             consecutiveActionsCounter = 0;
         }
@@ -274,7 +274,7 @@ public class BattleMatcherController : BattleController
                 {
                     possibleMatchValue -= 1;
                 }
-                else if ((tile.BoardPiece as BattleBoardPiece).ownedBy == BattleBoardPiece.PieceOwnedBy.neutral)
+                else if ((tile.BoardPiece as BattleBoardPiece).ownedBy == BattleBoardPiece.PieceOwnedBy.none)
                 {
                     possibleMatchValue += 1;
                 }

@@ -134,7 +134,7 @@ public class TutorialPowerUp : AbstractTutorial
 		}
 
 		// Must stay last, so the game flow only resumes after the board and input are restored.
-		Singleton<ObnoNex.Game.Match3Engine.GameFlow.ZenvoZo>.Instance.Logic.FinishOneActionAfterStartGame(Singleton<Match3Manager>.Instance.ActiveBoard.levelPosition);
+		Singleton<ObnoNex.Game.Match3Engine.GameFlow.SWGame>.Instance.Logic.FinishOneActionAfterStartGame(Singleton<Match3Manager>.Instance.ActiveBoard.levelPosition);
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 using System;
 using ElmeNex;
 

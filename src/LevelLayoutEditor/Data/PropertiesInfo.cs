@@ -115,60 +115,60 @@ namespace LevelLayoutEditor.Data
 			set { this.RawValue = value; }
 		}
 		[JsonIgnore]
-		public ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Match3BoardPiece.TileGravityDirection GravityValue {
+		public Match3BoardPiece.TileGravityDirection GravityValue {
 			get {
 				if (this.RawValue == null) {
-					this.RawValue = ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Match3BoardPiece.TileGravityDirection.Bottom;
+					this.RawValue = Match3BoardPiece.TileGravityDirection.Bottom;
 				} else if (this.RawValue.GetType() == typeof(string)) {
 					// Enum.Parse throws on a name that is not in the enum, and the stored string
 					// is left unchanged.
-					this.RawValue = (ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Match3BoardPiece.TileGravityDirection) System.Enum.Parse(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Match3BoardPiece.TileGravityDirection), this.RawValue as string);
+					this.RawValue = (Match3BoardPiece.TileGravityDirection) System.Enum.Parse(typeof(Match3BoardPiece.TileGravityDirection), this.RawValue as string);
 				}
-				return (ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Match3BoardPiece.TileGravityDirection)this.RawValue;
+				return (Match3BoardPiece.TileGravityDirection)this.RawValue;
 			}
 			set { this.RawValue = value; }
 		}
 
 		[JsonIgnore]
-		public ObnoNex.Game.Match3Engine.Tiles.ColorSelectionMethod ColorSelectionMethodValue
+		public ColorSelectionMethod ColorSelectionMethodValue
 		{
 			get
 			{
 				if (this.RawValue == null)
 				{
-					this.RawValue = ObnoNex.Game.Match3Engine.Tiles.ColorSelectionMethod.ColorBased;
+					this.RawValue = ColorSelectionMethod.ColorBased;
 				}
 				else if (this.RawValue.GetType() == typeof (string))
 				{
-					this.RawValue = (ObnoNex.Game.Match3Engine.Tiles.ColorSelectionMethod) System.Enum.Parse(typeof (ObnoNex.Game.Match3Engine.Tiles.ColorSelectionMethod), this.RawValue as string);
+					this.RawValue = (ColorSelectionMethod) System.Enum.Parse(typeof (ColorSelectionMethod), this.RawValue as string);
 				}
-				return (ObnoNex.Game.Match3Engine.Tiles.ColorSelectionMethod) this.RawValue;
+				return (ColorSelectionMethod) this.RawValue;
 			}
 			set { this.RawValue = value; }
 		}
 
 		[JsonIgnore]
-		public ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.GenericColorType GenericColorTypeValue {
+		public GenericColorType GenericColorTypeValue {
 			get {
 				if (this.RawValue == null) {
-					this.RawValue = ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.GenericColorType.GenericColor1;
+					this.RawValue = GenericColorType.GenericColor1;
 				} else if (this.RawValue.GetType() == typeof(string)) {
-					this.RawValue = (ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.GenericColorType) System.Enum.Parse(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.GenericColorType), this.RawValue as string);
+					this.RawValue = (GenericColorType) System.Enum.Parse(typeof(GenericColorType), this.RawValue as string);
 				}
-				return (ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.GenericColorType)this.RawValue;
+				return (GenericColorType)this.RawValue;
 			}
 			set { this.RawValue = value; }
 		}
 
 		[JsonIgnore]
-		public ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.BattleBoardPiece.PieceOwnedBy OwnedByValue {
+		public BattleBoardPiece.PieceOwnedBy OwnedByValue {
 			get {
 				if (this.RawValue == null) {
-					this.RawValue = ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.BattleBoardPiece.PieceOwnedBy.none;
+					this.RawValue = BattleBoardPiece.PieceOwnedBy.none;
 				} else if (this.RawValue.GetType() == typeof(string)) {
-					this.RawValue = (ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.BattleBoardPiece.PieceOwnedBy) System.Enum.Parse(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.BattleBoardPiece.PieceOwnedBy), this.RawValue as string);
+					this.RawValue = (BattleBoardPiece.PieceOwnedBy) System.Enum.Parse(typeof(BattleBoardPiece.PieceOwnedBy), this.RawValue as string);
 				}
-				return (ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.BattleBoardPiece.PieceOwnedBy)this.RawValue;
+				return (BattleBoardPiece.PieceOwnedBy)this.RawValue;
 			}
 			set { this.RawValue = value; }
 		}

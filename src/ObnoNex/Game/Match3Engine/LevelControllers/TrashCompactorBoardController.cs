@@ -1,0 +1,24 @@
+using System;
+using ObnoNex.Game.Match3Engine.LevelControllers.Abstract;
+
+namespace ObnoNex.Game.Match3Engine.LevelControllers
+{
+	/// <summary>
+	/// The board closes in on the turns set: each reduction moves the walls (OnWallShouldMove, with
+	/// the moves left) as the rows or columns go.
+	/// </summary>
+	public class TrashCompactorBoardController : DynamicBoardController
+	{
+		public static event Action<int> OnWallShouldMove;
+
+		protected override void StartAction(int actionsToLaunch)
+		{
+			LoseMoves loseMoves = Match3Manager.Instance.LoseCondition as LoseMoves;
+			if (OnWallShouldMove != null)
+			{
+				OnWallShouldMove(loseMoves != null ? loseMoves.RemainingMoves : 0);
+			}
+			base.StartAction(actionsToLaunch);
+		}
+	}
+}
