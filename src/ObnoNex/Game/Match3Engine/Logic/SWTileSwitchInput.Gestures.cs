@@ -1,49 +1,44 @@
 using UnityEngine;
 
 /// <summary>
-/// The drags come from BradeVan (the finger gestures hub).
+/// The drags come from BradeVan (the finger gestures hub): a finger put down on a tile drags it.
 /// </summary>
 public partial class SWTileSwitchInput
 {
+	Vector2 dragStartPosition;
+
 	partial void SubscribeGestures()
 	{
-		if (BradeVan.Instance != null)
-		{
-			BradeVan.Instance.Drag += HandleOnDrag;
-		}
+		BradeVan.Instance.FingerDown += HandleOnFingerDown;
+		BradeVan.Instance.FingerMove += HandleOnFingerMove;
+		BradeVan.Instance.FingerUp += HandleOnFingerUp;
 	}
 
 	partial void UnsubscribeGestures()
 	{
 		if (BradeVan.IsInstanceValid)
 		{
-			BradeVan.Instance.Drag -= HandleOnDrag;
+			BradeVan.Instance.FingerDown -= HandleOnFingerDown;
+			BradeVan.Instance.FingerMove -= HandleOnFingerMove;
+			BradeVan.Instance.FingerUp -= HandleOnFingerUp;
 		}
 	}
 
-	void HandleOnDrag(InputEventArgs args)
+	void HandleOnFingerDown(InputFingerEventArgs args)
 	{
-		DragGesture drag = args.gesture as DragGesture;
-		if (drag == null)
-		{
-			return;
-		}
+		GameObject selection = args.fingerEvent.Selection;
+		dragStartPosition = args.fingerEvent.Position;
+		BeginDrag(selection != null ? selection.GetComponentInParent<AbstractTile>() : null);
+	}
 
-		switch (drag.Phase)
-		{
-			case ContinuousGesturePhase.Started:
-				GameObject selection = drag.StartSelection;
-				BeginDrag(selection != null ? selection.GetComponentInParent<AbstractTile>() : null);
-				UpdateDrag(ToWorld(drag.StartPosition, drag.Position));
-				break;
-			case ContinuousGesturePhase.Updated:
-				UpdateDrag(ToWorld(drag.StartPosition, drag.Position));
-				break;
-			default:
-				UpdateDrag(ToWorld(drag.StartPosition, drag.Position));
-				EndDrag();
-				break;
-		}
+	void HandleOnFingerMove(InputFingerEventArgs args)
+	{
+		UpdateDrag(ToWorld(dragStartPosition, args.fingerEvent.Position));
+	}
+
+	void HandleOnFingerUp(InputFingerEventArgs args)
+	{
+		EndDrag();
 	}
 
 	/// <summary>
