@@ -1,7 +1,8 @@
 // Stand-in for Unity's ScriptableObject, TextAsset and Resources. Resources.Load reads src/Resources/:
 // text assets (.json, .txt, .csv, .bytes, .xml) as TextAsset; a ScriptableObject from "<path>.asset.json";
 // a prefab from "<path>.prefab.json" (a plain JSON description of a GameObject tree: see Serialization.cs).
-// Missing art (Sprite, Texture, AudioClip, Material, Font…) asked for by type is a blank placeholder.
+// Missing art (Sprite, Texture, AudioClip, Material, Font…) asked for by type is a blank placeholder; an
+// AudioMixerGroup "<mixer path>/<group>" is that group of the (placeholder) mixer at <mixer path>.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -126,6 +127,12 @@ namespace UnityEngine
                 {
                     if (File.Exists(file + ext)) return new TextAsset(File.ReadAllBytes(file + ext)) { name = shortName };
                 }
+            }
+            // A mixer group is a part of its mixer asset: "Audio/MainMixer/Music" is the group Music of "Audio/MainMixer".
+            if (type == typeof(Audio.AudioMixerGroup) && path.Contains("/"))
+            {
+                var mixer = (Audio.AudioMixer)Load(path.Substring(0, path.LastIndexOf('/')), typeof(Audio.AudioMixer));
+                return mixer.FindMatchingGroups(shortName)[0];
             }
             if (Serializer.IsArt(type))
             {
