@@ -120,7 +120,7 @@ public class DroidBayCharacterMissionIconController : MonoBehaviour {
 			yield break;
 		}
 		switch (data.state) {
-		case CharacterMissionsState.UNKNOWN:
+		case CharacterMissionsState.NONE:
 			unknownIconImage.gameObject.SetActive (true);
 			lockedIconImage.gameObject.SetActive (false);
 			unlockedIconImage.gameObject.SetActive (false);

@@ -79,7 +79,7 @@ public class GalsaTec : Singleton<GalsaTec>
                 }
 
                 if (callback != null)
-                    callback(request.hasError() && timer < 8.0f);
+                    callback(!request.hasError() && timer < 8.0f);
             }
         }
         else

@@ -116,7 +116,7 @@ public class LocalNotificationsManager : MonoBehaviour
             this.ScheduleLiveFullfillNotification(localNotifications.livesRefilledNotification);
             this.ScheduleLiveUnlockGateNotification(localNotifications.gateUnlockNotification);
 
-            // Each temporized entry gets an id offset from TEMPORIZED_CONFIGURED by its list
+            // Each temporized entry gets an id offset from Scheduled_temporized by its list
             // index, so list order decides which id each reminder owns.
             List<TemporizedLocalNotificationData> temporizedNotifications = localNotifications.temporizedNotifications;
 
@@ -146,7 +146,7 @@ public class LocalNotificationsManager : MonoBehaviour
         notification.Message = this.FormatMessage(notificationConfig.GetMessage(), notificationConfig.formatSources);
         notification.repeatInterval = notificationConfig.repetitionType;
         notification.Delay = this.GetTimeToRefillLives();
-        this.ScheduleNotification(notification, (int) LocalNotificationIdentity.LIVES_REFILLED);
+        this.ScheduleNotification(notification, (int) LocalNotificationsIds.Lives_fulfilled);
     }
 
     private void ScheduleLiveUnlockGateNotification(LocalNotificationData notificationConfig)
@@ -161,7 +161,7 @@ public class LocalNotificationsManager : MonoBehaviour
         notification.Message = this.FormatMessage(notificationConfig.GetMessage(), notificationConfig.formatSources);
         notification.repeatInterval = notificationConfig.repetitionType;
         notification.Delay = Singleton<DordaTo>.Instance.gatesController.GetTimeToUnlockGate();
-        this.ScheduleNotification(notification, (int) LocalNotificationIdentity.GATE_UNLOCK);
+        this.ScheduleNotification(notification, (int) LocalNotificationsIds.Live_unlock_gate);
     }
 
     private void ScheduleTemporizedNotification(TemporizedLocalNotificationData notificationConfig, int number)
@@ -177,7 +177,7 @@ public class LocalNotificationsManager : MonoBehaviour
         notification.repeatInterval = notificationConfig.repetitionType;
         // Converts whole days to seconds; for example 2 days gives 2 * 24 * 3600 = 172800.
         notification.Delay = notificationConfig.days * 24 * 3600;
-        this.ScheduleNotification(notification, number + (int) LocalNotificationIdentity.TEMPORIZED_CONFIGURED);
+        this.ScheduleNotification(notification, number + (int) LocalNotificationsIds.Scheduled_temporized);
     }
 
     /// <summary>
@@ -207,19 +207,19 @@ public class LocalNotificationsManager : MonoBehaviour
 
     /// <summary>
     /// Cancels the fixed lives and gate ids, then the contiguous temporized range starting at
-    /// TEMPORIZED_CONFIGURED recorded by the last schedule.
+    /// Scheduled_temporized recorded by the last schedule.
     /// </summary>
     private void ClearNotifications()
     {
-        AndroidLocalNotification.CancelNotification((int) LocalNotificationIdentity.LIVES_REFILLED);
-        AndroidLocalNotification.CancelNotification((int) LocalNotificationIdentity.GATE_UNLOCK);
+        AndroidLocalNotification.CancelNotification((int) LocalNotificationsIds.Lives_fulfilled);
+        AndroidLocalNotification.CancelNotification((int) LocalNotificationsIds.Live_unlock_gate);
 
         // A missing key reads as 0, so on first run only the two fixed ids are cancelled.
         int temporizedScheduledSize = PlayerPrefs.GetInt("LocalScheduledNotificationsNumber");
 
         if (temporizedScheduledSize > 0)
         {
-            for (int i = (int) LocalNotificationIdentity.TEMPORIZED_CONFIGURED; i < ((int) LocalNotificationIdentity.TEMPORIZED_CONFIGURED + temporizedScheduledSize); i++)
+            for (int i = (int) LocalNotificationsIds.Scheduled_temporized; i < ((int) LocalNotificationsIds.Scheduled_temporized + temporizedScheduledSize); i++)
             {
                 AndroidLocalNotification.CancelNotification(i);
             }

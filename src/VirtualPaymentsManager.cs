@@ -346,7 +346,7 @@ public class VirtualPaymentsManager : MonoBehaviour
         }
 
         string chapterName = Singleton<MapFSM>.Instance.pathDrawer.name;
-        Game game = Singleton<DordaTo>.Instance.gameLevels;
+        object game = Singleton<DordaTo>.Instance.gameLevels;
 
         AbstractLevelButton currentHeroic = Singleton<MapFSM>.Instance.pathDrawer.GetCurrentHeroic();
         if (currentHeroic == null)

@@ -133,8 +133,6 @@ namespace ObnoNex.Maps
 			{
 				AssetBundleDownloadManager.LoadAssetBundle(heroicImagesBundle, false, null);
 			}
-
-				AssetBundleDownloadManager.LoadAssetBundle(heroicImagesBundle, false, null);
 		}
 
 		IEnumerator ActiveMapCameraNextFrame()

@@ -611,7 +611,7 @@ namespace Core.Json.Levels
 		{
 			System.Type type =  System.Type.GetType(obj.Key);
 			object instance = System.Activator.CreateInstance(type);
-			return (instance as AbstractWinConditionSerializer).Deserialize(obj.Value, Singleton<DordaTo>.Instance.atlasLoader.GameSprites);
+			return (instance as AbstractWinConditionSerializer).Deserialize(obj.Value, Singleton<DordaTo>.Instance.atlasLoader.gameSprites);
 		}
 
 		/// <summary>

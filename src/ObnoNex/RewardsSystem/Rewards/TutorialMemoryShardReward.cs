@@ -123,7 +123,7 @@ namespace ObnoNex.RewardsSystem.Rewards
 
             yield return new WaitForSeconds(0.35f);
 
-            Singleton<MapFSM>.Instance.moveCameraBehaviour.StartAutoMove(Singleton<DordaTo>.Instance.configuration.progression.GetNodeDistance(Singleton<MapFSM>.Instance.pathDrawer.name, Singleton<DordaTo>.Instance.gameLevels.GetFirstHeroic(Singleton<MapFSM>.Instance.pathDrawer.name)), 1f); 
+            Singleton<MapFSM>.Instance.moveCameraBehaviour.StartAutoMove(Singleton<DordaTo>.Instance.configuration.progression.GetNodeDistance(Singleton<MapFSM>.Instance.pathDrawer.name, LevelDataController.GetFirstHeroic(Singleton<DordaTo>.Instance.gameLevels, Singleton<MapFSM>.Instance.pathDrawer.name)), 1f); 
         }
 
         private IEnumerator LaunchParticle(Vector3 destination)

@@ -225,7 +225,7 @@ namespace SaveGame.Areas.None
 
             // Level indices come from the "coreMemories" progression regardless of what the
             // chapter holds elsewhere.
-            JsonLevels levelsData = Singleton<DordaTo>.Instance.gameLevels;
+            object levelsData = Singleton<DordaTo>.Instance.gameLevels;
 
             int finishedLvl = FarthestLevelFinished(chapter, "coreMemories");
 
