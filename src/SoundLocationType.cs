@@ -1,8 +1,8 @@
 /// <summary>
-/// Which sound set of the current memory is loaded: the one heard on the map or the one heard in a level.
+/// Where the player is, which decides the set of sound assets to keep loaded (a map's or a level's).
 /// </summary>
 public enum SoundLocationType
 {
-    MAP = 0,
-    GAME = 1,
+	MAP,
+	GAME
 }
