@@ -3,6 +3,7 @@ using ObnoNex.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static ObnoNex.Maps.CustomActionEnterMapListener;
 
 /// <summary>
 /// Builds the ordered list of map steps run after a level and holds custom actions queued for map
