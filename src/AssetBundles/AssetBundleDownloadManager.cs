@@ -301,12 +301,14 @@ namespace AssetBundles
 
             UnloadAssetBundleInternal(assetBundleName);
 
+            // Each load also counted the dependencies once; they are kept listed while the bundle stays.
             string[] dependencies;
             if (m_Dependencies.TryGetValue(assetBundleName, out dependencies))
             {
                 foreach (string dependency in dependencies)
                     UnloadAssetBundleInternal(dependency);
-                m_Dependencies.Remove(assetBundleName);
+                if (!m_LoadedAssetBundles.ContainsKey(assetBundleName))
+                    m_Dependencies.Remove(assetBundleName);
             }
         }
 

@@ -75,11 +75,9 @@ namespace AssetBundles
 
         public override bool IsDone()
         {
+            // A failed bundle ends the operation; the manager has logged and reported the error.
             if (m_Request == null && m_DownloadingError != null)
-            {
-                Debug.LogError(m_DownloadingError);
                 return true;
-            }
             return m_Request != null && m_Request.isDone;
         }
 
