@@ -264,7 +264,8 @@ namespace Game.Tests
             Assert.DoesNotContain("SwitchReturned", level.Events);
             Assert.Contains("StableBoard", level.Events);
             Assert.Equal(19, moves.RemainingMoves);
-            Assert.True(level.Manager.scoreSystem.Score > score);
+            // Three tiles of 20 points, the first match of the move counting once.
+            Assert.Equal(score + 3 * 20, level.Manager.scoreSystem.Score);
             // The tile that stood above the middle of the line fell one row, onto row 4.
             Assert.Same(above, level.Tile(4, 2));
             // The board is full again and without lines.

@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The level's score. Destroyed tiles add their points through AddPoints, multiplied by the cascade
-/// Multiplier: every match destroyed while the board settles raises it by one (up to
-/// MaxMultiplier), and it goes back to 1 when the board is stable.
+/// Multiplier: the first match after a stable board counts once, each further match before the
+/// board is stable again one more time (up to MaxMultiplier).
 /// </summary>
 public class ScoreSystem : MonoBehaviour
 {
@@ -17,6 +17,7 @@ public class ScoreSystem : MonoBehaviour
 
 	int score;
 	int multiplier = 1;
+	int matchesSinceStable;
 
 	public int Score
 	{
@@ -80,11 +81,13 @@ public class ScoreSystem : MonoBehaviour
 
 	void HandleOnDestroyMatch(List<AbstractTile> match)
 	{
-		Multiplier = multiplier + 1;
+		Multiplier = 1 + matchesSinceStable;
+		matchesSinceStable++;
 	}
 
 	void HandleOnStableBoard()
 	{
+		matchesSinceStable = 0;
 		Multiplier = 1;
 	}
 }
