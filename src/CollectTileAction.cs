@@ -5,6 +5,7 @@ using ElmeNex.Core.Utils;
 using ObnoNex.Utils;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using Core.Json.Levels;
+using CharactersSerializer = Core.Json.Levels.CharactersSerializer;
 using ObnoNex.AppManager;
 using ObnoNex.UI;
 

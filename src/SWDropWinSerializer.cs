@@ -4,7 +4,6 @@ using UnityEngine;
 using Core.Json.Levels;
 using Core.Json.Levels.WinConditionsSerializer;
 using ElmeNex.Core.Utils;
-using Log = DebugLogger.Log;
 using ObnoNex.AppManager;
 
 

@@ -3,9 +3,9 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The action of a power-up that puts a destroy effect on the board. With needsTargetTile the
-/// effect waits for the player to touch a tile and is launched on it; otherwise it is launched at
-/// once and takes the player's input itself (the link-and-destroy effect). The power-up is used
+/// The action of a power-up that puts a destroy effect on the board. The effect is launched at
+/// once and takes the player's input itself (the link-and-destroy effect, the random triggers
+/// effect); with needsTargetTile it is launched on the tile the player taps. The power-up is used
 /// when the effect finishes; a cancelled effect spends nothing, unless the tutorial makes the
 /// player use it (hasToUseTutorial), then a new effect is launched.
 /// </summary>
@@ -21,7 +21,7 @@ public class PowerUpEffect : AbstractPowerUpAction
 	#region Inspector Fields
 	[Header("Power up effect")]
 	public GameObject destroyEffectPrefab;
-	public bool needsTargetTile = true;
+	public bool needsTargetTile;
 	/// <summary>
 	/// The audio event the droid says the first time this power-up is used.
 	/// </summary>
@@ -78,7 +78,7 @@ public class PowerUpEffect : AbstractPowerUpAction
 		}
 		else if (BradeVan.IsInstanceValid)
 		{
-			BradeVan.Instance.FingerDown += HandleOnFingerDown;
+			BradeVan.Instance.Tap += HandleOnTap;
 		}
 	}
 
@@ -88,19 +88,19 @@ public class PowerUpEffect : AbstractPowerUpAction
 		DestroyEffect.OnDestroyEffectCanceled -= HandleOnDestroyEffectCanceled;
 		if (BradeVan.IsInstanceValid)
 		{
-			BradeVan.Instance.FingerDown -= HandleOnFingerDown;
+			BradeVan.Instance.Tap -= HandleOnTap;
 		}
 	}
 
-	void HandleOnFingerDown(InputFingerEventArgs args)
+	void HandleOnTap(InputEventArgs args)
 	{
-		GameObject selection = args.fingerEvent.Selection;
+		GameObject selection = args.gesture.Selection;
 		AbstractTile tile = selection != null ? selection.GetComponentInParent<AbstractTile>() : null;
 		if (tile == null || tile.isDestroying || !tile.isDestructible || tile.BoardPiece == null)
 		{
 			return;
 		}
-		BradeVan.Instance.FingerDown -= HandleOnFingerDown;
+		BradeVan.Instance.Tap -= HandleOnTap;
 		LaunchEffect(tile);
 	}
 
@@ -110,7 +110,7 @@ public class PowerUpEffect : AbstractPowerUpAction
 		currentEffect.InitAndLaunchEffect(target);
 		if (target != null)
 		{
-			// The tile touched was the player's part.
+			// The tap on the tile was the player's part.
 			currentEffect.EndDestroyEffectManualPart();
 		}
 		StartCoroutine(WaitForManualPart(currentEffect));

@@ -582,7 +582,7 @@ namespace ObnoNex.UI
             movesLeftLastTime = ((LoseMoves)Singleton<Match3Manager>.Instance.LoseCondition).RemainingMoves;
         }
 
-        private void HandleOnCreateAndInitializeGoalInfo(AbstractWinCondition winCond, string text, bool usesSendSpecific, Levels.LevelData.DestroyTilesPair _tilePair)
+        private void HandleOnCreateAndInitializeGoalInfo(AbstractWinCondition winCond, string text, bool usesSendSpecific, DestroyTilesPair _tilePair)
         {
             if(winCond is SequenceWinCondition)
             {
@@ -1027,7 +1027,7 @@ namespace ObnoNex.UI
 
         #region Goal Frame
 
-        public void CreateAndInitializeGoalFrame(AbstractWinCondition winCond, Sprite spr, string text, bool usesSendSpecific = false, Levels.LevelData.DestroyTilesPair _tilePair = null)
+        public void CreateAndInitializeGoalFrame(AbstractWinCondition winCond, Sprite spr, string text, bool usesSendSpecific = false, DestroyTilesPair _tilePair = null)
         {
             if (appliedGoalPrefab == null || goalType != GoalType.COLLECT)
             {
