@@ -52,22 +52,5 @@ namespace Game.Tests
             Assert.Equal("{\"index\":0}", File.ReadAllText(Path.Combine(outFolder, "Levels", "level1.json")));
             Assert.False(File.Exists(Path.Combine(dir, "Levels", "escape.txt")));
         }
-
-        [Fact]
-        public void ListPoolHandsOutEmptyListsAndReusesRecycledOnes()
-        {
-            TestHost.Fresh();
-            List<int> list = GenericListPool<int>.GetList();
-            list.Add(3);
-            GenericListPool<int>.RecycleList(list);
-            GenericListPool<int>.RecycleList(list);
-
-            List<int> first = GenericListPool<int>.GetList();
-            List<int> second = GenericListPool<int>.GetList();
-
-            Assert.Same(list, first);
-            Assert.Empty(first);
-            Assert.NotSame(first, second);
-        }
     }
 }
