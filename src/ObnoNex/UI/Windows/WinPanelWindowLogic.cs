@@ -2,6 +2,7 @@ namespace ObnoNex.UI.Windows
 {
     using Core.Json.Levels;
     using ElmeNex.Core.Utils;
+    using Game.Match3Engine.GameFlow;
     using ObnoNex.AppManager;
     using ObnoNex.blackBoard;
     using ObnoNex.Game.Match3Engine;

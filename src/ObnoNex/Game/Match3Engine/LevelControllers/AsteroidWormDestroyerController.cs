@@ -2,6 +2,7 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers
 {
     using UnityEngine;
     using System.Collections.Generic;
+    using Abstract;
     using DG.Tweening;
     using ElmeNex.Core.Utils;
 
