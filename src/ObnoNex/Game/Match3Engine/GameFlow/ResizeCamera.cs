@@ -69,6 +69,11 @@ public class ResizeCamera : MonoBehaviour
 		{
 			return null;
 		}
+		int current = (int)CustomAspectRatio.GetCurrent();
+		if (current < confs.Length && confs[current] != null && confs[current].size > 0f)
+		{
+			return confs[current];
+		}
 		foreach (AspectRatiosConf conf in confs)
 		{
 			if (conf != null && conf.size > 0f)
