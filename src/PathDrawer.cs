@@ -30,10 +30,10 @@ public class PathDrawer : MonoBehaviour
     public LevelButton levelButtonPrefab;
     public HeroicLevelButton heroicButtonPrefab;
 
-    [Header("Path line")]
     /// <summary>
     /// One unit long along its local z; it is stretched from one node towards the next.
     /// </summary>
+    [Header("Path line")]
     public GameObject lineSegmentPrefab;
     public float lineAnimationTime = 0.5f;
 

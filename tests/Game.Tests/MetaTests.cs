@@ -54,6 +54,23 @@ namespace Game.Tests
             Assert.False(File.Exists(Path.Combine(dir, "Levels", "escape.txt")));
         }
 
+        [Fact]
+        public void ListPoolHandsOutEmptyListsAndReusesRecycledOnes()
+        {
+            TestHost.Fresh();
+            List<int> list = GenericListPool<int>.GetList();
+            list.Add(3);
+            GenericListPool<int>.RecycleList(list);
+            GenericListPool<int>.RecycleList(list);
+
+            List<int> first = GenericListPool<int>.GetList();
+            List<int> second = GenericListPool<int>.GetList();
+
+            Assert.Same(list, first);
+            Assert.Empty(first);
+            Assert.NotSame(first, second);
+        }
+
         static Sprite NamedSprite(string name)
         {
             Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
