@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using ElmeNex.Core.Utils;
 using ElmeNex.Engine.Audio;
@@ -8,11 +9,14 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The sound system as the program joins it. SoundManager5 (the engine's channels, each an AudioSource pool
-    /// on a mixer group) comes from the test's own Resources/Singleton prefab in Data/Sound.
+    /// The sound system as the program joins it. MasterSoundManager comes from the program's own prefab
+    /// (Resources/Singleton/MasterSoundManager: the Fabric backend, the mixer, the Fabric channel roots); Fabric's
+    /// stand-in plays no AudioSource, so an event is seen on the Fabric component of its name. SoundManager5 (the
+    /// engine's channels, each an AudioSource pool on a mixer group) comes from the test's own prefab in Data/Sound.
     /// </summary>
     public class SoundTests : IDisposable
     {
+        const string WaitsForFabricBackend = "SoundManagerFabric stays out of the build until DordaTo, GalsaTec and RenneZoUtils compile";
         static readonly string DataPath = FindDataPath();
         readonly string srcPath;
 
@@ -20,7 +24,6 @@ namespace Game.Tests
         {
             TestHost.Fresh();
             srcPath = Application.dataPath;
-            HeadlessHost.SetPaths(DataPath, null);
         }
 
         public void Dispose()
@@ -38,9 +41,80 @@ namespace Game.Tests
             throw new DirectoryNotFoundException("tests/Game.Tests/Data/Sound");
         }
 
+        /// <summary>A sound bank's event: a Fabric component of the event's name under a channel root.</summary>
+        static Fabric.Component AddBankEvent(MasterSoundManager master, string channel, string eventName)
+        {
+            var go = new GameObject(eventName);
+            go.transform.SetParent(master.transform.Find("Audio/" + channel), false);
+            return go.AddComponent<Fabric.Component>();
+        }
+
+        static float Volume(MasterSoundManager master, string parameter)
+        {
+            float volume;
+            Assert.True(master.audioMixerManager.audioMixer.GetFloat(parameter, out volume));
+            return volume;
+        }
+
+        [Fact(Skip = WaitsForFabricBackend)]
+        public void AnAudioEventPlaysItsComponentAndStopStopsIt()
+        {
+            MasterSoundManager master = MasterSoundManager.Instance;
+            master.Init();
+            Fabric.Component click = AddBankEvent(master, "SFX", "UI_Button_click");
+            var heard = new List<Fabric.EventNotificationType>();
+            click._onEventNotify += (type, name, info, go) => heard.Add(type);
+
+            AudioEventsBroadcaster.SendAudioEvent("UI_Button_click", MasterSoundManager.EventOption.STOP);
+            Assert.Empty(heard);
+            AudioEventsBroadcaster.SendAudioEvent("UI_Button_click");
+            AudioEventsBroadcaster.SendAudioEvent("UI_Button_click", MasterSoundManager.EventOption.STOP);
+            Assert.Equal(new[] { Fabric.EventNotificationType.OnAudioComponentStopped }, heard);
+
+            AudioEventsBroadcaster.SendAudioEvent("UI_Button_click", 0.5f);
+            HeadlessHost.Step(2);
+            Assert.Single(heard);
+            HeadlessHost.Advance(0.5f);
+            Assert.Equal(Fabric.EventNotificationType.OnFinished, heard[heard.Count - 1]);
+        }
+
+        [Fact(Skip = WaitsForFabricBackend)]
+        public void MutingEffectsSilencesTheirChannelsAndTheChoiceIsKeptForTheNextRun()
+        {
+            MasterSoundManager master = MasterSoundManager.Instance;
+            master.Init();
+            Assert.False(master.IsSFXMute());
+
+            master.SetSFXMute(!master.IsSFXMute());
+            Assert.True(master.IsSFXMute());
+            Assert.False(master.IsMusicMute());
+            Assert.Equal(-80f, Volume(master, "MasterSfxVolume"));
+            Assert.Equal(-80f, Volume(master, "MasterVOVolume"));
+            Assert.Equal(0f, Volume(master, "MasterMusicVolume"));
+
+            string saved = Application.persistentDataPath;
+            HeadlessHost.Reset();
+            HeadlessHost.SetPaths(srcPath, saved);
+            master = MasterSoundManager.Instance;
+            master.Init();
+            Assert.True(master.IsSFXMute());
+            Assert.False(master.IsMusicMute());
+
+            master.SetMusicMute(true);
+            master.SetSFXMute(false);
+            HeadlessHost.Reset();
+            HeadlessHost.SetPaths(srcPath, saved);
+            master = MasterSoundManager.Instance;
+            master.Init();
+            Assert.True(master.IsMusicMute());
+            Assert.False(master.IsSFXMute());
+            Assert.Equal(0f, Volume(master, "MasterSfxVolume"));
+        }
+
         [Fact]
         public void ANewTrackFadesInWhileThePlayingOneFadesOutAndStops()
         {
+            HeadlessHost.SetPaths(DataPath, null);
             SoundManager5 sound = Singleton<SoundManager5>.Instance;
             AudioClip map = Resources.Load<AudioClip>("Audio/Music_Map");
             AudioClip level = Resources.Load<AudioClip>("Audio/Music_Level");
