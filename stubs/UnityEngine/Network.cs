@@ -152,4 +152,38 @@ namespace UnityEngine
         public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
         public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
     }
+
+    /// <summary>
+    /// An asset bundle. No bundle is ever built or downloaded here: LoadFromFile answers null for a missing
+    /// file (as Unity does), and a file that exists holds no asset this stand-in can read, so its loads answer null.
+    /// </summary>
+    public class AssetBundle : Object
+    {
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path))
+            {
+                Debug.LogError("Unable to open archive file: " + path);
+                return null;
+            }
+            return new AssetBundle { name = Path.GetFileName(path) };
+        }
+
+        public Object LoadAsset(string name, Type type) { return null; }
+
+        public AssetBundleRequest LoadAssetAsync(string name, Type type)
+        {
+            var request = new AssetBundleRequest();
+            request.Complete();
+            return request;
+        }
+
+        public void Unload(bool unloadAllLoadedObjects) { Destroy(this); }
+    }
+
+    /// <summary>The answer of AssetBundle.LoadAssetAsync.</summary>
+    public class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
 }
