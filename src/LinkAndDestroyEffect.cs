@@ -1093,7 +1093,7 @@ public class LinkAndDestroyEffect : SWDestroyEffect
             }
         }
 
-        this.RequestSFX();
+        this.RequestSFX(0);
     }
 
     private void LaunchDestructorAnimation()

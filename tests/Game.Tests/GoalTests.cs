@@ -33,12 +33,13 @@ namespace Game.Tests
             public Match3Manager Manager;
             public Match3BoardPiece[,] Pieces;
             public readonly List<string> Events = new List<string>();
+            public List<string> Sounds;
 
             public Match3Logic Logic { get { return Manager.logic; } }
             public AbstractTile Tile(int row, int col) { return Pieces[row, col].Tile; }
 
             /// <summary>The level with the goals addGoals puts under the board's MultipleWinConditions.</summary>
-            public static Level Build(Action<MultipleWinConditions> addGoals, int moves = 3, bool scoreBar = false)
+            public static Level Build(Action<MultipleWinConditions> addGoals, int moves = 3, bool scoreBar = false, bool colliders = false)
             {
                 TestHost.Fresh();
                 UnityEngine.Random.InitState(7);
@@ -53,6 +54,8 @@ namespace Game.Tests
                 GameObject normal = new GameObject("SWTile_Normal");
                 normal.transform.SetParent(prefabs.transform);
                 normal.AddComponent<SWNormalTile>().tileType = TileType.Normal;
+                if (colliders)
+                    normal.AddComponent<BoxCollider>();
 
                 GameObject levelGO = new GameObject("Level_goals");
                 levelGO.AddComponent<MultiBoardLevel>();
@@ -117,7 +120,7 @@ namespace Game.Tests
             {
                 bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive(), 3000);
                 Assert.True(done, "the board did not become stable");
-                Assert.Empty(HeadlessHost.Exceptions);
+                Assert.True(HeadlessHost.Exceptions.Count == 0, string.Join("\n", HeadlessHost.Exceptions.Select(e => e.ToString())));
             }
 
             /// <summary>Gives three tiles of a row the colour, then plays until the board is stable again.</summary>
@@ -130,6 +133,91 @@ namespace Game.Tests
                 HeadlessHost.RunUntil(() => Events.Contains("WinGame") || (Logic.IsBoardStable && !Logic.IsBoardActive()), 3000);
                 Assert.Empty(HeadlessHost.Exceptions);
             }
+        }
+
+        /// <summary>
+        /// The droid power-up's action as its prefabs hold it: a PowerUpEffect whose effect is the link-and-destroy
+        /// effect (its link, markers and destructor graphics), with the game camera and the input hub it reads.
+        /// </summary>
+        static PowerUpEffect DroidPowerUp(Level level, out Camera camera)
+        {
+            GameObject sound = new GameObject("MasterSoundManager");
+            sound.AddComponent<MasterSoundManager>();
+            level.Sounds = sound.AddComponent<RecordingSoundBackend>().played;
+            camera = new GameObject("GameCamera").AddComponent<Camera>();
+            camera.transform.position = new Vector3(2f, -2f, -10f);
+            level.Manager.gameCamera = camera;
+            GameObject hub = new GameObject("Input");
+            hub.AddComponent<ScreenRaycaster>();
+            hub.AddComponent<BradeVan>();
+
+            GameObject prefabs = new GameObject("EffectPrefabs");
+            prefabs.SetActive(false);
+            GameObject link = new GameObject("Link");
+            link.transform.SetParent(prefabs.transform);
+            link.AddComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null);
+            GameObject linkEnd = new GameObject("LinkEnd");
+            linkEnd.transform.SetParent(link.transform);
+            link.AddComponent<LinkAndDestroy_Link>().selectedGraphicPrefab = linkEnd;
+            GameObject effectGO = new GameObject("LinkAndDestroy");
+            effectGO.transform.SetParent(prefabs.transform);
+            GameObject pool = new GameObject("Links");
+            pool.transform.SetParent(effectGO.transform);
+            LinkAndDestroyEffect effect = effectGO.AddComponent<LinkAndDestroyEffect>();
+            effect.linksPool = pool.transform;
+            effect.linkGameObject = link;
+            effect.selectedGraphicPrefab = new GameObject("Selected");
+            effect.selectedGraphicPrefab.transform.SetParent(prefabs.transform);
+            effect.destructorGraphicPrefab = new GameObject("Destructor");
+            effect.destructorGraphicPrefab.transform.SetParent(prefabs.transform);
+            effect.selectScaleAnimationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+
+            PowerUpEffect action = new GameObject("Droid Action").AddComponent<PowerUpEffect>();
+            action.destroyEffectPrefab = effectGO;
+            return action;
+        }
+
+        /// <summary>The finger goes down on the first tile, over the others, and up.</summary>
+        static void Drag(Camera camera, params AbstractTile[] tiles)
+        {
+            for (int i = 0; i < tiles.Length; i++)
+            {
+                Input.SimulateMouse(0, true, camera.WorldToScreenPoint(tiles[i].transform.position));
+                HeadlessHost.Step(2);
+            }
+            Input.SimulateMouse(0, false, camera.WorldToScreenPoint(tiles[tiles.Length - 1].transform.position));
+            HeadlessHost.Step(2);
+        }
+
+        /// <summary>
+        /// The sound backend of the MasterSoundManager for these tests (the game's Fabric backend is not in the build yet):
+        /// it keeps the names of the events played.
+        /// </summary>
+        sealed class RecordingSoundBackend : SoundManagerBase
+        {
+            public readonly List<string> played = new List<string>();
+            public override void Init() { }
+            public override void SendSoundEvent(string eventName, MasterSoundManager.EventOption option = MasterSoundManager.EventOption.PLAY, Action OnFinish = null) { played.Add(eventName); }
+            public override void SendSoundEvent3D(string eventName, AudioSource audioSource, MasterSoundManager.EventOption option = MasterSoundManager.EventOption.PLAY) { played.Add(eventName); }
+            public override void SendSoundEvent3D(string eventName, GameObject audioSource, MasterSoundManager.EventOption option = MasterSoundManager.EventOption.PLAY) { played.Add(eventName); }
+            public override void ChangeMusicState(string stateName, MasterSoundManager.EventOption option = MasterSoundManager.EventOption.SWITCH) { }
+            public override bool ExistAudioEvent(string eventName) { return true; }
+            public override float GetAudioTime(string audioName) { return 0f; }
+            public override void SetMusicMute(bool muted) { }
+            public override void SetSFXMute(bool muted) { }
+            public override void SetVOMute(bool muted) { }
+            public override void SetMasterMute(bool muted) { }
+            public override bool IsMusicMute() { return false; }
+            public override bool IsSFXMute() { return false; }
+            public override bool IsVOMute() { return false; }
+            public override bool Enable3DAudio(GameObject listener) { return false; }
+            public override void Disable3DAudio(GameObject listener) { }
+            public override System.Collections.IEnumerator PreLoadSoundEventLists(params string[] lists) { yield break; }
+            public override void CleanUnusedLists() { }
+            public override void LoadAsset(string assetName, Action OnLoaded = null) { }
+            public override void UnloadAsset(string assetName) { }
+            public override bool IsAssetLoaded(string assetName, out bool currentlyLoaded) { currentlyLoaded = false; return false; }
+            public override string[] GetLoadedAssetsNames() { return new string[0]; }
         }
 
         static T AddGoal<T>(MultipleWinConditions multiple) where T : AbstractWinCondition
@@ -256,6 +344,56 @@ namespace Game.Tests
             level.MakeLine(2, Six);
             Assert.Equal(new[] { "finished 7", "new 6", "finished 6", "all" }, steps);
             Assert.Contains("WinGame", level.Events);
+        }
+
+        [Fact]
+        public void DroidPowerUp_LinksThreeTilesAndDestroysThem_AndIsSpent()
+        {
+            Level level = Level.Build(multiple => AddGoal<WinCollectTiles>(multiple).destroyTiles = new[] { ByColor(Six, 3) }, colliders: true);
+            Camera camera;
+            PowerUpEffect action = DroidPowerUp(level, out camera);
+            List<string> steps = new List<string>();
+            PowerUpEffect.OnPUPUsed += used => steps.Add("used " + used.name);
+            action.OnManualPartEnded += () => steps.Add("manual part ended");
+            action.OnActionComplete += () => steps.Add("complete");
+            AbstractTile[] linked = { level.Tile(2, 0), level.Tile(2, 1), level.Tile(1, 1) };
+            AbstractTile untouched = level.Tile(2, 2);
+            int score = level.Manager.scoreSystem.Score;
+
+            action.Activate();
+            Assert.False(level.Manager.tileSwitchInput.IsInputEnabled());
+            Drag(camera, linked);
+            Assert.True(HeadlessHost.RunUntil(() => steps.Contains("complete"), 600));
+            level.PlayUntilStable();
+
+            Assert.Equal(new[] { "manual part ended", "used Droid Action", "complete" }, steps);
+            Assert.False(action.wasDestroyEffectCanceled);
+            Assert.All(linked, tile => Assert.True(tile == null));
+            Assert.False(untouched == null);
+            Assert.Equal(score + 3 * 20, level.Manager.scoreSystem.Score);
+            Assert.True(level.Manager.tileSwitchInput.IsInputEnabled());
+            // A link sound for each of the two links.
+            Assert.Equal(2, level.Sounds.Count(e => e == "Board_Powerup_Effect_BB8LighterTile"));
+        }
+
+        [Fact]
+        public void DroidPowerUp_LinkTooShort_IsCancelledAndNotSpent()
+        {
+            Level level = Level.Build(multiple => AddGoal<WinCollectTiles>(multiple).destroyTiles = new[] { ByColor(Six, 3) }, colliders: true);
+            Camera camera;
+            PowerUpEffect action = DroidPowerUp(level, out camera);
+            List<string> steps = new List<string>();
+            PowerUpEffect.OnPUPUsed += used => steps.Add("used");
+            action.OnActionComplete += () => steps.Add("complete");
+            AbstractTile[] linked = { level.Tile(2, 0), level.Tile(2, 1) };
+
+            action.Activate();
+            Drag(camera, linked);
+            Assert.True(HeadlessHost.RunUntil(() => steps.Contains("complete"), 600));
+
+            Assert.Equal(new[] { "complete" }, steps);
+            Assert.True(action.wasDestroyEffectCanceled);
+            Assert.All(linked, tile => Assert.False(tile == null));
         }
     }
 }
