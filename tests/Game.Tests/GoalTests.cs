@@ -395,5 +395,35 @@ namespace Game.Tests
             Assert.True(action.wasDestroyEffectCanceled);
             Assert.All(linked, tile => Assert.False(tile == null));
         }
+
+        [Fact]
+        public void GoalSender_FliesTheTilesItsGoalCountsToTheFrame()
+        {
+            Level level = Level.Build(multiple => AddGoal<WinCollectTiles>(multiple).destroyTiles = new[] { ByColor(Six, 6) });
+            SendSpecificTileToUI sender = new GameObject("GoalFrame").AddComponent<SendSpecificTileToUI>();
+            sender.transform.position = new Vector3(10f, 5f, 0f);
+            sender.specificSenderData.isByColor = true;
+            sender.specificSenderData.specificColor = Six;
+            sender.Enable();
+            List<string> flights = new List<string>();
+            SendSpecificTileToUI.OnSpecificTileLaunchedToUI += (from, tile) => flights.Add("launched " + tile.tileColor);
+            SendSpecificTileToUI.OnSpecificTileReachedUI += (from, tile) => flights.Add("reached " + tile.tileColor);
+
+            level.MakeLine(4, Seven);
+            level.MakeLine(3, Six);
+            Assert.Equal(new[] { "launched 6", "launched 6", "launched 6" }, flights);
+            Assert.Equal(3, sender.fakeTilesFlying);
+
+            HeadlessHost.Advance(1.5f);
+            Assert.Equal(3, flights.Count(f => f == "reached 6"));
+            Assert.Equal(0, sender.fakeTilesFlying);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<SpriteRenderer>());
+
+            // Once its goal is shut down, the sender takes no more tiles.
+            SendSpecificTileToUI.ShutDownSpecificTileSenderToUI(ByColor(Six, 6));
+            level.MakeLine(2, Six);
+            Assert.Equal(6, flights.Count);
+            Assert.False(sender.isCaptingTiles);
+        }
     }
 }

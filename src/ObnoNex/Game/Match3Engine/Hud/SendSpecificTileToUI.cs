@@ -9,8 +9,7 @@ using UnityEngine;
 /// specificSenderData and was not excluded flies as a sprite copy (fakeTileSprite): it pops out,
 /// travels to the UI and scales down, timed by animBulkDurations (the n-th tile destroyed in one
 /// frame takes entry n, the tiles after the last entry take the last). OnSpecificTileLaunchedToUI
-/// is raised when a copy leaves, OnSpecificTileReachedUI when it arrives. While copies fly, the
-/// board's goals are locked, so the board is not won before they have arrived.
+/// is raised when a copy leaves, OnSpecificTileReachedUI when it arrives.
 /// </summary>
 public class SendSpecificTileToUI : MonoBehaviour
 {
@@ -37,7 +36,6 @@ public class SendSpecificTileToUI : MonoBehaviour
 	int flying;
 	int launchFrame = -1;
 	int launchedInFrame;
-	AbstractWinCondition lockedWinCondition;
 	#endregion
 
 	#region Properties
@@ -62,10 +60,6 @@ public class SendSpecificTileToUI : MonoBehaviour
 	{
 		senders.Remove(this);
 		Disable();
-		if (lockedWinCondition != null)
-		{
-			lockedWinCondition.Unlock(this);
-		}
 	}
 	#endregion
 
@@ -154,11 +148,6 @@ public class SendSpecificTileToUI : MonoBehaviour
 		fakeTile.transform.position = tile.transform.position;
 
 		flying++;
-		if (lockedWinCondition == null && Match3Manager.IsInstanceValid && Match3Manager.Instance.WinConditions != null)
-		{
-			lockedWinCondition = Match3Manager.Instance.WinConditions;
-			lockedWinCondition.Lock(this);
-		}
 		if (OnSpecificTileLaunchedToUI != null)
 		{
 			OnSpecificTileLaunchedToUI(this, tile);
@@ -179,12 +168,6 @@ public class SendSpecificTileToUI : MonoBehaviour
 		if (OnSpecificTileReachedUI != null)
 		{
 			OnSpecificTileReachedUI(this, tile);
-		}
-		if (flying == 0 && lockedWinCondition != null)
-		{
-			AbstractWinCondition winCondition = lockedWinCondition;
-			lockedWinCondition = null;
-			winCondition.Unlock(this);
 		}
 	}
 

@@ -92,6 +92,11 @@ public class TileGraphicController : MonoBehaviour
 			return;
 		}
 		GameObject destroyRenderer = Instantiate(destroyRendererPrefab, transform.position, transform.rotation);
+		TileDestroyEffect destroyEffect = destroyRenderer.GetComponent<TileDestroyEffect>();
+		if (destroyEffect != null)
+		{
+			destroyEffect.ownerTile = ownerTile;
+		}
 		if (Match3Manager.IsInstanceValid && Match3Manager.Instance.fxPool != null)
 		{
 			destroyRenderer.transform.SetParent(Match3Manager.Instance.fxPool, true);
