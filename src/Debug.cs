@@ -62,6 +62,14 @@ public class Debug
         Log(message, color, Priority.Low);
     }
 
+    /// <summary>
+    /// A coloured log that names the object it comes from.
+    /// </summary>
+    public static void Log(object message, Color color, string sender)
+    {
+        Log(string.Format("{0}: {1}", sender, message), color, Priority.Low);
+    }
+
     public static void LogFormat(string format, params object[] args)
     {
         Log(string.Format(format, args));
