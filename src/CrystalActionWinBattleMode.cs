@@ -71,7 +71,7 @@ public class CrystalActionWinBattleMode : AbstractActionForCrystalBomb
                 secondargetChoice.Add(piece.Tile);
                 continue;
             }
-            if (piece.ownedBy == BattleBoardPiece.PieceOwnedBy.both)
+            if (piece.ownedBy == BattleBoardPiece.PieceOwnedBy.none)
             {
                 backupTargetChoice.Add(piece.Tile);
                 continue;
@@ -79,7 +79,7 @@ public class CrystalActionWinBattleMode : AbstractActionForCrystalBomb
         }
 
         // On the enemy turn it aims at player-owned pieces, on the player turn at enemy-owned
-        // ones; pieces owned by both are the fallback in either case.
+        // ones; pieces owned by neither side are the fallback in either case.
         if (IsEnemyTurn())
         {
 
