@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Abstract;
 using System;
 using ElmeNex.Core.Utils;
 using System.Linq;

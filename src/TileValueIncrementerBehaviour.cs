@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using ObnoNex.Game.WorldRepresentation.Characters.Conditions;
 using System;
 using System.Linq;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Abstract;
 using static ElmeNex.StatesMachine.FSM;
 using DG.Tweening;
 using ObnoNex.Game.Match3Engine;

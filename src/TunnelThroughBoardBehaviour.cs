@@ -52,11 +52,11 @@ public class TunnelThroughBoardBehaviour : AbstractBaseBehaviour
 	#region Init
 	public override void InitComponent(AbstractCharacterSerializer jsonData, int boardNumber)
 	{
-		// A node whose edge is EdgeEnum becomes the entry point and any other node becomes the
+		// A node whose edge is Entry becomes the entry point and any other node becomes the
 		// exit. If there are several of a kind, the last one found wins.
 		foreach (AuxiliarNodeForCharacters node in transform.parent.parent.GetComponentsInChildren<AuxiliarNodeForCharacters>(true))
 		{
-			if (node.edge == NodeEdgeEnum.EdgeEnum)
+			if (node.edge == AuxiliarNodeForCharacters.Edge.Entry)
 			{
 				entryIdleTransform = node.transform;
 			}

@@ -495,6 +495,7 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
 
 		protected void AddAfterBoardActions()
 		{
+			Singleton<SWGame>.Instance.Logic.AddActionSpecified(ActionMoments.AfterEndBoard, MoveCameraToNextPosition);
 		}
 
 		public void CallAfterBoardAction()
@@ -518,6 +519,7 @@ namespace ObnoNex.Game.WorldRepresentation.Layout
 		protected void HandleOnCameraEndedMoving()
 		{
 			CallAfterBoardAction();
+			AddAfterBoardActions();
 		}
 
 		/// <summary>

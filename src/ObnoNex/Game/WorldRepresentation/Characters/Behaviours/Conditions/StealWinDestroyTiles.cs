@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Abstract;
 using UnityEngine;
 
 namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Conditions
