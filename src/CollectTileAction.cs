@@ -211,7 +211,7 @@ public class CollectTileAction : AbstractAction
     public class CollectTileActionData : AbstractAction.AbstractActionData
     {
         public DestroyTilesPair destroyData = new DestroyTilesPair();
-        public CharactersSerializer.CharactersRecipesOffset recipeOffset = new CharactersSerializer.CharactersRecipesOffset();
+        public Core.Json.Levels.CharactersSerializer.CharactersRecipesOffset recipeOffset = new Core.Json.Levels.CharactersSerializer.CharactersRecipesOffset();
         string spriteName = string.Empty;
 
         public CollectTileActionData(){ }
@@ -256,7 +256,7 @@ public class CollectTileAction : AbstractAction
             base.Deserialize(jsonData);
 
             this.destroyData = new DestroyTilesPair();
-            this.recipeOffset = new CharactersSerializer.CharactersRecipesOffset();
+            this.recipeOffset = new Core.Json.Levels.CharactersSerializer.CharactersRecipesOffset();
             var data = (Dictionary<string, object>)jsonData;
             this.destroyData.tileType = RenneZoUtils.TryGetValue(data, "tileType", 0);
             this.destroyData.isByColor = RenneZoUtils.TryGetValue(data, "isByColor", false);

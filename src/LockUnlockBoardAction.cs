@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ObnoNex.Utils;
+using ElmeNex.Core.Utils;
 using UnityEngine;
 
 /// <summary>

@@ -23,7 +23,7 @@ public class OpenPopupTutorialItem : AbstractTutorialItem
         // itself.
         if (waitForShownToContinue)
         {
-            if (openEvent == OpenEvent.EntryAnimationEnded)
+            if (openEvent == OpenEvent.ANIMATION_ENDED)
             {
                 Singleton<WindowManager>.Instance.OnWindowAnimationEnd += HandleWindowAnimationEnd;
             }

@@ -23,7 +23,7 @@ public class WaitingForPopupClosedTutorialItem : AbstractTutorialItem
     {
         base.Awake();
 
-        if (closeEvent == CloseEvent.ExitAnimationEnded)
+        if (closeEvent == CloseEvent.ANIMATION_ENDED)
         {
             RenneZoWindowLogic.OnExitAnimationEnded += HandleOnExitAnimationEnded;
         }

@@ -23,7 +23,7 @@ public class WaitingForPopupShown : AbstractTutorialItem
     {
         base.Awake();
 
-        if (openEvent == OpenEvent.EntryAnimationEnded)
+        if (openEvent == OpenEvent.ANIMATION_ENDED)
         {
             Singleton<WindowManager>.Instance.OnWindowAnimationEnd += HandleWindowAnimationEnd;
         }

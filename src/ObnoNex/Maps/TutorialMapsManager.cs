@@ -129,7 +129,7 @@ namespace ObnoNex.Maps
             {
                 LaunchFirstKeyTutorial();
             }
-            else if (BlackBoard.Instance.LevelNumber == 9 && BlackBoard.Instance.isWin && BlackBoard.Instance.Difficulty == BlackBoard.DifficultEnum.Standard && PlayerPrefs.GetInt("ReplayForKeyTutorial", 0) == 0)
+            else if (BlackBoard.Instance.LevelNumber == 9 && BlackBoard.Instance.isWin && BlackBoard.Instance.Difficulty == BlackBoard.DifficultEnum.Normal && PlayerPrefs.GetInt("ReplayForKeyTutorial", 0) == 0)
             {
                 LaunchReplayForKeyTutorial();
             }

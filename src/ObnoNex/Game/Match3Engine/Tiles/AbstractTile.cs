@@ -271,7 +271,7 @@ public abstract partial class AbstractTile : MonoBehaviour
 	/// Destroys the tile when it can be destroyed: a tile that is not destructible or already being
 	/// destroyed is left alone, and BreakGem decides whether this hit breaks it.
 	/// </summary>
-	public void Destroy(bool useEffect, bool usePoints = true, bool useSound = true, bool useBulkFxSound = true)
+	public void Destroy(bool useEffect = true, bool usePoints = true, bool useSound = true, bool useBulkFxSound = true)
 	{
 		if (!isDestructible || isDestroying)
 		{

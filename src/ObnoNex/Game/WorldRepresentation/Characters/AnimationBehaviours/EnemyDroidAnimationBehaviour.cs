@@ -1,4 +1,5 @@
 using ElmeNex.Core.Utils;
+using ElmeNex.StatesMachine;
 using static ElmeNex.StatesMachine.FSM;
 using ObnoNex.AppManager;
 using ObnoNex.Game.Match3Engine.GameFlow;
