@@ -24,7 +24,8 @@ namespace Game.Tests
             public BoardData Grid { get { return Manager.boardData; } }
             public LoseMoves Moves { get { return (LoseMoves)Manager.LoseCondition; } }
 
-            public static Scene Build()
+            /// <summary>The scene, with the board layout of the level at levelPath (Resources) put in it.</summary>
+            public static Scene Build(string levelPath = null)
             {
                 TestHost.Fresh();
                 UnityEngine.Random.InitState(11);
@@ -41,13 +42,18 @@ namespace Game.Tests
                 input.AddComponent<ScreenRaycaster>();
                 input.AddComponent<BradeVan>();
 
+                if (levelPath != null)
+                {
+                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>(levelPath));
+                }
+
                 GameObject managerGO = new GameObject("Match3Manager");
                 managerGO.SetActive(false);
                 managerGO.AddComponent<Match3TurnDirector>();
                 managerGO.AddComponent<BoardAnimations>();
                 managerGO.AddComponent<SWTileSwitchInput>();
                 managerGO.AddComponent<MatchesController>();
-                managerGO.AddComponent<HintsController>();
+                managerGO.AddComponent<HintsController>().timeToShowHint = 3f;
                 managerGO.AddComponent<BoardShuffleController>();
                 managerGO.AddComponent<TriggerTilesSpawner>();
                 managerGO.AddComponent<ScoreSystem>();
@@ -167,6 +173,63 @@ namespace Game.Tests
             Assert.True(scene.Manager.scoreSystem.Score > score);
             Assert.Equal(moves - 1, scene.Moves.RemainingMoves);
             Assert.DoesNotContain(0, scene.Colors().Cast<int>());
+        }
+    
+        [Fact]
+        public void DragWithoutAMatch_SwitchesTheTilesBack_AndSpendsNoMove()
+        {
+            Scene scene = Scene.Build();
+            scene.PlayUntilStable();
+            List<PossibleMatch> possible = new List<PossibleMatch>();
+            scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
+            // A tile whose swap to the right makes no line, from either side.
+            AbstractTile tile = null, right = null;
+            for (int row = 0; row < scene.Grid.numRows && tile == null; row++)
+                for (int col = 0; col + 1 < scene.Grid.numColumns && tile == null; col++)
+                {
+                    AbstractTile a = scene.Tile(row, col), b = scene.Tile(row, col + 1);
+                    if (!possible.Any(m => (m.toMoveTile == a && m.directionToMove == DirectionToMoveTile.Right) || (m.toMoveTile == b && m.directionToMove == DirectionToMoveTile.Left)))
+                    {
+                        tile = a;
+                        right = b;
+                    }
+                }
+            Vector3 place = tile.transform.localPosition;
+            int moves = scene.Moves.RemainingMoves;
+            scene.Events.Clear();
+
+            scene.Drag(tile, TileMoveDirection.Right);
+            scene.PlayUntilStable();
+
+            Assert.Contains("SwitchReturned", scene.Events);
+            Assert.DoesNotContain("NewMove", scene.Events);
+            Assert.DoesNotContain("Destroyed", scene.Events);
+            Assert.Same(tile, tile.BoardPiece.Tile);
+            Assert.Equal(place, tile.transform.localPosition);
+            Assert.Equal(tile.BoardPiece.BoardPosition.col + 1, right.BoardPiece.BoardPosition.col);
+            Assert.Equal(moves, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void BoardWithoutAMove_IsShuffled_ThenTheHintShowsAMoveThatPlays()
+        {
+            Scene scene = Scene.Build("Game/Puzzles/Levels/Jakku/Jakku 3");
+            scene.PlayUntilStable();
+
+            Assert.Contains("ShuffleRequired", scene.Events);
+            Assert.True(scene.Manager.matchesController.HasPossibleMatches());
+            Assert.False(scene.Logic.matchesFinder.FindMatches(true));
+            Assert.Null(scene.Manager.hintsController.CurrentHint);
+
+            HeadlessHost.Advance(3.5f);
+            PossibleMatch hint = scene.Manager.hintsController.CurrentHint;
+            Assert.NotNull(hint);
+            scene.Events.Clear();
+            scene.Drag(hint.toMoveTile, ToDrag(hint.directionToMove));
+            scene.PlayUntilStable();
+
+            Assert.Contains("NewMove", scene.Events);
+            Assert.Null(scene.Manager.hintsController.CurrentHint);
         }
     }
 }
