@@ -10,7 +10,6 @@ using ObnoNex.Maps;
 using ObnoNex.Maps.Bases.Abstract;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Debug = DebugG.Debug;
 using Core.Json.Levels;
 using SaveGame.Areas;
 

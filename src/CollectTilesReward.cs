@@ -144,7 +144,7 @@ public class CollectTilesReward : MonoBehaviour
         nodePosition = uICamera.ScreenToWorldPoint(mapCamera.WorldToScreenPoint(abstractBase.transform.position));
 
         // Get end position (button of Missions or missions in a popup)
-        if (movementMode == MovementMode.GOTO_MISSIONS_BUTTON)
+        if (movementMode == MovementMode.GO_TO_MISSIONS_BUTTON)
         {
             buttonPosition = GetEndPosition_GoToMissionsButton(nodePosition);
         }

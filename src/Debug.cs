@@ -70,6 +70,11 @@ public class Debug
         Log(string.Format("{0}: {1}", sender, message), color, Priority.Low);
     }
 
+    public static void Log(object message, float value)
+    {
+        Log(message + " " + value);
+    }
+
     public static void LogFormat(string format, params object[] args)
     {
         Log(string.Format(format, args));

@@ -39,7 +39,7 @@ public class InternetChecker : MonoBehaviour
 
     public void Update()
     {
-        if (checkMode == AddressCheckMode.Url)
+        if (checkMode == AddressCheckMode.URL)
         {
             UpdateUrlMode();
         }
@@ -71,7 +71,7 @@ public class InternetChecker : MonoBehaviour
             return;
         }
 
-        if (checkMode == AddressCheckMode.Url)
+        if (checkMode == AddressCheckMode.URL)
         {
             StartUrlMode();
         }

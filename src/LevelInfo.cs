@@ -4,7 +4,6 @@ using JsonFx.Json;
 using ObnoNex.AppManager;
 using ObnoNex.Utils;
 using UnityEngine;
-using Debug=DebugG.Debug;
 
 /// <summary>
 /// Editor pairing of a level as loaded with an editable copy, used to detect and apply edits.

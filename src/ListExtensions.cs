@@ -32,4 +32,18 @@ public static class ListExtensions
             list[j] = value;
         }
     }
+
+    /// <summary>
+    /// A new array holding the items of this one and then the item.
+    /// </summary>
+    public static T[] AddItemToArray<T>(this T[] array, T item)
+    {
+        T[] result = new T[array == null ? 1 : array.Length + 1];
+        if (array != null)
+        {
+            Array.Copy(array, result, array.Length);
+        }
+        result[result.Length - 1] = item;
+        return result;
+    }
 }

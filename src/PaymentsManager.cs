@@ -1562,7 +1562,7 @@ public class PaymentsManager : MonoBehaviour
 		}
 		
 		int cost = 0;
-		if(paymentConfig.packageCostType == VirtualPaymentCostType.EXACT_COST)
+		if(paymentConfig.packageCostType == VirtualPaymentCostType.PACKAGE)
 		{
 			cost = paymentConfig.packageCost;
 		}

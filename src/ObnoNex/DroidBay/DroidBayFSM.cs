@@ -838,8 +838,8 @@ namespace ObnoNex.DroidBay
         public void LoadNextChapter(string chapter)
         {
             //first make sure this chapter exists in progression of mem card
-            if (!DordaTo.Instance.memoryCard.progression.ExistProgression(chapter))
-                DordaTo.Instance.memoryCard.progression.AddProgression(chapter);
+            if (!DordaTo.Instance.memoryCard.progression.ExistProgression(chapter, "coreMemories"))
+                DordaTo.Instance.memoryCard.progression.AddProgression(chapter, "coreMemories");
 
             for (int i = 0; i < memories.Count; i++)
             {

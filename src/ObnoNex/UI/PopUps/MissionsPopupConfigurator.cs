@@ -106,13 +106,13 @@ namespace ObnoNex.UI.PopUps
 		{
 			// Each handler unsubscribes itself, so the popup closes at most once per instance.
 			AbstractLevelButton.OnButtonClicked -= AbstractLevelButton_OnButtonClicked;
-			(Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic as DroidBayWindowLogic).CloseMissionsPopup(immed: false);
+			(Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic as DroidBayWindowLogic).CloseMissionsPopup(false);
 		}
 
 		private void MovePathCameraBehaviour_OnMovingStarting()
 		{
 			MovePathCameraBehaviour.OnMovingStarting -= MovePathCameraBehaviour_OnMovingStarting;
-			(Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic as DroidBayWindowLogic).CloseMissionsPopup(immed: false);
+			(Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic as DroidBayWindowLogic).CloseMissionsPopup(false);
 		}
 
 		private void ConfigurePopUpInfo(List<CharacterLevelMissionData> popupInfo)

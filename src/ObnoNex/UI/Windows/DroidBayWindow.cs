@@ -24,7 +24,6 @@ using ObnoNex.UI;
 using ObnoNex.Utils;
 using DebugTools;
 using ElmeNex;
-using Debug = UnityEngine.Debug;
 
 namespace ObnoNex.UI.Windows
 {

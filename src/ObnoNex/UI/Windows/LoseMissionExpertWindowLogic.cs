@@ -37,7 +37,7 @@ namespace ObnoNex.UI.Windows
 		{
 			string chapterNumber = Singleton<BlackBoard>.Instance.chapterName;
 			int levelNumber = Singleton<BlackBoard>.Instance.LevelNumber;
-			List<CharacterLevelCollectTileMissionData> list = Singleton<DordaTo>.Instance.missionsManager.GetCurrentActiveCollectTileMissionDatasForLevel(chapterNumber, levelNumber, checkExpirationDate: true);
+			List<CharacterLevelCollectTileMissionData> list = Singleton<DordaTo>.Instance.missionsManager.GetCurrentActiveCollectTileMissionDatasForLevel(chapterNumber, levelNumber, true);
 			if (list == null || list.Count <= 0)
 			{
 				return;

@@ -13,6 +13,8 @@ using UnityEngine;
 
 namespace ObnoNex.Game.Match3Engine.LevelLoader
 {
+    using LevelInfo = LevelLayoutEditor.Data.LevelInfo;
+
     /// <summary>
     /// Builds a level from the BlackBoard selection: reads its data, sets up each board's
     /// background, goals and move limit, starts the music, then loads the world layout.

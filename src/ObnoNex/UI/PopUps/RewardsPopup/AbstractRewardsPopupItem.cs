@@ -19,27 +19,27 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
 
 		/// <summary>
 		/// Picks the exit path by reward kind: characters first, then by name "Gems" or
-		/// "Unlimitedlives", else unmatched.
+		/// "Unlimitedlives", else a power-up.
 		/// </summary>
 		protected BaseReward.Cases CheckExitCase(BaseReward reward, bool fromChest = false)
 		{
 			if(reward is CharacterReward)
 			{
-				return fromChest ? BaseReward.Cases.FROM_CHEST_CHARACTER : BaseReward.Cases.FROM_SIMPLE_CHARACTER;
+				return fromChest ? BaseReward.Cases.CharactersFromChest : BaseReward.Cases.CharactersFromUi;
 			}
 			else
 			{
 				if(reward.RewardName == "Gems")
 				{
-					return fromChest ? BaseReward.Cases.FROM_CHEST_GEMS : BaseReward.Cases.FROM_SIMPLE_GEMS;
+					return fromChest ? BaseReward.Cases.GemsFromChest : BaseReward.Cases.GemsFromUi;
 				}
 				else if(reward.RewardName == "Unlimitedlives")
 				{
-					return fromChest ? BaseReward.Cases.FROM_CHEST_LIFE : BaseReward.Cases.FROM_SIMPLE_LIFE;
+					return fromChest ? BaseReward.Cases.LivesFromChest : BaseReward.Cases.LivesFromUi;
 				}
 				else
 				{
-					return fromChest ? BaseReward.Cases.FROM_CHEST_UNMATCHED : BaseReward.Cases.FROM_SIMPLE_UNMATCHED;
+					return fromChest ? BaseReward.Cases.PowerUpFromChest : BaseReward.Cases.PowerUpFromUi;
 				}
 			}
 		}
