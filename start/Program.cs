@@ -54,7 +54,7 @@ static class Program
             }
         }
         if (!Application.HasQuit) Application.Quit();
-        HeadlessHost.Step();
+        HeadlessHost.Shutdown();
         return 0;
     }
 

@@ -60,6 +60,12 @@ namespace UnityEngine
         /// <summary>Opens the first scene by name, as the player does at launch (it holds what the caller then creates).</summary>
         public static void OpenScene(string sceneName) { SceneManager.OpenFirstScene(sceneName); }
 
+        /// <summary>What the player does after Quit: every object is destroyed (OnDisable, OnDestroy); no frame runs.</summary>
+        public static void Shutdown()
+        {
+            foreach (var go in GameObject.s_All.Where(g => g.m_Transform.m_Parent == null).ToArray()) Host.DestroyNow(go);
+        }
+
         /// <summary>Destroys every object, clears time, scenes, caches and callbacks: a fresh player (for tests).</summary>
         public static void Reset()
         {

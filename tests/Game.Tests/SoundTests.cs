@@ -16,7 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class SoundTests : IDisposable
     {
-        const string WaitsForFabricBackend = "SoundManagerFabric stays out of the build until DordaTo, GalsaTec and RenneZoUtils compile";
         static readonly string DataPath = FindDataPath();
         readonly string srcPath;
 
@@ -56,7 +55,7 @@ namespace Game.Tests
             return volume;
         }
 
-        [Fact(Skip = WaitsForFabricBackend)]
+        [Fact]
         public void AnAudioEventPlaysItsComponentAndStopStopsIt()
         {
             MasterSoundManager master = MasterSoundManager.Instance;
@@ -78,7 +77,7 @@ namespace Game.Tests
             Assert.Equal(Fabric.EventNotificationType.OnFinished, heard[heard.Count - 1]);
         }
 
-        [Fact(Skip = WaitsForFabricBackend)]
+        [Fact]
         public void MutingEffectsSilencesTheirChannelsAndTheChoiceIsKeptForTheNextRun()
         {
             MasterSoundManager master = MasterSoundManager.Instance;
