@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
+using ObnoNex.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -19,10 +20,15 @@ namespace Game.Tests
 	{
 		#region Boot
 
-		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown.</summary>
-		static DordaTo Boot()
+		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown. With a
+		/// persistent folder, a relaunch over what an earlier run saved there.</summary>
+		static DordaTo Boot(string persistentDataPath = null)
 		{
 			TestHost.Fresh();
+			if (persistentDataPath != null)
+			{
+				HeadlessHost.SetPaths(null, persistentDataPath);
+			}
 			ForgetStatics();
 			HeadlessHost.OpenScene(DordaTo.MAIN_SCENE);
 			new GameObject("MainFSM").AddComponent<MainFSM>();
@@ -53,6 +59,32 @@ namespace Game.Tests
 
 		#endregion
 
+		/// <summary>Runs the host for the given time at one frame a second (a long wait, frame by frame).</summary>
+		static void Wait(float seconds)
+		{
+			float frameTime = HeadlessHost.FrameTime;
+			HeadlessHost.FrameTime = 1f;
+			try
+			{
+				HeadlessHost.Advance(seconds);
+			}
+			finally
+			{
+				HeadlessHost.FrameTime = frameTime;
+			}
+		}
+
+		static Dictionary<string, object> ReadSave()
+		{
+			string path = Path.Combine(Application.persistentDataPath, "Json", "SaveGame.json");
+			return JsonFx.Json.JsonReader.Deserialize<Dictionary<string, object>>(File.ReadAllText(path));
+		}
+
+		static Dictionary<string, object> Area(Dictionary<string, object> save, string name)
+		{
+			return (Dictionary<string, object>)save[name];
+		}
+
 		[Fact]
 		public void Lives_SpentOne_RegenerateByTheClock_Unlimited_AndTheEmptyGateOpensTheMoreLivesStore()
 		{
@@ -61,7 +93,85 @@ namespace Game.Tests
 			Assert.Equal(5, health.GetLivesLeft());
 
 			Assert.True(health.ConsumeLife());
-			Assert.Equal(4, health.GetLivesLeft());
+			Assert.True(health.ConsumeLife());
+			Assert.Equal(3, health.GetLivesLeft());
+			Assert.Equal(3, (int)Area(ReadSave(), "health")["lives"]);
+
+			// One life comes back after the regeneration time, the next after as long again.
+			Wait(1790);
+			Assert.Equal(3, dordaTo.memoryCard.health.Lives);
+			Wait(20);
+			Assert.Equal(4, dordaTo.memoryCard.health.Lives);
+			Wait(1800);
+			Assert.Equal(5, dordaTo.memoryCard.health.Lives);
+
+			for (int i = 0; i < 5; i++)
+			{
+				Assert.True(health.ConsumeLife());
+			}
+			Assert.False(health.ConsumeLife());
+			bool played = false;
+			Assert.False(RenneZoUtils.Instance.ExecuteIfHasLives(() => played = true));
+			HeadlessHost.Step(10);
+			Assert.False(played);
+			Assert.Equal(WindowId.MoreLivesPopup, WindowManager.Instance.CurrentPopup.WindowId);
+
+			// Unlimited lives for 30 minutes: a life is not spent, and the gate lets the level start.
+			health.BuyInfiniteLives(30);
+			Assert.True(health.ConsumeLife());
+			Assert.Equal(0, dordaTo.memoryCard.health.Lives);
+			Assert.True(RenneZoUtils.Instance.ExecuteIfHasLives(() => played = true));
+			Assert.True(played);
+			Assert.Equal("∞", health.PrintLivesLeft());
+			Wait(31 * 60);
+			Assert.False(health.IsInfiniteLivesActive);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void CoinsPowerUpsAndKeys_GrantedAndSpent_AreSavedAndComeBackAtTheNextLaunch()
+		{
+			DordaTo dordaTo = Boot();
+			var currency = dordaTo.currencyController;
+			var items = dordaTo.itemController;
+			int softChanges = 0, hardChanges = 0;
+			ObnoNex.CurrencySystem.CurrencyController.OnSoftCoinsValueChanged += () => softChanges++;
+			ObnoNex.CurrencySystem.CurrencyController.OnHardCoinsValueChanged += () => hardChanges++;
+			Assert.Equal(500, currency.SoftCoins);
+			Assert.Equal(0, currency.HardCoins);
+
+			Assert.True(currency.IncrementHardCoins(30));
+			Assert.True(currency.DecrementHardCoins(12));
+			Assert.False(currency.DecrementHardCoins(19));
+			Assert.True(currency.DecrementSoftCoins(120));
+			Assert.False(currency.IncrementSoftCoins(-5));
+			Assert.Equal(new[] { 1, 2 }, new[] { softChanges, hardChanges });
+
+			Assert.Equal(3, items.GetPowerUpUsesLeft("Blaster"));
+			items.ReduceUsesOfPowerUp("Blaster");
+			items.IncrementUsesOfPowerUp("LaserCanon", 4);
+			Assert.True(items.NewPowerUp("Hyperdrive", 2));
+			Assert.False(items.NewPowerUp("Hyperdrive", 2));
+			items.ActivatePowerUpInfiniteMode("Buzzsaw");
+			items.SetPowerUp("Buzzsaw", 0);
+			Assert.True(items.CanUsePowerUp("Buzzsaw"));
+			Assert.Throws<ArgumentException>(() => items.ReduceUsesOfPowerUp("Unknown"));
+			items.AddKey("Jakku");
+			items.AddKey("Jakku");
+			items.AddConsumible("ExtraMoves", 3);
+			items.RemoveConsumible("ExtraMoves", 1);
+			dordaTo.SaveGame();
+			string persistent = Application.persistentDataPath;
+
+			dordaTo = Boot(persistent);
+
+			Assert.Equal(18, dordaTo.currencyController.HardCoins);
+			Assert.Equal(380, dordaTo.currencyController.SoftCoins);
+			items = dordaTo.itemController;
+			Assert.Equal(new[] { 2, 0, 5, 2 }, new[] { "Blaster", "Buzzsaw", "LaserCanon", "Hyperdrive" }.Select(items.GetPowerUpUsesLeft));
+			Assert.False(items.CanUsePowerUp("Buzzsaw"));
+			Assert.Equal(2, items.GetKeys("Jakku"));
+			Assert.Equal(2, items.GetConsumibleQuantiy("ExtraMoves"));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
