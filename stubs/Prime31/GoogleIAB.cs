@@ -1,6 +1,7 @@
 // Stand-in for Prime31's Google In-App Billing plugin (GoogleIAB, GoogleIABManager, GooglePurchase,
 // GoogleSkuInfo). There is no store here and nobody pays: billing answers as supported, an inventory query
-// lists only the products the game asks for (no price is known), and every purchase fails as one the
+// lists only the products the game asks for (no price is known: each is listed at 0.00 in XXX, ISO 4217's
+// code for no currency, as a number the game can read), and every purchase fails as one the
 // player cancelled, through purchaseFailedEvent as a real failure does. Only a test's own call,
 // GoogleIAB.TestLetNextPurchaseSucceed, makes the next purchase succeed. Answers arrive on the next frame.
 using System;
@@ -141,11 +142,11 @@ namespace Prime31
     public class GoogleSkuInfo
     {
         public string title = string.Empty;
-        public string price = string.Empty;
+        public string price = "0.00";
         public string type = "inapp";
         public string description = string.Empty;
         public string productId;
-        public string priceCurrencyCode = string.Empty;
+        public string priceCurrencyCode = "XXX";
 
         internal GoogleSkuInfo(string productId)
         {

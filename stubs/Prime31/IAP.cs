@@ -1,6 +1,6 @@
 // Stand-in for Prime31's cross-platform IAP wrapper (IAP, IAPProduct) over the Google billing stand-in in
 // GoogleIAB.cs: it answers through GoogleIAB's events, so a purchase fails (cancelled) unless a test called
-// GoogleIAB.TestLetNextPurchaseSucceed, and a product list holds only the products the game asked for.
+// GoogleIAB.TestLetNextPurchaseSucceed, and a product list holds only the products the game asked for (at 0.00 XXX).
 using System;
 using System.Collections.Generic;
 

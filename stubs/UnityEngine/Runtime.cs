@@ -161,7 +161,8 @@ namespace UnityEngine
         public static bool genuine { get { return true; } }
         public static bool genuineCheckAvailable { get { return false; } }
         public static SystemLanguage systemLanguage = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        /// <summary>Not reachable (there is no network here) unless a test says otherwise (SimulateInternetReachability).</summary>
+        public static NetworkReachability internetReachability { get; private set; }
         public static int targetFrameRate { get; set; }
         public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; }
@@ -206,9 +207,16 @@ namespace UnityEngine
 
         public static void RegisterLogCallback(LogCallback handler) { logMessageReceived += handler; }
 
+        /// <summary>Not a Unity API: what internetReachability reports, as a phone's settings would (for tests).</summary>
+        public static void SimulateInternetReachability(NetworkReachability reachability)
+        {
+            internetReachability = reachability;
+        }
+
         internal static void ResetState()
         {
             HasQuit = false;
+            internetReachability = NetworkReachability.NotReachable;
             s_OpenedUrls.Clear();
         }
     }

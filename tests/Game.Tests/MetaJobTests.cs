@@ -74,6 +74,26 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A player's touch on the active button at that path (its end), as the start's click does.</summary>
+		static void Click(string path)
+		{
+			UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>()
+				.First(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
+			button.onClick.Invoke();
+			HeadlessHost.Step(5);
+		}
+
+		static string PathOf(Transform t)
+		{
+			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		}
+
+		static WindowId Popup()
+		{
+			PopupWindow popup = WindowManager.Instance.CurrentPopup;
+			return popup == null ? WindowId.None : popup.WindowId;
+		}
+
 		static Dictionary<string, object> ReadSave()
 		{
 			string path = Path.Combine(Application.persistentDataPath, "Json", "SaveGame.json");
@@ -172,6 +192,59 @@ namespace Game.Tests
 			Assert.False(items.CanUsePowerUp("Buzzsaw"));
 			Assert.Equal(2, items.GetKeys("Jakku"));
 			Assert.Equal(2, items.GetConsumibleQuantiy("ExtraMoves"));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void RealMoneyStore_ListsTheProducts_AnUnpaidPurchaseGrantsNothing_APaidOneAndTheFreeBundleGrant()
+		{
+			DordaTo dordaTo = Boot();
+			PaymentsManager payments = dordaTo.paymentsManager;
+			var purchased = new List<string>();
+			PaymentsManager.OnAppStoreProductPurchased += purchased.Add;
+			var pl = (List<ProductInfo>)typeof(PaymentsManager).GetField("productList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(payments);
+			var cfg = dordaTo.configuration.store.GetAppPaymentsConfigFromPopUp("main");
+			Assert.Equal(new[] { "gems.small", "gems.medium", "gems.large" },
+				payments.GetMainAppStorePopUpInfoData().OfType<SingleAppStorePopUpItemInfo>().Select(i => i.paymentId));
+
+			// Offline, the store does not open.
+			payments.ShowMainStorePopUp();
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.ConnectionLostPopup, Popup());
+			Click("ConnectionLostOkButton");
+
+			// Online (the check reads a local file: no run reaches a server), the store opens after the first-time notice.
+			Application.SimulateInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+			payments.GetComponent<InternetChecker>().urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
+			payments.ShowMainStorePopUp();
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.InAppNotify, 100));
+			Click("InAppNotifyOkButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.ShopPopup, 100));
+			Assert.Equal(3, WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<SingleStoreItemPopUpButton>().Length);
+
+			// The billing stand-in answers unpaid: nothing is granted and the error dialog shows.
+			Click("Singles/SingleStoreItem(Clone)");
+			HeadlessHost.Advance(2);
+			Assert.Equal(0, dordaTo.currencyController.HardCoins);
+			Assert.Empty(purchased);
+			Assert.Equal(WindowId.DialogOkPopup, Popup());
+			WindowManager.Instance.Back(true);
+			HeadlessHost.Step(5);
+
+			// The test pays for the next one.
+			Prime31.GoogleIAB.TestLetNextPurchaseSucceed();
+			Click("Singles/SingleStoreItem(Clone)");
+			HeadlessHost.Advance(2);
+			Assert.Equal(50, dordaTo.currencyController.HardCoins);
+			Assert.Equal(new[] { "gems.small" }, purchased);
+
+			// The free bundle is granted without the store, once.
+			payments.PurchaseStoreProduct("bundle.welcome", true);
+			HeadlessHost.Step(5);
+			Assert.Equal(70, dordaTo.currencyController.HardCoins);
+			Assert.Equal(5, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+			Assert.True(dordaTo.memoryCard.store.IsBundleIdPurchased("bundle.welcome"));
+			Assert.DoesNotContain("bundle.welcome", payments.GetMainAppStorePopUpInfoData().Select(i => i.paymentId));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
