@@ -1,10 +1,19 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using Core.Json.Levels.CharactersSerializer;
 using ElmeNex.Core.Utils;
 using ElmeNex.Engine.Particles;
+using ObnoNex.Game.Match3Engine.GameFlow;
+using ObnoNex.Game.Match3Engine.LevelControllers;
 using ObnoNex.Game.WorldRepresentation.Characters;
 using ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Conditions;
+using ObnoNex.Game.WorldRepresentation.Characters.Conditions;
 using ObnoNex.Game.WorldRepresentation.Layout;
+using ObnoNex.UI;
 using UnityEngine;
 using Xunit;
 
@@ -26,10 +35,245 @@ namespace Game.Tests
             field.SetValue(target, value);
         }
 
-        static void RaiseStatic(System.Type type, string eventName)
+        static void RaiseStatic(Type type, string eventName, params object[] args)
         {
-            var handler = (System.Delegate)type.GetField(eventName, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            if (handler != null) handler.DynamicInvoke();
+            var handler = (Delegate)type.GetField(eventName, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+            if (handler != null) handler.DynamicInvoke(args);
+        }
+
+        /// <summary>The game's events are static: a test starts with none of the last test's listeners.</summary>
+        static void ClearStaticEvents()
+        {
+            foreach (Type type in typeof(Match3Manager).Assembly.GetTypes())
+            {
+                if (type.IsGenericTypeDefinition) continue;
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly)
+                        field.SetValue(null, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// What scene 3_Game holds around the board: the game camera and the input hub, SWGame with the level's
+        /// flow (its LevelDirector gives the characters their turns), the game UI's counter panel factory, the
+        /// layout with its cameras, and Match3Manager with its parts loading the level of src/Resources. The game
+        /// UI's own start (windows, goals, power-ups) is not played: the counter panels are made once it reports
+        /// being initialised.
+        /// </summary>
+        sealed class GameScene
+        {
+            public Match3Manager Manager;
+            public SWGame Game;
+            public GameFlowLogic Flow;
+            public GameUiController UI;
+            public BaseLayout Layout;
+            public LayoutCamera LayoutCamera;
+            public Board Board;
+            public Camera GameCamera;
+            public GameObject Prefabs;
+
+            public Match3Logic Logic { get { return Manager.logic; } }
+            public BoardData Grid { get { return Manager.boardData; } }
+
+            public static GameScene Build()
+            {
+                TestHost.Fresh();
+                UnityEngine.Random.InitState(5);
+                ClearStaticEvents();
+                GameScene scene = new GameScene();
+                scene.Prefabs = Holder();
+
+                scene.GameCamera = MakeCamera("GameCamera", new Vector3(3f, -4f, -10f));
+                scene.GameCamera.gameObject.tag = "MainCamera";
+                GameObject input = new GameObject("BradeVan");
+                input.AddComponent<ScreenRaycaster>();
+                input.AddComponent<BradeVan>();
+
+                // The level's board, its tiles drawn by sprites.
+                GameObject level = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Level/Level_example"));
+                scene.Board = level.GetComponentInChildren<Board>(true);
+                GameObject tile = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("SWTile_Normal"), scene.Prefabs.transform);
+                tile.name = "SWTile_Normal";
+                new GameObject("Sprite", typeof(SpriteRenderer)).transform.SetParent(tile.transform);
+                scene.Board.GetComponentInChildren<Match3BoardRenderer>(true).tilesPrefabs = new[] { tile };
+
+                GameObject gameGO = new GameObject("SWGame");
+                gameGO.SetActive(false);
+                scene.Game = gameGO.AddComponent<SWGame>();
+                GameObject flowGO = new GameObject("GameFlowLogic");
+                flowGO.transform.SetParent(gameGO.transform);
+                scene.Flow = flowGO.AddComponent<GameFlowLogic>();
+                scene.Game.Logic = scene.Flow;
+                scene.Game.worldMiddleGroundCamera = MakeCamera("MiddleGroundCamera", new Vector3(0f, 0f, -10f));
+                scene.Game.worldRepresentation = new GameObject("WorldRepresentation").transform;
+                gameGO.SetActive(true);
+                scene.UI = CounterPanelFactory(scene.Prefabs);
+
+                GameObject layoutGO = new GameObject("Layout");
+                layoutGO.SetActive(false);
+                scene.Layout = layoutGO.AddComponent<BaseLayout>();
+                scene.Layout.foregroundCamera = MakeCamera("ForegroundCamera", Vector3.zero);
+                scene.Layout.foregroundCamera.transform.SetParent(layoutGO.transform);
+                scene.LayoutCamera = scene.Layout.foregroundCamera.gameObject.AddComponent<LayoutCamera>();
+                scene.LayoutCamera.moveTime = 1f;
+                scene.LayoutCamera.positions = new[] { Point(layoutGO, "Board 1", new Vector3(0f, 0f, -10f)), Point(layoutGO, "Board 2", new Vector3(12f, 2f, -10f)) };
+                scene.Layout.boardSteps = 2;
+                scene.Layout.characterTransforms = new[] { Point(layoutGO, "Character 0", new Vector3(-3f, 2f, 0f)) };
+                scene.Layout.customLevelSettings = new BaseLayout.CustomLevelSetting[0];
+                scene.Layout.otherCameras = new Camera[0];
+                layoutGO.SetActive(true);
+                return scene;
+            }
+
+            /// <summary>The board's objects start, the layout is placed and the UI reports being initialised.</summary>
+            public void Start()
+            {
+                GameObject managerGO = new GameObject("Match3Manager");
+                managerGO.SetActive(false);
+                managerGO.AddComponent<Match3TurnDirector>();
+                managerGO.AddComponent<BoardAnimations>();
+                managerGO.AddComponent<SWTileSwitchInput>();
+                managerGO.AddComponent<MatchesController>();
+                managerGO.AddComponent<HintsController>().timeToShowHint = 30f;
+                managerGO.AddComponent<BoardShuffleController>();
+                managerGO.AddComponent<TriggerTilesSpawner>();
+                managerGO.AddComponent<ScoreSystem>();
+                managerGO.AddComponent<ResizeCamera>();
+                managerGO.AddComponent<BasicLevelLoader>();
+                managerGO.AddComponent<Match3Logic>();
+                Manager = managerGO.AddComponent<Match3Manager>();
+                Manager.gameCamera = GameCamera;
+                Manager.fxPool = new GameObject("FxPool").transform;
+                // Once the level is loaded the layout is placed and the UI is there and reports being initialised.
+                Match3Logic.OnLevelLoaded += () =>
+                {
+                    Layout.Initialize();
+                    Game.UI = UI;
+                    RaiseStatic(typeof(GameUiController), "OnSWUiInitialized");
+                };
+                managerGO.SetActive(true);
+                PlayUntilStable();
+            }
+
+            public void PlayUntilStable(int maxFrames = 3000)
+            {
+                bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive() && !Game.Characters.IsDirecting, maxFrames);
+                Assert.Empty(HeadlessHost.Exceptions);
+                Assert.True(done, "the board did not come to rest");
+            }
+
+            /// <summary>The player makes a move the board offers: a finger drags the tile one place over.</summary>
+            public void Move()
+            {
+                List<PossibleMatch> moves = new List<PossibleMatch>();
+                Manager.matchesController.FindPossibleMatches(ref moves, true);
+                Assert.NotEmpty(moves);
+                AbstractTile tile = moves[0].toMoveTile;
+                DirectionToMoveTile direction = moves[0].directionToMove;
+                Vector3 offset = direction == DirectionToMoveTile.Right ? Vector3.right : direction == DirectionToMoveTile.Left ? Vector3.left
+                    : direction == DirectionToMoveTile.Up ? Vector3.up : Vector3.down;
+                Vector3 from = GameCamera.WorldToScreenPoint(tile.transform.position);
+                Vector3 to = GameCamera.WorldToScreenPoint(tile.transform.position + offset);
+                Touch(from, TouchPhase.Began);
+                Touch(Vector3.Lerp(from, to, 0.3f), TouchPhase.Moved);
+                Touch(to, TouchPhase.Moved);
+                Touch(to, TouchPhase.Ended);
+                Input.SimulateTouches();
+                HeadlessHost.Step();
+                PlayUntilStable();
+            }
+
+            static void Touch(Vector3 position, TouchPhase phase)
+            {
+                Input.SimulateTouches(new Touch { fingerId = 0, position = position, phase = phase });
+                HeadlessHost.Step();
+            }
+
+            static Camera MakeCamera(string name, Vector3 position)
+            {
+                GameObject go = new GameObject(name);
+                go.transform.position = position;
+                Camera camera = go.AddComponent<Camera>();
+                camera.orthographic = true;
+                camera.orthographicSize = 6f;
+                return camera;
+            }
+
+            static Transform Point(GameObject parent, string name, Vector3 position)
+            {
+                GameObject go = new GameObject(name);
+                go.transform.SetParent(parent.transform);
+                go.transform.position = position;
+                return go.transform;
+            }
+
+            /// <summary>The game UI's counter panels: the panel prefab and where panels go.</summary>
+            static GameUiController CounterPanelFactory(GameObject prefabs)
+            {
+                GameObject panelGO = new GameObject("UICounterPanel", typeof(RectTransform));
+                panelGO.transform.SetParent(prefabs.transform);
+                UICounterPanel panel = panelGO.AddComponent<UICounterPanel>();
+                panel.frameBackground = Child<UnityEngine.UI.Image>(panelGO, "Frame");
+                panel.characterIcon = Child<UnityEngine.UI.Image>(panelGO, "Character");
+                panel.gemIcon = Child<UnityEngine.UI.Image>(panelGO, "Gem");
+                panel.bar = Child<UnityEngine.UI.Image>(panelGO, "Bar");
+                panel.progressBar = Child<UnityEngine.UI.Image>(panelGO, "Progress");
+                panel.score = Child<UnityEngine.UI.Text>(panelGO, "Score");
+                panel.bigScore = Child<UnityEngine.UI.Text>(panelGO, "BigScore");
+                panel.withBarTextTransform = Child<RectTransform>(panelGO, "WithBarText");
+                panel.withTurnCounterTransform = Child<RectTransform>(panelGO, "WithTurnCounter");
+
+                GameObject uiGO = new GameObject("GameUI", typeof(RectTransform));
+                uiGO.SetActive(false);
+                GameUiController ui = uiGO.AddComponent<GameUiController>();
+                ui.UICounterPanelPrefab = panelGO;
+                ui.UIPanelsFather = uiGO.transform;
+                ui.characterUiAnchors = new[] { Child<RectTransform>(uiGO, "Anchor 0") };
+                ui.uiCamera = MakeCamera("UICamera", new Vector3(0f, 0f, -10f));
+                SetField(ui, "gameUiAnimator", uiGO.AddComponent<Animator>());
+                return ui;
+            }
+
+            static T Child<T>(GameObject parent, string name) where T : Component
+            {
+                GameObject go = new GameObject(name, typeof(RectTransform));
+                go.transform.SetParent(parent.transform);
+                return go.GetComponent<T>() ?? go.AddComponent<T>();
+            }
+        }
+
+        /// <summary>
+        /// A character as its bundle's prefab holds it: CharacterBehaviour, its death condition and Animator on the
+        /// root, its special move with the turn controller and the counter panel's configurator on a child; loaded
+        /// for board 0 the way the layout loads characters.
+        /// </summary>
+        static T AddCharacter<T>(GameScene scene, string name, int turns, DestroyTilesPair life, Action<T> configure = null) where T : AbstractBaseBehaviour
+        {
+            GameObject root = new GameObject(name);
+            root.SetActive(false);
+            root.transform.SetParent(scene.Layout.characterTransforms[0], false);
+            Animator animator = root.AddComponent<Animator>();
+            root.AddComponent<CharacterDestroyTilesCondition>().tilePair = life;
+            CharacterBehaviour character = root.AddComponent<CharacterBehaviour>();
+            character.myAnimator = animator;
+            character.dieVoiceAudioEvent = name + "_Die";
+
+            GameObject behaviourGO = new GameObject("Behaviour");
+            behaviourGO.transform.SetParent(root.transform, false);
+            T behaviour = behaviourGO.AddComponent<T>();
+            behaviour.actionsForWinCondition = ScriptableObject.CreateInstance<AssetActionForWinCondition>();
+            TurnActionController turn = behaviourGO.AddComponent<TurnActionController>();
+            turn.doActionAfterTurns = turns;
+            UICounterPanelConfigurator configurator = behaviourGO.AddComponent<UICounterPanelConfigurator>();
+            configurator.uiCounterPanelData = new UICounterPanelData { usesText = true, usesUIAnchors = true };
+            if (configure != null) configure(behaviour);
+            root.SetActive(true);
+
+            character.SetBoard(scene.Board);
+            behaviour.InitComponent(new CharacterTurnSerializer { priority = 1, actsAlone = true, doActionAfterTurns = turns }, 0);
+            return behaviour;
         }
 
         /// <summary>An actor prefab: the controller T on a root with an Animator child, under the inactive holder.</summary>
@@ -127,7 +371,7 @@ namespace Game.Tests
             Assert.True(stillShip.myAnimator.IsTriggerSet("Win"));
 
             // A destroyed actor no longer reacts.
-            Object.Destroy(plainShip.gameObject);
+            UnityEngine.Object.Destroy(plainShip.gameObject);
             HeadlessHost.Step(2);
             RaiseStatic(typeof(Match3Logic), "OnWinGame");
             Assert.Empty(HeadlessHost.Exceptions);
@@ -198,6 +442,87 @@ namespace Game.Tests
             Assert.Single(manager.GetComponentsInChildren<ParticleSystem>());
             Assert.Equal(new Vector3(-2f, 0f, 0f), played.transform.position);
             Assert.Equal(12, played.particleCount);
+        }
+
+        static StealerBehaviour AddStealer(GameScene scene, int turns, DestroyTilesPair life, string winCondition = "", Type action = null)
+        {
+            GameObject mark = new GameObject("TargetMark");
+            mark.transform.SetParent(scene.Prefabs.transform);
+            return AddCharacter<StealerBehaviour>(scene, "Stealer", turns, life, stealer =>
+            {
+                stealer.targetTileParticlePrefab = mark;
+                stealer.stealSpeed = 40f;
+                stealer.actionsForWinCondition.pairs.Add(new PairWinConditionAction { winCondition = "", action = typeof(StealDefault).FullName });
+                if (action != null)
+                    stealer.actionsForWinCondition.pairs.Add(new PairWinConditionAction { winCondition = winCondition, action = action.FullName });
+            });
+        }
+
+        /// <summary>A life no match on the board can take.</summary>
+        static DestroyTilesPair Endless()
+        {
+            return new DestroyTilesPair(TileType.Normal, false, 0, 1000, 0, null);
+        }
+
+        /// <summary>What a steal did: the tiles gone from the board between its start and its end, where the copy landed.</summary>
+        sealed class Steal
+        {
+            public readonly List<string> Events = new List<string>();
+            public List<AbstractTile> Stolen = new List<AbstractTile>();
+            public Vector3 Landing;
+            List<AbstractTile> before;
+
+            public Steal(GameScene scene)
+            {
+                AbstractBaseBehaviour.OnActionStarted += b =>
+                {
+                    Events.Add("Started " + b.myCharacterBehaviour.name);
+                    before = scene.Grid.GetAllTilesInBoard();
+                };
+                AbstractBaseBehaviour.OnActionFinished += b =>
+                {
+                    Events.Add("Finished " + b.myCharacterBehaviour.name);
+                    Stolen = before.Where(t => t == null).ToList();
+                };
+                AbstractGraphicFakeTile.OnFakeTileEnded += (fake, tile) => Landing = fake.transform.position;
+            }
+        }
+
+        [Fact]
+        public void AnEnemyCountsDownThePlayersMovesThenStealsATileForItsTurn()
+        {
+            GameScene scene = GameScene.Build();
+            StealerBehaviour stealer = AddStealer(scene, 2, Endless());
+            Steal steal = new Steal(scene);
+            scene.Start();
+
+            UICounterPanel panel = stealer.uiCounterPanel;
+            Assert.NotNull(panel);
+            Assert.Equal("0/2", panel.score.text);
+            Assert.True(stealer.IsIdle());
+
+            scene.Move();
+            Assert.Empty(steal.Events);
+            Assert.Equal("1/2", panel.score.text);
+
+            scene.Move();
+            // The copy of the tile flies to the character; the action is over when it lands.
+            Assert.True(HeadlessHost.RunUntil(() => stealer.IsIdle(), 300));
+            scene.PlayUntilStable();
+            Assert.Equal(new[] { "Started Stealer", "Finished Stealer" }, steal.Events);
+            Assert.Single(steal.Stolen);
+            Assert.True(stealer.IsIdle());
+            // The copy flew to the character, seen from the board's camera.
+            Vector3 screen = scene.Game.worldMiddleGroundCamera.WorldToScreenPoint(stealer.myCharacterBehaviour.transform.position);
+            Vector3 expected = scene.GameCamera.ScreenToWorldPoint(screen);
+            Assert.True(Vector2.Distance(expected, steal.Landing) < 0.01f);
+            // The board filled the hole, and the count starts again.
+            Assert.DoesNotContain(scene.Grid.GetAllPieces(), p => p.Tile == null);
+            Assert.Equal("0/2", panel.score.text);
+
+            scene.Move();
+            scene.Move();
+            Assert.True(HeadlessHost.RunUntil(() => steal.Events.Count == 4, 300));
         }
     }
 }
