@@ -165,13 +165,19 @@ namespace Game.Tests
             }
 
             /// <summary>The player makes a move the board offers: a finger drags the tile one place over.</summary>
-            public void Move()
+            public PossibleMatch FindMove()
             {
                 List<PossibleMatch> moves = new List<PossibleMatch>();
                 Manager.matchesController.FindPossibleMatches(ref moves, true);
                 Assert.NotEmpty(moves);
-                AbstractTile tile = moves[0].toMoveTile;
-                DirectionToMoveTile direction = moves[0].directionToMove;
+                return moves[0];
+            }
+
+            public void Move(PossibleMatch move = null)
+            {
+                move = move ?? FindMove();
+                AbstractTile tile = move.toMoveTile;
+                DirectionToMoveTile direction = move.directionToMove;
                 Vector3 offset = direction == DirectionToMoveTile.Right ? Vector3.right : direction == DirectionToMoveTile.Left ? Vector3.left
                     : direction == DirectionToMoveTile.Up ? Vector3.up : Vector3.down;
                 Vector3 from = GameCamera.WorldToScreenPoint(tile.transform.position);
@@ -523,6 +529,125 @@ namespace Game.Tests
             scene.Move();
             scene.Move();
             Assert.True(HeadlessHost.RunUntil(() => steal.Events.Count == 4, 300));
+        }
+
+        [Fact]
+        public void ACharacterDiesWhenItsTilesAreDestroyed_AndTakesNoMoreTurnsWhileTheOtherActs()
+        {
+            GameScene scene = GameScene.Build();
+            DestroyTilesPair life = new DestroyTilesPair(TileType.Normal, true, 0, 3, 0, null);
+            StealerBehaviour doomed = AddStealer(scene, 2, life);
+            doomed.myCharacterBehaviour.name = "Doomed";
+            StealerBehaviour other = AddStealer(scene, 2, Endless());
+            var dead = new List<string>();
+            bool dieTrigger = false;
+            CharacterBehaviour.OnDead += c =>
+            {
+                dead.Add(c.name);
+                dieTrigger = c.myAnimator.IsTriggerSet("Die");
+            };
+            Steal steal = new Steal(scene);
+            scene.Start();
+
+            // Its life is three tiles of the colour the player's move lines up.
+            PossibleMatch move = scene.FindMove();
+            life.tileColor = move.toMoveTile.tileColor;
+            scene.Move(move);
+
+            Assert.Equal(new[] { "Doomed" }, dead);
+            Assert.True(dieTrigger);
+            Assert.Same(doomed.deadState, doomed.fsm.GetCurrentState());
+            Assert.True(doomed.myCharacterBehaviour.destroyTilesCondition.CurrentLife <= 0);
+            Assert.True(other.IsIdle());
+
+            scene.Move();
+            Assert.True(HeadlessHost.RunUntil(() => steal.Events.Count == 2 && other.IsIdle(), 300));
+            scene.PlayUntilStable();
+            scene.Move();
+            scene.Move();
+            Assert.True(HeadlessHost.RunUntil(() => steal.Events.Count == 4 && other.IsIdle(), 300));
+            scene.PlayUntilStable();
+            Assert.Equal(new[] { "Started Stealer", "Finished Stealer", "Started Stealer", "Finished Stealer" }, steal.Events);
+            Assert.Equal(new[] { "Doomed" }, dead);
+        }
+
+        [Fact]
+        public void ACharacterCanNoLongerDieOnceTheGameIsLost()
+        {
+            GameScene scene = GameScene.Build();
+            DestroyTilesPair life = new DestroyTilesPair(TileType.Normal, true, 0, 3, 0, null);
+            StealerBehaviour stealer = AddStealer(scene, 5, life);
+            var dead = new List<string>();
+            CharacterBehaviour.OnDead += c => dead.Add(c.name);
+            scene.Start();
+
+            RaiseStatic(typeof(Match3Logic), "OnLoseGame");
+            PossibleMatch move = scene.FindMove();
+            life.tileColor = move.toMoveTile.tileColor;
+            scene.Move(move);
+
+            Assert.True(life.current >= life.number);
+            Assert.Empty(dead);
+            Assert.True(stealer.IsIdle());
+        }
+
+        [Fact]
+        public void AnEnemyTakesItsTargetsFromTheLevelsGoal()
+        {
+            GameScene scene = GameScene.Build();
+            const int goalColor = 2;
+            GameObject goalGO = new GameObject("WinDestroyTiles");
+            MultipleWinConditions goals = scene.Board.GetComponentInChildren<MultipleWinConditions>(true);
+            goalGO.transform.SetParent(goals.transform);
+            WinDestroyTiles goal = goalGO.AddComponent<WinDestroyTiles>();
+            goal.destroyTiles = new[] { new DestroyTilesPair(TileType.Normal, true, goalColor, 500, 0, null) };
+            goal.tilesWillFlyToUI = new[] { false };
+            goals.winConditionsList.Add(goal);
+            StealerBehaviour stealer = AddStealer(scene, 1, Endless(), "WinDestroyTiles", typeof(StealWinDestroyTiles));
+            Steal steal = new Steal(scene);
+            scene.Start();
+
+            for (int turn = 1; turn <= 3; turn++)
+            {
+                scene.Move();
+                Assert.True(HeadlessHost.RunUntil(() => steal.Events.Count == 2 * turn && stealer.IsIdle(), 300));
+                scene.PlayUntilStable();
+                Assert.Single(steal.Stolen);
+                Assert.Equal(goalColor, steal.Stolen[0].tileColor);
+            }
+        }
+
+        [Fact]
+        public void WhenABoardEndsTheLayoutCameraMovesToTheNextBoardAndTheLevelGoesOn()
+        {
+            GameScene scene = GameScene.Build();
+            int ended = 0;
+            LayoutCamera.OnCameraEndedMoving += () => ended++;
+            scene.Start();
+            Transform camera = scene.LayoutCamera.transform;
+            Assert.Equal(new Vector3(0f, 0f, -10f), camera.position);
+            Assert.Same(scene.Layout.foregroundCamera, scene.Manager.layoutCamera);
+
+            RaiseStatic(typeof(Match3Logic), "OnEndBoard");
+            Assert.True(scene.Logic.IsFlowLocked);
+            HeadlessHost.Advance(0.5f);
+            Assert.Equal(0, ended);
+            Assert.True(camera.position.x > 0f && camera.position.x < 12f);
+
+            HeadlessHost.Advance(0.6f);
+            Assert.Equal(1, ended);
+            Assert.Equal(new Vector3(12f, 2f, -10f), camera.position);
+            Assert.False(scene.Logic.IsFlowLocked);
+
+            // The last board ends (the level's second board stands in the first one's place): there is nowhere to go,
+            // and the flow goes on by the next frame.
+            scene.Board.levelPosition = 1;
+            RaiseStatic(typeof(Match3Logic), "OnEndBoard");
+            Assert.True(scene.Logic.IsFlowLocked);
+            HeadlessHost.Step(2);
+            Assert.Equal(2, ended);
+            Assert.False(scene.Logic.IsFlowLocked);
+            Assert.Equal(new Vector3(12f, 2f, -10f), camera.position);
         }
     }
 }
