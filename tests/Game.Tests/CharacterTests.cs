@@ -649,5 +649,69 @@ namespace Game.Tests
             Assert.False(scene.Logic.IsFlowLocked);
             Assert.Equal(new Vector3(12f, 2f, -10f), camera.position);
         }
+
+        /// <summary>The game started as the start does it (scene 1_Main with MainFSM), until DordaTo is ready.</summary>
+        static void Boot(string persistentDataPath)
+        {
+            HeadlessHost.SetPaths(null, persistentDataPath);
+            HeadlessHost.OpenScene("1_Main");
+            new GameObject("MainFSM").AddComponent<MainFSM>();
+            Assert.True(HeadlessHost.RunUntil(() => ObnoNex.AppManager.DordaTo.isReady, 3000));
+        }
+
+        /// <summary>A tutorial item as a scene holds it: the item, its launcher on a child.</summary>
+        static WaitTimeTutorialItem AddTutorial(string name)
+        {
+            GameObject itemGO = new GameObject(name);
+            itemGO.SetActive(false);
+            WaitTimeTutorialItem item = itemGO.AddComponent<WaitTimeTutorialItem>();
+            item.waitTime = 0.5f;
+            GameObject launcherGO = new GameObject("Launcher");
+            launcherGO.transform.SetParent(itemGO.transform);
+            launcherGO.AddComponent<OnStartSceneTutorialLauncher>();
+            itemGO.SetActive(true);
+            return item;
+        }
+
+        [Fact]
+        public void ATutorialItemIsLaunchedPlayedAndRememberedAsDone()
+        {
+            string dir = TestHost.Fresh();
+            Boot(dir);
+            // What the start's own boot reports (the analytics wrapper at its Awake) is not this test's matter.
+            HeadlessHost.Exceptions.Clear();
+            TutorialsManager tutorials = ObnoNex.AppManager.DordaTo.Instance.tutorialsManager;
+            var played = new List<string>();
+            TutorialsManager.OnPlayTutorialItem += item => played.Add("Play " + item.ItemId);
+            TutorialsManager.OnStopTutorialItem += item => played.Add("Stop " + item.ItemId);
+
+            WaitTimeTutorialItem tutorial = AddTutorial("FirstSteps(Clone)");
+            Assert.Equal("FirstSteps", tutorial.ItemId);
+            Assert.True(tutorials.HasRegisters());
+            HeadlessHost.Step(3);
+            Assert.Equal(new[] { "Play FirstSteps" }, played);
+            Assert.True(tutorials.IsPlayingTutorial());
+            Assert.True(tutorials.HasBeenExecutedTutorialItem("FirstSteps"));
+
+            HeadlessHost.Advance(0.6f);
+            Assert.Equal(new[] { "Play FirstSteps", "Stop FirstSteps" }, played);
+            Assert.False(tutorials.IsPlayingTutorial());
+            Assert.True(tutorial == null);
+
+            // The flag goes with the game's next save.
+            ObnoNex.AppManager.DordaTo.Instance.SaveGame();
+            string saved = System.IO.File.ReadAllText(ObnoNex.AppManager.DordaTo.JSON_PERSISTENT_FULL_PATH + SaveGame.SWMemoryCard.SAVEGAME_KEY + ".json");
+            var slot = (Dictionary<string, object>)JsonFx.Json.JsonReader.Deserialize(saved);
+            var done = (Dictionary<string, object>)slot["tutorials"];
+            Assert.Equal(new[] { "FirstSteps" }, ((IEnumerable<object>)done["executedTutorialItems"]).Cast<string>());
+
+            // A done item is not played again.
+            played.Clear();
+            AddTutorial("FirstSteps");
+            HeadlessHost.Step(3);
+            Assert.Empty(played);
+            Assert.False(tutorials.IsPlayingTutorial());
+            Assert.Empty(HeadlessHost.Exceptions);
+        }
     }
 }
