@@ -713,5 +713,45 @@ namespace Game.Tests
             Assert.False(tutorials.IsPlayingTutorial());
             Assert.Empty(HeadlessHost.Exceptions);
         }
+
+        [Fact]
+        public void ALoadedActorsRenderersRiseOverTheBoardWhileAPowerUpIsAimedAsTheirRulesSay()
+        {
+            TestHost.Fresh();
+            ClearStaticEvents();
+            GameObject layoutGO = new GameObject("Layout");
+            layoutGO.SetActive(false);
+            BaseLayout layout = layoutGO.AddComponent<BaseLayout>();
+            FieldInfo pairs = typeof(BaseLayout).GetField("pairsRenderersLayers", BindingFlags.Instance | BindingFlags.NonPublic);
+            pairs.SetValue(layout, Activator.CreateInstance(pairs.FieldType));
+            layoutGO.SetActive(true);
+
+            GameObject prefabs = Holder();
+            GameObject actor = ActorPrefab<BB8SparkyActorController>(prefabs, "BB8");
+            actor.transform.Find("Model").gameObject.AddComponent<MeshRenderer>();
+            GameObject shadowGO = new GameObject("Shadow");
+            shadowGO.transform.SetParent(actor.transform);
+            shadowGO.AddComponent<MeshRenderer>();
+            shadowGO.AddComponent<RendererRules>().keepInCurrentLayer = true;
+            GameObject sparkGO = new GameObject("Spark");
+            sparkGO.transform.SetParent(actor.transform);
+            sparkGO.AddComponent<MeshRenderer>();
+            sparkGO.AddComponent<RendererRules>().customLayer = "FirstPlane";
+            sparkGO.SetActive(false);
+            ActorLoader loader = Loader("BB8", actor);
+            HeadlessHost.Step();
+
+            Transform loaded = loader.transform.GetChild(0);
+            GameObject model = loaded.Find("Model").gameObject, shadow = loaded.Find("Shadow").gameObject, spark = loaded.Find("Spark").gameObject;
+            Assert.Equal(0, model.layer);
+            RaiseStatic(typeof(ObnoNex.PowerUps.Abstract.AbstractPowerUp), "OnSelectedPowerUp", new object[] { null });
+            Assert.Equal("Foreground", LayerMask.LayerToName(model.layer));
+            Assert.Equal(0, shadow.layer);
+            Assert.Equal("FirstPlane", LayerMask.LayerToName(spark.layer));
+
+            RaiseStatic(typeof(ObnoNex.PowerUps.Abstract.AbstractPowerUp), "OnCancelPowerUp", new object[] { null });
+            Assert.Equal(0, model.layer);
+            Assert.Equal(0, spark.layer);
+        }
     }
 }
