@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The start as the program joins it: MainFSM on a GameObject of scene 1_Main boots DordaTo from
+    /// src/Resources (Singleton/DordaTo, Json/Configuration and Levels, Localization/translations, the window
+    /// database and views), and the frames run until it is ready and the home window is open.
+    /// </summary>
+    public class BootTests : IDisposable
+    {
+        readonly string persistent;
+
+        public BootTests()
+        {
+            persistent = TestHost.Fresh();
+            Application.systemLanguage = SystemLanguage.English;
+        }
+
+        public void Dispose()
+        {
+            Application.systemLanguage = SystemLanguage.English;
+        }
+
+        /// <summary>
+        /// What the start does. DordaTo.isReady is static and never cleared (a player boots once per process),
+        /// so a test's second boot clears it as a new process would start.
+        /// </summary>
+        static void Boot()
+        {
+            typeof(DordaTo).GetProperty("isReady").GetSetMethod(true).Invoke(null, new object[] { false });
+            HeadlessHost.OpenScene("1_Main");
+            new GameObject("MainFSM").AddComponent<MainFSM>();
+            Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000));
+            HeadlessHost.Step(30);
+        }
+
+        static Button Find(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name);
+        }
+
+        static string Label(string button)
+        {
+            return Find(button).transform.Find("Label").GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void TheBootReachesReadyWritesTheSaveAndOpensTheHomeWindow()
+        {
+            Boot();
+
+            Assert.True(File.Exists(Path.Combine(persistent, "Json", "SaveGame.json")));
+            Assert.True(File.Exists(Path.Combine(persistent, "Json", "Configuration.json")));
+            Window home = WindowManager.Instance.CurrentWindow;
+            Assert.Equal(WindowId.HomeMain, home.WindowId);
+            Assert.True(home.GameObject.activeInHierarchy);
+            Assert.Equal(new[] { "Jakku", "Takodana" }, DordaTo.Instance.configuration.progression.GetChapters());
+            Assert.Equal("PLAY", Label("PlayButton"));
+            Assert.Empty(HeadlessHost.Exceptions);
+        }
+
+        [Fact]
+        public void TheFirstLaunchGrantsLivesCoinsAndPowerUpsAndUnlocksTheFirstChapter()
+        {
+            Boot();
+
+            var card = DordaTo.Instance.memoryCard;
+            Assert.Equal(5, card.health.Lives);
+            Assert.Equal(500, DordaTo.Instance.currencyController.SoftCoins);
+            Assert.Equal(0, DordaTo.Instance.currencyController.HardCoins);
+            Assert.Equal(3, DordaTo.Instance.itemController.GetPowerUpUsesLeft("Blaster"));
+            Assert.Equal(2, DordaTo.Instance.itemController.GetPowerUpUsesLeft("Buzzsaw"));
+            Assert.Equal(1, DordaTo.Instance.itemController.GetPowerUpUsesLeft("LaserCanon"));
+            Assert.False(card.progression.IsLockedProgression("Jakku", "coreMemories"));
+            Assert.True(card.progression.IsLockedProgression("Takodana", "coreMemories"));
+            Assert.Equal(99, card.user.GetAge());
+        }
+
+        [Fact]
+        public void TheNextLaunchReadsTheSaveBackWithoutGrantingAgain()
+        {
+            Boot();
+            DordaTo.Instance.currencyController.DecrementSoftCoins(120);
+            DordaTo.Instance.currencyController.IncrementHardCoins(25);
+            DordaTo.Instance.SaveGame();
+
+            HeadlessHost.Reset();
+            HeadlessHost.SetPaths(null, persistent);
+            Boot();
+
+            Assert.Equal(380, DordaTo.Instance.currencyController.SoftCoins);
+            Assert.Equal(25, DordaTo.Instance.currencyController.HardCoins);
+            Assert.Equal(3, DordaTo.Instance.itemController.GetPowerUpUsesLeft("Blaster"));
+            Assert.Equal(2, DordaTo.Instance.memoryCard.user.GetBootTimes());
+            Assert.Equal(WindowId.HomeMain, WindowManager.Instance.CurrentWindow.WindowId);
+        }
+
+        [Fact]
+        public void TheDeviceLanguageLocalisesTheViews()
+        {
+            Application.systemLanguage = SystemLanguage.French;
+            Boot();
+
+            Assert.Equal("JOUER", Label("PlayButton"));
+            Find("OptionsButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Equal("Musique", Label("MusicButton"));
+            Find("AboutButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Equal("Version " + Application.version, WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Version").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void TheOptionsToggleMusicAndSoundAndKeepTheChoiceForTheNextLaunch()
+        {
+            Boot();
+            Find("OptionsButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Equal(WindowId.OptionsPopup, WindowManager.Instance.CurrentPopup.WindowId);
+            Transform panel = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("AndroidPanel");
+            Assert.True(panel.Find("MusicButton/MusicOn").gameObject.activeSelf);
+
+            Find("MusicButton").onClick.Invoke();
+            Find("SoundButton").onClick.Invoke();
+
+            Assert.True(Singleton<MasterSoundManager>.Instance.IsMusicMute());
+            Assert.True(Singleton<MasterSoundManager>.Instance.IsSFXMute());
+            Assert.True(panel.Find("MusicButton/MusicOff").gameObject.activeSelf);
+            Assert.False(panel.Find("SoundButton/SoundOn").gameObject.activeSelf);
+            Find("OptionsBackButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Null(WindowManager.Instance.CurrentPopup);
+
+            PlayerPrefs.Save();
+            HeadlessHost.Reset();
+            HeadlessHost.SetPaths(null, persistent);
+            Boot();
+            Assert.True(Singleton<MasterSoundManager>.Instance.IsMusicMute());
+            Assert.True(Singleton<MasterSoundManager>.Instance.IsSFXMute());
+        }
+
+        [Fact]
+        public void AboutAsksBeforeLeavingTheGameAndOpensTheLinkOnlyOnYes()
+        {
+            Boot();
+            Find("OptionsButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Find("AboutButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+
+            Find("TermsButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Equal(WindowId.DialogPopup, WindowManager.Instance.CurrentPopup.WindowId);
+            Find("NoButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Empty(Application.OpenedUrls);
+
+            Find("WebsiteButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Find("YesButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Equal(new[] { "https://www.example.com/" }, Application.OpenedUrls);
+            Assert.Equal(WindowId.AboutPopup, WindowManager.Instance.CurrentPopup.WindowId);
+        }
+
+        [Fact]
+        public void TheStoreOfflineShowsTheConnectionLostPopup()
+        {
+            Boot();
+
+            Find("ShopButton").onClick.Invoke();
+            HeadlessHost.Step(5);
+
+            Assert.Equal(WindowId.ConnectionLostPopup, WindowManager.Instance.CurrentPopup.WindowId);
+            Find("ConnectionLostOkButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+            Assert.Null(WindowManager.Instance.CurrentPopup);
+        }
+    }
+}
