@@ -27,15 +27,22 @@ namespace Game.Tests
         public void Dispose()
         {
             Application.systemLanguage = SystemLanguage.English;
+            SetReady(false);
         }
 
         /// <summary>
-        /// What the start does. DordaTo.isReady is static and never cleared (a player boots once per process),
-        /// so a test's second boot clears it as a new process would start.
+        /// DordaTo.isReady is static and never cleared (a player boots once per process), so each boot here
+        /// starts it as a new process would.
         /// </summary>
+        static void SetReady(bool ready)
+        {
+            typeof(DordaTo).GetProperty("isReady").GetSetMethod(true).Invoke(null, new object[] { ready });
+        }
+
+        /// <summary>What the start does.</summary>
         static void Boot()
         {
-            typeof(DordaTo).GetProperty("isReady").GetSetMethod(true).Invoke(null, new object[] { false });
+            SetReady(false);
             HeadlessHost.OpenScene("1_Main");
             new GameObject("MainFSM").AddComponent<MainFSM>();
             Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000));
@@ -183,6 +190,46 @@ namespace Game.Tests
             Find("ConnectionLostOkButton").onClick.Invoke();
             HeadlessHost.Step(3);
             Assert.Null(WindowManager.Instance.CurrentPopup);
+        }
+        [Fact]
+        public void TheFirstLevelOfEachChapterReadsWithItsMovesRewardsAndGoal()
+        {
+            Boot();
+
+            Core.Json.Levels.Level jakku = Core.Json.Levels.LevelDataController.GetCoreMemory(DordaTo.Instance.gameLevels, "Jakku", 0);
+            Core.Json.Levels.Level takodana = Core.Json.Levels.LevelDataController.GetCoreMemory(DordaTo.Instance.gameLevels, "Takodana", 0);
+
+            Assert.Equal(20, jakku.movesToComplete);
+            Assert.Equal(new[] { "MemoryDiscs 10" }, jakku.tier1.Select(r => r.name + " " + r.quantity));
+            // The expert tier lists only gems: its discs come from the progression's expert default.
+            Assert.Equal(new[] { "Gems 1", "MemoryDiscs 20" }, jakku.tier2.Select(r => r.name + " " + r.quantity));
+            Assert.Equal("Get 1000 points", jakku.puzzle.Single().objectives.Values.Single().GetData().text);
+            Assert.Equal(25, takodana.movesToComplete);
+            Assert.Equal("Get 2500 points", takodana.puzzle.Single().objectives.Values.Single().GetData().text);
+            Assert.Equal(2, Core.Json.Levels.LevelDataController.GetCoreLevelsCount(DordaTo.Instance.gameLevels, "Jakku"));
+        }
+
+        [Fact]
+        public void TheStoreListsTheConfiguredGemPacksAndTheVirtualStoreItsOffer()
+        {
+            Boot();
+            PaymentsManager payments = DordaTo.Instance.paymentsManager;
+
+            payments.paymentsPopUpsManager.ShowAppStorePopUp(PaymentsManager.POPUP_ID_MAIN, payments.GetMainAppStorePopUpInfoData());
+            HeadlessHost.Step(3);
+            var items = WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<SingleStoreItemPopUpButton>();
+            Assert.Equal(new[] { "Handful of gems", "Bag of gems", "Chest of gems" }, items.Select(i => i.title.text));
+            Assert.Equal(new[] { "50", "300", "700" }, items.Select(i => i.amount.text));
+            Find("ShopBackButton").onClick.Invoke();
+            HeadlessHost.Step(3);
+
+            payments.ShowVirtualStore("Blaster");
+            HeadlessHost.Step(3);
+            Assert.Equal(WindowId.BuyBoosterPopup, WindowManager.Instance.CurrentPopup.WindowId);
+            Assert.Equal("Buy Blaster for 15 gems", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Description").GetComponent<Text>().text);
+            Find("BuyButton").onClick.Invoke();
+            HeadlessHost.Step(5);
+            Assert.Equal(3, DordaTo.Instance.itemController.GetPowerUpUsesLeft("Blaster"));
         }
     }
 }
