@@ -5,6 +5,9 @@
 // step does, entering a state of the trigger's name, which plays for its length and then returns to the
 // layer's default state (the one-shot pattern trigger-driven controllers use). A state's length is that of
 // the controller's clip of the same name, else 1 second (Unity's length for a state without motion).
+// A controller given in data (see Serialization.cs) may name its entry state and give its clips animation
+// events: the animator enters the entry state when it is enabled and calls each event when its state's time
+// passes it, on the components of its object, as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -52,14 +55,58 @@ namespace UnityEngine
         public float frameRate = 60f;
         public WrapMode wrapMode;
         public bool legacy;
+        public AnimationEvent[] events = new AnimationEvent[0];
 
         public bool empty { get { return length <= 0f; } }
 
+        public void AddEvent(AnimationEvent evt)
+        {
+            events = events.Concat(new[] { evt }).OrderBy(e => e.time).ToArray();
+        }
+    }
+
+    /// <summary>A call a clip makes at its time on the components of the animator's object, as Unity's animation events do.</summary>
+    [Serializable]
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+        public float floatParameter;
+        public int intParameter;
+        public Object objectReferenceParameter;
+
+        internal void Fire(GameObject target)
+        {
+            foreach (var mb in target.GetComponents<MonoBehaviour>())
+            {
+                for (var t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    var m = t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(x => x.Name == functionName && x.GetParameters().Length <= 1);
+                    if (m == null) continue;
+                    var ps = m.GetParameters();
+                    object arg = null;
+                    if (ps.Length == 1)
+                    {
+                        var pt = ps[0].ParameterType;
+                        arg = pt == typeof(string) ? stringParameter : pt == typeof(float) ? floatParameter : pt == typeof(int) ? (object)intParameter
+                            : pt == typeof(AnimationEvent) ? this : pt.IsEnum ? Enum.ToObject(pt, intParameter) : (object)objectReferenceParameter;
+                    }
+                    try { m.Invoke(mb, ps.Length == 0 ? null : new[] { arg }); }
+                    catch (System.Reflection.TargetInvocationException e) { Host.Report(e); }
+                    break;
+                }
+            }
+        }
     }
 
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips = new AnimationClip[0];
+
+        /// <summary>The state the controller enters when the animator starts (Unity keeps it in the controller asset).</summary>
+        public string entryState;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -83,6 +130,7 @@ namespace UnityEngine
             public float time;
             public bool oneShot;
             public float weight = 1f;
+            public bool fresh;
         }
 
         public RuntimeAnimatorController runtimeAnimatorController;
@@ -220,8 +268,10 @@ namespace UnityEngine
             s.name = state;
             s.oneShot = oneShot;
             s.time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * LengthOf(state);
+            s.fresh = s.time == 0f;
             Hash(state);
             PlayedStates.Add(layer + ":" + state);
+            WatchEvents(state);
         }
 
         /// <summary>The animation step, run lazily: time passes for the states, triggers set in an earlier frame are consumed.</summary>
@@ -251,9 +301,52 @@ namespace UnityEngine
             foreach (var kv in m_Layers.ToArray())
             {
                 var s = kv.Value;
+                float before = s.time;
                 s.time += dt;
+                FireEvents(s, before);
                 if (s.oneShot && s.time >= LengthOf(s.name)) Enter(kv.Key, DefaultState, 0f, false);
             }
+        }
+
+        AnimationClip ClipOf(string state)
+        {
+            var rac = runtimeAnimatorController;
+            return rac == null ? null : rac.animationClips.FirstOrDefault(c => c != null && c.name == state);
+        }
+
+        /// <summary>The clip's animation events whose time the state passed in this step (the entry's at time 0 included).</summary>
+        void FireEvents(LayerState s, float before)
+        {
+            var clip = ClipOf(s.name);
+            if (clip == null || clip.events == null || !fireEvents) return;
+            string state = s.name;
+            foreach (var e in clip.events.ToArray())
+            {
+                bool passed = e.time > before || (before == 0f && e.time == 0f && s.fresh);
+                if (passed && e.time <= s.time && s.name == state && m_GameObject != null) e.Fire(m_GameObject);
+            }
+            s.fresh = false;
+        }
+
+        static readonly List<Animator> s_WithEvents = new List<Animator>();
+        static bool s_Registered;
+
+        /// <summary>Animators whose clips have events are stepped every frame, so the events come on time.</summary>
+        void WatchEvents(string state)
+        {
+            var clip = ClipOf(state);
+            if (clip == null || clip.events == null || clip.events.Length == 0 || s_WithEvents.Contains(this)) return;
+            s_WithEvents.Add(this);
+            if (s_Registered) return;
+            s_Registered = true;
+            HeadlessHost.AddUpdater(() =>
+            {
+                foreach (var a in s_WithEvents.ToArray())
+                {
+                    if (a == null) s_WithEvents.Remove(a);
+                    else a.Advance();
+                }
+            });
         }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
@@ -319,6 +412,16 @@ namespace UnityEngine
 
         /// <summary>Leaves the recorder's playback mode; there is no recorder here, so the animator is never in it.</summary>
         public void StopPlayback() { }
+
+        internal override void OnHostEnable()
+        {
+            var rac = runtimeAnimatorController;
+            if (rac != null && !string.IsNullOrEmpty(rac.entryState) && (!m_Layers.ContainsKey(0) || m_Layers[0].name == DefaultState))
+            {
+                Advance();
+                Enter(0, rac.entryState, 0f, false);
+            }
+        }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return new T[0]; }

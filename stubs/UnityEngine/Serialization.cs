@@ -15,6 +15,9 @@
 // Unity object takes a string: a path inside the prefab ("" is the root, "Child/Grandchild" below it), whose
 // GameObject, Transform or component of the field's type is taken; or "res:Path" for Resources.Load(Path).
 // A UnityEvent takes a list of persistent calls: [ { "target": "Child", "method": "OnClick", "arg": 1 } ].
+// An engine asset with no file of its own (an animator controller with its clips and their animation events,
+// a material…) may be written inline as a JSON object of its fields, e.g. "runtimeAnimatorController":
+// { "animationClips": [ { "name": "Intro", "length": 0.5, "events": [ { "time": 0.5, "functionName": "Ended" } ] } ] }.
 // A ScriptableObject ("<path>.asset.json") is { "type": "TypeName", "fields": { ... } }.
 using System;
 using System.Collections;
@@ -342,6 +345,12 @@ namespace UnityEngine
         static object ReadValue(JToken token, Type type, GameObject root)
         {
             if (token.Type == JTokenType.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
+            if (typeof(Object).IsAssignableFrom(type) && token.Type == JTokenType.Object && IsArt(type))
+            {
+                var inline = (Object)Activator.CreateInstance(type, true);
+                Fill(inline, (JObject)token, root);
+                return inline;
+            }
             if (typeof(Object).IsAssignableFrom(type)) return ReadReference((string)token, type, root);
             if (type.IsEnum)
             {

@@ -1,5 +1,6 @@
 using ObnoNex.SceneManagement;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -42,6 +43,47 @@ namespace Game.Tests
             HeadlessHost.Step();
             Assert.True(scenes.IsDroidBayLoaded);
             Assert.True(scenes.IsMapLoaded);
+        }
+
+        [Fact]
+        public void SplashShowsEachImageThenLoadsTheNextScene()
+        {
+            TestHost.Fresh();
+            HeadlessHost.OpenScene("0_Splash");
+            // What scene 0_Splash holds: the splash with its image and its animator, whose clips end in the
+            // animation events the splash listens to.
+            var splash = new GameObject("Splash");
+            var image = new GameObject("Image").AddComponent<Image>();
+            image.transform.SetParent(splash.transform);
+            var animator = splash.AddComponent<Animator>();
+            var controller = new RuntimeAnimatorController { entryState = "in" };
+            controller.animationClips = new[]
+            {
+                Clip("in", 0.5f, "AnimationInEnded"),
+                Clip("out", 0.5f, "AnimationOutEnded"),
+            };
+            animator.runtimeAnimatorController = controller;
+            splash.SetActive(false);
+            var launch = splash.AddComponent<UI.LaunchSplash>();
+            launch.textures = new[] { Resources.Load<Sprite>("first"), Resources.Load<Sprite>("second") };
+            launch.splashImage = image;
+            launch.nextSceneName = "1_Main";
+            splash.SetActive(true);
+
+            HeadlessHost.Advance(2.5f);
+            Assert.Equal("second", image.sprite.name);
+            Assert.Equal("0_Splash", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+            HeadlessHost.Advance(3f);
+            Assert.Equal("1_Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.True(splash == null);
+        }
+
+        static AnimationClip Clip(string name, float length, string endEvent)
+        {
+            var clip = new AnimationClip { name = name, length = length };
+            clip.AddEvent(new AnimationEvent { time = length, functionName = endEvent });
+            return clip;
         }
     }
 }
