@@ -678,8 +678,7 @@ namespace Game.Tests
         {
             string dir = TestHost.Fresh();
             Boot(dir);
-            // What the start's own boot reports (the analytics wrapper at its Awake) is not this test's matter.
-            HeadlessHost.Exceptions.Clear();
+            Assert.Empty(HeadlessHost.Exceptions);
             TutorialsManager tutorials = ObnoNex.AppManager.DordaTo.Instance.tutorialsManager;
             var played = new List<string>();
             TutorialsManager.OnPlayTutorialItem += item => played.Add("Play " + item.ItemId);
