@@ -247,5 +247,52 @@ namespace Game.Tests
 			Assert.DoesNotContain("bundle.welcome", payments.GetMainAppStorePopUpInfoData().Select(i => i.paymentId));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
+
+		[Fact]
+		public void VirtualStore_LivesBoostersAndSoftCoinsBoughtWithGems_RefusedWithoutEnoughGems()
+		{
+			DordaTo dordaTo = Boot();
+			PaymentsManager payments = dordaTo.paymentsManager;
+			var bought = new List<string>();
+			PaymentsManager.OnVirtualProductPurchased += (id, cost) => bought.Add(id + " " + cost);
+			dordaTo.currencyController.IncrementHardCoins(40);
+			for (int i = 0; i < 3; i++)
+			{
+				dordaTo.healthController.ConsumeLife();
+			}
+
+			// Lives: the MoreLives popup refills them for 12 gems.
+			payments.ShowVirtualStore(PaymentsManager.VIRTUAL_POPUP_ID_LIVES);
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.MoreLivesPopup, Popup());
+			Click("RefillButton");
+			Assert.Equal(5, dordaTo.healthController.GetLivesLeft());
+			Assert.Equal(28, dordaTo.currencyController.HardCoins);
+			Assert.Equal(WindowId.None, Popup());
+
+			// A booster: three Blasters for 15 gems.
+			payments.ShowVirtualStore("Blaster");
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.BuyBoosterPopup, Popup());
+			Click("BuyButton");
+			Assert.Equal(6, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+			Assert.Equal(13, dordaTo.currencyController.HardCoins);
+
+			// Soft coins: 30 memory discs cost 3 gems (the store's conversion factor).
+			payments.PurchaseSoftCoin(30);
+			Assert.Equal(530, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(10, dordaTo.currencyController.HardCoins);
+
+			// Not enough gems: nothing is bought and the gems store is offered (offline here: the no-connection notice).
+			payments.ShowVirtualStore("Buzzsaw");
+			HeadlessHost.Step(5);
+			Click("BuyButton");
+			Assert.Equal(2, dordaTo.itemController.GetPowerUpUsesLeft("Buzzsaw"));
+			Assert.Equal(10, dordaTo.currencyController.HardCoins);
+			Assert.Equal(WindowId.ConnectionLostPopup, Popup());
+			Assert.Equal(new[] { "MoreLives 12", "Blaster 15" }, bought);
+			Assert.Equal(10, (int)Area(ReadSave(), "currencies")["hardCoins"]);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
 	}
 }
