@@ -294,5 +294,59 @@ namespace Game.Tests
 			Assert.Equal(10, (int)Area(ReadSave(), "currencies")["hardCoins"]);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
+
+		[Fact]
+		public void CloudSave_PlayGamesNotSignedIn_LoadsNothingAndKeepsTheLocalSave_AConflictChoosesLocalOrCloud()
+		{
+			DordaTo dordaTo = Boot();
+			CloudManager cloud = dordaTo.cloudManager;
+			Assert.False(cloud.IsSynchronized());
+
+			// Online, the cloud load asks Play Games, which is not signed in: nothing comes back.
+			Application.SimulateInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+			cloud.GetComponent<InternetChecker>().urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
+			string loaded = "unanswered";
+			dordaTo.StartCoroutine(cloud.LoadSaveGame(content => loaded = content));
+			Assert.True(HeadlessHost.RunUntil(() => loaded != "unanswered", 300));
+			Assert.Null(loaded);
+
+			// A cloud copy from another install with more gems: the player is asked which to keep.
+			string local = dordaTo.memoryCard.GetLocalFileContent();
+			var copy = JsonFx.Json.JsonReader.Deserialize<Dictionary<string, object>>(local);
+			copy["saveGameCloudId"] = "1521000552176";
+			((Dictionary<string, object>)copy["currencies"])["hardCoins"] = 250;
+			string other = JsonFx.Json.JsonWriter.Serialize(copy);
+			var solver = new SWCloudConflictSolver();
+			Assert.True(solver.HasConflict(local, other));
+			Assert.False(solver.HasConflict(local, local));
+
+			string chosen = null;
+			dordaTo.StartCoroutine(solver.SolveConflict(local, other, content => chosen = content));
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.DataConflictPopup, Popup());
+			GameObject popup = WindowManager.Instance.CurrentPopup.GameObject;
+			Assert.Equal("0", popup.transform.Find("Local/HardCoins").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal("250", popup.transform.Find("Cloud/HardCoins").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Click("CloudButton");
+			Assert.Same(other, chosen);
+			Assert.Equal(WindowId.None, Popup());
+
+			dordaTo.StartCoroutine(solver.SolveConflict(local, other, content => chosen = content));
+			HeadlessHost.Step(5);
+			Click("LocalButton");
+			Assert.Same(local, chosen);
+
+			// The same save on both sides is no conflict: no question, the local copy.
+			chosen = null;
+			dordaTo.StartCoroutine(solver.SolveConflict(local, local, content => chosen = content));
+			HeadlessHost.Step(2);
+			Assert.Same(local, chosen);
+			Assert.Equal(WindowId.None, Popup());
+
+			// The cloud copy, once chosen, is what the memory card loads.
+			dordaTo.memoryCard.InitComponent(other);
+			Assert.Equal(250, dordaTo.currencyController.HardCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
 	}
 }
