@@ -348,5 +348,52 @@ namespace Game.Tests
 			Assert.Equal(250, dordaTo.currencyController.HardCoins);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
+
+		[Fact]
+		public void AnOldFormatSave_IsUpgradedAtLaunch_StarsBecomeCoinsAndInboxRewardsPowerUps()
+		{
+			string persistent = TestHost.Fresh();
+			Directory.CreateDirectory(Path.Combine(persistent, "Json"));
+			string refill = DateTime.Now.AddSeconds(5400).ToString("o");
+			File.WriteAllText(Path.Combine(persistent, "Json", "SaveGame.json"), @"{
+				""analytics"": {""lastLevelPlaying"": 2, ""maxLevelPlaying"": 2, ""overallTierTally"": 0, ""consecutiveFailCount"": 0,
+					""levelPlayingTierSlots"": [], ""levelWinTierSlots"": [], ""levelsStepTiming"": [], ""ftueFinished"": true,
+					""ftueLevelButtonsTimes"": [], ""ftuePlayButtonsTimes"": [], ""ftueNextStep"": 4},
+				""progression"": {""Jakku"": [{""name"": ""coreMemories"", ""isLocked"": false,
+					""levels"": [{""score"": 1200, ""stars"": 3}, {""score"": 800, ""stars"": 2}]}]},
+				""health"": {""lives"": 2, ""timeToRefill"": """ + refill + @"""},
+				""user"": {""age"": 30, ""isAdult"": true},
+				""inbox"": [{""location"": ""Jakku"", ""rewards"": [{""name"": ""Blaster"", ""quantity"": 2, ""chapterName"": ""Jakku""},
+					{""name"": ""Gems"", ""quantity"": 5, ""chapterName"": ""Jakku""}]}],
+				""items"": {""heroicMemoryKeys"": [], ""heroicMemoryKeysPurchases"": [],
+					""powerUps"": [{""name"": ""Blaster"", ""quantity"": 1}, {""name"": ""Buzzsaw"", ""quantity"": 4}]},
+				""currencies"": {""softCoins"": 340},
+				""tutorials"": {""executedTutorialItems"": [""tutorial_swap""], ""executedTutorialGroups"": []}
+			}");
+
+			DordaTo dordaTo = Boot(persistent);
+
+			// Old coins become gems; each finished level gives its tier-1 memory discs (three stars also tier 2's).
+			int discs = 0;
+			for (int i = 0; i < 2; i++)
+			{
+				Core.Json.Levels.Level level = Core.Json.Levels.LevelDataController.GetMinimumInfoCoreMemory(dordaTo.gameLevels, "Jakku", i);
+				discs += level.tier1.Concat(i == 0 ? level.tier2 : new List<ObnoNex.RewardsSystem.Reward>())
+					.Where(r => r.name == "MemoryDiscs").Sum(r => r.quantity);
+			}
+			Assert.Equal(340, dordaTo.currencyController.HardCoins);
+			Assert.Equal(discs, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(new[] { 2, 1 }, new[] { 0, 1 }.Select(i => dordaTo.memoryCard.progression.GetLevelInfo("Jakku", "coreMemories", i).stars));
+			Assert.Equal(new[] { 3, 4 }, new[] { "Blaster", "Buzzsaw" }.Select(dordaTo.itemController.GetPowerUpUsesLeft));
+			Assert.Equal(2, dordaTo.healthController.GetLivesLeft());
+			Assert.Equal("Jakku", dordaTo.memoryCard.user.GetCurrentMap());
+			Assert.True(dordaTo.memoryCard.tutorials.IsExecutedTutorialItem("tutorial_swap"));
+
+			// Saved again in the current format.
+			Dictionary<string, object> save = ReadSave();
+			Assert.Equal(Application.version, save["version"]);
+			Assert.Equal(340, (int)Area(save, "currencies")["hardCoins"]);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
 	}
 }
