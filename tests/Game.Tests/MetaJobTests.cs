@@ -395,5 +395,27 @@ namespace Game.Tests
 			Assert.Equal(340, (int)Area(save, "currencies")["hardCoins"]);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
+
+		[Fact]
+		public void Analytics_GameEventsReachSwrve()
+		{
+			DordaTo dordaTo = Boot();
+			List<SwrveSDK.SentCall> sent = dordaTo.analyticsController.analyticsManager.analyticsSwerve.SDK.Sent;
+			dordaTo.currencyController.IncrementHardCoins(40);
+			dordaTo.healthController.ConsumeLife();
+			dordaTo.paymentsManager.ShowVirtualStore(PaymentsManager.VIRTUAL_POPUP_ID_LIVES);
+			HeadlessHost.Step(5);
+			Click("RefillButton");
+
+			// The first launch's starting discs, the player's balances at the session start, each window shown and the purchase with gems.
+			string[] calls = sent.Select(c => c.Kind + " " + c.Name).ToArray();
+			Assert.Equal("500", sent.First(c => c.Kind == "currency_given" && c.Name == "discs").Payload["given_amount"]);
+			Assert.Equal("500", sent.First(c => c.Kind == "user_update").Payload["disc_balance"]);
+			Assert.Equal(new[] { "event action.page_view.HomeMain", "event action.page_view.MoreLivesPopup", "purchase MoreLives", "event action.page_view.HomeMain" },
+				calls.Where(c => c.Contains("page_view") || c.StartsWith("purchase ")));
+			SwrveSDK.SentCall purchase = sent.Single(c => c.Kind == "purchase");
+			Assert.Equal(new[] { "gems", "12", "1" }, new[] { "currency", "cost", "quantity" }.Select(k => purchase.Payload[k]));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
 	}
 }
