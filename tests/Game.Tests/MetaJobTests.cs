@@ -417,5 +417,38 @@ namespace Game.Tests
 			Assert.Equal(new[] { "gems", "12", "1" }, new[] { "currency", "cost", "quantity" }.Select(k => purchase.Payload[k]));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
+
+		[Fact]
+		public void LocalNotifications_ScheduledOnPause_ClearedOnResume()
+		{
+			DordaTo dordaTo = Boot();
+			AndroidLocalNotification.Scheduled.Clear();
+			AndroidLocalNotification.Cancelled.Clear();
+			dordaTo.healthController.ConsumeLife();
+			// What the permissions scene sets once the player has accepted notifications.
+			AndroidPermissions.notificationsGranted = true;
+			try
+			{
+				Application.SimulatePause(true);
+
+				// Lives full again in a regeneration time, and the come-back reminder in three days; no gate is waiting.
+				Assert.Equal(new[] { 1, 3 }, AndroidLocalNotification.Scheduled.Keys.OrderBy(k => k));
+				AndroidLocalNotification.Notification lives = AndroidLocalNotification.Scheduled[1];
+				Assert.Equal(1800, lives.DelaySeconds);
+				Assert.Equal("Come back!", lives.Title);
+				Assert.Equal("Your lives are full. Time to play!", lives.Message);
+				Assert.Equal(3 * 24 * 3600, AndroidLocalNotification.Scheduled[3].DelaySeconds);
+
+				Application.SimulatePause(false);
+
+				Assert.Empty(AndroidLocalNotification.Scheduled);
+				Assert.Equal(new[] { 1, 2, 3 }, AndroidLocalNotification.Cancelled);
+				Assert.Empty(HeadlessHost.Exceptions);
+			}
+			finally
+			{
+				AndroidPermissions.notificationsGranted = false;
+			}
+		}
 	}
 }
