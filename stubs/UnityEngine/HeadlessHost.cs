@@ -81,6 +81,7 @@ namespace UnityEngine
             Exceptions.Clear();
             PlayerPrefs.Reload();
             Input.ResetState();
+            GUILayout.ResetState();
             AndroidJavaObject.Calls.Clear();
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin), used by the debug
 // panels' OnGUI (the frame driver calls OnGUI), headless: nothing is drawn and nobody clicks, so buttons return
-// false, text fields and toolbars return the value they were given, scroll views keep their position.
+// false (unless a test pressed one: GUILayout.SimulateClick), text fields and toolbars return the value they were
+// given, scroll views keep their position.
 using System;
 
 namespace UnityEngine
@@ -131,8 +132,15 @@ namespace UnityEngine
         public static void Box(string text, params GUILayoutOption[] options) { }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Box(Texture image, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        static readonly System.Collections.Generic.List<string> s_Clicks = new System.Collections.Generic.List<string>();
+
+        /// <summary>Not a Unity API: a test's click on the button of that text; the next Button drawn with it returns true.</summary>
+        public static void SimulateClick(string text) { s_Clicks.Add(text); }
+
+        internal static void ResetState() { s_Clicks.Clear(); }
+
+        public static bool Button(string text, params GUILayoutOption[] options) { return s_Clicks.Remove(text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return s_Clicks.Remove(text); }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
         public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }

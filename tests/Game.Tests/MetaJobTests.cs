@@ -37,7 +37,8 @@ namespace Game.Tests
 			return Singleton<DordaTo>.Instance;
 		}
 
-		/// <summary>What a previous run left in static fields: DordaTo's ready flag and the static events.</summary>
+		/// <summary>What a previous run left in static fields (a new process starts without it): DordaTo's ready
+		/// flag, the singletons' quitting flag and the static events.</summary>
 		static void ForgetStatics()
 		{
 			typeof(DordaTo).GetProperty("isReady").SetValue(null, false);
@@ -46,6 +47,10 @@ namespace Game.Tests
 				if (type.IsGenericTypeDefinition)
 				{
 					continue;
+				}
+				if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(PersistentSingleton<>))
+				{
+					typeof(Singleton<>).MakeGenericType(type).GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 				}
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
 				{
@@ -449,6 +454,31 @@ namespace Game.Tests
 			{
 				AndroidPermissions.notificationsGranted = false;
 			}
+		}
+
+		[Fact]
+		public void CheatPanelReset_DeletesTheSaveAndPreferencesAndQuits_TheNextLaunchIsAFirstLaunch()
+		{
+			DordaTo dordaTo = Boot();
+			string persistent = Application.persistentDataPath;
+			dordaTo.currencyController.IncrementHardCoins(25);
+			Assert.True(File.Exists(Path.Combine(persistent, "Json", "SaveGame.json")));
+			Assert.True(PlayerPrefs.HasKey(DordaTo.APP_VERSION_KEY));
+
+			// The home area's button. The panel turns itself off in play (it is an editor tool), so its button's
+			// handler is reached directly.
+			GUILayout.SimulateClick("RESET AND SHUT DOWN");
+			typeof(CheatController).GetMethod("ResetAndShutDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dordaTo.cheatController, null);
+
+			Assert.True(Application.HasQuit);
+			Assert.False(Directory.Exists(Path.Combine(persistent, "Json")));
+			Assert.False(PlayerPrefs.HasKey(DordaTo.APP_VERSION_KEY));
+			HeadlessHost.Shutdown();
+
+			dordaTo = Boot(persistent);
+			Assert.Equal(0, dordaTo.currencyController.HardCoins);
+			Assert.Equal(500, dordaTo.currencyController.SoftCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
 }
