@@ -480,5 +480,40 @@ namespace Game.Tests
 			Assert.Equal(500, dordaTo.currencyController.SoftCoins);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
+
+		[Fact]
+		public void AChestRoll_DrawsOneRewardPerVariantByWeight_AndGrantsNothingItself()
+		{
+			DordaTo dordaTo = Boot();
+			UnityEngine.Random.InitState(5);
+			var rolls = new List<List<ObnoNex.RewardsSystem.Reward>>();
+			ObnoNex.RewardsSystem.RewardController.OnChestOpened += (chest, rewards) => rolls.Add(rewards);
+			var chest = new ObnoNex.RewardsSystem.Reward("SupplyChest", 1, DordaTo.CHEST_FAMILY);
+
+			for (int i = 0; i < 400; i++)
+			{
+				dordaTo.rewardController.GiveReward(chest);
+			}
+
+			Assert.Equal(400, rolls.Count);
+			Assert.All(rolls, roll => Assert.Equal(2, roll.Count));
+			// The first variant: gems 3 times in 10, blasters 7 in 10; the second: discs or a laser canon, one in two.
+			int gems = rolls.Count(roll => roll.Any(r => r.name == "Gems" && r.quantity == 5 && r.family == "Currency"));
+			int blasters = rolls.Count(roll => roll.Any(r => r.name == "Blaster" && r.quantity == 2 && r.family == "PowerUp"));
+			int discs = rolls.Count(roll => roll.Any(r => r.name == "MemoryDiscs" && r.quantity == 50));
+			Assert.Equal(400, gems + blasters);
+			Assert.InRange(gems, 80, 160);
+			Assert.InRange(discs, 150, 250);
+			Assert.Equal(0, dordaTo.currencyController.HardCoins);
+			Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+
+			// What the rewards popup then grants from the roll.
+			foreach (var reward in rolls[0])
+			{
+				dordaTo.rewardController.GiveReward(reward);
+			}
+			Assert.Equal(rolls[0].Any(r => r.name == "Gems") ? 5 : 0, dordaTo.currencyController.HardCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
 	}
 }

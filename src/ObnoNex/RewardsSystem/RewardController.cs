@@ -255,9 +255,9 @@ namespace ObnoNex.RewardsSystem
                     }
 
                     // Picks an integer in 1..total inclusive; with weights 3 and 7 the range is
-                    // 1000..10000, divided to 1..10, so values 1-3 pick the first and 4-10 the
+                    // 1000..10999, divided to 1..10, so values 1-3 pick the first and 4-10 the
                     // second.
-                    randomValue = UnityEngine.Random.Range(1000, cardsNumber * 1000 + 1) / 1000;
+                    randomValue = UnityEngine.Random.Range(1000, cardsNumber * 1000 + 1000) / 1000;
 
                     cardsNumber = 0;
 
