@@ -116,6 +116,13 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
+        /// <summary>Moves a root object (and its children) into a loaded scene.</summary>
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (go == null || go.transform.parent != null || !scene.IsValid()) return;
+            go.SetSceneRecursive(scene.m_Handle);
+        }
+
         public static Scene GetSceneAt(int index)
         {
             return SceneFromHandle(s_Scenes.Where(s => s.handle != DontDestroyOnLoadHandle).ElementAt(index).handle);
