@@ -1,15 +1,27 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Core.Json.Levels;
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using ObnoNex.Game.Match3Engine.GameFlow;
+using ObnoNex.Game.Match3Engine.LevelLoader;
+using ObnoNex.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// A level played through the program's own code: the test builds only what scene 3_Game holds (the input
-    /// hub, the game camera, Match3Manager with its parts and the level loader), the level comes from
-    /// src/Resources, and the player's input goes in as touches on the screen.
+    /// A level played through the program's own code. The game boots as the start does (MainFSM and DordaTo),
+    /// the level is chosen on the BlackBoard as the map's level button chooses it, scene 3_Game is loaded, and
+    /// the test puts in it only what that scene holds: the game camera, BradeVan, SWGame with the level's flow
+    /// and the game UI (Resources Game/UI/GameUI), and Match3Manager with its parts and the SWLevelLoader. The
+    /// level comes from Resources Json/Levels and its board from Game/Puzzles/Levels; the player's input goes
+    /// in as touches on the screen.
     /// </summary>
     public class LevelPlayTests
     {
@@ -17,20 +29,33 @@ namespace Game.Tests
         sealed class Scene
         {
             public Match3Manager Manager;
+            public SWGame Game;
             public Camera GameCamera;
             public readonly List<string> Events = new List<string>();
+            public readonly List<string> Windows = new List<string>();
 
             public Match3Logic Logic { get { return Manager.logic; } }
             public BoardData Grid { get { return Manager.boardData; } }
             public LoseMoves Moves { get { return (LoseMoves)Manager.LoseCondition; } }
+            public GameUiController UI { get { return Game.UI; } }
+            public static DordaTo Dorda { get { return Singleton<DordaTo>.Instance; } }
+            public static BlackBoard Board { get { return Singleton<BlackBoard>.Instance; } }
 
-            /// <summary>The scene, with the board layout of the level at levelPath (Resources) put in it.</summary>
-            public static Scene Build(string levelPath = null)
+            /// <summary>Boots the game, chooses the level on the BlackBoard and opens scene 3_Game with it.</summary>
+            public static Scene Play(string chapter, int levelNumber, BlackBoard.DifficultEnum difficulty = BlackBoard.DifficultEnum.Normal)
             {
-                TestHost.Fresh();
-                UnityEngine.Random.InitState(11);
-                ClearStaticEvents();
+                Boot();
                 Scene scene = new Scene();
+
+                // As the map's level button chooses a level.
+                Board.chapterName = chapter;
+                Board.LevelNumber = levelNumber;
+                Board.LevelNumberToStart = 0;
+                Board.Difficulty = difficulty;
+                Board.wasAlreadyCompleted = false;
+                Board.Level = LevelDataController.GetCoreMemory(Dorda.gameLevels, chapter, levelNumber - 1);
+                SceneManager.LoadScene("3_Game");
+                HeadlessHost.Step();
 
                 GameObject cameraGO = new GameObject("GameCamera");
                 cameraGO.tag = "MainCamera";
@@ -42,10 +67,12 @@ namespace Game.Tests
                 input.AddComponent<ScreenRaycaster>();
                 input.AddComponent<BradeVan>();
 
-                if (levelPath != null)
-                {
-                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>(levelPath));
-                }
+                GameObject game = new GameObject("SWGame");
+                game.SetActive(false);
+                game.AddComponent<GameFlowLogic>();
+                GameObject ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/UI/GameUI"));
+                ui.transform.SetParent(game.transform, false);
+                scene.Game = game.AddComponent<SWGame>();
 
                 GameObject managerGO = new GameObject("Match3Manager");
                 managerGO.SetActive(false);
@@ -53,32 +80,68 @@ namespace Game.Tests
                 managerGO.AddComponent<BoardAnimations>();
                 managerGO.AddComponent<SWTileSwitchInput>();
                 managerGO.AddComponent<MatchesController>();
-                managerGO.AddComponent<HintsController>().timeToShowHint = 3f;
+                managerGO.AddComponent<HintsController>();
                 managerGO.AddComponent<BoardShuffleController>();
-                managerGO.AddComponent<TriggerTilesSpawner>();
-                managerGO.AddComponent<ScoreSystem>();
+                managerGO.AddComponent<SWTriggerTilesSpawner>();
+                managerGO.AddComponent<SWScoreSystem>();
                 managerGO.AddComponent<ResizeCamera>();
-                managerGO.AddComponent<BasicLevelLoader>();
+                managerGO.AddComponent<SWLevelLoader>();
                 managerGO.AddComponent<Match3Logic>();
                 scene.Manager = managerGO.AddComponent<Match3Manager>();
                 scene.Manager.gameCamera = scene.GameCamera;
-                managerGO.SetActive(true);
 
-                BoardAnimations.OnUserTilesSwitchReturned += (a, b) => scene.Events.Add("SwitchReturned");
-                BoardAnimations.OnUserPerformedNewMove += (a, b) => scene.Events.Add("NewMove");
-                BoardShuffleController.OnBoardShuffleRequired += () => scene.Events.Add("ShuffleRequired");
-                Match3TurnDirector.OnTileCreated += t => scene.Events.Add("Created " + t.tileType);
-                TileSpawnerBehavior.OnSpawnedTile += t => scene.Events.Add("Spawned");
-                Match3TurnDirector.OnAnyTileDestroyed += t => scene.Events.Add("Destroyed");
+                scene.Listen();
+                game.SetActive(true);
+                managerGO.SetActive(true);
                 return scene;
+            }
+
+            /// <summary>What the start does: MainFSM boots DordaTo until it is ready (static state of a previous run cleared).</summary>
+            static void Boot()
+            {
+                ClearStaticEvents();
+                TestHost.Fresh();
+                typeof(DordaTo).GetProperty("isReady").GetSetMethod(true).Invoke(null, new object[] { false });
+                BlackBoard.isLoadingLevel = false;
+                HeadlessHost.OpenScene("1_Main");
+                new GameObject("MainFSM").AddComponent<MainFSM>();
+                Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000), "the game did not boot");
+                HeadlessHost.Step(5);
+                HeadlessHost.Exceptions.Clear();
+                UnityEngine.Random.InitState(11);
+            }
+
+            void Listen()
+            {
+                BoardAnimations.OnUserTilesSwitchReturned += (a, b) => Events.Add("SwitchReturned");
+                BoardAnimations.OnUserPerformedNewMove += (a, b) => Events.Add("NewMove");
+                BoardShuffleController.OnBoardShuffleRequired += () => Events.Add("ShuffleRequired");
+                Match3TurnDirector.OnTileCreated += t => Events.Add("Created " + t.tileType);
+                TileSpawnerBehavior.OnSpawnedTile += t => Events.Add("Spawned");
+                Match3TurnDirector.OnAnyTileDestroyed += t => Events.Add("Destroyed");
+                Match3Logic.OnShowObjectivePanel += () => Events.Add("ShowObjectivePanel");
+                Match3Logic.OnWinGame += () => Events.Add("WinGame");
+                Match3Logic.OnFreeFall += () => Events.Add("FreeFall");
+                Match3Logic.OnFreeFallFinished += () => Events.Add("FreeFallFinished");
+                Match3Logic.OnLoseConditionReached += () => Events.Add("LoseConditionReached");
+                Match3Logic.OnLoseConditionReachedSolved += () => Events.Add("LoseConditionReachedSolved");
+                Match3Logic.OnLoseGame += () => Events.Add("LoseGame");
+                WindowManager.Instance.OnWindowShown += w => Windows.Add(w.WindowId.ToString());
             }
 
             /// <summary>Runs frames until the player may move on a board at rest.</summary>
             public void PlayUntilStable(int maxFrames = 3000)
             {
                 bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive(), maxFrames);
-                Assert.True(done, "the board did not come to rest");
                 Assert.Empty(HeadlessHost.Exceptions);
+                Assert.True(done, "the board did not come to rest");
+            }
+
+            public void RunUntil(Func<bool> condition, string what, int maxFrames = 3000)
+            {
+                bool done = HeadlessHost.RunUntil(condition, maxFrames);
+                Assert.Empty(HeadlessHost.Exceptions);
+                Assert.True(done, what);
             }
 
             public AbstractTile Tile(int row, int col)
@@ -116,6 +179,13 @@ namespace Game.Tests
                 return moves[0];
             }
 
+            /// <summary>Plays the move the board shows first.</summary>
+            public void PlayAMove()
+            {
+                PossibleMatch move = FindMove();
+                Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            }
+
             public int[,] Colors()
             {
                 int[,] colors = new int[Grid.numRows, Grid.numColumns];
@@ -133,7 +203,7 @@ namespace Game.Tests
                 : direction == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right;
         }
 
-        /// <summary>The engine's events are static: a test starts with none of the last test's listeners.</summary>
+        /// <summary>The game's events are static: a test starts with none of the last test's listeners.</summary>
         static void ClearStaticEvents()
         {
             foreach (Type type in typeof(Match3Manager).Assembly.GetTypes())
@@ -142,7 +212,7 @@ namespace Game.Tests
                 {
                     continue;
                 }
-                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 {
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly)
                     {
@@ -153,9 +223,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LoadingALevel_BuildsItsBoardFromTheLevelData_AndShowsItsGoals()
+        {
+            Scene scene = Scene.Play("Jakku", 4);
+            scene.PlayUntilStable();
+
+            // The board of Game/Puzzles/Levels/Jakku/Jakku 4, with the move limit and the goal of Json/Levels.
+            Assert.Equal(5, scene.Grid.numRows);
+            Assert.Equal(10, scene.Moves.RemainingMoves);
+            Assert.Equal("10", scene.UI.remainingMoves.text);
+            WinCollectTiles goal = Assert.IsType<WinCollectTiles>(Assert.Single(((MultipleWinConditions)scene.Manager.WinConditions).winConditionsList));
+            Assert.Equal(3, goal.destroyTiles[0].number);
+            // The objective popup over the game window, then the goal's frame in the game UI.
+            Assert.Contains("ShowObjectivePanel", scene.Events);
+            Assert.Equal(WindowId.GameMain, WindowManager.Instance.CurrentWindow.WindowId);
+            Assert.Equal("ObjectivePopup", scene.Windows.First());
+            GoalUIItem item = Assert.Single(UnityEngine.Object.FindObjectsOfType<GoalUIItem>());
+            Assert.Equal("3", item.countTextMeshPro.text);
+            // The objective popup closes by itself.
+            HeadlessHost.Advance(2f);
+            Assert.Null(WindowManager.Instance.CurrentPopup);
+            GameObject frame = Assert.Single(scene.UI.goalFrames);
+            Assert.Equal("3", frame.GetComponent<GoalFrame>().label.text);
+        }
+
+        [Fact]
         public void DragToAMatch_DestroysTheLine_TilesFallAndSpawn_ScoreRises_AndAMoveIsSpent()
         {
-            Scene scene = Scene.Build();
+            Scene scene = Scene.Play("Jakku", 1);
             scene.PlayUntilStable();
             int moves = scene.Moves.RemainingMoves;
             int score = scene.Manager.scoreSystem.Score;
@@ -172,13 +267,14 @@ namespace Game.Tests
             Assert.True(move.matcheableTiles.All(t => t == null));
             Assert.True(scene.Manager.scoreSystem.Score > score);
             Assert.Equal(moves - 1, scene.Moves.RemainingMoves);
+            Assert.Equal((moves - 1).ToString(), scene.UI.remainingMoves.text);
             Assert.DoesNotContain(0, scene.Colors().Cast<int>());
         }
-    
+
         [Fact]
         public void DragWithoutAMatch_SwitchesTheTilesBack_AndSpendsNoMove()
         {
-            Scene scene = Scene.Build();
+            Scene scene = Scene.Play("Jakku", 1);
             scene.PlayUntilStable();
             List<PossibleMatch> possible = new List<PossibleMatch>();
             scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
@@ -213,7 +309,7 @@ namespace Game.Tests
         [Fact]
         public void BoardWithoutAMove_IsShuffled_ThenTheHintShowsAMoveThatPlays()
         {
-            Scene scene = Scene.Build("Game/Puzzles/Levels/Jakku/Jakku 3");
+            Scene scene = Scene.Play("Jakku", 3);
             scene.PlayUntilStable();
 
             Assert.Contains("ShuffleRequired", scene.Events);
@@ -221,7 +317,7 @@ namespace Game.Tests
             Assert.False(scene.Logic.matchesFinder.FindMatches(true));
             Assert.Null(scene.Manager.hintsController.CurrentHint);
 
-            HeadlessHost.Advance(3.5f);
+            HeadlessHost.Advance(scene.Manager.hintsController.timeToShowHint + 0.5f);
             PossibleMatch hint = scene.Manager.hintsController.CurrentHint;
             Assert.NotNull(hint);
             scene.Events.Clear();

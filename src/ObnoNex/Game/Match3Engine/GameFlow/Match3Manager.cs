@@ -105,6 +105,11 @@ public partial class Match3Manager : Singleton<Match3Manager>
 	#region Public Methods
 	public void LaunchOnLevelUIInitialized()
 	{
+		// The UI of the board is up: its goals tell the goal panel what they start with.
+		if (WinConditions != null)
+		{
+			WinConditions.LaunchInitializeGoalInfo();
+		}
 		if (OnLevelUIInitialized != null)
 		{
 			OnLevelUIInitialized();
