@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Core.Json.Levels;
+using ObnoNex.RewardsSystem;
 using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
@@ -46,6 +47,11 @@ namespace Game.Tests
             {
                 Boot();
                 Scene scene = new Scene();
+                // The levels before it are won, as they are when the map lets the player choose it.
+                for (int level = 0; level < levelNumber - 1; level++)
+                {
+                    Dorda.memoryCard.progression.AddOrUpdateProgression(chapter, "coreMemories", level, 1, 100);
+                }
 
                 // As the map's level button chooses a level.
                 Board.chapterName = chapter;
@@ -129,19 +135,27 @@ namespace Game.Tests
                 WindowManager.Instance.OnWindowShown += w => Windows.Add(w.WindowId.ToString());
             }
 
-            /// <summary>Runs frames until the player may move on a board at rest.</summary>
+            /// <summary>Runs frames until the player may move on a board at rest, no popup over it.</summary>
             public void PlayUntilStable(int maxFrames = 3000)
             {
-                bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive(), maxFrames);
+                bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive() && WindowManager.Instance.CurrentPopup == null, maxFrames);
                 Assert.Empty(HeadlessHost.Exceptions);
-                Assert.True(done, "the board did not come to rest");
+                Assert.True(done, "the board did not come to rest: " + Describe());
             }
 
             public void RunUntil(Func<bool> condition, string what, int maxFrames = 3000)
             {
                 bool done = HeadlessHost.RunUntil(condition, maxFrames);
                 Assert.Empty(HeadlessHost.Exceptions);
-                Assert.True(done, what);
+                Assert.True(done, what + ": " + Describe());
+            }
+
+            string Describe()
+            {
+                WindowManager windows = WindowManager.Instance;
+                return "state " + Logic.fsm.GetCurrentState().GetType().Name + ", flow " + Game.Logic.fsm.GetCurrentState().GetType().Name
+                    + ", window " + windows.CurrentWindow.WindowId + ", popup " + (windows.CurrentPopup == null ? "none" : windows.CurrentPopup.WindowId.ToString())
+                    + ", events " + string.Join(" ", Events.Where(e => e != "Destroyed" && e != "Spawned")) + ", windows " + string.Join(" ", Windows);
             }
 
             public AbstractTile Tile(int row, int col)
@@ -226,7 +240,7 @@ namespace Game.Tests
         public void LoadingALevel_BuildsItsBoardFromTheLevelData_AndShowsItsGoals()
         {
             Scene scene = Scene.Play("Jakku", 4);
-            scene.PlayUntilStable();
+            scene.RunUntil(() => scene.Windows.Contains("ObjectivePopup"), "the goals were not shown");
 
             // The board of Game/Puzzles/Levels/Jakku/Jakku 4, with the move limit and the goal of Json/Levels.
             Assert.Equal(5, scene.Grid.numRows);
@@ -240,11 +254,10 @@ namespace Game.Tests
             Assert.Equal("ObjectivePopup", scene.Windows.First());
             GoalUIItem item = Assert.Single(UnityEngine.Object.FindObjectsOfType<GoalUIItem>());
             Assert.Equal("3", item.countTextMeshPro.text);
-            // The objective popup closes by itself.
-            HeadlessHost.Advance(2f);
-            Assert.Null(WindowManager.Instance.CurrentPopup);
             GameObject frame = Assert.Single(scene.UI.goalFrames);
             Assert.Equal("3", frame.GetComponent<GoalFrame>().label.text);
+            // The objective popup closes by itself and the player may move.
+            scene.PlayUntilStable();
         }
 
         [Fact]
@@ -326,6 +339,36 @@ namespace Game.Tests
 
             Assert.Contains("NewMove", scene.Events);
             Assert.Null(scene.Manager.hintsController.CurrentHint);
+        }
+            [Fact]
+        public void ReachingTheGoal_WinsTheLevel_TheMovesLeftFallFree_AndTheWinIsSavedWithItsRewardsAndTheLife()
+        {
+            Scene scene = Scene.Play("Jakku", 4);
+            scene.PlayUntilStable();
+            int lives = Scene.Dorda.healthController.GetLivesLeft();
+            scene.Events.Clear();
+
+            // A red on (3,3) dragged down makes the bottom row Y R R R B: the three reds of the goal.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the win popup did not open");
+
+            Assert.Equal(new[] { "NewMove", "WinGame", "FreeFall", "FreeFallFinished" },
+                scene.Events.Where(e => e == "NewMove" || e == "WinGame" || e.StartsWith("FreeFall")));
+            // The moves left were turned into directional tiles that went off.
+            Assert.Contains(scene.Events, e => e == "Created " + (int)SpecialTileType.Horizontal || e == "Created " + (int)SpecialTileType.Vertical);
+            Assert.Equal(0, scene.Moves.RemainingMoves);
+            Assert.Equal(new[] { "FreeFallPopup", "WinPopup" }, scene.Windows.Where(w => w != "ObjectivePopup"));
+            // Stars and score saved, the tier reward in the inbox, the life spent by the first move given back.
+            int score = scene.Manager.scoreSystem.Score;
+            SaveGame.Slots.LevelSlot saved = Scene.Dorda.memoryCard.progression.GetLevelInfo("Jakku", "coreMemories", 3);
+            Assert.Equal(1, saved.stars);
+            Assert.Equal(score, saved.score);
+            Assert.True(Scene.Board.isWin);
+            Reward reward = Assert.Single(Scene.Dorda.memoryCard.inbox.GetRewardsFromLocation(Scene.Dorda.memoryCard.user.GetCurrentMap()));
+            Assert.Equal("MemoryDiscs", reward.name);
+            Assert.Equal(10, reward.quantity);
+            Assert.Equal(lives, Scene.Dorda.healthController.GetLivesLeft());
+            Assert.Equal("10", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Normal/Reward/Count").GetComponent<UnityEngine.UI.Text>().text);
         }
     }
 }
