@@ -210,6 +210,13 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A tap on the button of that name in the popup shown.</summary>
+        static void Click(string button)
+        {
+            Transform found = WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button);
+            found.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+
         static TileMoveDirection ToDrag(DirectionToMoveTile direction)
         {
             return direction == DirectionToMoveTile.Up ? TileMoveDirection.Top
@@ -369,6 +376,39 @@ namespace Game.Tests
             Assert.Equal(10, reward.quantity);
             Assert.Equal(lives, Scene.Dorda.healthController.GetLivesLeft());
             Assert.Equal("10", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Normal/Reward/Count").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
+        public void OutOfMoves_OffersMoreMoves_ThenGivingUpLosesTheLevel()
+        {
+            Scene scene = Scene.Play("Jakku", 5);
+            scene.PlayUntilStable();
+            int lives = Scene.Dorda.healthController.GetLivesLeft();
+
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            scene.PlayAMove();
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.SoftLosePopup, "no more moves were offered");
+
+            Assert.Equal(0, scene.Moves.RemainingMoves);
+            Assert.Contains("LoseConditionReached", scene.Events);
+            Assert.DoesNotContain("LoseGame", scene.Events);
+            Assert.False(scene.Logic.CanPlayerMove);
+            // The offer is the store's soft-lose popup with the extra moves for sale; the first move spent a life.
+            Assert.Equal("MoreMoves", ((ObnoNex.UI.PopUps.VirtualPurchaseWindowConfigurator)WindowManager.Instance.CurrentPopup.WindowViewConfigurator).CurrentVirtualStoreInfo.virtualPaymentId);
+            Assert.Equal(lives - 1, Scene.Dorda.healthController.GetLivesLeft());
+
+            // The player gives up: the lose popup follows, and leaving it loses the level.
+            Click("Quit");
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.LosePopup, "the lose popup did not open");
+            Click("Exit");
+            scene.RunUntil(() => scene.Events.Contains("LoseGame"), "the level was not lost");
+
+            Assert.DoesNotContain("WinGame", scene.Events);
+            Assert.DoesNotContain("LoseConditionReachedSolved", scene.Events);
+            // Leaving the level goes back to the droid bay, through the loading screen.
+            Assert.True(Scene.Board.cameFromGame);
+            scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the droid bay was not loaded");
         }
     }
 }
