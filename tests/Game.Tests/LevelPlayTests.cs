@@ -410,5 +410,35 @@ namespace Game.Tests
             Assert.True(Scene.Board.cameFromGame);
             scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the droid bay was not loaded");
         }
+
+        [Fact]
+        public void FourInARow_MakesADirectionalTile_ThatClearsItsRowWhenMatched()
+        {
+            Scene scene = Scene.Play("Jakku", 6);
+            scene.PlayUntilStable();
+            scene.Events.Clear();
+
+            // (3,3) dragged down makes four reds on the bottom row: a horizontal tile where the red went.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.Contains("Created " + (int)SpecialTileType.Horizontal, scene.Events);
+            DirectionalDestroyTile directional = Assert.IsType<DirectionalDestroyTile>(scene.Tile(4, 3));
+            Assert.Equal(Direction.Horizontal, directional.direction);
+            Assert.Equal(1, directional.tileColor);
+            AbstractTile red = scene.Tile(3, 2);
+            AbstractTile[] row = new[] { scene.Tile(4, 0), scene.Tile(4, 1), red, scene.Tile(4, 4) };
+            scene.Events.Clear();
+
+            // The red above (4,2) dragged down lines it up with the horizontal tile and the red on its right: the
+            // tile goes off and its effect clears the whole row.
+            scene.Drag(red, TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.True(directional == null);
+            Assert.True(row.All(tile => tile == null));
+            Assert.True(scene.Events.Count(e => e == "Destroyed") >= 5);
+            Assert.Equal(8, scene.Moves.RemainingMoves);
+        }
     }
 }
