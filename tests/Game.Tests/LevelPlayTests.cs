@@ -71,6 +71,7 @@ namespace Game.Tests
 
                 GameObject input = new GameObject("BradeVan");
                 input.AddComponent<ScreenRaycaster>();
+                input.AddComponent<TapRecognizer>();
                 input.AddComponent<BradeVan>();
 
                 GameObject game = new GameObject("SWGame");
@@ -174,6 +175,16 @@ namespace Game.Tests
                 Touch(Vector3.Lerp(from, to, 0.3f), TouchPhase.Moved);
                 Touch(to, TouchPhase.Moved);
                 Touch(to, TouchPhase.Ended);
+                Input.SimulateTouches();
+                HeadlessHost.Step();
+            }
+
+            /// <summary>A finger put on the tile and lifted.</summary>
+            public void Tap(AbstractTile tile)
+            {
+                Vector3 at = GameCamera.WorldToScreenPoint(tile.transform.position);
+                Touch(at, TouchPhase.Began);
+                Touch(at, TouchPhase.Ended);
                 Input.SimulateTouches();
                 HeadlessHost.Step();
             }
@@ -439,6 +450,34 @@ namespace Game.Tests
             Assert.True(row.All(tile => tile == null));
             Assert.True(scene.Events.Count(e => e == "Destroyed") >= 5);
             Assert.Equal(8, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void PowerUp_PressedThenATileTapped_ClearsTheTilesRow_AndIsSpent()
+        {
+            Scene scene = Scene.Play("Jakku", 1);
+            scene.PlayUntilStable();
+            // The first launch's one laser cannon.
+            int uses = Scene.Dorda.itemController.GetPowerUpUsesLeft("LaserCanon");
+            Assert.Equal(1, uses);
+            GameObject button = scene.UI.GetPowerUpGameObject(0);
+            Assert.Equal(uses.ToString(), button.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
+            int moves = scene.Moves.RemainingMoves;
+
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            // While it waits for its target the board takes no swap.
+            Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
+            AbstractTile[] row = Enumerable.Range(0, scene.Grid.numColumns).Select(col => scene.Tile(3, col)).ToArray();
+            scene.Tap(row[2]);
+            scene.PlayUntilStable();
+
+            Assert.True(row.All(tile => tile == null));
+            Assert.Equal(uses - 1, Scene.Dorda.itemController.GetPowerUpUsesLeft("LaserCanon"));
+            // None left: the button offers to buy more.
+            Assert.False(button.transform.Find("Uses").gameObject.activeSelf);
+            Assert.True(button.transform.Find("Plus").gameObject.activeSelf);
+            Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
+            Assert.Equal(moves, scene.Moves.RemainingMoves);
         }
     }
 }
