@@ -204,6 +204,17 @@ namespace Game.Tests
                 return moves[0];
             }
 
+            /// <summary>A move whose tiles are all more than two cells away from the cell.</summary>
+            public PossibleMatch FindMoveAwayFrom(BoardCoord cell)
+            {
+                List<PossibleMatch> moves = new List<PossibleMatch>();
+                Manager.matchesController.FindPossibleMatches(ref moves, true);
+                Func<AbstractTile, bool> far = t => Math.Abs(t.BoardPiece.BoardPosition.row - cell.row) + Math.Abs(t.BoardPiece.BoardPosition.col - cell.col) > 2;
+                PossibleMatch move = moves.FirstOrDefault(m => far(m.toMoveTile) && m.matcheableTiles.All(far));
+                Assert.NotNull(move);
+                return move;
+            }
+
             /// <summary>Plays the move the board shows first.</summary>
             public void PlayAMove()
             {
@@ -478,6 +489,36 @@ namespace Game.Tests
             Assert.True(button.transform.Find("Plus").gameObject.activeSelf);
             Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
             Assert.Equal(moves, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void HitBlocker_GrowsItsLayerBack_AfterTwoMovesWithoutAHit()
+        {
+            Scene scene = Scene.Play("Jakku", 7);
+            scene.PlayUntilStable();
+            MetalBlockerTile blocker = Assert.IsType<MetalBlockerTile>(scene.Tile(4, 0));
+            Assert.Equal(2, blocker.NumLayers);
+            List<BlockerTile> regenerated = new List<BlockerTile>();
+            BlockerTile.OnHasBlockerRegenerated += regenerated.Add;
+
+            // Three reds lined up beside it hit it: one layer less.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Equal(1, blocker.NumLayers);
+
+            // A move elsewhere: it is chosen to grow back. Another one: it grows back.
+            PossibleMatch move = scene.FindMoveAwayFrom(new BoardCoord(4, 0));
+            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            scene.PlayUntilStable();
+            Assert.Equal(1, blocker.NumLayers);
+            move = scene.FindMoveAwayFrom(new BoardCoord(4, 0));
+            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            scene.PlayUntilStable();
+
+            Assert.Equal(2, blocker.NumLayers);
+            Assert.Equal(new BlockerTile[] { blocker }, regenerated);
+            Assert.Same(blocker, scene.Tile(4, 0));
+            Assert.Equal(7, scene.Moves.RemainingMoves);
         }
     }
 }
