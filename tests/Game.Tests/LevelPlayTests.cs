@@ -520,5 +520,32 @@ namespace Game.Tests
             Assert.Same(blocker, scene.Tile(4, 0));
             Assert.Equal(7, scene.Moves.RemainingMoves);
         }
+
+        [Fact]
+        public void MultiBoardLevel_MovesToItsNextBoard_WhenTheFirstIsCleared()
+        {
+            Scene scene = Scene.Play("Jakku", 8);
+            scene.PlayUntilStable();
+            Board first = scene.Manager.ActiveBoard;
+            Assert.Equal(0, first.levelPosition);
+            Assert.Equal(2, scene.Logic.multiLevels.Count);
+
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            // The second board, with its goal shown and the level's moves of its own.
+            Board second = scene.Manager.ActiveBoard;
+            Assert.Equal(1, second.levelPosition);
+            Assert.False(first.gameObject.activeSelf);
+            Assert.True(second.gameObject.activeSelf);
+            Assert.DoesNotContain("WinGame", scene.Events);
+            Assert.Equal(2, scene.Windows.Count(w => w == "ObjectivePopup"));
+            Assert.Equal("3", Assert.Single(scene.UI.goalFrames).GetComponent<GoalFrame>().label.text);
+            Assert.Equal(10, scene.Moves.RemainingMoves);
+
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+            Assert.Equal(1, scene.Events.Count(e => e == "WinGame"));
+        }
     }
 }
