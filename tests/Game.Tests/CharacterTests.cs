@@ -654,6 +654,7 @@ namespace Game.Tests
         static void Boot(string persistentDataPath)
         {
             HeadlessHost.SetPaths(null, persistentDataPath);
+            typeof(ObnoNex.AppManager.DordaTo).GetProperty("isReady").GetSetMethod(true).Invoke(null, new object[] { false });
             HeadlessHost.OpenScene("1_Main");
             new GameObject("MainFSM").AddComponent<MainFSM>();
             Assert.True(HeadlessHost.RunUntil(() => ObnoNex.AppManager.DordaTo.isReady, 3000));

@@ -9,6 +9,8 @@ using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using ObnoNex.Game.Match3Engine.GameFlow;
 using ObnoNex.Game.Match3Engine.LevelLoader;
+using ObnoNex.Game.WorldRepresentation.Characters;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using ObnoNex.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -77,9 +79,13 @@ namespace Game.Tests
                 GameObject game = new GameObject("SWGame");
                 game.SetActive(false);
                 game.AddComponent<GameFlowLogic>();
+                GameObject worldCamera = new GameObject("WorldMiddleGroundCamera");
+                worldCamera.transform.SetParent(game.transform, false);
+                worldCamera.transform.position = new Vector3(0f, 0f, -10f);
                 GameObject ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/UI/GameUI"));
                 ui.transform.SetParent(game.transform, false);
                 scene.Game = game.AddComponent<SWGame>();
+                scene.Game.worldMiddleGroundCamera = worldCamera.AddComponent<Camera>();
 
                 GameObject managerGO = new GameObject("Match3Manager");
                 managerGO.SetActive(false);
@@ -546,6 +552,37 @@ namespace Game.Tests
             scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
             scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
             Assert.Equal(1, scene.Events.Count(e => e == "WinGame"));
+        }
+
+        [Fact]
+        public void EnemyCharacterOfTheLevel_CountsTheMoves_ThenTakesItsTurnAndStealsATile()
+        {
+            Scene scene = Scene.Play("Jakku", 9);
+            scene.PlayUntilStable();
+            // The level's character, loaded by the layout from its prefab, with its counter in the game UI.
+            CharacterBehaviour teedo = UnityEngine.Object.FindObjectOfType<CharacterBehaviour>();
+            Assert.Equal("teedo-character", teedo.name);
+            StealerBehaviour stealer = teedo.GetComponentInChildren<StealerBehaviour>();
+            Assert.Equal("0/2", stealer.uiCounterPanel.score.text);
+            List<string> turns = new List<string>();
+            List<AbstractTile> before = null, stolen = null;
+            AbstractBaseBehaviour.OnActionStarted += b => { turns.Add("Started"); before = scene.Grid.GetAllTilesInBoard(); };
+            AbstractBaseBehaviour.OnActionFinished += b => { turns.Add("Finished"); stolen = before.Where(t => t == null).ToList(); };
+
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Empty(turns);
+            Assert.Equal("1/2", stealer.uiCounterPanel.score.text);
+
+            scene.PlayAMove();
+            scene.RunUntil(() => turns.Contains("Finished"), "the character took no turn");
+            scene.PlayUntilStable();
+
+            Assert.Equal(new[] { "Started", "Finished" }, turns);
+            Assert.Single(stolen);
+            Assert.DoesNotContain(scene.Grid.GetAllPieces(), p => p.Tile == null);
+            Assert.Equal("0/2", stealer.uiCounterPanel.score.text);
+            Assert.Equal(13, scene.Moves.RemainingMoves);
         }
     }
 }

@@ -628,7 +628,7 @@ namespace Core.Json.Levels
 
 			characterInfo = Singleton<DordaTo>.Instance.configuration.characters.GetCharacterInfo(prefabName);
 
-			typeToSerialize = Singleton<DordaTo>.Instance.configuration.characters.GetCharacterType(characterInfo.actionType);
+			typeToSerialize = Singleton<DordaTo>.Instance.configuration.characters.GetCharacterType(characterInfo.name);
 
 			object instance = System.Activator.CreateInstance(typeToSerialize);
 	
