@@ -584,5 +584,42 @@ namespace Game.Tests
             Assert.Equal("0/2", stealer.uiCounterPanel.score.text);
             Assert.Equal(13, scene.Moves.RemainingMoves);
         }
+
+        [Fact]
+        public void BattleMode_ThePlayersMatchTakesPieces_ThenTheAIMovesAndTakesItsOwn()
+        {
+            Scene scene = Scene.Play("Jakku", 10);
+            scene.PlayUntilStable();
+            BattleController battle = (BattleController)scene.Manager.ActiveBoard.abstractBoardControllers.Single(c => c is BattleController);
+            BattleBoardPiece[] pieces = scene.Manager.ActiveBoard.GetComponentsInChildren<BattleBoardPiece>();
+            SWBattleModeWinCondition goal = (SWBattleModeWinCondition)((MultipleWinConditions)scene.Manager.WinConditions).winConditionsList.Single();
+            Assert.Equal(BattleController.TurnStates.playerTurn, battle.turn);
+            Assert.All(pieces, p => Assert.Equal(BattleBoardPiece.PieceOwnedBy.none, p.ownedBy));
+            Assert.Equal("30", scene.UI.VersusUIPanel.playerTilesRemainingCount.text);
+            List<AbstractTile> enemyMoves = new List<AbstractTile>();
+            BattleMatcherController.OnEnemyMoved += enemyMoves.Add;
+            int takenByPlayer = -1;
+            BattleController.OnTurnChanged += turn =>
+            {
+                if (turn == BattleController.TurnStates.enemyTurn)
+                {
+                    takenByPlayer = pieces.Count(p => p.ownedBy == BattleBoardPiece.PieceOwnedBy.player);
+                }
+            };
+
+            scene.PlayAMove();
+            scene.RunUntil(() => enemyMoves.Count == 1 && battle.turn == BattleController.TurnStates.playerTurn && scene.Logic.IsBoardStable
+                && scene.Manager.tileSwitchInput.IsInputEnabled(), "the AI did not play its turn");
+
+            // The player's line took its pieces before the turn passed; the AI answered with a move of its own,
+            // which took pieces for the enemy.
+            Assert.True(takenByPlayer >= 3);
+            Assert.True(pieces.Count(p => p.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy) >= 3);
+            int player = pieces.Count(p => p.ownedBy == BattleBoardPiece.PieceOwnedBy.player);
+            Assert.Equal(30 - player, goal.GetCurrentTilesToReach());
+            Assert.Equal((30 - player).ToString(), scene.UI.VersusUIPanel.playerTilesRemainingCount.text);
+            // Only the player's move is taken from the moves.
+            Assert.Equal(14, scene.Moves.RemainingMoves);
+        }
     }
 }
