@@ -87,6 +87,8 @@ namespace Game.Tests
                 scene.Game = game.AddComponent<SWGame>();
                 scene.Game.worldMiddleGroundCamera = worldCamera.AddComponent<Camera>();
 
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Tutorials/TutorialBoard"));
+
                 GameObject managerGO = new GameObject("Match3Manager");
                 managerGO.SetActive(false);
                 managerGO.AddComponent<Match3TurnDirector>();
@@ -620,6 +622,43 @@ namespace Game.Tests
             Assert.Equal((30 - player).ToString(), scene.UI.VersusUIPanel.playerTilesRemainingCount.text);
             // Only the player's move is taken from the moves.
             Assert.Equal(14, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void TutorialOfTheLevel_ScriptsItsMatchOnTheBoard_LocksTheRest_AndEndsWhenThePlayerMakesIt()
+        {
+            Scene scene = Scene.Play("Jakku", 11);
+            TutorialsManager tutorials = Scene.Dorda.tutorialsManager;
+            scene.RunUntil(() => tutorials.IsPlayingTutorial() && scene.Manager.hintsController.CurrentHint != null && scene.Manager.tileSwitchInput.IsInputEnabled(),
+                "the level's tutorial did not start");
+            HeadlessHost.Step(3);
+
+            // Its match is on the board in its colour, and the hint shows it.
+            Assert.Equal(new[] { 2, 2, 2 }, new[] { scene.Tile(4, 0).tileColor, scene.Tile(4, 1).tileColor, scene.Tile(3, 2).tileColor });
+            Assert.NotEqual(2, scene.Tile(4, 2).tileColor);
+            PossibleMatch hint = scene.Manager.hintsController.CurrentHint;
+            Assert.Same(scene.Tile(3, 2), hint.toMoveTile);
+            Assert.Equal(DirectionToMoveTile.Down, hint.directionToMove);
+            scene.Events.Clear();
+
+            // A tile outside the tutorial does not move.
+            AbstractTile other = scene.Tile(0, 0);
+            scene.Drag(other, TileMoveDirection.Right);
+            HeadlessHost.Step(30);
+            Assert.DoesNotContain("NewMove", scene.Events);
+            Assert.Same(other, scene.Tile(0, 0));
+
+            // The tutorial's move makes the match and ends it: remembered as done, the board free again.
+            scene.Drag(scene.Tile(3, 2), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
+            Assert.False(tutorials.IsPlayingTutorial());
+            Assert.True(tutorials.HasBeenExecutedTutorialItem("JakkuTutorialMatch"));
+            PossibleMatch move = scene.FindMove();
+            scene.Events.Clear();
+            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
         }
     }
 }
