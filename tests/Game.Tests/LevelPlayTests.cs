@@ -1,15 +1,30 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Core.Json.Levels;
+using ObnoNex.RewardsSystem;
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.blackBoard;
+using ObnoNex.Game.Match3Engine.GameFlow;
+using ObnoNex.Game.Match3Engine.LevelLoader;
+using ObnoNex.Game.WorldRepresentation.Characters;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
+using ObnoNex.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// A level played through the program's own code: the test builds only what scene 3_Game holds (the input
-    /// hub, the game camera, Match3Manager with its parts and the level loader), the level comes from
-    /// src/Resources, and the player's input goes in as touches on the screen.
+    /// A level played through the program's own code. The game boots as the start does (MainFSM and DordaTo),
+    /// the level is chosen on the BlackBoard as the map's level button chooses it, scene 3_Game is loaded, and
+    /// the test puts in it only what that scene holds: the game camera, BradeVan, SWGame with the level's flow
+    /// and the game UI (Resources Game/UI/GameUI), and Match3Manager with its parts and the SWLevelLoader. The
+    /// level comes from Resources Json/Levels and its board from Game/Puzzles/Levels; the player's input goes
+    /// in as touches on the screen.
     /// </summary>
     public class LevelPlayTests
     {
@@ -17,20 +32,38 @@ namespace Game.Tests
         sealed class Scene
         {
             public Match3Manager Manager;
+            public SWGame Game;
             public Camera GameCamera;
             public readonly List<string> Events = new List<string>();
+            public readonly List<string> Windows = new List<string>();
 
             public Match3Logic Logic { get { return Manager.logic; } }
             public BoardData Grid { get { return Manager.boardData; } }
             public LoseMoves Moves { get { return (LoseMoves)Manager.LoseCondition; } }
+            public GameUiController UI { get { return Game.UI; } }
+            public static DordaTo Dorda { get { return Singleton<DordaTo>.Instance; } }
+            public static BlackBoard Board { get { return Singleton<BlackBoard>.Instance; } }
 
-            /// <summary>The scene, with the board layout of the level at levelPath (Resources) put in it.</summary>
-            public static Scene Build(string levelPath = null)
+            /// <summary>Boots the game, chooses the level on the BlackBoard and opens scene 3_Game with it.</summary>
+            public static Scene Play(string chapter, int levelNumber, BlackBoard.DifficultEnum difficulty = BlackBoard.DifficultEnum.Normal)
             {
-                TestHost.Fresh();
-                UnityEngine.Random.InitState(11);
-                ClearStaticEvents();
+                Boot();
                 Scene scene = new Scene();
+                // The levels before it are won, as they are when the map lets the player choose it.
+                for (int level = 0; level < levelNumber - 1; level++)
+                {
+                    Dorda.memoryCard.progression.AddOrUpdateProgression(chapter, "coreMemories", level, 1, 100);
+                }
+
+                // As the map's level button chooses a level.
+                Board.chapterName = chapter;
+                Board.LevelNumber = levelNumber;
+                Board.LevelNumberToStart = 0;
+                Board.Difficulty = difficulty;
+                Board.wasAlreadyCompleted = false;
+                Board.Level = LevelDataController.GetCoreMemory(Dorda.gameLevels, chapter, levelNumber - 1);
+                SceneManager.LoadScene("3_Game");
+                HeadlessHost.Step();
 
                 GameObject cameraGO = new GameObject("GameCamera");
                 cameraGO.tag = "MainCamera";
@@ -40,12 +73,21 @@ namespace Game.Tests
 
                 GameObject input = new GameObject("BradeVan");
                 input.AddComponent<ScreenRaycaster>();
+                input.AddComponent<TapRecognizer>();
                 input.AddComponent<BradeVan>();
 
-                if (levelPath != null)
-                {
-                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>(levelPath));
-                }
+                GameObject game = new GameObject("SWGame");
+                game.SetActive(false);
+                game.AddComponent<GameFlowLogic>();
+                GameObject worldCamera = new GameObject("WorldMiddleGroundCamera");
+                worldCamera.transform.SetParent(game.transform, false);
+                worldCamera.transform.position = new Vector3(0f, 0f, -10f);
+                GameObject ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/UI/GameUI"));
+                ui.transform.SetParent(game.transform, false);
+                scene.Game = game.AddComponent<SWGame>();
+                scene.Game.worldMiddleGroundCamera = worldCamera.AddComponent<Camera>();
+
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Tutorials/TutorialBoard"));
 
                 GameObject managerGO = new GameObject("Match3Manager");
                 managerGO.SetActive(false);
@@ -53,32 +95,76 @@ namespace Game.Tests
                 managerGO.AddComponent<BoardAnimations>();
                 managerGO.AddComponent<SWTileSwitchInput>();
                 managerGO.AddComponent<MatchesController>();
-                managerGO.AddComponent<HintsController>().timeToShowHint = 3f;
+                managerGO.AddComponent<HintsController>();
                 managerGO.AddComponent<BoardShuffleController>();
-                managerGO.AddComponent<TriggerTilesSpawner>();
-                managerGO.AddComponent<ScoreSystem>();
+                managerGO.AddComponent<SWTriggerTilesSpawner>();
+                managerGO.AddComponent<SWScoreSystem>();
                 managerGO.AddComponent<ResizeCamera>();
-                managerGO.AddComponent<BasicLevelLoader>();
+                managerGO.AddComponent<SWLevelLoader>();
                 managerGO.AddComponent<Match3Logic>();
                 scene.Manager = managerGO.AddComponent<Match3Manager>();
                 scene.Manager.gameCamera = scene.GameCamera;
-                managerGO.SetActive(true);
 
-                BoardAnimations.OnUserTilesSwitchReturned += (a, b) => scene.Events.Add("SwitchReturned");
-                BoardAnimations.OnUserPerformedNewMove += (a, b) => scene.Events.Add("NewMove");
-                BoardShuffleController.OnBoardShuffleRequired += () => scene.Events.Add("ShuffleRequired");
-                Match3TurnDirector.OnTileCreated += t => scene.Events.Add("Created " + t.tileType);
-                TileSpawnerBehavior.OnSpawnedTile += t => scene.Events.Add("Spawned");
-                Match3TurnDirector.OnAnyTileDestroyed += t => scene.Events.Add("Destroyed");
+                scene.Listen();
+                game.SetActive(true);
+                managerGO.SetActive(true);
                 return scene;
             }
 
-            /// <summary>Runs frames until the player may move on a board at rest.</summary>
+            /// <summary>What the start does: MainFSM boots DordaTo until it is ready (static state of a previous run cleared).</summary>
+            static void Boot()
+            {
+                ClearStaticEvents();
+                TestHost.Fresh();
+                typeof(DordaTo).GetProperty("isReady").GetSetMethod(true).Invoke(null, new object[] { false });
+                BlackBoard.isLoadingLevel = false;
+                HeadlessHost.OpenScene("1_Main");
+                new GameObject("MainFSM").AddComponent<MainFSM>();
+                Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000), "the game did not boot");
+                HeadlessHost.Step(5);
+                HeadlessHost.Exceptions.Clear();
+                UnityEngine.Random.InitState(11);
+            }
+
+            void Listen()
+            {
+                BoardAnimations.OnUserTilesSwitchReturned += (a, b) => Events.Add("SwitchReturned");
+                BoardAnimations.OnUserPerformedNewMove += (a, b) => Events.Add("NewMove");
+                BoardShuffleController.OnBoardShuffleRequired += () => Events.Add("ShuffleRequired");
+                Match3TurnDirector.OnTileCreated += t => Events.Add("Created " + t.tileType);
+                TileSpawnerBehavior.OnSpawnedTile += t => Events.Add("Spawned");
+                Match3TurnDirector.OnAnyTileDestroyed += t => Events.Add("Destroyed");
+                Match3Logic.OnShowObjectivePanel += () => Events.Add("ShowObjectivePanel");
+                Match3Logic.OnWinGame += () => Events.Add("WinGame");
+                Match3Logic.OnFreeFall += () => Events.Add("FreeFall");
+                Match3Logic.OnFreeFallFinished += () => Events.Add("FreeFallFinished");
+                Match3Logic.OnLoseConditionReached += () => Events.Add("LoseConditionReached");
+                Match3Logic.OnLoseConditionReachedSolved += () => Events.Add("LoseConditionReachedSolved");
+                Match3Logic.OnLoseGame += () => Events.Add("LoseGame");
+                WindowManager.Instance.OnWindowShown += w => Windows.Add(w.WindowId.ToString());
+            }
+
+            /// <summary>Runs frames until the player may move on a board at rest, no popup over it.</summary>
             public void PlayUntilStable(int maxFrames = 3000)
             {
-                bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive(), maxFrames);
-                Assert.True(done, "the board did not come to rest");
+                bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive() && WindowManager.Instance.CurrentPopup == null, maxFrames);
                 Assert.Empty(HeadlessHost.Exceptions);
+                Assert.True(done, "the board did not come to rest: " + Describe());
+            }
+
+            public void RunUntil(Func<bool> condition, string what, int maxFrames = 3000)
+            {
+                bool done = HeadlessHost.RunUntil(condition, maxFrames);
+                Assert.Empty(HeadlessHost.Exceptions);
+                Assert.True(done, what + ": " + Describe());
+            }
+
+            string Describe()
+            {
+                WindowManager windows = WindowManager.Instance;
+                return "state " + Logic.fsm.GetCurrentState().GetType().Name + ", flow " + Game.Logic.fsm.GetCurrentState().GetType().Name
+                    + ", window " + windows.CurrentWindow.WindowId + ", popup " + (windows.CurrentPopup == null ? "none" : windows.CurrentPopup.WindowId.ToString())
+                    + ", events " + string.Join(" ", Events.Where(e => e != "Destroyed" && e != "Spawned")) + ", windows " + string.Join(" ", Windows);
             }
 
             public AbstractTile Tile(int row, int col)
@@ -101,6 +187,16 @@ namespace Game.Tests
                 HeadlessHost.Step();
             }
 
+            /// <summary>A finger put on the tile and lifted.</summary>
+            public void Tap(AbstractTile tile)
+            {
+                Vector3 at = GameCamera.WorldToScreenPoint(tile.transform.position);
+                Touch(at, TouchPhase.Began);
+                Touch(at, TouchPhase.Ended);
+                Input.SimulateTouches();
+                HeadlessHost.Step();
+            }
+
             static void Touch(Vector3 position, TouchPhase phase)
             {
                 Input.SimulateTouches(new Touch { fingerId = 0, position = position, phase = phase });
@@ -116,6 +212,24 @@ namespace Game.Tests
                 return moves[0];
             }
 
+            /// <summary>A move whose tiles are all more than two cells away from the cell.</summary>
+            public PossibleMatch FindMoveAwayFrom(BoardCoord cell)
+            {
+                List<PossibleMatch> moves = new List<PossibleMatch>();
+                Manager.matchesController.FindPossibleMatches(ref moves, true);
+                Func<AbstractTile, bool> far = t => Math.Abs(t.BoardPiece.BoardPosition.row - cell.row) + Math.Abs(t.BoardPiece.BoardPosition.col - cell.col) > 2;
+                PossibleMatch move = moves.FirstOrDefault(m => far(m.toMoveTile) && m.matcheableTiles.All(far));
+                Assert.NotNull(move);
+                return move;
+            }
+
+            /// <summary>Plays the move the board shows first.</summary>
+            public void PlayAMove()
+            {
+                PossibleMatch move = FindMove();
+                Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            }
+
             public int[,] Colors()
             {
                 int[,] colors = new int[Grid.numRows, Grid.numColumns];
@@ -126,6 +240,13 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A tap on the button of that name in the popup shown.</summary>
+        static void Click(string button)
+        {
+            Transform found = WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button);
+            found.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+
         static TileMoveDirection ToDrag(DirectionToMoveTile direction)
         {
             return direction == DirectionToMoveTile.Up ? TileMoveDirection.Top
@@ -133,7 +254,7 @@ namespace Game.Tests
                 : direction == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right;
         }
 
-        /// <summary>The engine's events are static: a test starts with none of the last test's listeners.</summary>
+        /// <summary>The game's events are static: a test starts with none of the last test's listeners.</summary>
         static void ClearStaticEvents()
         {
             foreach (Type type in typeof(Match3Manager).Assembly.GetTypes())
@@ -142,7 +263,7 @@ namespace Game.Tests
                 {
                     continue;
                 }
-                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 {
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly)
                     {
@@ -153,9 +274,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LoadingALevel_BuildsItsBoardFromTheLevelData_AndShowsItsGoals()
+        {
+            Scene scene = Scene.Play("Jakku", 4);
+            scene.RunUntil(() => scene.Windows.Contains("ObjectivePopup"), "the goals were not shown");
+
+            // The board of Game/Puzzles/Levels/Jakku/Jakku 4, with the move limit and the goal of Json/Levels.
+            Assert.Equal(5, scene.Grid.numRows);
+            Assert.Equal(10, scene.Moves.RemainingMoves);
+            Assert.Equal("10", scene.UI.remainingMoves.text);
+            WinCollectTiles goal = Assert.IsType<WinCollectTiles>(Assert.Single(((MultipleWinConditions)scene.Manager.WinConditions).winConditionsList));
+            Assert.Equal(3, goal.destroyTiles[0].number);
+            // The objective popup over the game window, then the goal's frame in the game UI.
+            Assert.Contains("ShowObjectivePanel", scene.Events);
+            Assert.Equal(WindowId.GameMain, WindowManager.Instance.CurrentWindow.WindowId);
+            Assert.Equal("ObjectivePopup", scene.Windows.First());
+            GoalUIItem item = Assert.Single(UnityEngine.Object.FindObjectsOfType<GoalUIItem>());
+            Assert.Equal("3", item.countTextMeshPro.text);
+            GameObject frame = Assert.Single(scene.UI.goalFrames);
+            Assert.Equal("3", frame.GetComponent<GoalFrame>().label.text);
+            // The objective popup closes by itself and the player may move.
+            scene.PlayUntilStable();
+        }
+
+        [Fact]
         public void DragToAMatch_DestroysTheLine_TilesFallAndSpawn_ScoreRises_AndAMoveIsSpent()
         {
-            Scene scene = Scene.Build();
+            Scene scene = Scene.Play("Jakku", 1);
             scene.PlayUntilStable();
             int moves = scene.Moves.RemainingMoves;
             int score = scene.Manager.scoreSystem.Score;
@@ -172,13 +317,14 @@ namespace Game.Tests
             Assert.True(move.matcheableTiles.All(t => t == null));
             Assert.True(scene.Manager.scoreSystem.Score > score);
             Assert.Equal(moves - 1, scene.Moves.RemainingMoves);
+            Assert.Equal((moves - 1).ToString(), scene.UI.remainingMoves.text);
             Assert.DoesNotContain(0, scene.Colors().Cast<int>());
         }
-    
+
         [Fact]
         public void DragWithoutAMatch_SwitchesTheTilesBack_AndSpendsNoMove()
         {
-            Scene scene = Scene.Build();
+            Scene scene = Scene.Play("Jakku", 1);
             scene.PlayUntilStable();
             List<PossibleMatch> possible = new List<PossibleMatch>();
             scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
@@ -213,7 +359,7 @@ namespace Game.Tests
         [Fact]
         public void BoardWithoutAMove_IsShuffled_ThenTheHintShowsAMoveThatPlays()
         {
-            Scene scene = Scene.Build("Game/Puzzles/Levels/Jakku/Jakku 3");
+            Scene scene = Scene.Play("Jakku", 3);
             scene.PlayUntilStable();
 
             Assert.Contains("ShuffleRequired", scene.Events);
@@ -221,7 +367,7 @@ namespace Game.Tests
             Assert.False(scene.Logic.matchesFinder.FindMatches(true));
             Assert.Null(scene.Manager.hintsController.CurrentHint);
 
-            HeadlessHost.Advance(3.5f);
+            HeadlessHost.Advance(scene.Manager.hintsController.timeToShowHint + 0.5f);
             PossibleMatch hint = scene.Manager.hintsController.CurrentHint;
             Assert.NotNull(hint);
             scene.Events.Clear();
@@ -230,6 +376,289 @@ namespace Game.Tests
 
             Assert.Contains("NewMove", scene.Events);
             Assert.Null(scene.Manager.hintsController.CurrentHint);
+        }
+            [Fact]
+        public void ReachingTheGoal_WinsTheLevel_TheMovesLeftFallFree_AndTheWinIsSavedWithItsRewardsAndTheLife()
+        {
+            Scene scene = Scene.Play("Jakku", 4);
+            scene.PlayUntilStable();
+            int lives = Scene.Dorda.healthController.GetLivesLeft();
+            scene.Events.Clear();
+
+            // A red on (3,3) dragged down makes the bottom row Y R R R B: the three reds of the goal.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the win popup did not open");
+
+            Assert.Equal(new[] { "NewMove", "WinGame", "FreeFall", "FreeFallFinished" },
+                scene.Events.Where(e => e == "NewMove" || e == "WinGame" || e.StartsWith("FreeFall")));
+            // The moves left were turned into directional tiles that went off.
+            Assert.Contains(scene.Events, e => e == "Created " + (int)SpecialTileType.Horizontal || e == "Created " + (int)SpecialTileType.Vertical);
+            Assert.Equal(0, scene.Moves.RemainingMoves);
+            Assert.Equal(new[] { "FreeFallPopup", "WinPopup" }, scene.Windows.Where(w => w != "ObjectivePopup"));
+            // Stars and score saved, the tier reward in the inbox, the life spent by the first move given back.
+            int score = scene.Manager.scoreSystem.Score;
+            SaveGame.Slots.LevelSlot saved = Scene.Dorda.memoryCard.progression.GetLevelInfo("Jakku", "coreMemories", 3);
+            Assert.Equal(1, saved.stars);
+            Assert.Equal(score, saved.score);
+            Assert.True(Scene.Board.isWin);
+            Reward reward = Assert.Single(Scene.Dorda.memoryCard.inbox.GetRewardsFromLocation(Scene.Dorda.memoryCard.user.GetCurrentMap()));
+            Assert.Equal("MemoryDiscs", reward.name);
+            Assert.Equal(10, reward.quantity);
+            Assert.Equal(lives, Scene.Dorda.healthController.GetLivesLeft());
+            Assert.Equal("10", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Normal/Reward/Count").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
+        public void OutOfMoves_OffersMoreMoves_ThenGivingUpLosesTheLevel()
+        {
+            Scene scene = Scene.Play("Jakku", 5);
+            scene.PlayUntilStable();
+            int lives = Scene.Dorda.healthController.GetLivesLeft();
+
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            scene.PlayAMove();
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.SoftLosePopup, "no more moves were offered");
+
+            Assert.Equal(0, scene.Moves.RemainingMoves);
+            Assert.Contains("LoseConditionReached", scene.Events);
+            Assert.DoesNotContain("LoseGame", scene.Events);
+            Assert.False(scene.Logic.CanPlayerMove);
+            // The offer is the store's soft-lose popup with the extra moves for sale; the first move spent a life.
+            Assert.Equal("MoreMoves", ((ObnoNex.UI.PopUps.VirtualPurchaseWindowConfigurator)WindowManager.Instance.CurrentPopup.WindowViewConfigurator).CurrentVirtualStoreInfo.virtualPaymentId);
+            Assert.Equal(lives - 1, Scene.Dorda.healthController.GetLivesLeft());
+
+            // The player gives up: the lose popup follows, and leaving it loses the level.
+            Click("Quit");
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.LosePopup, "the lose popup did not open");
+            Click("Exit");
+            scene.RunUntil(() => scene.Events.Contains("LoseGame"), "the level was not lost");
+
+            Assert.DoesNotContain("WinGame", scene.Events);
+            Assert.DoesNotContain("LoseConditionReachedSolved", scene.Events);
+            // Leaving the level goes back to the droid bay, through the loading screen.
+            Assert.True(Scene.Board.cameFromGame);
+            scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the droid bay was not loaded");
+        }
+
+        [Fact]
+        public void FourInARow_MakesADirectionalTile_ThatClearsItsRowWhenMatched()
+        {
+            Scene scene = Scene.Play("Jakku", 6);
+            scene.PlayUntilStable();
+            scene.Events.Clear();
+
+            // (3,3) dragged down makes four reds on the bottom row: a horizontal tile where the red went.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.Contains("Created " + (int)SpecialTileType.Horizontal, scene.Events);
+            DirectionalDestroyTile directional = Assert.IsType<DirectionalDestroyTile>(scene.Tile(4, 3));
+            Assert.Equal(Direction.Horizontal, directional.direction);
+            Assert.Equal(1, directional.tileColor);
+            AbstractTile red = scene.Tile(3, 2);
+            AbstractTile[] row = new[] { scene.Tile(4, 0), scene.Tile(4, 1), red, scene.Tile(4, 4) };
+            scene.Events.Clear();
+
+            // The red above (4,2) dragged down lines it up with the horizontal tile and the red on its right: the
+            // tile goes off and its effect clears the whole row.
+            scene.Drag(red, TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.True(directional == null);
+            Assert.True(row.All(tile => tile == null));
+            Assert.True(scene.Events.Count(e => e == "Destroyed") >= 5);
+            Assert.Equal(8, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void PowerUp_PressedThenATileTapped_ClearsTheTilesRow_AndIsSpent()
+        {
+            Scene scene = Scene.Play("Jakku", 1);
+            scene.PlayUntilStable();
+            // The first launch's one laser cannon.
+            int uses = Scene.Dorda.itemController.GetPowerUpUsesLeft("LaserCanon");
+            Assert.Equal(1, uses);
+            GameObject button = scene.UI.GetPowerUpGameObject(0);
+            Assert.Equal(uses.ToString(), button.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
+            int moves = scene.Moves.RemainingMoves;
+
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            // While it waits for its target the board takes no swap.
+            Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
+            AbstractTile[] row = Enumerable.Range(0, scene.Grid.numColumns).Select(col => scene.Tile(3, col)).ToArray();
+            scene.Tap(row[2]);
+            scene.PlayUntilStable();
+
+            Assert.True(row.All(tile => tile == null));
+            Assert.Equal(uses - 1, Scene.Dorda.itemController.GetPowerUpUsesLeft("LaserCanon"));
+            // None left: the button offers to buy more.
+            Assert.False(button.transform.Find("Uses").gameObject.activeSelf);
+            Assert.True(button.transform.Find("Plus").gameObject.activeSelf);
+            Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
+            Assert.Equal(moves, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void HitBlocker_GrowsItsLayerBack_AfterTwoMovesWithoutAHit()
+        {
+            Scene scene = Scene.Play("Jakku", 7);
+            scene.PlayUntilStable();
+            MetalBlockerTile blocker = Assert.IsType<MetalBlockerTile>(scene.Tile(4, 0));
+            Assert.Equal(2, blocker.NumLayers);
+            List<BlockerTile> regenerated = new List<BlockerTile>();
+            BlockerTile.OnHasBlockerRegenerated += regenerated.Add;
+
+            // Three reds lined up beside it hit it: one layer less.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Equal(1, blocker.NumLayers);
+
+            // A move elsewhere: it is chosen to grow back. Another one: it grows back.
+            PossibleMatch move = scene.FindMoveAwayFrom(new BoardCoord(4, 0));
+            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            scene.PlayUntilStable();
+            Assert.Equal(1, blocker.NumLayers);
+            move = scene.FindMoveAwayFrom(new BoardCoord(4, 0));
+            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            scene.PlayUntilStable();
+
+            Assert.Equal(2, blocker.NumLayers);
+            Assert.Equal(new BlockerTile[] { blocker }, regenerated);
+            Assert.Same(blocker, scene.Tile(4, 0));
+            Assert.Equal(7, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void MultiBoardLevel_MovesToItsNextBoard_WhenTheFirstIsCleared()
+        {
+            Scene scene = Scene.Play("Jakku", 8);
+            scene.PlayUntilStable();
+            Board first = scene.Manager.ActiveBoard;
+            Assert.Equal(0, first.levelPosition);
+            Assert.Equal(2, scene.Logic.multiLevels.Count);
+
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            // The second board, with its goal shown and the level's moves of its own.
+            Board second = scene.Manager.ActiveBoard;
+            Assert.Equal(1, second.levelPosition);
+            Assert.False(first.gameObject.activeSelf);
+            Assert.True(second.gameObject.activeSelf);
+            Assert.DoesNotContain("WinGame", scene.Events);
+            Assert.Equal(2, scene.Windows.Count(w => w == "ObjectivePopup"));
+            Assert.Equal("3", Assert.Single(scene.UI.goalFrames).GetComponent<GoalFrame>().label.text);
+            Assert.Equal(10, scene.Moves.RemainingMoves);
+
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+            Assert.Equal(1, scene.Events.Count(e => e == "WinGame"));
+        }
+
+        [Fact]
+        public void EnemyCharacterOfTheLevel_CountsTheMoves_ThenTakesItsTurnAndStealsATile()
+        {
+            Scene scene = Scene.Play("Jakku", 9);
+            scene.PlayUntilStable();
+            // The level's character, loaded by the layout from its prefab, with its counter in the game UI.
+            CharacterBehaviour teedo = UnityEngine.Object.FindObjectOfType<CharacterBehaviour>();
+            Assert.Equal("teedo-character", teedo.name);
+            StealerBehaviour stealer = teedo.GetComponentInChildren<StealerBehaviour>();
+            Assert.Equal("0/2", stealer.uiCounterPanel.score.text);
+            List<string> turns = new List<string>();
+            List<AbstractTile> before = null, stolen = null;
+            AbstractBaseBehaviour.OnActionStarted += b => { turns.Add("Started"); before = scene.Grid.GetAllTilesInBoard(); };
+            AbstractBaseBehaviour.OnActionFinished += b => { turns.Add("Finished"); stolen = before.Where(t => t == null).ToList(); };
+
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Empty(turns);
+            Assert.Equal("1/2", stealer.uiCounterPanel.score.text);
+
+            scene.PlayAMove();
+            scene.RunUntil(() => turns.Contains("Finished"), "the character took no turn");
+            scene.PlayUntilStable();
+
+            Assert.Equal(new[] { "Started", "Finished" }, turns);
+            Assert.Single(stolen);
+            Assert.DoesNotContain(scene.Grid.GetAllPieces(), p => p.Tile == null);
+            Assert.Equal("0/2", stealer.uiCounterPanel.score.text);
+            Assert.Equal(13, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void BattleMode_ThePlayersMatchTakesPieces_ThenTheAIMovesAndTakesItsOwn()
+        {
+            Scene scene = Scene.Play("Jakku", 10);
+            scene.PlayUntilStable();
+            BattleController battle = (BattleController)scene.Manager.ActiveBoard.abstractBoardControllers.Single(c => c is BattleController);
+            BattleBoardPiece[] pieces = scene.Manager.ActiveBoard.GetComponentsInChildren<BattleBoardPiece>();
+            SWBattleModeWinCondition goal = (SWBattleModeWinCondition)((MultipleWinConditions)scene.Manager.WinConditions).winConditionsList.Single();
+            Assert.Equal(BattleController.TurnStates.playerTurn, battle.turn);
+            Assert.All(pieces, p => Assert.Equal(BattleBoardPiece.PieceOwnedBy.none, p.ownedBy));
+            Assert.Equal("30", scene.UI.VersusUIPanel.playerTilesRemainingCount.text);
+            List<AbstractTile> enemyMoves = new List<AbstractTile>();
+            BattleMatcherController.OnEnemyMoved += enemyMoves.Add;
+            int takenByPlayer = -1;
+            BattleController.OnTurnChanged += turn =>
+            {
+                if (turn == BattleController.TurnStates.enemyTurn)
+                {
+                    takenByPlayer = pieces.Count(p => p.ownedBy == BattleBoardPiece.PieceOwnedBy.player);
+                }
+            };
+
+            scene.PlayAMove();
+            scene.RunUntil(() => enemyMoves.Count == 1 && battle.turn == BattleController.TurnStates.playerTurn && scene.Logic.IsBoardStable
+                && scene.Manager.tileSwitchInput.IsInputEnabled(), "the AI did not play its turn");
+
+            // The player's line took its pieces before the turn passed; the AI answered with a move of its own,
+            // which took pieces for the enemy.
+            Assert.True(takenByPlayer >= 3);
+            Assert.True(pieces.Count(p => p.ownedBy == BattleBoardPiece.PieceOwnedBy.enemy) >= 3);
+            int player = pieces.Count(p => p.ownedBy == BattleBoardPiece.PieceOwnedBy.player);
+            Assert.Equal(30 - player, goal.GetCurrentTilesToReach());
+            Assert.Equal((30 - player).ToString(), scene.UI.VersusUIPanel.playerTilesRemainingCount.text);
+            // Only the player's move is taken from the moves.
+            Assert.Equal(14, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void TutorialOfTheLevel_ScriptsItsMatchOnTheBoard_LocksTheRest_AndEndsWhenThePlayerMakesIt()
+        {
+            Scene scene = Scene.Play("Jakku", 11);
+            TutorialsManager tutorials = Scene.Dorda.tutorialsManager;
+            scene.RunUntil(() => tutorials.IsPlayingTutorial() && scene.Manager.hintsController.CurrentHint != null && scene.Manager.tileSwitchInput.IsInputEnabled(),
+                "the level's tutorial did not start");
+            HeadlessHost.Step(3);
+
+            // Its match is on the board in its colour, and the hint shows it.
+            Assert.Equal(new[] { 2, 2, 2 }, new[] { scene.Tile(4, 0).tileColor, scene.Tile(4, 1).tileColor, scene.Tile(3, 2).tileColor });
+            Assert.NotEqual(2, scene.Tile(4, 2).tileColor);
+            PossibleMatch hint = scene.Manager.hintsController.CurrentHint;
+            Assert.Same(scene.Tile(3, 2), hint.toMoveTile);
+            Assert.Equal(DirectionToMoveTile.Down, hint.directionToMove);
+            scene.Events.Clear();
+
+            // A tile outside the tutorial does not move.
+            AbstractTile other = scene.Tile(0, 0);
+            scene.Drag(other, TileMoveDirection.Right);
+            HeadlessHost.Step(30);
+            Assert.DoesNotContain("NewMove", scene.Events);
+            Assert.Same(other, scene.Tile(0, 0));
+
+            // The tutorial's move makes the match and ends it: remembered as done, the board free again.
+            scene.Drag(scene.Tile(3, 2), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
+            Assert.False(tutorials.IsPlayingTutorial());
+            Assert.True(tutorials.HasBeenExecutedTutorialItem("JakkuTutorialMatch"));
+            PossibleMatch move = scene.FindMove();
+            scene.Events.Clear();
+            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
         }
     }
 }
