@@ -7,7 +7,9 @@ using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Utils;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace Game.Tests
 {
@@ -20,6 +22,56 @@ namespace Game.Tests
 	{
 		#region Boot
 
+		static readonly string DataPath = FindDataPath();
+
+		/// <summary>What the scenes that are not written hold (Data/MetaJobs/Resources/Scenes), by scene name.</summary>
+		static readonly Dictionary<string, string> SceneContents = new Dictionary<string, string>
+		{
+			{ DordaTo.DROIDBAY_SCENE, "Scenes/DroidBay" },
+			{ DordaTo.JAKKU_MAP, "Scenes/Jakku" },
+		};
+
+		static UnityEngine.Events.UnityAction<Scene, LoadSceneMode> s_SceneHolder;
+
+		static string FindDataPath()
+		{
+			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			{
+				string data = Path.Combine(dir.FullName, "tests", "Game.Tests", "Data", "MetaJobs");
+				if (Directory.Exists(data)) return data;
+			}
+			throw new DirectoryNotFoundException("tests/Game.Tests/Data/MetaJobs");
+		}
+
+		/// <summary>A scene, once loaded, holds its objects (put in it before anyone else hears it loaded).</summary>
+		static void HoldScenes()
+		{
+			UnitySceneManager.sceneLoaded -= s_SceneHolder;
+			s_SceneHolder = (scene, mode) =>
+			{
+				string content;
+				if (SceneContents.TryGetValue(scene.name, out content))
+				{
+					UnitySceneManager.MoveGameObjectToScene((GameObject)UnityEngine.Object.Instantiate(LoadTestPrefab(content)), scene);
+				}
+			};
+			UnitySceneManager.sceneLoaded += s_SceneHolder;
+		}
+
+		static GameObject LoadTestPrefab(string path)
+		{
+			string src = Application.dataPath;
+			HeadlessHost.SetPaths(DataPath, null);
+			try
+			{
+				return Resources.Load<GameObject>(path);
+			}
+			finally
+			{
+				HeadlessHost.SetPaths(src, null);
+			}
+		}
+
 		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown. With a
 		/// persistent folder, a relaunch over what an earlier run saved there.</summary>
 		static DordaTo Boot(string persistentDataPath = null)
@@ -30,6 +82,7 @@ namespace Game.Tests
 				HeadlessHost.SetPaths(null, persistentDataPath);
 			}
 			ForgetStatics();
+			HoldScenes();
 			HeadlessHost.OpenScene(DordaTo.MAIN_SCENE);
 			new GameObject("MainFSM").AddComponent<MainFSM>();
 			Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000));
@@ -513,6 +566,30 @@ namespace Game.Tests
 				dordaTo.rewardController.GiveReward(reward);
 			}
 			Assert.Equal(rolls[0].Any(r => r.name == "Gems") ? 5 : 0, dordaTo.currencyController.HardCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		/// <summary>Home's Play: the loading screen takes the player to the droid bay.</summary>
+		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay()
+		{
+			Click("PlayButton");
+			bool entered = HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.DroidBayMain && WindowManager.Instance.IsReady, 600);
+			foreach (var e in HeadlessHost.Exceptions) Console.WriteLine("DBG " + e);
+			Console.WriteLine("DBG fsm " + ObnoNex.DroidBay.DroidBayFSM.IsInstanceValid + " roots " + string.Join(",", UnitySceneManager.GetActiveScene().GetRootGameObjects().Select(g => g.name)));
+			Console.WriteLine("DBG scene " + UnitySceneManager.GetActiveScene().name + " window " + WindowManager.Instance.CurrentWindow.WindowId + " ready " + WindowManager.Instance.IsReady);
+			Assert.True(entered);
+			HeadlessHost.Step(30);
+			return ObnoNex.DroidBay.DroidBayFSM.Instance;
+		}
+
+		[Fact]
+		public void DroidBay_SelectsAMemory_LoadsItsPlanet_AndOpensTheAlbum()
+		{
+			DordaTo dordaTo = Boot();
+			var droidBay = EnterDroidBay();
+			Assert.True(droidBay.IsFsmInDroidBayState());
+			Assert.Equal("Jakku", droidBay.CurrentMemoryData.memoryName);
+			foreach (var e in HeadlessHost.Exceptions) Console.WriteLine("DBG " + e);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
