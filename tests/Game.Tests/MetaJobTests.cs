@@ -83,6 +83,8 @@ namespace Game.Tests
 			}
 			ForgetStatics();
 			HoldScenes();
+			// No asset bundles exist here: the bundle manager reads their assets from Resources, as Unity's editor does.
+			AssetBundles.AssetBundleDownloadManager.SimulateAssetBundleInEditor = true;
 			HeadlessHost.OpenScene(DordaTo.MAIN_SCENE);
 			new GameObject("MainFSM").AddComponent<MainFSM>();
 			Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000));
@@ -587,9 +589,38 @@ namespace Game.Tests
 		{
 			DordaTo dordaTo = Boot();
 			var droidBay = EnterDroidBay();
+			var window = (ObnoNex.UI.Windows.DroidBayWindow)WindowManager.Instance.CurrentWindow.WindowViewConfigurator;
 			Assert.True(droidBay.IsFsmInDroidBayState());
 			Assert.Equal("Jakku", droidBay.CurrentMemoryData.memoryName);
+			Assert.True(window.goButton.gameObject.activeSelf);
+
+			// The next memory, Takodana, is locked until Jakku is finished; the choice is saved.
+			Click("RightButton");
+			Assert.Equal("Takodana", droidBay.CurrentMemoryData.memoryName);
+			Assert.True(droidBay.CurrentMemoryData.Locked);
+			Assert.False(window.goButton.gameObject.activeSelf);
+			Assert.Equal("Takodana", (string)Area(ReadSave(), "user")["currentMap"]);
+			Click("LeftButton");
+			Assert.Equal("Jakku", dordaTo.memoryCard.user.GetCurrentMap());
+
+			// The album.
+			Click("AlbumButton");
+			Assert.Equal(WindowId.AlbumPopup, Popup());
+			Click("AlbumBackButton");
+			Assert.Equal(WindowId.None, Popup());
+
+			// Go: the bay camera travels to the planet while its map loads (bundles simulated from Resources).
+			Click("GoButton");
+			Assert.True(HeadlessHost.RunUntil(() => droidBay.IsFsmInPlanetState(), 600));
+			Assert.True(UnitySceneManager.GetSceneByName("Jakku").isLoaded);
+			Assert.True(ObnoNex.Maps.MapFSM.IsInstanceValid);
+			bool free = HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600);
 			foreach (var e in HeadlessHost.Exceptions) Console.WriteLine("DBG " + e);
+			var flow = dordaTo.flowManagerController.mapFlowManager;
+			Console.WriteLine("DBG state " + ObnoNex.Maps.MapFSM.Instance.fsm.GetCurrentState() + " flow " + flow.IsRunning + " idx " + typeof(FlowManager).GetField("currentActionIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(flow));
+			var anim = ObnoNex.Maps.MapFSM.Instance.animationMapState;
+			Console.WriteLine("DBG moving " + anim.movingWasFinished + " scanning " + typeof(ObnoNex.Maps.MapStates.AnimationMapState).GetField("scanningWasFinished", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(anim));
+			Assert.True(free);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}

@@ -76,6 +76,11 @@ namespace ObnoNex.Maps
 			InitAwake();
 		}
 
+		void Start()
+		{
+			InitComponent();
+		}
+
 		void InitAwake()
 		{
 			PathInfo currentPathInfo = DroidBayFSM.Instance.GetCurrentPathInfo();
@@ -114,6 +119,8 @@ namespace ObnoNex.Maps
 				// From here on every window opening locks input and every closing unlocks it.
 				RenneZoWindowLogic.OnEnter += HandleOnEnterWindow;
 				RenneZoWindowLogic.OnExit += HandleOnExitWindow;
+
+				fsm.ChangeState(initState, null);
 			}
 			else
 			{
