@@ -18,7 +18,7 @@ namespace Game.Tests
 	/// booted from its prefab as the start boots it (MainFSM on a GameObject, frames until DordaTo.isReady), and
 	/// the droid bay and map objects built as their scenes hold them.
 	/// </summary>
-	public class MetaJobTests
+	public class MetaJobTests : IDisposable
 	{
 		#region Boot
 
@@ -41,6 +41,13 @@ namespace Game.Tests
 				if (Directory.Exists(data)) return data;
 			}
 			throw new DirectoryNotFoundException("tests/Game.Tests/Data/MetaJobs");
+		}
+
+		/// <summary>What a test set on the host is undone for the tests that follow.</summary>
+		public void Dispose()
+		{
+			UnitySceneManager.sceneLoaded -= s_SceneHolder;
+			AssetBundles.AssetBundleDownloadManager.SimulateAssetBundleInEditor = false;
 		}
 
 		/// <summary>A scene, once loaded, holds its objects (put in it before anyone else hears it loaded).</summary>
@@ -575,11 +582,7 @@ namespace Game.Tests
 		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay()
 		{
 			Click("PlayButton");
-			bool entered = HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.DroidBayMain && WindowManager.Instance.IsReady, 600);
-			foreach (var e in HeadlessHost.Exceptions) Console.WriteLine("DBG " + e);
-			Console.WriteLine("DBG fsm " + ObnoNex.DroidBay.DroidBayFSM.IsInstanceValid + " roots " + string.Join(",", UnitySceneManager.GetActiveScene().GetRootGameObjects().Select(g => g.name)));
-			Console.WriteLine("DBG scene " + UnitySceneManager.GetActiveScene().name + " window " + WindowManager.Instance.CurrentWindow.WindowId + " ready " + WindowManager.Instance.IsReady);
-			Assert.True(entered);
+			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.DroidBayMain && WindowManager.Instance.IsReady, 600));
 			HeadlessHost.Step(30);
 			return ObnoNex.DroidBay.DroidBayFSM.Instance;
 		}
@@ -614,13 +617,74 @@ namespace Game.Tests
 			Assert.True(HeadlessHost.RunUntil(() => droidBay.IsFsmInPlanetState(), 600));
 			Assert.True(UnitySceneManager.GetSceneByName("Jakku").isLoaded);
 			Assert.True(ObnoNex.Maps.MapFSM.IsInstanceValid);
-			bool free = HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600);
-			foreach (var e in HeadlessHost.Exceptions) Console.WriteLine("DBG " + e);
-			var flow = dordaTo.flowManagerController.mapFlowManager;
-			Console.WriteLine("DBG state " + ObnoNex.Maps.MapFSM.Instance.fsm.GetCurrentState() + " flow " + flow.IsRunning + " idx " + typeof(FlowManager).GetField("currentActionIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(flow));
-			var anim = ObnoNex.Maps.MapFSM.Instance.animationMapState;
-			Console.WriteLine("DBG moving " + anim.movingWasFinished + " scanning " + typeof(ObnoNex.Maps.MapStates.AnimationMapState).GetField("scanningWasFinished", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(anim));
-			Assert.True(free);
+			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		/// <summary>The droid bay's Go on the current memory: the planet's map, once its state machine is free.</summary>
+		static ObnoNex.Maps.MapFSM EnterMap()
+		{
+			Click("GoButton");
+			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 900));
+			HeadlessHost.Step(10);
+			return ObnoNex.Maps.MapFSM.Instance;
+		}
+
+		/// <summary>A player's tap on a map object, as the event system delivers it.</summary>
+		static void Tap(Component target)
+		{
+			UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current),
+				UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			HeadlessHost.Step(5);
+		}
+
+		[Fact]
+		public void Map_TheLevelInfoPopupStartsANodesLevel_AfterAWinTheRewardIsCollectedAndThePathCameraMovesToTheNextNode()
+		{
+			DordaTo dordaTo = Boot();
+			EnterDroidBay();
+			var map = EnterMap();
+			PathDrawer path = map.pathDrawer;
+			Assert.Equal(2, path.GetNodesCount());
+			Assert.True(path.GetBaseFromLevelIndex(0).IsUnlocked);
+			Assert.False(path.GetBaseFromLevelIndex(1).IsUnlocked);
+
+			// The first node's level info, then Play: the level's scene loads.
+			Tap(path.GetBaseFromLevelIndex(0));
+			Assert.Equal(WindowId.LevelInfoPopup, Popup());
+			Assert.Equal("Level 1", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Normal/Level/Romanic").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Click("LevelPlayButton");
+			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.GAME_SCENE, 600));
+			var blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
+			Assert.Equal(new object[] { "Jakku", 1, true }, new object[] { blackBoard.chapterName, blackBoard.LevelNumber, blackBoard.isFarthestLevel });
+
+			// The level is won (scene 3_Game is the level play tests' business): its end saves the progress and puts
+			// the tier's rewards in the inbox, and the player goes back to the droid bay, which opens the planet again.
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1500);
+			foreach (var reward in blackBoard.Level.tier1)
+			{
+				dordaTo.rewardController.SendRewardToInbox(reward, "Jakku");
+			}
+			dordaTo.SaveGame();
+			var level = blackBoard.Level;
+			dordaTo = Boot(Application.persistentDataPath);
+			blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
+			blackBoard.chapterName = "Jakku";
+			blackBoard.LevelNumber = 1;
+			blackBoard.Level = level;
+			blackBoard.isFarthestLevel = true;
+			blackBoard.isWin = true;
+			blackBoard.cameFromGame = true;
+			Click("PlayButton");
+			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
+			HeadlessHost.Step(30);
+			map = ObnoNex.Maps.MapFSM.Instance;
+
+			// The inbox's discs are collected on the map, the next node opens and the camera has moved on to it.
+			Assert.Equal(510, dordaTo.currencyController.SoftCoins);
+			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
+			Assert.True(map.pathDrawer.GetBaseFromLevelIndex(1).IsUnlocked);
+			Assert.Equal(dordaTo.configuration.progression.GetNodeDistance("Jakku", 1), map.moveCameraBehaviour.T_CurrentDistance, 1);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}

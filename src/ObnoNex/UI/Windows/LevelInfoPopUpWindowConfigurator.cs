@@ -11,9 +11,9 @@ namespace ObnoNex.UI.Windows
         protected override void DynamicConfigure(WindowViewConfiguration configuration)
         {
             GetComponent<LevelInfoPopUpWindowView>().Configure(
-                (bool)configuration.parameters[0],
-                (bool)configuration.parameters[1],
-                (bool)configuration.parameters[2]
+                configuration.parameters[0],
+                configuration.parameters[1],
+                configuration.parameters[2]
                 );
         }
     }
