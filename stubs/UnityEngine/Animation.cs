@@ -234,6 +234,8 @@ namespace UnityEngine
             Advance();
             if (m_Triggers.Any(t => t.Key == id)) return;
             m_Triggers.Add(new KeyValuePair<int, int>(id, Time.frameCount));
+            // the state it leads to runs on the frames that follow, its clip's events with it
+            WatchEvents(NameOf(id));
         }
 
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }

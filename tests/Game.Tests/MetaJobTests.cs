@@ -80,13 +80,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown. With a
-		/// persistent folder, a relaunch over what an earlier run saved there.</summary>
-		static DordaTo Boot(string persistentDataPath = null)
+		/// persistent folder, a relaunch over what an earlier run saved there (and what beforeLaunch puts there,
+		/// once the earlier run is over).</summary>
+		static DordaTo Boot(string persistentDataPath = null, Action beforeLaunch = null)
 		{
 			TestHost.Fresh();
 			if (persistentDataPath != null)
 			{
 				HeadlessHost.SetPaths(null, persistentDataPath);
+			}
+			if (beforeLaunch != null)
+			{
+				beforeLaunch();
 			}
 			ForgetStatics();
 			HoldScenes();
@@ -645,9 +650,10 @@ namespace Game.Tests
 			EnterDroidBay();
 			var map = EnterMap();
 			PathDrawer path = map.pathDrawer;
-			Assert.Equal(2, path.GetNodesCount());
+			Assert.Equal(4, path.GetNodesCount());
 			Assert.True(path.GetBaseFromLevelIndex(0).IsUnlocked);
 			Assert.False(path.GetBaseFromLevelIndex(1).IsUnlocked);
+			Assert.IsType<ObnoNex.Maps.Bases.HeroicLevelButton>(path.GetBaseFromLevelIndex(2));
 
 			// The first node's level info, then Play: the level's scene loads.
 			Tap(path.GetBaseFromLevelIndex(0));
@@ -685,6 +691,54 @@ namespace Game.Tests
 			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
 			Assert.True(map.pathDrawer.GetBaseFromLevelIndex(1).IsUnlocked);
 			Assert.Equal(dordaTo.configuration.progression.GetNodeDistance("Jakku", 1), map.moveCameraBehaviour.T_CurrentDistance, 1);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void Gates_AHeroicGateOpensForMemoryDiscs_OrOnceItsTimerHasRunOnTheClock()
+		{
+			DordaTo dordaTo = Boot();
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 1, 1, 1000);
+			dordaTo.SaveGame();
+			EnterDroidBay();
+			var map = EnterMap();
+			var gate = (ObnoNex.Maps.Bases.HeroicLevelButton)map.pathDrawer.GetBaseFromLevelIndex(2);
+			Assert.True(gate.isOpened);
+			Assert.False(gate.IsUnlocked);
+
+			// The gate's popup: the levels before it are done and 100 discs open it; its hour starts, saved.
+			Tap(gate);
+			Assert.Equal(WindowId.HeroicMemoryInfoPopup, Popup());
+			Transform popup = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.True(popup.Find("PurchaseButton").gameObject.activeSelf);
+			Assert.Equal("100", popup.Find("PurchaseButton/Cost").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal("10", popup.Find("Time/SkipButton/Cost").GetComponent<TMPro.TextMeshProUGUI>().text);
+			DateTime opensAt;
+			Assert.True(dordaTo.memoryCard.progression.ExistTimeForAGate("Jakku", "coreMemories", 2, out opensAt));
+			Assert.InRange((opensAt - UnbiasedTime.Instance.Now()).TotalMinutes, 59, 60);
+			string persistent = Application.persistentDataPath;
+			string saveWithTimer = File.ReadAllText(Path.Combine(persistent, "Json", "SaveGame.json"));
+
+			Click("PurchaseButton");
+			Assert.True(HeadlessHost.RunUntil(() => gate.IsUnlocked && Popup() == WindowId.None, 300));
+			Assert.Equal(400, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(1, dordaTo.itemController.GetKeys("Jakku"));
+			Assert.False(dordaTo.memoryCard.progression.ExistTimeForAGate("Jakku", "coreMemories", 2, out opensAt));
+
+			// The same gate another time, left alone: the hour runs on the clock, the gates controller sees it
+			// expire on the map, and the popup opens the gate with no discs spent.
+			dordaTo = Boot(persistent, () => File.WriteAllText(Path.Combine(persistent, "Json", "SaveGame.json"), saveWithTimer));
+			EnterDroidBay();
+			map = EnterMap();
+			gate = (ObnoNex.Maps.Bases.HeroicLevelButton)map.pathDrawer.GetBaseFromLevelIndex(2);
+			Wait(61 * 60);
+			Assert.Equal(2, dordaTo.gatesController.gatesExpired["Jakku"].levelIndex);
+			Tap(gate);
+			Assert.True(HeadlessHost.RunUntil(() => gate.IsUnlocked && Popup() == WindowId.None, 300));
+			Assert.Equal(500, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(1, dordaTo.itemController.GetKeys("Jakku"));
+			Assert.False(dordaTo.gatesController.gatesExpired.ContainsKey("Jakku"));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
