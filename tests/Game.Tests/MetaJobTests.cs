@@ -583,12 +583,17 @@ namespace Game.Tests
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
-		/// <summary>Home's Play: the loading screen takes the player to the droid bay.</summary>
-		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay()
+		/// <summary>Home's Play: the loading screen takes the player to the droid bay. A new player's first visit
+		/// shows how to play (the bay's tutorial item), which the player closes unless told to leave it.</summary>
+		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay(bool closeFirstVisitTutorial = true)
 		{
 			Click("PlayButton");
 			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.DroidBayMain && WindowManager.Instance.IsReady, 600));
 			HeadlessHost.Step(30);
+			if (closeFirstVisitTutorial && Popup() == WindowId.HowToPlayPopup)
+			{
+				Click("HowToPlayBackButton");
+			}
 			return ObnoNex.DroidBay.DroidBayFSM.Instance;
 		}
 
@@ -739,6 +744,35 @@ namespace Game.Tests
 			Assert.Equal(500, dordaTo.currencyController.SoftCoins);
 			Assert.Equal(1, dordaTo.itemController.GetKeys("Jakku"));
 			Assert.False(dordaTo.gatesController.gatesExpired.ContainsKey("Jakku"));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void FTUEAndTutorials_ANewPlayersDroidBayHidesTheGemsAndItsTutorialShowsHowToPlayOnce()
+		{
+			DordaTo dordaTo = Boot();
+			EnterDroidBay(false);
+			var window = (ObnoNex.UI.Windows.DroidBayWindow)WindowManager.Instance.GetActiveWindow(WindowId.DroidBayMain).WindowViewConfigurator;
+
+			// Until Jakku's first level is behind the player, the FTUE keeps the gems out of the bay; the bay's
+			// tutorial item shows how to play, and is marked done.
+			Assert.False(window.transform.Find("TopPanel/Gems").gameObject.activeSelf);
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.HowToPlayPopup, 100));
+			Assert.True(dordaTo.memoryCard.tutorials.IsExecutedTutorialItem("DroidBay_HowToPlayTutorial"));
+			Assert.False(dordaTo.tutorialsManager.IsPlayingTutorial());
+			Click("HowToPlayBackButton");
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 1, 1, 1000);
+			dordaTo.SaveGame();
+
+			// Next launch, further on: the gems are back and the done tutorial does not come again.
+			dordaTo = Boot(Application.persistentDataPath);
+			EnterDroidBay();
+			window = (ObnoNex.UI.Windows.DroidBayWindow)WindowManager.Instance.GetActiveWindow(WindowId.DroidBayMain).WindowViewConfigurator;
+			HeadlessHost.Step(30);
+			Assert.True(window.transform.Find("TopPanel/Gems").gameObject.activeSelf);
+			Assert.Equal(WindowId.None, Popup());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OpenPopupTutorialItem>());
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
