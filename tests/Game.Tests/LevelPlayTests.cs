@@ -45,9 +45,13 @@ namespace Game.Tests
             public static BlackBoard Board { get { return Singleton<BlackBoard>.Instance; } }
 
             /// <summary>Boots the game, chooses the level on the BlackBoard and opens scene 3_Game with it.</summary>
-            public static Scene Play(string chapter, int levelNumber, BlackBoard.DifficultEnum difficulty = BlackBoard.DifficultEnum.Normal)
+            public static Scene Play(string chapter, int levelNumber, BlackBoard.DifficultEnum difficulty = BlackBoard.DifficultEnum.Normal, Action booted = null)
             {
                 Boot();
+                if (booted != null)
+                {
+                    booted();
+                }
                 Scene scene = new Scene();
                 // The levels before it are won, as they are when the map lets the player choose it.
                 for (int level = 0; level < levelNumber - 1; level++)
@@ -659,6 +663,37 @@ namespace Game.Tests
             scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
             scene.PlayUntilStable();
             Assert.Contains("NewMove", scene.Events);
+        }
+
+        [Fact]
+        public void LevelFileInThePersistentFolder_BuildsTheBoardInPlaceOfTheShippedOne()
+        {
+            // A board of the level editor's format for Jakku 1: five columns, four rows, its top-left cell missing,
+            // the top row spawning.
+            List<string> cells = new List<string>();
+            for (int row = 0; row < 4; row++)
+                for (int col = 0; col < 5; col++)
+                    if (row + col > 0)
+                        cells.Add(string.Format("{{\"Row\": {0}, \"Col\": {1}, \"Id\": \"SWBoardPiece_Normal\", \"Tile\": {{\"Id\": \"SWTile_Random\"}}{2}}}",
+                            row, col, row == 0 || (row == 1 && col == 0) ? ", \"Spawner\": {\"FirstTimeSpawnRules\": [], \"TileSpawnRules\": []}" : ""));
+            string level = "{\"boards\": [{\"NumRows\": 4, \"NumCols\": 5, \"MaxColors\": 5, \"SpawnableTiles\": [\"SWTile_Normal\", \"SWTile_Horizontal\", \"SWTile_Vertical\"], "
+                + "\"Cells\": [" + string.Join(", ", cells) + "], \"Controllers\": []}]}";
+
+            Scene scene = Scene.Play("Jakku", 1, booted: () =>
+            {
+                System.IO.Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku");
+                System.IO.File.WriteAllText(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku 1.json", level);
+            });
+            scene.PlayUntilStable();
+
+            Assert.Equal(4, scene.Grid.numRows);
+            Assert.Equal(5, scene.Grid.numColumns);
+            Assert.Null(scene.Grid[0, 0]);
+            Assert.Equal(19, scene.Grid.GetAllTilesInBoard().Count);
+            Assert.Equal("1000", ((SWMultipleWinCondition)scene.Manager.WinConditions).targetScore.ToString());
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Equal(19, scene.Grid.GetAllTilesInBoard().Count);
         }
     }
 }

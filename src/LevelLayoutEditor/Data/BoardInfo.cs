@@ -162,7 +162,7 @@ namespace LevelLayoutEditor.Data
 
 			GameObject winConditionsGO = new GameObject("WinConditions");
 			winConditionsGO.transform.SetParent(boardGO.transform, false);
-			board.winCondition = winConditionsGO.AddComponent<MultipleWinConditions>();
+			board.winCondition = winConditionsGO.AddComponent<SWMultipleWinCondition>();
 
 			GameObject loseConditionGO = new GameObject("LoseMoves");
 			loseConditionGO.transform.SetParent(boardGO.transform, false);
