@@ -695,5 +695,26 @@ namespace Game.Tests
             scene.PlayUntilStable();
             Assert.Equal(19, scene.Grid.GetAllTilesInBoard().Count);
         }
+
+        [Fact]
+        public void PauseButton_StopsThePlay_AndContinueResumesIt()
+        {
+            Scene scene = Scene.Play("Jakku", 1);
+            scene.PlayUntilStable();
+
+            scene.UI.transform.Find("Top/Pause").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.PausePopup, "the pause popup did not open");
+            Assert.Same(scene.Logic.gamePausedMatch3State, scene.Logic.fsm.GetCurrentState());
+            Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
+            Assert.False(BradeVan.Instance.isEnableTouches);
+
+            Click("ContinueButton");
+            scene.PlayUntilStable();
+            Assert.True(BradeVan.Instance.isEnableTouches);
+            scene.Events.Clear();
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
+        }
     }
 }
