@@ -1,0 +1,519 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using ElmeNex.Core.Utils;
+using ObnoNex.AppManager;
+using ObnoNex.Utils;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The meta-game jobs that scene 1_Main does not reach, each run through the program's own joining: DordaTo
+	/// booted from its prefab as the start boots it (MainFSM on a GameObject, frames until DordaTo.isReady), and
+	/// the droid bay and map objects built as their scenes hold them.
+	/// </summary>
+	public class MetaJobTests
+	{
+		#region Boot
+
+		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown. With a
+		/// persistent folder, a relaunch over what an earlier run saved there.</summary>
+		static DordaTo Boot(string persistentDataPath = null)
+		{
+			TestHost.Fresh();
+			if (persistentDataPath != null)
+			{
+				HeadlessHost.SetPaths(null, persistentDataPath);
+			}
+			ForgetStatics();
+			HeadlessHost.OpenScene(DordaTo.MAIN_SCENE);
+			new GameObject("MainFSM").AddComponent<MainFSM>();
+			Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000));
+			HeadlessHost.Step(30);
+			return Singleton<DordaTo>.Instance;
+		}
+
+		/// <summary>What a previous run left in static fields (a new process starts without it): DordaTo's ready
+		/// flag, the singletons' quitting flag and the static events.</summary>
+		static void ForgetStatics()
+		{
+			typeof(DordaTo).GetProperty("isReady").SetValue(null, false);
+			foreach (Type type in typeof(DordaTo).Assembly.GetTypes())
+			{
+				if (type.IsGenericTypeDefinition)
+				{
+					continue;
+				}
+				if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(PersistentSingleton<>))
+				{
+					typeof(Singleton<>).MakeGenericType(type).GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+				}
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+				{
+					if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly)
+					{
+						field.SetValue(null, null);
+					}
+				}
+			}
+		}
+
+		#endregion
+
+		/// <summary>Runs the host for the given time at one frame a second (a long wait, frame by frame).</summary>
+		static void Wait(float seconds)
+		{
+			float frameTime = HeadlessHost.FrameTime;
+			HeadlessHost.FrameTime = 1f;
+			try
+			{
+				HeadlessHost.Advance(seconds);
+			}
+			finally
+			{
+				HeadlessHost.FrameTime = frameTime;
+			}
+		}
+
+		/// <summary>A player's touch on the active button at that path (its end), as the start's click does.</summary>
+		static void Click(string path)
+		{
+			UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>()
+				.First(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
+			button.onClick.Invoke();
+			HeadlessHost.Step(5);
+		}
+
+		static string PathOf(Transform t)
+		{
+			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		}
+
+		static WindowId Popup()
+		{
+			PopupWindow popup = WindowManager.Instance.CurrentPopup;
+			return popup == null ? WindowId.None : popup.WindowId;
+		}
+
+		static Dictionary<string, object> ReadSave()
+		{
+			string path = Path.Combine(Application.persistentDataPath, "Json", "SaveGame.json");
+			return JsonFx.Json.JsonReader.Deserialize<Dictionary<string, object>>(File.ReadAllText(path));
+		}
+
+		static Dictionary<string, object> Area(Dictionary<string, object> save, string name)
+		{
+			return (Dictionary<string, object>)save[name];
+		}
+
+		[Fact]
+		public void Lives_SpentOne_RegenerateByTheClock_Unlimited_AndTheEmptyGateOpensTheMoreLivesStore()
+		{
+			DordaTo dordaTo = Boot();
+			var health = dordaTo.healthController;
+			Assert.Equal(5, health.GetLivesLeft());
+
+			Assert.True(health.ConsumeLife());
+			Assert.True(health.ConsumeLife());
+			Assert.Equal(3, health.GetLivesLeft());
+			Assert.Equal(3, (int)Area(ReadSave(), "health")["lives"]);
+
+			// One life comes back after the regeneration time, the next after as long again.
+			Wait(1790);
+			Assert.Equal(3, dordaTo.memoryCard.health.Lives);
+			Wait(20);
+			Assert.Equal(4, dordaTo.memoryCard.health.Lives);
+			Wait(1800);
+			Assert.Equal(5, dordaTo.memoryCard.health.Lives);
+
+			for (int i = 0; i < 5; i++)
+			{
+				Assert.True(health.ConsumeLife());
+			}
+			Assert.False(health.ConsumeLife());
+			bool played = false;
+			Assert.False(RenneZoUtils.Instance.ExecuteIfHasLives(() => played = true));
+			HeadlessHost.Step(10);
+			Assert.False(played);
+			Assert.Equal(WindowId.MoreLivesPopup, WindowManager.Instance.CurrentPopup.WindowId);
+
+			// Unlimited lives for 30 minutes: a life is not spent, and the gate lets the level start.
+			health.BuyInfiniteLives(30);
+			Assert.True(health.ConsumeLife());
+			Assert.Equal(0, dordaTo.memoryCard.health.Lives);
+			Assert.True(RenneZoUtils.Instance.ExecuteIfHasLives(() => played = true));
+			Assert.True(played);
+			Assert.Equal("∞", health.PrintLivesLeft());
+			Wait(31 * 60);
+			Assert.False(health.IsInfiniteLivesActive);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void CoinsPowerUpsAndKeys_GrantedAndSpent_AreSavedAndComeBackAtTheNextLaunch()
+		{
+			DordaTo dordaTo = Boot();
+			var currency = dordaTo.currencyController;
+			var items = dordaTo.itemController;
+			int softChanges = 0, hardChanges = 0;
+			ObnoNex.CurrencySystem.CurrencyController.OnSoftCoinsValueChanged += () => softChanges++;
+			ObnoNex.CurrencySystem.CurrencyController.OnHardCoinsValueChanged += () => hardChanges++;
+			Assert.Equal(500, currency.SoftCoins);
+			Assert.Equal(0, currency.HardCoins);
+
+			Assert.True(currency.IncrementHardCoins(30));
+			Assert.True(currency.DecrementHardCoins(12));
+			Assert.False(currency.DecrementHardCoins(19));
+			Assert.True(currency.DecrementSoftCoins(120));
+			Assert.False(currency.IncrementSoftCoins(-5));
+			Assert.Equal(new[] { 1, 2 }, new[] { softChanges, hardChanges });
+
+			Assert.Equal(3, items.GetPowerUpUsesLeft("Blaster"));
+			items.ReduceUsesOfPowerUp("Blaster");
+			items.IncrementUsesOfPowerUp("LaserCanon", 4);
+			Assert.True(items.NewPowerUp("Hyperdrive", 2));
+			Assert.False(items.NewPowerUp("Hyperdrive", 2));
+			items.ActivatePowerUpInfiniteMode("Buzzsaw");
+			items.SetPowerUp("Buzzsaw", 0);
+			Assert.True(items.CanUsePowerUp("Buzzsaw"));
+			Assert.Throws<ArgumentException>(() => items.ReduceUsesOfPowerUp("Unknown"));
+			items.AddKey("Jakku");
+			items.AddKey("Jakku");
+			items.AddConsumible("ExtraMoves", 3);
+			items.RemoveConsumible("ExtraMoves", 1);
+			dordaTo.SaveGame();
+			string persistent = Application.persistentDataPath;
+
+			dordaTo = Boot(persistent);
+
+			Assert.Equal(18, dordaTo.currencyController.HardCoins);
+			Assert.Equal(380, dordaTo.currencyController.SoftCoins);
+			items = dordaTo.itemController;
+			Assert.Equal(new[] { 2, 0, 5, 2 }, new[] { "Blaster", "Buzzsaw", "LaserCanon", "Hyperdrive" }.Select(items.GetPowerUpUsesLeft));
+			Assert.False(items.CanUsePowerUp("Buzzsaw"));
+			Assert.Equal(2, items.GetKeys("Jakku"));
+			Assert.Equal(2, items.GetConsumibleQuantiy("ExtraMoves"));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void RealMoneyStore_ListsTheProducts_AnUnpaidPurchaseGrantsNothing_APaidOneAndTheFreeBundleGrant()
+		{
+			DordaTo dordaTo = Boot();
+			PaymentsManager payments = dordaTo.paymentsManager;
+			var purchased = new List<string>();
+			PaymentsManager.OnAppStoreProductPurchased += purchased.Add;
+			var pl = (List<ProductInfo>)typeof(PaymentsManager).GetField("productList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(payments);
+			var cfg = dordaTo.configuration.store.GetAppPaymentsConfigFromPopUp("main");
+			Assert.Equal(new[] { "gems.small", "gems.medium", "gems.large" },
+				payments.GetMainAppStorePopUpInfoData().OfType<SingleAppStorePopUpItemInfo>().Select(i => i.paymentId));
+
+			// Offline, the store does not open.
+			payments.ShowMainStorePopUp();
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.ConnectionLostPopup, Popup());
+			Click("ConnectionLostOkButton");
+
+			// Online (the check reads a local file: no run reaches a server), the store opens after the first-time notice.
+			Application.SimulateInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+			payments.GetComponent<InternetChecker>().urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
+			payments.ShowMainStorePopUp();
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.InAppNotify, 100));
+			Click("InAppNotifyOkButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.ShopPopup, 100));
+			Assert.Equal(3, WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<SingleStoreItemPopUpButton>().Length);
+
+			// The billing stand-in answers unpaid: nothing is granted and the error dialog shows.
+			Click("Singles/SingleStoreItem(Clone)");
+			HeadlessHost.Advance(2);
+			Assert.Equal(0, dordaTo.currencyController.HardCoins);
+			Assert.Empty(purchased);
+			Assert.Equal(WindowId.DialogOkPopup, Popup());
+			WindowManager.Instance.Back(true);
+			HeadlessHost.Step(5);
+
+			// The test pays for the next one.
+			Prime31.GoogleIAB.TestLetNextPurchaseSucceed();
+			Click("Singles/SingleStoreItem(Clone)");
+			HeadlessHost.Advance(2);
+			Assert.Equal(50, dordaTo.currencyController.HardCoins);
+			Assert.Equal(new[] { "gems.small" }, purchased);
+
+			// The free bundle is granted without the store, once.
+			payments.PurchaseStoreProduct("bundle.welcome", true);
+			HeadlessHost.Step(5);
+			Assert.Equal(70, dordaTo.currencyController.HardCoins);
+			Assert.Equal(5, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+			Assert.True(dordaTo.memoryCard.store.IsBundleIdPurchased("bundle.welcome"));
+			Assert.DoesNotContain("bundle.welcome", payments.GetMainAppStorePopUpInfoData().Select(i => i.paymentId));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void VirtualStore_LivesBoostersAndSoftCoinsBoughtWithGems_RefusedWithoutEnoughGems()
+		{
+			DordaTo dordaTo = Boot();
+			PaymentsManager payments = dordaTo.paymentsManager;
+			var bought = new List<string>();
+			PaymentsManager.OnVirtualProductPurchased += (id, cost) => bought.Add(id + " " + cost);
+			dordaTo.currencyController.IncrementHardCoins(40);
+			for (int i = 0; i < 3; i++)
+			{
+				dordaTo.healthController.ConsumeLife();
+			}
+
+			// Lives: the MoreLives popup refills them for 12 gems.
+			payments.ShowVirtualStore(PaymentsManager.VIRTUAL_POPUP_ID_LIVES);
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.MoreLivesPopup, Popup());
+			Click("RefillButton");
+			Assert.Equal(5, dordaTo.healthController.GetLivesLeft());
+			Assert.Equal(28, dordaTo.currencyController.HardCoins);
+			Assert.Equal(WindowId.None, Popup());
+
+			// A booster: three Blasters for 15 gems.
+			payments.ShowVirtualStore("Blaster");
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.BuyBoosterPopup, Popup());
+			Click("BuyButton");
+			Assert.Equal(6, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+			Assert.Equal(13, dordaTo.currencyController.HardCoins);
+
+			// Soft coins: 30 memory discs cost 3 gems (the store's conversion factor).
+			payments.PurchaseSoftCoin(30);
+			Assert.Equal(530, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(10, dordaTo.currencyController.HardCoins);
+
+			// Not enough gems: nothing is bought and the gems store is offered (offline here: the no-connection notice).
+			payments.ShowVirtualStore("Buzzsaw");
+			HeadlessHost.Step(5);
+			Click("BuyButton");
+			Assert.Equal(2, dordaTo.itemController.GetPowerUpUsesLeft("Buzzsaw"));
+			Assert.Equal(10, dordaTo.currencyController.HardCoins);
+			Assert.Equal(WindowId.ConnectionLostPopup, Popup());
+			Assert.Equal(new[] { "MoreLives 12", "Blaster 15" }, bought);
+			Assert.Equal(10, (int)Area(ReadSave(), "currencies")["hardCoins"]);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void CloudSave_PlayGamesNotSignedIn_LoadsNothingAndKeepsTheLocalSave_AConflictChoosesLocalOrCloud()
+		{
+			DordaTo dordaTo = Boot();
+			CloudManager cloud = dordaTo.cloudManager;
+			Assert.False(cloud.IsSynchronized());
+
+			// Online, the cloud load asks Play Games, which is not signed in: nothing comes back.
+			Application.SimulateInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+			cloud.GetComponent<InternetChecker>().urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
+			string loaded = "unanswered";
+			dordaTo.StartCoroutine(cloud.LoadSaveGame(content => loaded = content));
+			Assert.True(HeadlessHost.RunUntil(() => loaded != "unanswered", 300));
+			Assert.Null(loaded);
+
+			// A cloud copy from another install with more gems: the player is asked which to keep.
+			string local = dordaTo.memoryCard.GetLocalFileContent();
+			var copy = JsonFx.Json.JsonReader.Deserialize<Dictionary<string, object>>(local);
+			copy["saveGameCloudId"] = "1521000552176";
+			((Dictionary<string, object>)copy["currencies"])["hardCoins"] = 250;
+			string other = JsonFx.Json.JsonWriter.Serialize(copy);
+			var solver = new SWCloudConflictSolver();
+			Assert.True(solver.HasConflict(local, other));
+			Assert.False(solver.HasConflict(local, local));
+
+			string chosen = null;
+			dordaTo.StartCoroutine(solver.SolveConflict(local, other, content => chosen = content));
+			HeadlessHost.Step(5);
+			Assert.Equal(WindowId.DataConflictPopup, Popup());
+			GameObject popup = WindowManager.Instance.CurrentPopup.GameObject;
+			Assert.Equal("0", popup.transform.Find("Local/HardCoins").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal("250", popup.transform.Find("Cloud/HardCoins").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Click("CloudButton");
+			Assert.Same(other, chosen);
+			Assert.Equal(WindowId.None, Popup());
+
+			dordaTo.StartCoroutine(solver.SolveConflict(local, other, content => chosen = content));
+			HeadlessHost.Step(5);
+			Click("LocalButton");
+			Assert.Same(local, chosen);
+
+			// The same save on both sides is no conflict: no question, the local copy.
+			chosen = null;
+			dordaTo.StartCoroutine(solver.SolveConflict(local, local, content => chosen = content));
+			HeadlessHost.Step(2);
+			Assert.Same(local, chosen);
+			Assert.Equal(WindowId.None, Popup());
+
+			// The cloud copy, once chosen, is what the memory card loads.
+			dordaTo.memoryCard.InitComponent(other);
+			Assert.Equal(250, dordaTo.currencyController.HardCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void AnOldFormatSave_IsUpgradedAtLaunch_StarsBecomeCoinsAndInboxRewardsPowerUps()
+		{
+			string persistent = TestHost.Fresh();
+			Directory.CreateDirectory(Path.Combine(persistent, "Json"));
+			string refill = DateTime.Now.AddSeconds(5400).ToString("o");
+			File.WriteAllText(Path.Combine(persistent, "Json", "SaveGame.json"), @"{
+				""analytics"": {""lastLevelPlaying"": 2, ""maxLevelPlaying"": 2, ""overallTierTally"": 0, ""consecutiveFailCount"": 0,
+					""levelPlayingTierSlots"": [], ""levelWinTierSlots"": [], ""levelsStepTiming"": [], ""ftueFinished"": true,
+					""ftueLevelButtonsTimes"": [], ""ftuePlayButtonsTimes"": [], ""ftueNextStep"": 4},
+				""progression"": {""Jakku"": [{""name"": ""coreMemories"", ""isLocked"": false,
+					""levels"": [{""score"": 1200, ""stars"": 3}, {""score"": 800, ""stars"": 2}]}]},
+				""health"": {""lives"": 2, ""timeToRefill"": """ + refill + @"""},
+				""user"": {""age"": 30, ""isAdult"": true},
+				""inbox"": [{""location"": ""Jakku"", ""rewards"": [{""name"": ""Blaster"", ""quantity"": 2, ""chapterName"": ""Jakku""},
+					{""name"": ""Gems"", ""quantity"": 5, ""chapterName"": ""Jakku""}]}],
+				""items"": {""heroicMemoryKeys"": [], ""heroicMemoryKeysPurchases"": [],
+					""powerUps"": [{""name"": ""Blaster"", ""quantity"": 1}, {""name"": ""Buzzsaw"", ""quantity"": 4}]},
+				""currencies"": {""softCoins"": 340},
+				""tutorials"": {""executedTutorialItems"": [""tutorial_swap""], ""executedTutorialGroups"": []}
+			}");
+
+			DordaTo dordaTo = Boot(persistent);
+
+			// Old coins become gems; each finished level gives its tier-1 memory discs (three stars also tier 2's).
+			int discs = 0;
+			for (int i = 0; i < 2; i++)
+			{
+				Core.Json.Levels.Level level = Core.Json.Levels.LevelDataController.GetMinimumInfoCoreMemory(dordaTo.gameLevels, "Jakku", i);
+				discs += level.tier1.Concat(i == 0 ? level.tier2 : new List<ObnoNex.RewardsSystem.Reward>())
+					.Where(r => r.name == "MemoryDiscs").Sum(r => r.quantity);
+			}
+			Assert.Equal(340, dordaTo.currencyController.HardCoins);
+			Assert.Equal(discs, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(new[] { 2, 1 }, new[] { 0, 1 }.Select(i => dordaTo.memoryCard.progression.GetLevelInfo("Jakku", "coreMemories", i).stars));
+			Assert.Equal(new[] { 3, 4 }, new[] { "Blaster", "Buzzsaw" }.Select(dordaTo.itemController.GetPowerUpUsesLeft));
+			Assert.Equal(2, dordaTo.healthController.GetLivesLeft());
+			Assert.Equal("Jakku", dordaTo.memoryCard.user.GetCurrentMap());
+			Assert.True(dordaTo.memoryCard.tutorials.IsExecutedTutorialItem("tutorial_swap"));
+
+			// Saved again in the current format.
+			Dictionary<string, object> save = ReadSave();
+			Assert.Equal(Application.version, save["version"]);
+			Assert.Equal(340, (int)Area(save, "currencies")["hardCoins"]);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void Analytics_GameEventsReachSwrve()
+		{
+			DordaTo dordaTo = Boot();
+			List<SwrveSDK.SentCall> sent = dordaTo.analyticsController.analyticsManager.analyticsSwerve.SDK.Sent;
+			dordaTo.currencyController.IncrementHardCoins(40);
+			dordaTo.healthController.ConsumeLife();
+			dordaTo.paymentsManager.ShowVirtualStore(PaymentsManager.VIRTUAL_POPUP_ID_LIVES);
+			HeadlessHost.Step(5);
+			Click("RefillButton");
+
+			// The first launch's starting discs, the player's balances at the session start, each window shown and the purchase with gems.
+			string[] calls = sent.Select(c => c.Kind + " " + c.Name).ToArray();
+			Assert.Equal("500", sent.First(c => c.Kind == "currency_given" && c.Name == "discs").Payload["given_amount"]);
+			Assert.Equal("500", sent.First(c => c.Kind == "user_update").Payload["disc_balance"]);
+			Assert.Equal(new[] { "event action.page_view.HomeMain", "event action.page_view.MoreLivesPopup", "purchase MoreLives", "event action.page_view.HomeMain" },
+				calls.Where(c => c.Contains("page_view") || c.StartsWith("purchase ")));
+			SwrveSDK.SentCall purchase = sent.Single(c => c.Kind == "purchase");
+			Assert.Equal(new[] { "gems", "12", "1" }, new[] { "currency", "cost", "quantity" }.Select(k => purchase.Payload[k]));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void LocalNotifications_ScheduledOnPause_ClearedOnResume()
+		{
+			DordaTo dordaTo = Boot();
+			AndroidLocalNotification.Scheduled.Clear();
+			AndroidLocalNotification.Cancelled.Clear();
+			dordaTo.healthController.ConsumeLife();
+			// What the permissions scene sets once the player has accepted notifications.
+			AndroidPermissions.notificationsGranted = true;
+			try
+			{
+				Application.SimulatePause(true);
+
+				// Lives full again in a regeneration time, and the come-back reminder in three days; no gate is waiting.
+				Assert.Equal(new[] { 1, 3 }, AndroidLocalNotification.Scheduled.Keys.OrderBy(k => k));
+				AndroidLocalNotification.Notification lives = AndroidLocalNotification.Scheduled[1];
+				Assert.Equal(1800, lives.DelaySeconds);
+				Assert.Equal("Come back!", lives.Title);
+				Assert.Equal("Your lives are full. Time to play!", lives.Message);
+				Assert.Equal(3 * 24 * 3600, AndroidLocalNotification.Scheduled[3].DelaySeconds);
+
+				Application.SimulatePause(false);
+
+				Assert.Empty(AndroidLocalNotification.Scheduled);
+				Assert.Equal(new[] { 1, 2, 3 }, AndroidLocalNotification.Cancelled);
+				Assert.Empty(HeadlessHost.Exceptions);
+			}
+			finally
+			{
+				AndroidPermissions.notificationsGranted = false;
+			}
+		}
+
+		[Fact]
+		public void CheatPanelReset_DeletesTheSaveAndPreferencesAndQuits_TheNextLaunchIsAFirstLaunch()
+		{
+			DordaTo dordaTo = Boot();
+			string persistent = Application.persistentDataPath;
+			dordaTo.currencyController.IncrementHardCoins(25);
+			Assert.True(File.Exists(Path.Combine(persistent, "Json", "SaveGame.json")));
+			Assert.True(PlayerPrefs.HasKey(DordaTo.APP_VERSION_KEY));
+
+			// The home area's button. The panel turns itself off in play (it is an editor tool), so its button's
+			// handler is reached directly.
+			GUILayout.SimulateClick("RESET AND SHUT DOWN");
+			typeof(CheatController).GetMethod("ResetAndShutDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dordaTo.cheatController, null);
+
+			Assert.True(Application.HasQuit);
+			Assert.False(Directory.Exists(Path.Combine(persistent, "Json")));
+			Assert.False(PlayerPrefs.HasKey(DordaTo.APP_VERSION_KEY));
+			HeadlessHost.Shutdown();
+
+			dordaTo = Boot(persistent);
+			Assert.Equal(0, dordaTo.currencyController.HardCoins);
+			Assert.Equal(500, dordaTo.currencyController.SoftCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void AChestRoll_DrawsOneRewardPerVariantByWeight_AndGrantsNothingItself()
+		{
+			DordaTo dordaTo = Boot();
+			UnityEngine.Random.InitState(5);
+			var rolls = new List<List<ObnoNex.RewardsSystem.Reward>>();
+			ObnoNex.RewardsSystem.RewardController.OnChestOpened += (chest, rewards) => rolls.Add(rewards);
+			var chest = new ObnoNex.RewardsSystem.Reward("SupplyChest", 1, DordaTo.CHEST_FAMILY);
+
+			for (int i = 0; i < 400; i++)
+			{
+				dordaTo.rewardController.GiveReward(chest);
+			}
+
+			Assert.Equal(400, rolls.Count);
+			Assert.All(rolls, roll => Assert.Equal(2, roll.Count));
+			// The first variant: gems 3 times in 10, blasters 7 in 10; the second: discs or a laser canon, one in two.
+			int gems = rolls.Count(roll => roll.Any(r => r.name == "Gems" && r.quantity == 5 && r.family == "Currency"));
+			int blasters = rolls.Count(roll => roll.Any(r => r.name == "Blaster" && r.quantity == 2 && r.family == "PowerUp"));
+			int discs = rolls.Count(roll => roll.Any(r => r.name == "MemoryDiscs" && r.quantity == 50));
+			Assert.Equal(400, gems + blasters);
+			Assert.InRange(gems, 80, 160);
+			Assert.InRange(discs, 150, 250);
+			Assert.Equal(0, dordaTo.currencyController.HardCoins);
+			Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+
+			// What the rewards popup then grants from the roll.
+			foreach (var reward in rolls[0])
+			{
+				dordaTo.rewardController.GiveReward(reward);
+			}
+			Assert.Equal(rolls[0].Any(r => r.name == "Gems") ? 5 : 0, dordaTo.currencyController.HardCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+	}
+}
