@@ -1,6 +1,6 @@
 // Not a Unity API: the frame driver of the headless Unity stand-in. Unity's player loop is replaced by
 // HeadlessHost.Step/Advance, which the start and the tests call to advance frames and time. Each frame runs,
-// in Unity's order: pending scene loads, Start, Update, Invoke timers, coroutines, frame updaters (DOTween),
+// in Unity's order: pending scene loads, Start, the physics triggers, Update, Invoke timers, coroutines, frame updaters (DOTween),
 // LateUpdate, OnGUI, end-of-frame coroutines, then the objects destroyed during the frame.
 using System;
 using System.Collections;
@@ -74,6 +74,7 @@ namespace UnityEngine
             ScriptableObject.s_Live.Clear();
             GameObject.s_All.Clear();
             Host.ResetState();
+            TriggerStep.Reset();
             Time.ResetTime();
             Resources.ClearCache();
             SceneManager.ResetScenes();
@@ -140,6 +141,7 @@ namespace UnityEngine
                         Messages.Call(mb, "Start");
                     }
                 }
+                TriggerStep.Run();
                 foreach (var mb in snapshot)
                 {
                     if (mb.m_Started && !mb.m_Destroyed && mb.isActiveAndEnabled) Messages.Call(mb, "Update");

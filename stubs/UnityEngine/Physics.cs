@@ -1,6 +1,9 @@
 // Stand-in for Unity's 3D physics queries, headless: colliders (Box, Sphere) keep their shape and give their
 // world bounds; Physics.Raycast/RaycastAll test rays against the enabled colliders of active objects with
-// real ray-box and ray-sphere maths (no simulation: nothing moves or collides by itself). LayerMask names
+// real ray-box and ray-sphere maths (no simulation: nothing moves or collides by itself). Each frame, before
+// Update, a trigger collider overlapping another collider sends OnTriggerEnter/OnTriggerStay/OnTriggerExit to
+// the behaviours of both objects, as Unity's physics step does; bodies are not simulated, so every collider takes
+// part as a kinematic body would (Unity would also want a Rigidbody on one of the two). LayerMask names
 // layers from a plain table: Unity's built-in layers, then each other name takes the next free user layer
 // (8..31) the first time it is asked for, as a project's layer settings would list them. Plane and
 // as called.
@@ -365,6 +368,91 @@ namespace UnityEngine
             return Object.FindObjectsOfType<Collider>()
                 .Where(c => c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0 && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)
                 .ToArray();
+        }
+    }
+
+    /// <summary>The trigger part of Unity's physics step (the frame driver runs it before Update).</summary>
+    internal static class TriggerStep
+    {
+        static readonly HashSet<KeyValuePair<Collider, Collider>> s_Touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        internal static void Reset() { s_Touching.Clear(); }
+
+        static bool Live(Collider c)
+        {
+            return c != null && c.enabled && c.gameObject != null && c.gameObject.activeInHierarchy;
+        }
+
+        static bool Overlap(Collider a, Collider b)
+        {
+            var sa = a as SphereCollider;
+            var sb = b as SphereCollider;
+            if (sa != null && sb != null)
+            {
+                float ra = sa.bounds.extents.x, rb = sb.bounds.extents.x;
+                return (sa.bounds.center - sb.bounds.center).sqrMagnitude < (ra + rb) * (ra + rb);
+            }
+            if (sa != null || sb != null)
+            {
+                var sphere = sa ?? sb;
+                var other = sa != null ? b : a;
+                var c = sphere.bounds.center;
+                float r = sphere.bounds.extents.x;
+                return (other.bounds.ClosestPoint(c) - c).sqrMagnitude < r * r;
+            }
+            var ba = a.bounds;
+            var bb = b.bounds;
+            return ba.min.x < bb.max.x && ba.max.x > bb.min.x && ba.min.y < bb.max.y && ba.max.y > bb.min.y && ba.min.z < bb.max.z && ba.max.z > bb.min.z;
+        }
+
+        static void Send(Collider to, string message, Collider other)
+        {
+            if (to == null || to.gameObject == null) return;
+            foreach (var mb in to.gameObject.GetComponents<MonoBehaviour>())
+            {
+                if (!mb.m_Destroyed && mb.enabled) Messages.Send(mb, message, other);
+            }
+        }
+
+        internal static void Run()
+        {
+            var colliders = new List<Collider>();
+            foreach (var go in GameObject.s_All.ToArray())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (var c in go.m_Components)
+                {
+                    var col = c as Collider;
+                    if (col != null && !col.m_Destroyed && col.enabled) colliders.Add(col);
+                }
+            }
+            var now = new HashSet<KeyValuePair<Collider, Collider>>();
+            if (colliders.Any(c => c.isTrigger))
+            {
+                foreach (var t in colliders.Where(c => c.isTrigger))
+                {
+                    foreach (var c in colliders)
+                    {
+                        if (c == t || c.gameObject == t.gameObject || (c.isTrigger && c.GetInstanceID() < t.GetInstanceID())) continue;
+                        if (Physics.GetIgnoreLayerCollision(t.gameObject.layer, c.gameObject.layer) || !Overlap(t, c)) continue;
+                        now.Add(new KeyValuePair<Collider, Collider>(t, c));
+                    }
+                }
+            }
+            foreach (var pair in s_Touching.ToArray())
+            {
+                if (now.Contains(pair)) continue;
+                s_Touching.Remove(pair);
+                if (Live(pair.Key)) Send(pair.Key, "OnTriggerExit", pair.Value);
+                if (Live(pair.Value)) Send(pair.Value, "OnTriggerExit", pair.Key);
+            }
+            foreach (var pair in now)
+            {
+                string message = s_Touching.Add(pair) ? "OnTriggerEnter" : "OnTriggerStay";
+                if (!Live(pair.Key) || !Live(pair.Value)) continue;
+                Send(pair.Key, message, pair.Value);
+                Send(pair.Value, message, pair.Key);
+            }
         }
     }
 }
