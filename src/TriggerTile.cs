@@ -7,6 +7,7 @@ public abstract class TriggerTile : AbstractTile {
 
 	public int destroyColor { get; set; }
 	public bool isTriggerCombined { get; set; }
+	bool isDestructionFinished;
 
 	[Space(5)]
 	[Header("Trigger properties")]
@@ -25,6 +26,10 @@ public abstract class TriggerTile : AbstractTile {
 	}
 	
 	public virtual void FinishDestruction (){
+		// Effects may finish their owner and its partner a second time when they end: a trigger goes once.
+		if (isDestructionFinished)
+			return;
+		isDestructionFinished = true;
 		TileDestroy (false, true, true, true);
 	}
 

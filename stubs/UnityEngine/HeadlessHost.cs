@@ -319,6 +319,11 @@ namespace UnityEngine
                     if (co.m_Stack.Count == 0)
                     {
                         Finish(co);
+                        // As in Unity, a coroutine that waits for this one goes on in the same frame.
+                        foreach (var waiting in s_Coroutines.ToArray())
+                        {
+                            if (!waiting.m_Done && waiting.m_Wait == co) Run(waiting);
+                        }
                         return;
                     }
                     continue;

@@ -102,9 +102,11 @@ namespace Game.Tests
                 managerGO.AddComponent<HintsController>();
                 managerGO.AddComponent<BoardShuffleController>();
                 managerGO.AddComponent<SWTriggerTilesSpawner>();
+                managerGO.AddComponent<ProbabilisticSpawnController>();
                 managerGO.AddComponent<SWScoreSystem>();
                 managerGO.AddComponent<ResizeCamera>();
                 managerGO.AddComponent<SWLevelLoader>();
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Effects/TriggersCombined")).transform.SetParent(managerGO.transform, false);
                 managerGO.AddComponent<Match3Logic>();
                 scene.Manager = managerGO.AddComponent<Match3Manager>();
                 scene.Manager.gameCamera = scene.GameCamera;
@@ -715,6 +717,94 @@ namespace Game.Tests
             scene.PlayAMove();
             scene.PlayUntilStable();
             Assert.Contains("NewMove", scene.Events);
+        }
+
+        [Fact]
+        public void LShapedMatch_MakesABomb_ThatClearsItsNeighbourhoodWhenMatched()
+        {
+            Scene scene = Scene.Play("Jakku", 12);
+            scene.PlayUntilStable();
+            scene.Events.Clear();
+
+            // The red on (5,2) dragged up makes an L on (4,2): two reds on its left, two above. The bomb comes where it
+            // went, in its colour.
+            scene.Drag(scene.Tile(5, 2), TileMoveDirection.Top);
+            scene.PlayUntilStable();
+
+            Assert.Contains("Created " + (int)SpecialTileType.Bomb, scene.Events);
+            BombTile bomb = Assert.IsType<BombTile>(scene.Tile(4, 2));
+            Assert.Equal(1, bomb.tileColor);
+            AbstractTile red = scene.Tile(3, 1);
+            AbstractTile[] around = new[] { scene.Tile(3, 2), scene.Tile(3, 3), scene.Tile(4, 1), scene.Tile(4, 3), scene.Tile(5, 1), scene.Tile(5, 2), scene.Tile(5, 3) };
+            AbstractTile[] further = new[] { scene.Tile(2, 2), scene.Tile(3, 0), scene.Tile(4, 4), scene.Tile(6, 2) };
+            scene.Events.Clear();
+
+            // The red above (4,1) dragged down lines it up with the red on (4,0) and the bomb: the bomb goes off.
+            scene.Drag(red, TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.True(bomb == null);
+            Assert.True(around.All(tile => tile == null));
+            Assert.True(further.All(tile => tile != null));
+            // It leaves a time bomb of its colour behind.
+            TimeBombTile timeBomb = Assert.Single(scene.Grid.GetAllTilesInBoard().OfType<TimeBombTile>());
+            Assert.Equal(1, timeBomb.tileColor);
+            Assert.Equal(8, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void FiveInARow_MakesAColourBomb_ThatClearsTheColourItIsSwappedWith()
+        {
+            Scene scene = Scene.Play("Jakku", 13);
+            scene.PlayUntilStable();
+            scene.Events.Clear();
+
+            // The blue on (3,2) dragged down makes five blues on the bottom row.
+            scene.Drag(scene.Tile(3, 2), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.Contains("Created " + (int)SpecialTileType.ColorBomb, scene.Events);
+            ColorBombTile colorBomb = Assert.IsType<ColorBombTile>(scene.Tile(4, 2));
+            List<AbstractTile> tiles = scene.Grid.GetAllTilesInBoard();
+            List<AbstractTile> greens = tiles.Where(t => t.tileColor == 2).ToList();
+            Assert.Equal(6, greens.Count);
+            Assert.Equal(2, scene.Tile(3, 2).tileColor);
+            scene.Events.Clear();
+
+            // Swapped with the green above it: every green goes, and only the greens.
+            scene.Drag(colorBomb, TileMoveDirection.Top);
+            scene.PlayUntilStable();
+
+            Assert.True(colorBomb == null);
+            Assert.True(greens.All(tile => tile == null));
+            Assert.Equal(tiles.Count - greens.Count - 1, scene.Grid.GetAllTilesInBoard().Count);
+            Assert.DoesNotContain(scene.Grid.GetAllTilesInBoard(), t => t.tileColor == 2);
+            Assert.Equal(8, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void TwoBombsSwapped_ExplodeTogether_TwoCellsAround()
+        {
+            Scene scene = Scene.Play("Jakku", 14);
+            scene.PlayUntilStable();
+            BombTile left = Assert.IsType<BombTile>(scene.Tile(2, 2));
+            Assert.IsType<BombTile>(scene.Tile(2, 3));
+            List<AbstractTile> reached = new List<AbstractTile>(), outside = new List<AbstractTile>();
+            for (int row = 0; row < 5; row++)
+                for (int col = 0; col < 7; col++)
+                    (col == 0 || col == 6 ? outside : reached).Add(scene.Tile(row, col));
+            scene.Events.Clear();
+
+            // The left bomb dragged onto the right one: the pair's blast, centred where the dragged bomb went,
+            // reaches two cells around it; both bombs go and leave a time bomb each.
+            scene.Drag(left, TileMoveDirection.Right);
+            scene.PlayUntilStable();
+
+            Assert.Contains("NewMove", scene.Events);
+            Assert.True(reached.All(tile => tile == null));
+            Assert.True(outside.All(tile => tile != null));
+            Assert.Equal(2, scene.Grid.GetAllTilesInBoard().OfType<TimeBombTile>().Count());
+            Assert.Equal(9, scene.Moves.RemainingMoves);
         }
     }
 }

@@ -230,12 +230,13 @@ public class Match3Logic : MonoBehaviour
 
 	/// <summary>
 	/// True while something is still happening on the board: tiles falling, switching, matched or
-	/// being destroyed or held, gaps waiting for tiles, turns waiting, the board locked.
+	/// being destroyed or held, gaps waiting for tiles, turns waiting, destroy effects running, the
+	/// board locked.
 	/// </summary>
 	public bool IsBoardActive()
 	{
 		Match3Manager manager = Match3Manager.Instance;
-		if (UnstableLock > 0)
+		if (UnstableLock > 0 || FindObjectOfType<DestroyEffect>() != null)
 		{
 			return true;
 		}

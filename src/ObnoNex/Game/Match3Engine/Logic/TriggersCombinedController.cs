@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,11 +31,12 @@ public class TriggersCombinedController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called when a trigger ends a swap: the moved trigger of a combined pair launches the pair.
+	/// Called when a trigger ends a swap: the moved trigger of a combined pair launches the pair (a
+	/// pair with a colour bomb is launched by the colour bomb, through its TriggerTileAbility).
 	/// </summary>
 	public void StartDestroyForTriggerTiles(TriggerTile tile, AbstractTile neighborTile)
 	{
-		if (tile == null || !tile.isTriggerCombined || !tile.wasTappedFirst || tile.isDestroying)
+		if (tile == null || !tile.isTriggerCombined || !tile.wasTappedFirst || tile.isDestroying || tile is ColorBombTile || neighborTile is ColorBombTile)
 		{
 			return;
 		}
@@ -42,8 +44,9 @@ public class TriggersCombinedController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Launches the effect of the pair from the trigger: both tiles belong to it from then on.
-	/// Without an effect for the pair, each trigger goes with its own effect.
+	/// Launches the effect of the pair from the trigger: both tiles belong to it from then on, and
+	/// those it leaves on the board go once no effect of the trigger is left. Without an effect for
+	/// the pair, each trigger goes with its own effect.
 	/// </summary>
 	public void TriggerCombinedTilesLogic(TriggerTile tile, AbstractTile other)
 	{
@@ -62,6 +65,7 @@ public class TriggersCombinedController : MonoBehaviour
 				other.IsUserMoveable = false;
 			}
 			destroyEffect.InitAndLaunchEffect(tile, other);
+			StartCoroutine(FinishPairAfterEffects(tile, other));
 			return;
 		}
 
@@ -92,6 +96,23 @@ public class TriggersCombinedController : MonoBehaviour
 		if (other != null)
 		{
 			other.Destroy(true, true, true, true);
+		}
+	}
+
+	IEnumerator FinishPairAfterEffects(TriggerTile tile, AbstractTile other)
+	{
+		do
+		{
+			yield return null;
+		}
+		while (tile != null && Array.Exists(FindObjectsOfType<DestroyEffect>(), effect => effect.ownerTile == tile));
+
+		foreach (AbstractTile pairTile in new AbstractTile[] { tile, other })
+		{
+			if (pairTile != null && pairTile.BoardPiece != null && pairTile.BoardPiece.Tile == pairTile && pairTile is TriggerTile)
+			{
+				(pairTile as TriggerTile).FinishDestruction();
+			}
 		}
 	}
 
