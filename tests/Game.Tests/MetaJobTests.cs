@@ -7,7 +7,9 @@ using ElmeNex.Core.Utils;
 using ObnoNex.AppManager;
 using ObnoNex.Utils;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace Game.Tests
 {
@@ -16,20 +18,85 @@ namespace Game.Tests
 	/// booted from its prefab as the start boots it (MainFSM on a GameObject, frames until DordaTo.isReady), and
 	/// the droid bay and map objects built as their scenes hold them.
 	/// </summary>
-	public class MetaJobTests
+	public class MetaJobTests : IDisposable
 	{
 		#region Boot
 
+		static readonly string DataPath = FindDataPath();
+
+		/// <summary>What the scenes that are not written hold (Data/MetaJobs/Resources/Scenes), by scene name.</summary>
+		static readonly Dictionary<string, string> SceneContents = new Dictionary<string, string>
+		{
+			{ DordaTo.DROIDBAY_SCENE, "Scenes/DroidBay" },
+			{ DordaTo.JAKKU_MAP, "Scenes/Jakku" },
+		};
+
+		static UnityEngine.Events.UnityAction<Scene, LoadSceneMode> s_SceneHolder;
+
+		static string FindDataPath()
+		{
+			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			{
+				string data = Path.Combine(dir.FullName, "tests", "Game.Tests", "Data", "MetaJobs");
+				if (Directory.Exists(data)) return data;
+			}
+			throw new DirectoryNotFoundException("tests/Game.Tests/Data/MetaJobs");
+		}
+
+		/// <summary>What a test set on the host is undone for the tests that follow.</summary>
+		public void Dispose()
+		{
+			UnitySceneManager.sceneLoaded -= s_SceneHolder;
+			AssetBundles.AssetBundleDownloadManager.SimulateAssetBundleInEditor = false;
+		}
+
+		/// <summary>A scene, once loaded, holds its objects (put in it before anyone else hears it loaded).</summary>
+		static void HoldScenes()
+		{
+			UnitySceneManager.sceneLoaded -= s_SceneHolder;
+			s_SceneHolder = (scene, mode) =>
+			{
+				string content;
+				if (SceneContents.TryGetValue(scene.name, out content))
+				{
+					UnitySceneManager.MoveGameObjectToScene((GameObject)UnityEngine.Object.Instantiate(LoadTestPrefab(content)), scene);
+				}
+			};
+			UnitySceneManager.sceneLoaded += s_SceneHolder;
+		}
+
+		static GameObject LoadTestPrefab(string path)
+		{
+			string src = Application.dataPath;
+			HeadlessHost.SetPaths(DataPath, null);
+			try
+			{
+				return Resources.Load<GameObject>(path);
+			}
+			finally
+			{
+				HeadlessHost.SetPaths(src, null);
+			}
+		}
+
 		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown. With a
-		/// persistent folder, a relaunch over what an earlier run saved there.</summary>
-		static DordaTo Boot(string persistentDataPath = null)
+		/// persistent folder, a relaunch over what an earlier run saved there (and what beforeLaunch puts there,
+		/// once the earlier run is over).</summary>
+		static DordaTo Boot(string persistentDataPath = null, Action beforeLaunch = null)
 		{
 			TestHost.Fresh();
 			if (persistentDataPath != null)
 			{
 				HeadlessHost.SetPaths(null, persistentDataPath);
 			}
+			if (beforeLaunch != null)
+			{
+				beforeLaunch();
+			}
 			ForgetStatics();
+			HoldScenes();
+			// No asset bundles exist here: the bundle manager reads their assets from Resources, as Unity's editor does.
+			AssetBundles.AssetBundleDownloadManager.SimulateAssetBundleInEditor = true;
 			HeadlessHost.OpenScene(DordaTo.MAIN_SCENE);
 			new GameObject("MainFSM").AddComponent<MainFSM>();
 			Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000));
@@ -513,6 +580,165 @@ namespace Game.Tests
 				dordaTo.rewardController.GiveReward(reward);
 			}
 			Assert.Equal(rolls[0].Any(r => r.name == "Gems") ? 5 : 0, dordaTo.currencyController.HardCoins);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		/// <summary>Home's Play: the loading screen takes the player to the droid bay.</summary>
+		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay()
+		{
+			Click("PlayButton");
+			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.DroidBayMain && WindowManager.Instance.IsReady, 600));
+			HeadlessHost.Step(30);
+			return ObnoNex.DroidBay.DroidBayFSM.Instance;
+		}
+
+		[Fact]
+		public void DroidBay_SelectsAMemory_LoadsItsPlanet_AndOpensTheAlbum()
+		{
+			DordaTo dordaTo = Boot();
+			var droidBay = EnterDroidBay();
+			var window = (ObnoNex.UI.Windows.DroidBayWindow)WindowManager.Instance.CurrentWindow.WindowViewConfigurator;
+			Assert.True(droidBay.IsFsmInDroidBayState());
+			Assert.Equal("Jakku", droidBay.CurrentMemoryData.memoryName);
+			Assert.True(window.goButton.gameObject.activeSelf);
+
+			// The next memory, Takodana, is locked until Jakku is finished; the choice is saved.
+			Click("RightButton");
+			Assert.Equal("Takodana", droidBay.CurrentMemoryData.memoryName);
+			Assert.True(droidBay.CurrentMemoryData.Locked);
+			Assert.False(window.goButton.gameObject.activeSelf);
+			Assert.Equal("Takodana", (string)Area(ReadSave(), "user")["currentMap"]);
+			Click("LeftButton");
+			Assert.Equal("Jakku", dordaTo.memoryCard.user.GetCurrentMap());
+
+			// The album.
+			Click("AlbumButton");
+			Assert.Equal(WindowId.AlbumPopup, Popup());
+			Click("AlbumBackButton");
+			Assert.Equal(WindowId.None, Popup());
+
+			// Go: the bay camera travels to the planet while its map loads (bundles simulated from Resources).
+			Click("GoButton");
+			Assert.True(HeadlessHost.RunUntil(() => droidBay.IsFsmInPlanetState(), 600));
+			Assert.True(UnitySceneManager.GetSceneByName("Jakku").isLoaded);
+			Assert.True(ObnoNex.Maps.MapFSM.IsInstanceValid);
+			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		/// <summary>The droid bay's Go on the current memory: the planet's map, once its state machine is free.</summary>
+		static ObnoNex.Maps.MapFSM EnterMap()
+		{
+			Click("GoButton");
+			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 900));
+			HeadlessHost.Step(10);
+			return ObnoNex.Maps.MapFSM.Instance;
+		}
+
+		/// <summary>A player's tap on a map object, as the event system delivers it.</summary>
+		static void Tap(Component target)
+		{
+			UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current),
+				UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+			HeadlessHost.Step(5);
+		}
+
+		[Fact]
+		public void Map_TheLevelInfoPopupStartsANodesLevel_AfterAWinTheRewardIsCollectedAndThePathCameraMovesToTheNextNode()
+		{
+			DordaTo dordaTo = Boot();
+			EnterDroidBay();
+			var map = EnterMap();
+			PathDrawer path = map.pathDrawer;
+			Assert.Equal(4, path.GetNodesCount());
+			Assert.True(path.GetBaseFromLevelIndex(0).IsUnlocked);
+			Assert.False(path.GetBaseFromLevelIndex(1).IsUnlocked);
+			Assert.IsType<ObnoNex.Maps.Bases.HeroicLevelButton>(path.GetBaseFromLevelIndex(2));
+
+			// The first node's level info, then Play: the level's scene loads.
+			Tap(path.GetBaseFromLevelIndex(0));
+			Assert.Equal(WindowId.LevelInfoPopup, Popup());
+			Assert.Equal("Level 1", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Normal/Level/Romanic").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Click("LevelPlayButton");
+			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.GAME_SCENE, 600));
+			var blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
+			Assert.Equal(new object[] { "Jakku", 1, true }, new object[] { blackBoard.chapterName, blackBoard.LevelNumber, blackBoard.isFarthestLevel });
+
+			// The level is won (scene 3_Game is the level play tests' business): its end saves the progress and puts
+			// the tier's rewards in the inbox, and the player goes back to the droid bay, which opens the planet again.
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1500);
+			foreach (var reward in blackBoard.Level.tier1)
+			{
+				dordaTo.rewardController.SendRewardToInbox(reward, "Jakku");
+			}
+			dordaTo.SaveGame();
+			var level = blackBoard.Level;
+			dordaTo = Boot(Application.persistentDataPath);
+			blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
+			blackBoard.chapterName = "Jakku";
+			blackBoard.LevelNumber = 1;
+			blackBoard.Level = level;
+			blackBoard.isFarthestLevel = true;
+			blackBoard.isWin = true;
+			blackBoard.cameFromGame = true;
+			Click("PlayButton");
+			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
+			HeadlessHost.Step(30);
+			map = ObnoNex.Maps.MapFSM.Instance;
+
+			// The inbox's discs are collected on the map, the next node opens and the camera has moved on to it.
+			Assert.Equal(510, dordaTo.currencyController.SoftCoins);
+			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
+			Assert.True(map.pathDrawer.GetBaseFromLevelIndex(1).IsUnlocked);
+			Assert.Equal(dordaTo.configuration.progression.GetNodeDistance("Jakku", 1), map.moveCameraBehaviour.T_CurrentDistance, 1);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void Gates_AHeroicGateOpensForMemoryDiscs_OrOnceItsTimerHasRunOnTheClock()
+		{
+			DordaTo dordaTo = Boot();
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 1, 1, 1000);
+			dordaTo.SaveGame();
+			EnterDroidBay();
+			var map = EnterMap();
+			var gate = (ObnoNex.Maps.Bases.HeroicLevelButton)map.pathDrawer.GetBaseFromLevelIndex(2);
+			Assert.True(gate.isOpened);
+			Assert.False(gate.IsUnlocked);
+
+			// The gate's popup: the levels before it are done and 100 discs open it; its hour starts, saved.
+			Tap(gate);
+			Assert.Equal(WindowId.HeroicMemoryInfoPopup, Popup());
+			Transform popup = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.True(popup.Find("PurchaseButton").gameObject.activeSelf);
+			Assert.Equal("100", popup.Find("PurchaseButton/Cost").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal("10", popup.Find("Time/SkipButton/Cost").GetComponent<TMPro.TextMeshProUGUI>().text);
+			DateTime opensAt;
+			Assert.True(dordaTo.memoryCard.progression.ExistTimeForAGate("Jakku", "coreMemories", 2, out opensAt));
+			Assert.InRange((opensAt - UnbiasedTime.Instance.Now()).TotalMinutes, 59, 60);
+			string persistent = Application.persistentDataPath;
+			string saveWithTimer = File.ReadAllText(Path.Combine(persistent, "Json", "SaveGame.json"));
+
+			Click("PurchaseButton");
+			Assert.True(HeadlessHost.RunUntil(() => gate.IsUnlocked && Popup() == WindowId.None, 300));
+			Assert.Equal(400, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(1, dordaTo.itemController.GetKeys("Jakku"));
+			Assert.False(dordaTo.memoryCard.progression.ExistTimeForAGate("Jakku", "coreMemories", 2, out opensAt));
+
+			// The same gate another time, left alone: the hour runs on the clock, the gates controller sees it
+			// expire on the map, and the popup opens the gate with no discs spent.
+			dordaTo = Boot(persistent, () => File.WriteAllText(Path.Combine(persistent, "Json", "SaveGame.json"), saveWithTimer));
+			EnterDroidBay();
+			map = EnterMap();
+			gate = (ObnoNex.Maps.Bases.HeroicLevelButton)map.pathDrawer.GetBaseFromLevelIndex(2);
+			Wait(61 * 60);
+			Assert.Equal(2, dordaTo.gatesController.gatesExpired["Jakku"].levelIndex);
+			Tap(gate);
+			Assert.True(HeadlessHost.RunUntil(() => gate.IsUnlocked && Popup() == WindowId.None, 300));
+			Assert.Equal(500, dordaTo.currencyController.SoftCoins);
+			Assert.Equal(1, dordaTo.itemController.GetKeys("Jakku"));
+			Assert.False(dordaTo.gatesController.gatesExpired.ContainsKey("Jakku"));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
