@@ -45,9 +45,13 @@ namespace Game.Tests
             public static BlackBoard Board { get { return Singleton<BlackBoard>.Instance; } }
 
             /// <summary>Boots the game, chooses the level on the BlackBoard and opens scene 3_Game with it.</summary>
-            public static Scene Play(string chapter, int levelNumber, BlackBoard.DifficultEnum difficulty = BlackBoard.DifficultEnum.Normal)
+            public static Scene Play(string chapter, int levelNumber, BlackBoard.DifficultEnum difficulty = BlackBoard.DifficultEnum.Normal, Action booted = null)
             {
                 Boot();
+                if (booted != null)
+                {
+                    booted();
+                }
                 Scene scene = new Scene();
                 // The levels before it are won, as they are when the map lets the player choose it.
                 for (int level = 0; level < levelNumber - 1; level++)
@@ -98,9 +102,11 @@ namespace Game.Tests
                 managerGO.AddComponent<HintsController>();
                 managerGO.AddComponent<BoardShuffleController>();
                 managerGO.AddComponent<SWTriggerTilesSpawner>();
+                managerGO.AddComponent<ProbabilisticSpawnController>();
                 managerGO.AddComponent<SWScoreSystem>();
                 managerGO.AddComponent<ResizeCamera>();
                 managerGO.AddComponent<SWLevelLoader>();
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Effects/TriggersCombined")).transform.SetParent(managerGO.transform, false);
                 managerGO.AddComponent<Match3Logic>();
                 scene.Manager = managerGO.AddComponent<Match3Manager>();
                 scene.Manager.gameCamera = scene.GameCamera;
@@ -659,6 +665,146 @@ namespace Game.Tests
             scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
             scene.PlayUntilStable();
             Assert.Contains("NewMove", scene.Events);
+        }
+
+        [Fact]
+        public void LevelFileInThePersistentFolder_BuildsTheBoardInPlaceOfTheShippedOne()
+        {
+            // A board of the level editor's format for Jakku 1: five columns, four rows, its top-left cell missing,
+            // the top row spawning.
+            List<string> cells = new List<string>();
+            for (int row = 0; row < 4; row++)
+                for (int col = 0; col < 5; col++)
+                    if (row + col > 0)
+                        cells.Add(string.Format("{{\"Row\": {0}, \"Col\": {1}, \"Id\": \"SWBoardPiece_Normal\", \"Tile\": {{\"Id\": \"SWTile_Random\"}}{2}}}",
+                            row, col, row == 0 || (row == 1 && col == 0) ? ", \"Spawner\": {\"FirstTimeSpawnRules\": [], \"TileSpawnRules\": []}" : ""));
+            string level = "{\"boards\": [{\"NumRows\": 4, \"NumCols\": 5, \"MaxColors\": 5, \"SpawnableTiles\": [\"SWTile_Normal\", \"SWTile_Horizontal\", \"SWTile_Vertical\"], "
+                + "\"Cells\": [" + string.Join(", ", cells) + "], \"Controllers\": []}]}";
+
+            Scene scene = Scene.Play("Jakku", 1, booted: () =>
+            {
+                System.IO.Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku");
+                System.IO.File.WriteAllText(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku/Jakku 1.json", level);
+            });
+            scene.PlayUntilStable();
+
+            Assert.Equal(4, scene.Grid.numRows);
+            Assert.Equal(5, scene.Grid.numColumns);
+            Assert.Null(scene.Grid[0, 0]);
+            Assert.Equal(19, scene.Grid.GetAllTilesInBoard().Count);
+            Assert.Equal("1000", ((SWMultipleWinCondition)scene.Manager.WinConditions).targetScore.ToString());
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Equal(19, scene.Grid.GetAllTilesInBoard().Count);
+        }
+
+        [Fact]
+        public void PauseButton_StopsThePlay_AndContinueResumesIt()
+        {
+            Scene scene = Scene.Play("Jakku", 1);
+            scene.PlayUntilStable();
+
+            scene.UI.transform.Find("Top/Pause").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.PausePopup, "the pause popup did not open");
+            Assert.Same(scene.Logic.gamePausedMatch3State, scene.Logic.fsm.GetCurrentState());
+            Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
+            Assert.False(BradeVan.Instance.isEnableTouches);
+
+            Click("ContinueButton");
+            scene.PlayUntilStable();
+            Assert.True(BradeVan.Instance.isEnableTouches);
+            scene.Events.Clear();
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
+        }
+
+        [Fact]
+        public void LShapedMatch_MakesABomb_ThatClearsItsNeighbourhoodWhenMatched()
+        {
+            Scene scene = Scene.Play("Jakku", 12);
+            scene.PlayUntilStable();
+            scene.Events.Clear();
+
+            // The red on (5,2) dragged up makes an L on (4,2): two reds on its left, two above. The bomb comes where it
+            // went, in its colour.
+            scene.Drag(scene.Tile(5, 2), TileMoveDirection.Top);
+            scene.PlayUntilStable();
+
+            Assert.Contains("Created " + (int)SpecialTileType.Bomb, scene.Events);
+            BombTile bomb = Assert.IsType<BombTile>(scene.Tile(4, 2));
+            Assert.Equal(1, bomb.tileColor);
+            AbstractTile red = scene.Tile(3, 1);
+            AbstractTile[] around = new[] { scene.Tile(3, 2), scene.Tile(3, 3), scene.Tile(4, 1), scene.Tile(4, 3), scene.Tile(5, 1), scene.Tile(5, 2), scene.Tile(5, 3) };
+            AbstractTile[] further = new[] { scene.Tile(2, 2), scene.Tile(3, 0), scene.Tile(4, 4), scene.Tile(6, 2) };
+            scene.Events.Clear();
+
+            // The red above (4,1) dragged down lines it up with the red on (4,0) and the bomb: the bomb goes off.
+            scene.Drag(red, TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.True(bomb == null);
+            Assert.True(around.All(tile => tile == null));
+            Assert.True(further.All(tile => tile != null));
+            // It leaves a time bomb of its colour behind.
+            TimeBombTile timeBomb = Assert.Single(scene.Grid.GetAllTilesInBoard().OfType<TimeBombTile>());
+            Assert.Equal(1, timeBomb.tileColor);
+            Assert.Equal(8, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void FiveInARow_MakesAColourBomb_ThatClearsTheColourItIsSwappedWith()
+        {
+            Scene scene = Scene.Play("Jakku", 13);
+            scene.PlayUntilStable();
+            scene.Events.Clear();
+
+            // The blue on (3,2) dragged down makes five blues on the bottom row.
+            scene.Drag(scene.Tile(3, 2), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.Contains("Created " + (int)SpecialTileType.ColorBomb, scene.Events);
+            ColorBombTile colorBomb = Assert.IsType<ColorBombTile>(scene.Tile(4, 2));
+            List<AbstractTile> tiles = scene.Grid.GetAllTilesInBoard();
+            List<AbstractTile> greens = tiles.Where(t => t.tileColor == 2).ToList();
+            Assert.Equal(6, greens.Count);
+            Assert.Equal(2, scene.Tile(3, 2).tileColor);
+            scene.Events.Clear();
+
+            // Swapped with the green above it: every green goes, and only the greens.
+            scene.Drag(colorBomb, TileMoveDirection.Top);
+            scene.PlayUntilStable();
+
+            Assert.True(colorBomb == null);
+            Assert.True(greens.All(tile => tile == null));
+            Assert.Equal(tiles.Count - greens.Count - 1, scene.Grid.GetAllTilesInBoard().Count);
+            Assert.DoesNotContain(scene.Grid.GetAllTilesInBoard(), t => t.tileColor == 2);
+            Assert.Equal(8, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void TwoBombsSwapped_ExplodeTogether_TwoCellsAround()
+        {
+            Scene scene = Scene.Play("Jakku", 14);
+            scene.PlayUntilStable();
+            BombTile left = Assert.IsType<BombTile>(scene.Tile(2, 2));
+            Assert.IsType<BombTile>(scene.Tile(2, 3));
+            List<AbstractTile> reached = new List<AbstractTile>(), outside = new List<AbstractTile>();
+            for (int row = 0; row < 5; row++)
+                for (int col = 0; col < 7; col++)
+                    (col == 0 || col == 6 ? outside : reached).Add(scene.Tile(row, col));
+            scene.Events.Clear();
+
+            // The left bomb dragged onto the right one: the pair's blast, centred where the dragged bomb went,
+            // reaches two cells around it; both bombs go and leave a time bomb each.
+            scene.Drag(left, TileMoveDirection.Right);
+            scene.PlayUntilStable();
+
+            Assert.Contains("NewMove", scene.Events);
+            Assert.True(reached.All(tile => tile == null));
+            Assert.True(outside.All(tile => tile != null));
+            Assert.Equal(2, scene.Grid.GetAllTilesInBoard().OfType<TimeBombTile>().Count());
+            Assert.Equal(9, scene.Moves.RemainingMoves);
         }
     }
 }
