@@ -29,7 +29,7 @@ namespace Game.Tests
     public class LevelPlayTests
     {
         /// <summary>What scene 3_Game holds, and a player's finger on it.</summary>
-        sealed class Scene
+        internal sealed class Scene
         {
             public Match3Manager Manager;
             public SWGame Game;
@@ -52,6 +52,12 @@ namespace Game.Tests
                 {
                     booted();
                 }
+                return Open(chapter, levelNumber, difficulty);
+            }
+
+            /// <summary>Chooses the level on the BlackBoard of the game running and opens scene 3_Game with it.</summary>
+            public static Scene Open(string chapter, int levelNumber, BlackBoard.DifficultEnum difficulty = BlackBoard.DifficultEnum.Normal)
+            {
                 Scene scene = new Scene();
                 // The levels before it are won, as they are when the map lets the player choose it.
                 for (int level = 0; level < levelNumber - 1; level++)

@@ -775,5 +775,39 @@ namespace Game.Tests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<OpenPopupTutorialItem>());
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
+
+		[Fact]
+		public void ExtraMoves_OutOfMovesInALevel_BoughtWithGems_AddTheMovesAndSpendTheGems_RefusedWithoutEnoughGems()
+		{
+			LevelPlayTests.Scene scene = LevelPlayTests.Scene.Play("Jakku", 5);
+			DordaTo dordaTo = Singleton<DordaTo>.Instance;
+			scene.PlayUntilStable();
+			scene.PlayAMove();
+			scene.PlayUntilStable();
+			scene.PlayAMove();
+			scene.RunUntil(() => Popup() == WindowId.SoftLosePopup, "no more moves were offered");
+			Assert.Equal(0, scene.Moves.RemainingMoves);
+
+			// No gems: the five moves for 9 gems are refused, and the gems store is offered (offline here: the
+			// no-connection notice); the offer is there again once that is closed.
+			Click("MoreMoves");
+			Assert.Equal(WindowId.ConnectionLostPopup, Popup());
+			Assert.Equal(0, scene.Moves.RemainingMoves);
+			Click("ConnectionLostOkButton");
+			Assert.Equal(WindowId.SoftLosePopup, Popup());
+
+			// With gems: the moves are added, the gems spent and saved, and the level goes on.
+			dordaTo.currencyController.IncrementHardCoins(20);
+			Click("MoreMoves");
+			scene.RunUntil(() => Popup() == WindowId.None && scene.Logic.CanPlayerMove, "the level did not go on");
+			Assert.Equal(5, scene.Moves.RemainingMoves);
+			Assert.Equal(11, dordaTo.currencyController.HardCoins);
+			Assert.Equal(11, (int)Area(ReadSave(), "currencies")["hardCoins"]);
+			Assert.Contains("LoseConditionReachedSolved", scene.Events);
+			Assert.DoesNotContain("LoseGame", scene.Events);
+			scene.PlayAMove();
+			scene.PlayUntilStable();
+			Assert.Equal(4, scene.Moves.RemainingMoves);
+		}
 	}
 }
