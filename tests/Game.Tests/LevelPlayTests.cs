@@ -109,6 +109,7 @@ namespace Game.Tests
                 managerGO.AddComponent<BoardShuffleController>();
                 managerGO.AddComponent<SWTriggerTilesSpawner>();
                 managerGO.AddComponent<ProbabilisticSpawnController>();
+                managerGO.AddComponent<Extensions.Match3Engine.Match3Code.Spawn.TileSpawnerController>();
                 managerGO.AddComponent<SWScoreSystem>();
                 managerGO.AddComponent<ResizeCamera>();
                 managerGO.AddComponent<SWLevelLoader>();

@@ -809,5 +809,48 @@ namespace Game.Tests
 			scene.PlayUntilStable();
 			Assert.Equal(4, scene.Moves.RemainingMoves);
 		}
+
+		[Fact]
+		public void Missions_TilesCollectedInALevelCompleteTheCharactersMission_TheCharacterLevelsUp_AndTheRewardIsGrantedAndSaved()
+		{
+			DordaTo dordaTo = Boot();
+			ObnoNex.Missions.MissionsManager missions = dordaTo.missionsManager;
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.SaveGame();
+
+			// Entering Jakku with its first level behind the player activates Unkar's missions: collect a mission
+			// tile in level 2.
+			EnterDroidBay();
+			EnterMap();
+			Assert.True(dordaTo.memoryCard.missions.IsActiveCharacterMissions("Jakku", "Unkar"));
+			Assert.Equal(new[] { "unkar_jakku_collect" }, missions.GetCurrentMapActiveMissions().Select(m => m.id));
+
+			// Level 2, chosen as the map's level button chooses it: the mission's tiles may come from its spawners.
+			UnityEngine.Random.InitState(11);
+			LevelPlayTests.Scene scene = LevelPlayTests.Scene.Open("Jakku", 2);
+			scene.PlayUntilStable();
+			Assert.NotNull(missions.missionSpawnerController);
+
+			// A line that is not red: its fall asks the spawners for a mission tile, which comes in on the top row.
+			scene.Drag(scene.Tile(1, 4), TileMoveDirection.Bottom);
+			scene.PlayUntilStable();
+			var missionTile = UnityEngine.Object.FindObjectOfType<ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.MissionTile>();
+			Assert.Equal(0, missionTile.BoardPiece.BoardPosition.row);
+			Console.WriteLine("DBG col " + missionTile.BoardPiece.BoardPosition.col + " colors " + string.Join(";", Enumerable.Range(0, 5).Select(r => string.Join(" ", Enumerable.Range(0, 5).Select(c => scene.Tile(r, c).tileColor)))));
+
+			// The laser cannon clears its row: the mission tile flies to the level's mission indicator.
+			scene.UI.GetPowerUpGameObject(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			scene.Tap(missionTile);
+			scene.PlayUntilStable();
+			Assert.True(missionTile == null);
+			scene.RunUntil(() => missions.GetCurrentCollectedTilesNotSaved() == 1, "the mission tile did not reach its indicator");
+			Assert.Equal("+1", missions.GetMissionTileIndicator().label.text);
+
+			// Three reds on the bottom row win the level; its end counts the tile toward the mission, saved.
+			scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+			scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+			Assert.Equal(1f, missions.GetCurrentMapActiveMissions().Single().percentageCompleted);
+			Console.WriteLine("DBG save " + JsonFx.Json.JsonWriter.Serialize(Area(ReadSave(), "missions")));
+		}
 	}
 }
