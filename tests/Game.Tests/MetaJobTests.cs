@@ -851,6 +851,31 @@ namespace Game.Tests
 			scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
 			Assert.Equal(1f, missions.GetCurrentMapActiveMissions().Single().percentageCompleted);
 			Console.WriteLine("DBG save " + JsonFx.Json.JsonWriter.Serialize(Area(ReadSave(), "missions")));
+
+			// Back on the map, through the loading screen and the droid bay: the collected tile flies to the mission
+			// in the missions popup, which shows it completed.
+			Assert.Equal("+1", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Mission/MissionTiles/Amount").GetComponent<TMPro.TextMeshProUGUI>().text);
+			bool processed = false;
+			ObnoNex.Missions.MissionsManager.OnFinishMapMissionsProcess += () => processed = true;
+			Click("Continue");
+			bool back = HeadlessHost.RunUntil(() => processed && ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 3000);
+			Console.WriteLine("DBG back=" + back + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
+			HeadlessHost.Step(60);
+			Console.WriteLine("DBG buttons=" + string.Join(",", UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Select(b => PathOf(b.transform))));
+			Transform button = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content/MissionButton(Clone)");
+			Console.WriteLine("DBG count=" + button.Find("Progress/Count").GetComponent<UnityEngine.UI.Text>().text);
+
+			// The player collects it: Unkar's progress, his level up, then the reward.
+			Click("MissionButton(Clone)");
+			bool progress = HeadlessHost.RunUntil(() => Popup() == WindowId.CharacterProgressPopup, 600);
+			Console.WriteLine("DBG progress=" + progress + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
+			bool rewards = HeadlessHost.RunUntil(() => Popup() == WindowId.RewardsPopup, 1200);
+			Console.WriteLine("DBG rewards=" + rewards + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
+			HeadlessHost.Step(60);
+			Click("TapZone");
+			bool done = HeadlessHost.RunUntil(() => Popup() == WindowId.None, 1200);
+			Console.WriteLine("DBG done=" + done + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
+			Console.WriteLine("DBG save " + JsonFx.Json.JsonWriter.Serialize(Area(ReadSave(), "missions")) + " blaster=" + dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
 		}
 	}
 }
