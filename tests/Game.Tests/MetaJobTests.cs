@@ -825,57 +825,65 @@ namespace Game.Tests
 			Assert.True(dordaTo.memoryCard.missions.IsActiveCharacterMissions("Jakku", "Unkar"));
 			Assert.Equal(new[] { "unkar_jakku_collect" }, missions.GetCurrentMapActiveMissions().Select(m => m.id));
 
-			// Level 2, chosen as the map's level button chooses it: the mission's tiles may come from its spawners.
+			// Level 2, chosen as the map's level button chooses it. A line that is not red: its fall asks the level's
+			// spawners for a mission tile, which comes in on the top row.
 			UnityEngine.Random.InitState(11);
 			LevelPlayTests.Scene scene = LevelPlayTests.Scene.Open("Jakku", 2);
 			scene.PlayUntilStable();
-			Assert.NotNull(missions.missionSpawnerController);
-
-			// A line that is not red: its fall asks the spawners for a mission tile, which comes in on the top row.
 			scene.Drag(scene.Tile(1, 4), TileMoveDirection.Bottom);
 			scene.PlayUntilStable();
 			var missionTile = UnityEngine.Object.FindObjectOfType<ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.MissionTile>();
 			Assert.Equal(0, missionTile.BoardPiece.BoardPosition.row);
-			Console.WriteLine("DBG col " + missionTile.BoardPiece.BoardPosition.col + " colors " + string.Join(";", Enumerable.Range(0, 5).Select(r => string.Join(" ", Enumerable.Range(0, 5).Select(c => scene.Tile(r, c).tileColor)))));
 
 			// The laser cannon clears its row: the mission tile flies to the level's mission indicator.
 			scene.UI.GetPowerUpGameObject(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			scene.Tap(missionTile);
-			scene.PlayUntilStable();
-			Assert.True(missionTile == null);
 			scene.RunUntil(() => missions.GetCurrentCollectedTilesNotSaved() == 1, "the mission tile did not reach its indicator");
 			Assert.Equal("+1", missions.GetMissionTileIndicator().label.text);
 
-			// Three reds on the bottom row win the level; its end counts the tile toward the mission, saved.
+			// Three reds on the bottom row win the level; its end counts the tile toward the mission, which is
+			// complete, and saves it.
 			scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
 			scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
-			Assert.Equal(1f, missions.GetCurrentMapActiveMissions().Single().percentageCompleted);
-			Console.WriteLine("DBG save " + JsonFx.Json.JsonWriter.Serialize(Area(ReadSave(), "missions")));
-
-			// Back on the map, through the loading screen and the droid bay: the collected tile flies to the mission
-			// in the missions popup, which shows it completed.
 			Assert.Equal("+1", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Mission/MissionTiles/Amount").GetComponent<TMPro.TextMeshProUGUI>().text);
-			bool processed = false;
-			ObnoNex.Missions.MissionsManager.OnFinishMapMissionsProcess += () => processed = true;
-			Click("Continue");
-			bool back = HeadlessHost.RunUntil(() => processed && ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 3000);
-			Console.WriteLine("DBG back=" + back + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
-			HeadlessHost.Step(60);
-			Console.WriteLine("DBG buttons=" + string.Join(",", UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Select(b => PathOf(b.transform))));
-			Transform button = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content/MissionButton(Clone)");
-			Console.WriteLine("DBG count=" + button.Find("Progress/Count").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(1f, missions.GetCurrentMapActiveMissions().Single().percentageCompleted);
+			var tiles = (Dictionary<string, object>[])Area(ReadSave(), "missions")["missionsTilesCollected"];
+			Assert.Equal(1, (int)((Dictionary<string, object>[])tiles.Single()["tilesCollected"]).Single()["count"]);
 
-			// The player collects it: Unkar's progress, his level up, then the reward.
+			// Back on the map, through the loading screen and the droid bay: the missions popup shows the tile reach
+			// the mission, complete.
+			bool shown = false;
+			ObnoNex.Missions.MissionsManager.OnFinishMapMissionsProcess += () => shown = true;
+			Click("Continue");
+			Assert.True(HeadlessHost.RunUntil(() => shown && ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 3000));
+			Assert.Equal(WindowId.MissionsPopup, Popup());
+			Transform button = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content/MissionButton(Clone)");
+			Assert.Equal("Collect a mission tile in level 2", button.Find("Description").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(HeadlessHost.RunUntil(() => button.Find("Progress/Count").GetComponent<UnityEngine.UI.Text>().text == "1/1", 300));
+
+			// The player collects it: Unkar's progress, 100 XP of 100, levels him up; then his level's reward, two
+			// blasters, granted at the player's tap.
 			Click("MissionButton(Clone)");
-			bool progress = HeadlessHost.RunUntil(() => Popup() == WindowId.CharacterProgressPopup, 600);
-			Console.WriteLine("DBG progress=" + progress + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
-			bool rewards = HeadlessHost.RunUntil(() => Popup() == WindowId.RewardsPopup, 1200);
-			Console.WriteLine("DBG rewards=" + rewards + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
-			HeadlessHost.Step(60);
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.CharacterProgressPopup, 600));
+			Transform progress = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal(new[] { "UNKAR PLUTT", "Level 1", "+100" }, new[] { "Name/Romanic", "Level/Romanic", "Experience" }
+				.Select(p => progress.Find(p).GetComponent<TMPro.TextMeshProUGUI>().text));
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.RewardsPopup && WindowManager.Instance.CurrentPopup.GameObject.transform.Find("TapZone").gameObject.activeSelf, 1200));
+			Assert.Equal("BLASTERS", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Subtitle").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
 			Click("TapZone");
-			bool done = HeadlessHost.RunUntil(() => Popup() == WindowId.None, 1200);
-			Console.WriteLine("DBG done=" + done + " popup=" + Popup() + " exc=" + string.Join(" | ", HeadlessHost.Exceptions.Select(e => e.ToString())));
-			Console.WriteLine("DBG save " + JsonFx.Json.JsonWriter.Serialize(Area(ReadSave(), "missions")) + " blaster=" + dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None, 1200));
+
+			// Granted and saved: the mission collected, Unkar on his level 2 with the 100 XP of level 1 spent, two more
+			// blasters.
+			Assert.Equal(5, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
+			Assert.Equal(1, missions.GetCurrentCharacterLevel("Unkar", "Jakku"));
+			Dictionary<string, object> save = ReadSave();
+			Assert.Equal(new[] { "unkar_jakku_collect" }, (string[])Area(save, "missions")["collectedMissionIds"]);
+			var unkar = ((Dictionary<string, object>[])Area(save, "missions")["charactersMissions"]).Single();
+			Assert.Equal(new[] { 100 }, (int[])((Dictionary<string, object>[])unkar["chapters"]).Single()["levelsAchievedXP"]);
+			Assert.Equal(5, (int)((Dictionary<string, object>[])Area(save, "items")["powerUps"]).Single(p => (string)p["name"] == "Blaster")["quantity"]);
+			Assert.Empty(HeadlessHost.Exceptions);
 		}
 	}
 }
