@@ -852,14 +852,16 @@ namespace Game.Tests
 
 			// Back on the map, through the loading screen and the droid bay: the missions popup shows the tile reach
 			// the mission, complete.
-			bool shown = false;
+			bool shown = false, animated = false;
 			ObnoNex.Missions.MissionsManager.OnFinishMapMissionsProcess += () => shown = true;
+			MissionButtonController.OnEntryAnimationFinished += id => animated = true;
 			Click("Continue");
-			Assert.True(HeadlessHost.RunUntil(() => shown && ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 3000));
+			Assert.True(HeadlessHost.RunUntil(() => shown && animated && ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 3000));
 			Assert.Equal(WindowId.MissionsPopup, Popup());
 			Transform button = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content/MissionButton(Clone)");
 			Assert.Equal("Collect a mission tile in level 2", button.Find("Description").GetComponent<UnityEngine.UI.Text>().text);
-			Assert.True(HeadlessHost.RunUntil(() => button.Find("Progress/Count").GetComponent<UnityEngine.UI.Text>().text == "1/1", 300));
+			Assert.Equal("1/1", button.Find("Progress/Count").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(1f, button.Find("Progress/Bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
 
 			// The player collects it: Unkar's progress, 100 XP of 100, levels him up; then his level's reward, two
 			// blasters, granted at the player's tap.
@@ -868,16 +870,19 @@ namespace Game.Tests
 			Transform progress = WindowManager.Instance.CurrentPopup.GameObject.transform;
 			Assert.Equal(new[] { "UNKAR PLUTT", "Level 1", "+100" }, new[] { "Name/Romanic", "Level/Romanic", "Experience" }
 				.Select(p => progress.Find(p).GetComponent<TMPro.TextMeshProUGUI>().text));
+			Assert.True(HeadlessHost.RunUntil(() => progress.Find("Progress/Counter").GetComponent<UnityEngine.UI.Text>().text == "100/100", 600));
+			Assert.Equal(1f, progress.Find("Progress/Bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
 			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.RewardsPopup && WindowManager.Instance.CurrentPopup.GameObject.transform.Find("TapZone").gameObject.activeSelf, 1200));
 			Assert.Equal("BLASTERS", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Subtitle").GetComponent<TMPro.TextMeshProUGUI>().text);
 			Assert.Equal(3, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
 			Click("TapZone");
 			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None, 1200));
 
-			// Granted and saved: the mission collected, Unkar on his level 2 with the 100 XP of level 1 spent, two more
-			// blasters.
+			// Granted and saved: the mission collected, Unkar on his level 2 (no XP yet of its 150) with the 100 XP of
+			// level 1 spent, two more blasters.
 			Assert.Equal(5, dordaTo.itemController.GetPowerUpUsesLeft("Blaster"));
-			Assert.Equal(1, missions.GetCurrentCharacterLevel("Unkar", "Jakku"));
+			ObnoNex.Missions.Data.CharacterMissionsInfoData info = missions.GetCurrentMapCharactersInfoForChapter().Single();
+			Assert.Equal(new[] { 2, 0, 150 }, new[] { info.level, info.currentXP, info.totalXP });
 			Dictionary<string, object> save = ReadSave();
 			Assert.Equal(new[] { "unkar_jakku_collect" }, (string[])Area(save, "missions")["collectedMissionIds"]);
 			var unkar = ((Dictionary<string, object>[])Area(save, "missions")["charactersMissions"]).Single();
