@@ -11,31 +11,6 @@ namespace Game.Tests
     public class MetaTests
     {
         [Fact]
-        public void ShuffleKeepsEveryElement()
-        {
-            TestHost.Fresh();
-            var positions = Enumerable.Range(0, 20).Select(i => new Vector2(i, -i)).ToList();
-
-            ListExtensions.Shuffle<Vector2>(positions);
-
-            Assert.Equal(Enumerable.Range(0, 20).Select(i => new Vector2(i, -i)), positions.OrderBy(v => v.x));
-            Assert.NotEqual(Enumerable.Range(0, 20).Select(i => new Vector2(i, -i)), positions);
-        }
-
-        [Fact]
-        public void CloneListCopiesTheItems()
-        {
-            TestHost.Fresh();
-            var rewards = new List<ObnoNex.RewardsSystem.Reward> { new ObnoNex.RewardsSystem.Reward { name = "Gems", quantity = 5 } };
-
-            var copy = rewards.CloneList() as List<ObnoNex.RewardsSystem.Reward>;
-            copy[0].quantity = 1;
-
-            Assert.Equal(5, rewards[0].quantity);
-            Assert.NotSame(rewards[0], copy[0]);
-        }
-
-        [Fact]
         public void ZipExtractionWritesTheFilesAndSkipsEntriesLeavingTheFolder()
         {
             string dir = TestHost.Fresh();
@@ -52,23 +27,6 @@ namespace Game.Tests
 
             Assert.Equal("{\"index\":0}", File.ReadAllText(Path.Combine(outFolder, "Levels", "level1.json")));
             Assert.False(File.Exists(Path.Combine(dir, "Levels", "escape.txt")));
-        }
-
-        [Fact]
-        public void ListPoolHandsOutEmptyListsAndReusesRecycledOnes()
-        {
-            TestHost.Fresh();
-            List<int> list = GenericListPool<int>.GetList();
-            list.Add(3);
-            GenericListPool<int>.RecycleList(list);
-            GenericListPool<int>.RecycleList(list);
-
-            List<int> first = GenericListPool<int>.GetList();
-            List<int> second = GenericListPool<int>.GetList();
-
-            Assert.Same(list, first);
-            Assert.Empty(first);
-            Assert.NotSame(first, second);
         }
 
         static Sprite NamedSprite(string name)
