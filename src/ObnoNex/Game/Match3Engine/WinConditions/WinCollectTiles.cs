@@ -66,24 +66,12 @@ public class WinCollectTiles : AbstractWinCondition
 
 	public override float CalculateObjectiveProgress()
 	{
-		int totalAmount = 0;
-		int totalCurrent = 0;
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			totalCurrent += Mathf.Clamp(pair.current, 0, pair.number);
-			totalAmount += pair.number;
-		}
-		return totalAmount > 0 ? (float)totalCurrent / totalAmount : 1f;
+		return ProgressOf(destroyTiles);
 	}
 
 	public override int GetObjectivesLeft()
 	{
-		int left = 0;
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			left += Mathf.Max(0, pair.number - pair.current);
-		}
-		return left;
+		return LeftOf(destroyTiles);
 	}
 
 	public override Sprite GetThumbnail(int index = 0)
@@ -93,15 +81,7 @@ public class WinCollectTiles : AbstractWinCondition
 
 	public override WinConditionStatusData GetWinConditionStatus()
 	{
-		WinConditionStatusData status = new WinConditionStatusData(destroyTiles.Length);
-		for (int i = 0; i < destroyTiles.Length; i++)
-		{
-			status.isTile[i] = true;
-			status.isByColor[i] = destroyTiles[i].isByColor;
-			status.tileData[i] = destroyTiles[i].isByColor ? destroyTiles[i].tileColor : destroyTiles[i].tileType;
-			status.remaining[i] = Mathf.Max(0, destroyTiles[i].number - destroyTiles[i].current);
-		}
-		return status;
+		return StatusOf(destroyTiles);
 	}
 
 	protected override void InitializeGoalInfo()
@@ -147,4 +127,42 @@ public class WinCollectTiles : AbstractWinCondition
 		CheckWin();
 	}
 	#endregion
+
+	/// <summary>
+	/// The share of the pairs' tiles counted so far (1 when nothing is asked); also WinDestroyTiles'.
+	/// </summary>
+	internal static float ProgressOf(DestroyTilesPair[] pairs)
+	{
+		int totalAmount = 0;
+		int totalCurrent = 0;
+		foreach (DestroyTilesPair pair in pairs)
+		{
+			totalCurrent += Mathf.Clamp(pair.current, 0, pair.number);
+			totalAmount += pair.number;
+		}
+		return totalAmount > 0 ? (float)totalCurrent / totalAmount : 1f;
+	}
+
+	internal static int LeftOf(DestroyTilesPair[] pairs)
+	{
+		int left = 0;
+		foreach (DestroyTilesPair pair in pairs)
+		{
+			left += Mathf.Max(0, pair.number - pair.current);
+		}
+		return left;
+	}
+
+	internal static WinConditionStatusData StatusOf(DestroyTilesPair[] pairs)
+	{
+		WinConditionStatusData status = new WinConditionStatusData(pairs.Length);
+		for (int i = 0; i < pairs.Length; i++)
+		{
+			status.isTile[i] = true;
+			status.isByColor[i] = pairs[i].isByColor;
+			status.tileData[i] = pairs[i].isByColor ? pairs[i].tileColor : pairs[i].tileType;
+			status.remaining[i] = Mathf.Max(0, pairs[i].number - pairs[i].current);
+		}
+		return status;
+	}
 }

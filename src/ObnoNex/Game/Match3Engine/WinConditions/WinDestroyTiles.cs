@@ -48,24 +48,12 @@ public class WinDestroyTiles : AbstractWinCondition
 
 	public override float CalculateObjectiveProgress()
 	{
-		int totalAmount = 0;
-		int totalCurrent = 0;
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			totalCurrent += Mathf.Clamp(pair.current, 0, pair.number);
-			totalAmount += pair.number;
-		}
-		return totalAmount > 0 ? (float)totalCurrent / totalAmount : 1f;
+		return WinCollectTiles.ProgressOf(destroyTiles);
 	}
 
 	public override int GetObjectivesLeft()
 	{
-		int left = 0;
-		foreach (DestroyTilesPair pair in destroyTiles)
-		{
-			left += Mathf.Max(0, pair.number - pair.current);
-		}
-		return left;
+		return WinCollectTiles.LeftOf(destroyTiles);
 	}
 
 	public override Sprite GetThumbnail(int index = 0)
@@ -75,15 +63,7 @@ public class WinDestroyTiles : AbstractWinCondition
 
 	public override WinConditionStatusData GetWinConditionStatus()
 	{
-		WinConditionStatusData status = new WinConditionStatusData(destroyTiles.Length);
-		for (int i = 0; i < destroyTiles.Length; i++)
-		{
-			status.isTile[i] = true;
-			status.isByColor[i] = destroyTiles[i].isByColor;
-			status.tileData[i] = destroyTiles[i].isByColor ? destroyTiles[i].tileColor : destroyTiles[i].tileType;
-			status.remaining[i] = Mathf.Max(0, destroyTiles[i].number - destroyTiles[i].current);
-		}
-		return status;
+		return WinCollectTiles.StatusOf(destroyTiles);
 	}
 
 	/// <summary>
