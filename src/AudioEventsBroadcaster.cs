@@ -43,7 +43,10 @@ public static class AudioEventsBroadcaster
 	/// </summary>
 	public static void SendMusicEvent(string stateName, MasterSoundManager.EventOption option = MasterSoundManager.EventOption.SWITCH)
 	{
-		Singleton<MasterSoundManager>.Instance.ChangeMusicState(stateName, option);
+		if (MasterSoundManager.IsInstanceValid)
+		{
+			Singleton<MasterSoundManager>.Instance.ChangeMusicState(stateName, option);
+		}
 	}
 
 	/// <summary>

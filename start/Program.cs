@@ -47,13 +47,18 @@ static class Program
                     break;
                 case "quit":
                     Application.Quit();
+                    HeadlessHost.Step();
                     break;
                 default:
                     Console.WriteLine("[start] commands: click <name or path>, frames <n>, quit");
                     break;
             }
         }
-        if (!Application.HasQuit) Application.Quit();
+        if (!Application.HasQuit)
+        {
+            Application.Quit();
+            HeadlessHost.Step();
+        }
         HeadlessHost.Shutdown();
         return 0;
     }

@@ -31,6 +31,13 @@ namespace Prime31
             s_LetNextPurchaseSucceed = true;
         }
 
+        /// <summary>HeadlessHost.Reset starts a fresh player: nothing owned, no purchase let through.</summary>
+        internal static void ResetState()
+        {
+            s_Owned.Clear();
+            s_LetNextPurchaseSucceed = false;
+        }
+
         public static void enableLogging(bool shouldEnable)
         {
             LoggingEnabled = shouldEnable;

@@ -36,8 +36,6 @@ namespace UnityEngine
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return 1f; } }
-        public int tagHash { get { return 0; } }
         public bool loop { get { return m_Loop; } }
 
         public bool IsName(string name)
@@ -46,7 +44,6 @@ namespace UnityEngine
             return h == m_FullPath || h == m_ShortName;
         }
 
-        public bool IsTag(string tag) { return false; }
     }
 
     public sealed class AnimationClip : Object
@@ -161,7 +158,6 @@ namespace UnityEngine
 
         public bool isInitialized { get { return m_GameObject != null && m_GameObject.activeInHierarchy; } }
         public bool hasBoundPlayables { get { return runtimeAnimatorController != null; } }
-        public bool isHuman { get { return false; } }
         public int layerCount { get { return Math.Max(1, m_Layers.Count == 0 ? 1 : m_Layers.Keys.Max() + 1); } }
 
 
@@ -389,10 +385,7 @@ namespace UnityEngine
             };
         }
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
-        public bool IsInTransition(int layerIndex) { return false; }
 
-        public bool HasState(int layerIndex, int stateID) { return true; }
 
         public float GetLayerWeight(int layerIndex) { return Layer(layerIndex).weight; }
         public void SetLayerWeight(int layerIndex, float weight) { Layer(layerIndex).weight = weight; }

@@ -22,10 +22,7 @@ namespace UnityEngine
         public int samples { get { return m_Samples; } }
         public int frequency { get { return m_Frequency; } }
         public int channels { get { return m_Channels; } }
-        public bool preloadAudioData { get { return true; } }
 
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {

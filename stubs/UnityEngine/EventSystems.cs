@@ -191,8 +191,6 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject currentSelectedGameObject { get { return m_Selected; } }
-        public bool alreadySelecting { get { return false; } }
-        public bool isFocused { get { return true; } }
 
         protected void OnEnable()
         {
@@ -208,8 +206,6 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { m_Selected = selected; }
 
         /// <summary>No device pointer is ever over anything headless.</summary>
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
 
         /// <summary>
         /// The UI graphics (raycastTarget, enabled, under a Canvas, not blocked by a CanvasGroup) whose screen

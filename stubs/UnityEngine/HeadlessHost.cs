@@ -1,7 +1,7 @@
 // Not a Unity API: the frame driver of the headless Unity stand-in. Unity's player loop is replaced by
 // HeadlessHost.Step/Advance, which the start and the tests call to advance frames and time. Each frame runs,
 // in Unity's order: pending scene loads, Start, the physics triggers, Update, Invoke timers, coroutines, frame updaters (DOTween),
-// LateUpdate, OnGUI, end-of-frame coroutines, then the objects destroyed during the frame.
+// LateUpdate, OnGUI, end-of-frame coroutines, the objects destroyed during the frame, then a quit that was asked for.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -84,6 +84,7 @@ namespace UnityEngine
             Input.ResetState();
             GUILayout.ResetState();
             AndroidJavaObject.Calls.Clear();
+            Prime31.GoogleIAB.ResetState();
         }
     }
 
@@ -162,6 +163,7 @@ namespace UnityEngine
                 }
                 ResumeCoroutines(true);
                 ProcessDestroys();
+                Application.QuitIfRequested();
             }
             finally
             {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Input, KeyCode and Touch, headless: there is no device, so no key, button or touch is
 // ever down unless a test or the start says so through the Simulate* methods (not Unity APIs). A key or
-// button pressed with SimulateKey(…, true) reads as GetKeyDown in that frame and GetKey until released.
+// button pressed with SimulateKey(…, true) reads as GetKeyDown in that frame (the next one when pressed between
+// frames) and GetKey until released.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -44,8 +45,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
         public static Vector3 mousePosition { get; private set; }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-        public static bool touchSupported { get { return true; } }
         public static bool anyKey { get { return s_Down.Count > 0; } }
         public static bool anyKeyDown
         {
@@ -70,11 +69,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
-        public static bool GetButton(string buttonName) { return false; }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetButtonUp(string buttonName) { return false; }
 
         public static void ResetInputAxes()
         {
@@ -89,15 +83,16 @@ namespace UnityEngine
             mousePosition = Vector3.zero;
         }
 
-        /// <summary>Not a Unity API: presses (down) or releases a key in the current frame.</summary>
+        /// <summary>Not a Unity API: presses (down) or releases a key in the current frame, or in the next one when called between frames.</summary>
         public static void SimulateKey(KeyCode key, bool down)
         {
+            int frame = Host.s_InFrame ? Time.frameCount : Time.frameCount + 1;
             if (down)
             {
-                if (!s_Down.ContainsKey(key)) s_Down[key] = Time.frameCount;
+                if (!s_Down.ContainsKey(key)) s_Down[key] = frame;
                 s_Up.Remove(key);
             }
-            else if (s_Down.Remove(key)) s_Up[key] = Time.frameCount;
+            else if (s_Down.Remove(key)) s_Up[key] = frame;
         }
 
         /// <summary>Not a Unity API: presses or releases a mouse button at a screen position.</summary>

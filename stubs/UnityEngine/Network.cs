@@ -141,7 +141,6 @@ namespace UnityEngine
         }
 
         public static bool ClearCache() { return CleanCache(); }
-        public static bool IsVersionCached(string url, int version) { return false; }
     }
 
     /// <summary>The manifest of a bundle build: the bundles and their dependencies (none here).</summary>

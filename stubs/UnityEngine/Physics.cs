@@ -77,10 +77,8 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Vector3 barycentricCoordinate { get; set; }
-        public Vector2 textureCoord { get { return Vector2.zero; } }
         public Collider collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-        public int triangleIndex { get { return -1; } }
     }
 
     public struct ContactPoint

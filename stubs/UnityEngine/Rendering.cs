@@ -52,7 +52,6 @@ namespace UnityEngine
             get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); }
         }
 
-        public static Camera current { get { return null; } }
 
         /// <summary>The enabled cameras of active objects, by depth.</summary>
         public static Camera[] allCameras
@@ -86,7 +85,6 @@ namespace UnityEngine
         public int pixelHeight { get { return (int)pixelRect.height; } }
         public float scaledPixelWidth { get { return pixelWidth; } }
         public float scaledPixelHeight { get { return pixelHeight; } }
-        public Vector3 velocity { get { return Vector3.zero; } }
 
         public Matrix4x4 projectionMatrix
         {
@@ -354,8 +352,6 @@ namespace UnityEngine
             m_Keywords = new List<string>(mat.m_Keywords);
         }
 
-        public int passCount { get { return 1; } }
-        public bool SetPass(int pass) { return true; }
     }
 
     #endregion
@@ -373,7 +369,6 @@ namespace UnityEngine
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public Vector2 texelSize { get { return new Vector2(m_Width == 0 ? 0f : 1f / m_Width, m_Height == 0 ? 0f : 1f / m_Height); } }
-        public IntPtr GetNativeTexturePtr() { return IntPtr.Zero; }
     }
 
     /// <summary>A pixel buffer: SetPixel(s)/GetPixel(s) keep real colours; EncodeToPNG writes a real PNG.</summary>
@@ -381,8 +376,6 @@ namespace UnityEngine
     {
         [SerializeField] Color32[] m_Pixels;
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get { return 1; } }
-        public bool isReadable { get { return true; } }
 
         /// <summary>The blank placeholder for missing art: 1x1, clear.</summary>
         Texture2D() : this(1, 1) { }
@@ -493,7 +486,6 @@ namespace UnityEngine
                     SetPixel(destX + i, destY + j, rt == null ? Color.black : rt.ClearColor);
         }
 
-        public bool LoadImage(byte[] data) { return false; }
 
         /// <summary>A real PNG (8-bit RGBA, rows bottom-up as Unity stores them, written top-down).</summary>
         public byte[] EncodeToPNG()
@@ -619,14 +611,11 @@ namespace UnityEngine
         }
 
         public Texture2D texture { get { return m_Texture; } }
-        public Texture2D associatedAlphaSplitTexture { get { return null; } }
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
-        public Vector2 textureRectOffset { get { return Vector2.zero; } }
         public Vector2 pivot { get { return m_Pivot; } }
         public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
         public Vector4 border { get { return m_Border; } }
-        public bool packed { get { return false; } }
 
         /// <summary>The local bounds in world units, centred by the pivot.</summary>
         public Bounds bounds
@@ -690,8 +679,6 @@ namespace UnityEngine
         public Color32[] colors32 { get { return m_Colors.Select(c => (Color32)c).ToArray(); } set { m_Colors = (value ?? new Color32[0]).Select(c => (Color)c).ToArray(); } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
         public int vertexCount { get { return m_Vertices.Length; } }
-        public int subMeshCount { get { return 1; } set { } }
-        public bool isReadable { get { return true; } }
 
         public void Clear() { Clear(true); }
 
@@ -957,7 +944,6 @@ namespace UnityEngine
             mesh.uv = sharedMesh.uv;
         }
 
-        public float GetBlendShapeWeight(int index) { return 0f; }
         public void SetBlendShapeWeight(int index, float value) { }
     }
 
@@ -1021,7 +1007,6 @@ namespace UnityEngine
         static int s_Level = 2;
         public static readonly string[] names = { "Low", "Medium", "High" };
         public static ColorSpace activeColorSpace { get { return ColorSpace.Gamma; } }
-        public static ColorSpace desiredColorSpace { get { return ColorSpace.Gamma; } }
         public static int vSyncCount { get; set; }
         public static int antiAliasing { get; set; }
         public static int pixelLightCount { get; set; } = 1;
@@ -1055,29 +1040,12 @@ namespace UnityEngine
             }
         }
 
-        public static string deviceModel { get { return "Headless"; } }
         public static string deviceName { get { return Environment.MachineName; } }
-        public static DeviceType deviceType { get { return DeviceType.Handheld; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
         public static string processorType { get { return System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString(); } }
-        public static int processorFrequency { get { return 0; } }
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int graphicsMemorySize { get { return 0; } }
-        public static string graphicsDeviceName { get { return "Null Device"; } }
-        public static string graphicsDeviceVendor { get { return ""; } }
-        public static string graphicsDeviceVersion { get { return "NULL 1.0 [1.0]"; } }
-        public static int graphicsShaderLevel { get { return 0; } }
-        public static int maxTextureSize { get { return 4096; } }
         public static bool supportsImageEffects { get { return false; } }
-        public static bool supportsRenderTextures { get { return false; } }
-        public static bool supportsShadows { get { return false; } }
-        public static bool supportsVibration { get { return false; } }
-        public static bool supportsAccelerometer { get { return false; } }
-        public static bool supportsGyroscope { get { return false; } }
-        public static bool supportsLocationService { get { return false; } }
-        public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return false; }
-        public static bool SupportsTextureFormat(TextureFormat format) { return true; }
     }
 
     /// <summary>Editor scene-view drawing: nothing is drawn headless.</summary>

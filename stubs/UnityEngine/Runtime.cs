@@ -89,8 +89,9 @@ namespace UnityEngine
         public static event Action quitting;
         public static event Action<bool> focusChanged;
 
-        /// <summary>True once Quit was called (the start ends then).</summary>
+        /// <summary>True once the player has quit: Quit was called and that frame ended (the start ends then).</summary>
         public static bool HasQuit { get; private set; }
+        static bool s_QuitRequested;
 
         /// <summary>The URLs that OpenURL was asked to open (nothing is opened headless).</summary>
         public static IList<string> OpenedUrls { get { return s_OpenedUrls; } }
@@ -148,18 +149,13 @@ namespace UnityEngine
         public static string bundleIdentifier { get { return identifier; } }
         public static string productName = "Match3";
         public static string companyName = "Game";
-        public static string unityVersion { get { return "2017.4.0f1"; } }
         public static string absoluteURL { get { return ""; } }
-        public static string cloudProjectId { get { return ""; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isWebPlayer { get { return false; } }
         public static bool isConsolePlatform { get { return false; } }
         public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static bool isFocused { get { return true; } }
-        public static bool genuine { get { return true; } }
-        public static bool genuineCheckAvailable { get { return false; } }
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         /// <summary>Not reachable (there is no network here) unless a test says otherwise (SimulateInternetReachability).</summary>
         public static NetworkReachability internetReachability { get; private set; }
@@ -173,10 +169,16 @@ namespace UnityEngine
             Console.WriteLine("[Application] OpenURL " + url);
         }
 
-        /// <summary>Calls OnApplicationQuit on every behaviour and marks the player as quit.</summary>
+        /// <summary>Quits as Unity does, after the current frame (after the next one when called between frames).</summary>
         public static void Quit()
         {
-            if (HasQuit) return;
+            s_QuitRequested = true;
+        }
+
+        /// <summary>At a frame's end, when Quit was called: OnApplicationQuit goes to every behaviour and the player is marked as quit.</summary>
+        internal static void QuitIfRequested()
+        {
+            if (!s_QuitRequested || HasQuit) return;
             HasQuit = true;
             var q = quitting;
             if (q != null) q();
@@ -216,6 +218,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             HasQuit = false;
+            s_QuitRequested = false;
             internetReachability = NetworkReachability.NotReachable;
             s_OpenedUrls.Clear();
         }
@@ -243,7 +246,6 @@ namespace UnityEngine
 
         public static int width { get { return s_Width; } }
         public static int height { get { return s_Height; } }
-        public static float dpi { get { return 420f; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static int sleepTimeout { get; set; }
         public static bool fullScreen { get; set; } = true;

@@ -24,7 +24,6 @@ namespace UnityEngine.SceneManagement
         public bool isLoaded { get { var d = SceneManager.Data(m_Handle); return d != null && d.loaded; } }
         public bool IsValid() { return SceneManager.Data(m_Handle) != null; }
         public int rootCount { get { return GetRootGameObjects().Length; } }
-        public bool isDirty { get { return false; } }
 
         public GameObject[] GetRootGameObjects()
         {

@@ -524,6 +524,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void QuittingAfterTheBoot_LogsNoException()
+		{
+			Boot();
+
+			// As the start's quit: the player quits at the frame's end, then every object is destroyed.
+			Application.Quit();
+			Assert.False(Application.HasQuit);
+			HeadlessHost.Step();
+			Assert.True(Application.HasQuit);
+			HeadlessHost.Shutdown();
+
+			Assert.Empty(HeadlessHost.Exceptions);
+			ForgetStatics();
+		}
+
+		[Fact]
 		public void CheatPanelReset_DeletesTheSaveAndPreferencesAndQuits_TheNextLaunchIsAFirstLaunch()
 		{
 			DordaTo dordaTo = Boot();
@@ -536,6 +552,7 @@ namespace Game.Tests
 			// handler is reached directly.
 			GUILayout.SimulateClick("RESET AND SHUT DOWN");
 			typeof(CheatController).GetMethod("ResetAndShutDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dordaTo.cheatController, null);
+			HeadlessHost.Step();
 
 			Assert.True(Application.HasQuit);
 			Assert.False(Directory.Exists(Path.Combine(persistent, "Json")));

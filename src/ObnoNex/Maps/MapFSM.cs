@@ -140,6 +140,8 @@ namespace ObnoNex.Maps
 			{
 				AssetBundleDownloadManager.LoadAssetBundle(heroicImagesBundle, false, null);
 			}
+
+				AssetBundleDownloadManager.LoadAssetBundle(heroicImagesBundle, false, null);
 		}
 
 		IEnumerator ActiveMapCameraNextFrame()

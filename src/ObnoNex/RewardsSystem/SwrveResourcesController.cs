@@ -344,7 +344,7 @@ namespace ObnoNex.RewardsSystem
                             File.WriteAllBytes(internalPath + attributes[i].value, bytes);
                             // The downloaded zip is unpacked into the same uid folder that holds
                             // it.
-                            ZipUtility.ExtractZipFile(internalPath + attributes[i].value, null, internalPath);
+                            ExtractZipInFolder(internalPath + attributes[i].value, internalPath);
                         }
                     }));
                 }
@@ -491,6 +491,34 @@ namespace ObnoNex.RewardsSystem
                 return true;
             // The trailing separator on root keeps "/a/bc" from matching base "/a/b".
             return full.StartsWith(root, StringComparison.Ordinal);
+        }
+
+        private static void ExtractZipInFolder(string zipPath, string outFolder)
+        {
+            using (ZipFile zip = new ZipFile(zipPath))
+            {
+                foreach (ZipEntry entry in zip)
+                {
+                    if (!entry.IsFile)
+                        continue;
+                    // Entries whose names climb out of the target folder are skipped rather than
+                    // extracted.
+                    string target = Path.Combine(outFolder, entry.Name);
+                    if (!IsInsideFolder(outFolder, target))
+                        continue;
+                    string dir = Path.GetDirectoryName(target);
+                    if (!string.IsNullOrEmpty(dir))
+                        Directory.CreateDirectory(dir);
+                    byte[] buffer = new byte[4096];
+                    using (Stream input = zip.GetInputStream(entry))
+                    using (FileStream output = File.Create(target))
+                    {
+                        int read;
+                        while ((read = input.Read(buffer, 0, buffer.Length)) > 0)
+                            output.Write(buffer, 0, read);
+                    }
+                }
+            }
         }
 
         DateTime GetTime(string dateTime)

@@ -12,7 +12,8 @@ namespace ElmeNex.Core.Utils
         protected static bool applicationIsQuitting = false;
 
         /// <summary>
-        /// True when an instance exists (in the scene or created before); never creates one.
+        /// True when an instance exists (in the scene or created before); never creates one. False once the
+        /// application is quitting, when Instance answers null.
         /// </summary>
         public static bool IsInstanceValid
         {
@@ -23,7 +24,7 @@ namespace ElmeNex.Core.Utils
                     _instance = (T)FindObjectOfType(typeof(T));
                     Found();
                 }
-                return _instance != null;
+                return !applicationIsQuitting && _instance != null;
             }
         }
 
