@@ -7,7 +7,9 @@
 // the controller's clip of the same name, else 1 second (Unity's length for a state without motion).
 // A controller given in data (see Serialization.cs) may name its entry state and give its clips animation
 // events: the animator enters the entry state when it is enabled and calls each event when its state's time
-// passes it, on the components of its object, as Unity does.
+// passes it, on the components of its object, as Unity does. A clip may also turn objects below the animator on
+// or off when its state is entered (Unity's curves on m_IsActive), and a state may hold state machine
+// behaviours, called on entering, updating and leaving it (each animator gets its own copies, as in Unity).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,6 +58,15 @@ namespace UnityEngine
         public WrapMode wrapMode;
         public bool legacy;
         public AnimationEvent[] events = new AnimationEvent[0];
+        /// <summary>The objects (by path below the animator's object) the clip turns on or off.</summary>
+        public ActiveCurve[] activeCurves = new ActiveCurve[0];
+
+        [Serializable]
+        public sealed class ActiveCurve
+        {
+            public string path;
+            public bool value;
+        }
 
         public bool empty { get { return length <= 0f; } }
 
@@ -107,6 +118,16 @@ namespace UnityEngine
 
         /// <summary>The state the controller enters when the animator starts (Unity keeps it in the controller asset).</summary>
         public string entryState;
+
+        /// <summary>The state machine behaviours of the controller's states.</summary>
+        public StateBehaviours[] stateBehaviours = new StateBehaviours[0];
+
+        [Serializable]
+        public sealed class StateBehaviours
+        {
+            public string state;
+            public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
+        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -267,6 +288,7 @@ namespace UnityEngine
         void Enter(int layer, string state, float normalizedTime, bool oneShot)
         {
             var s = Layer(layer);
+            string exited = s.name;
             s.name = state;
             s.oneShot = oneShot;
             s.time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * LengthOf(state);
@@ -274,6 +296,45 @@ namespace UnityEngine
             Hash(state);
             PlayedStates.Add(layer + ":" + state);
             WatchEvents(state);
+            var clip = ClipOf(state);
+            if (clip != null && clip.activeCurves != null)
+            {
+                foreach (var c in clip.activeCurves)
+                {
+                    var t = string.IsNullOrEmpty(c.path) ? transform : transform.Find(c.path);
+                    if (t != null) t.gameObject.SetActive(c.value);
+                }
+            }
+            foreach (var b in BehavioursOf(exited)) b.OnStateExit(this, StateInfo(layer, exited, 1f), layer);
+            foreach (var b in BehavioursOf(state)) b.OnStateEnter(this, StateInfo(layer, state, 0f), layer);
+        }
+
+        [NonSerialized] Dictionary<string, StateMachineBehaviour[]> m_Behaviours;
+
+        /// <summary>This animator's copies of the behaviours of a state.</summary>
+        StateMachineBehaviour[] BehavioursOf(string state)
+        {
+            var rac = runtimeAnimatorController;
+            if (rac == null || rac.stateBehaviours == null || rac.stateBehaviours.Length == 0) return new StateMachineBehaviour[0];
+            if (m_Behaviours == null) m_Behaviours = new Dictionary<string, StateMachineBehaviour[]>();
+            StateMachineBehaviour[] list;
+            if (!m_Behaviours.TryGetValue(state, out list))
+            {
+                list = rac.stateBehaviours.Where(x => x.state == state).SelectMany(x => x.behaviours).Where(b => b != null)
+                    .Select(b => (StateMachineBehaviour)Instantiate(b)).ToArray();
+                m_Behaviours[state] = list;
+            }
+            return list;
+        }
+
+        AnimatorStateInfo StateInfo(int layer, string state, float normalizedTime)
+        {
+            string layerName = layer <= 0 ? "Base Layer" : "Layer " + layer;
+            return new AnimatorStateInfo
+            {
+                m_FullPath = StringToHash(layerName + "." + state), m_ShortName = StringToHash(state), m_Length = LengthOf(state),
+                m_NormalizedTime = normalizedTime, m_Speed = m_Speed, m_Loop = false
+            };
         }
 
         /// <summary>The animation step, run lazily: time passes for the states, triggers set in an earlier frame are consumed.</summary>
@@ -306,6 +367,7 @@ namespace UnityEngine
                 float before = s.time;
                 s.time += dt;
                 FireEvents(s, before);
+                foreach (var b in BehavioursOf(s.name)) b.OnStateUpdate(this, StateInfo(kv.Key, s.name, s.time / LengthOf(s.name)), kv.Key);
                 if (s.oneShot && s.time >= LengthOf(s.name)) Enter(kv.Key, DefaultState, 0f, false);
             }
         }
@@ -337,7 +399,8 @@ namespace UnityEngine
         void WatchEvents(string state)
         {
             var clip = ClipOf(state);
-            if (clip == null || clip.events == null || clip.events.Length == 0 || s_WithEvents.Contains(this)) return;
+            bool watched = clip != null && (clip.events != null && clip.events.Length > 0 || clip.activeCurves != null && clip.activeCurves.Length > 0);
+            if (!watched && BehavioursOf(state).Length == 0 || s_WithEvents.Contains(this)) return;
             s_WithEvents.Add(this);
             if (s_Registered) return;
             s_Registered = true;

@@ -671,31 +671,42 @@ namespace Game.Tests
 
 			// The level is won (scene 3_Game is the level play tests' business): its end saves the progress and puts
 			// the tier's rewards in the inbox, and the player goes back to the droid bay, which opens the planet again.
-			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1500);
-			foreach (var reward in blackBoard.Level.tier1)
-			{
-				dordaTo.rewardController.SendRewardToInbox(reward, "Jakku");
-			}
-			dordaTo.SaveGame();
 			var level = blackBoard.Level;
-			dordaTo = Boot(Application.persistentDataPath);
-			blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
-			blackBoard.chapterName = "Jakku";
-			blackBoard.LevelNumber = 1;
-			blackBoard.Level = level;
-			blackBoard.isFarthestLevel = true;
-			blackBoard.isWin = true;
-			blackBoard.cameFromGame = true;
-			Click("PlayButton");
-			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
-			HeadlessHost.Step(30);
-			map = ObnoNex.Maps.MapFSM.Instance;
+			Func<int, List<ObnoNex.RewardsSystem.Reward>, ObnoNex.Maps.MapFSM> wonAndBack = (stars, tier) =>
+			{
+				dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, stars, 1500);
+				foreach (var reward in tier)
+				{
+					dordaTo.rewardController.SendRewardToInbox(reward, "Jakku");
+				}
+				dordaTo.SaveGame();
+				dordaTo = Boot(Application.persistentDataPath);
+				blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
+				blackBoard.chapterName = "Jakku";
+				blackBoard.LevelNumber = 1;
+				blackBoard.Level = level;
+				blackBoard.isFarthestLevel = stars == 1;
+				blackBoard.isWin = true;
+				blackBoard.cameFromGame = true;
+				Click("PlayButton");
+				Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
+				HeadlessHost.Step(30);
+				return ObnoNex.Maps.MapFSM.Instance;
+			};
+			map = wonAndBack(1, level.tier1);
 
 			// The inbox's discs are collected on the map, the next node opens and the camera has moved on to it.
 			Assert.Equal(510, dordaTo.currencyController.SoftCoins);
 			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
 			Assert.True(map.pathDrawer.GetBaseFromLevelIndex(1).IsUnlocked);
 			Assert.Equal(dordaTo.configuration.progression.GetNodeDistance("Jakku", 1), map.moveCameraBehaviour.T_CurrentDistance, 1);
+
+			// The level again, won at tier 2: its gem and 20 discs reach the player on the map, and are saved.
+			map = wonAndBack(2, level.tier2);
+			Assert.Equal(1, dordaTo.currencyController.HardCoins);
+			Assert.Equal(530, dordaTo.currencyController.SoftCoins);
+			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
+			Assert.Equal(1, (int)Area(ReadSave(), "currencies")["hardCoins"]);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
