@@ -583,6 +583,51 @@ namespace Game.Tests
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
+		[Fact]
+		public void RewardsPopup_AChestOpenedAsAMissionsRewardGrantsWhatWasRolled_Once_AndCloses()
+		{
+			DordaTo dordaTo = Boot();
+			EnterDroidBay();
+			UnityEngine.Random.InitState(3);
+			List<ObnoNex.RewardsSystem.Reward> rolled = null;
+			ObnoNex.RewardsSystem.RewardController.OnChestOpened += (chest, rewards) => rolled = rewards;
+
+			// As the missions manager opens it: its background, then the popup with its title and rewards.
+			WindowManager.Instance.NavigateTo(WindowId.BackgroundPopup);
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.BackgroundPopup && WindowManager.Instance.IsReady, 300));
+			var chestReward = new ObnoNex.RewardsSystem.Reward("SupplyChest", 1, DordaTo.CHEST_FAMILY, "Jakku");
+			WindowManager.Instance.NavigateTo(WindowId.RewardsPopup, new WindowViewConfiguration(new List<object> { "Mission Reward", new List<ObnoNex.RewardsSystem.Reward> { chestReward } }),
+				NavigationActionPriority.ExecuteIfReady);
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.RewardsPopup && WindowManager.Instance.CurrentPopup.GameObject.transform.Find("TapZone").gameObject.activeSelf, 600));
+			Transform popup = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal("SUPPLY CHEST", popup.Find("Subtitle").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.True(popup.Find("TapZone/TapToOpen").gameObject.activeSelf);
+			Assert.Equal(2, rolled.Count);
+
+			// The tap opens the chest and grants what was rolled; its rewards come out of it.
+			Func<int[]> balances = () => new[] { dordaTo.currencyController.HardCoins, dordaTo.currencyController.SoftCoins,
+				dordaTo.itemController.GetPowerUpUsesLeft("Blaster"), dordaTo.itemController.GetPowerUpUsesLeft("LaserCanon") };
+			int[] before = balances();
+			Func<string, int> rolledOf = name => rolled.Where(r => r.name == name).Sum(r => r.quantity);
+			int[] expected = { before[0] + rolledOf("Gems"), before[1] + rolledOf("MemoryDiscs"), before[2] + rolledOf("Blaster"), before[3] + rolledOf("LaserCanon") };
+			Click("TapZone");
+			Assert.Equal(expected, balances());
+			Assert.True(HeadlessHost.RunUntil(() => popup.Find("TapZone").gameObject.activeSelf, 600));
+			Assert.True(popup.Find("TapZone/TapToCollect").gameObject.activeSelf);
+			Assert.Equal(rolled.Select(r => r.name + "_SimpleReward(Clone)"), new[] { 1, 2 }.Select(i => popup.Find("Chest/Rewards/Slot" + i).GetChild(0).name));
+
+			// The next tap sends them to the bay's counters and closes the popup (back to its background), granting
+			// nothing more.
+			bool closed = false;
+			RewardsPopupWindowLogic.OnClose += () => closed = true;
+			Click("TapZone");
+			Assert.True(HeadlessHost.RunUntil(() => closed && Popup() == WindowId.BackgroundPopup, 1200));
+			HeadlessHost.Step(30);
+			Assert.Equal(expected, balances());
+			Assert.Equal(expected[0], (int)Area(ReadSave(), "currencies")["hardCoins"]);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
 		/// <summary>Home's Play: the loading screen takes the player to the droid bay. A new player's first visit
 		/// shows how to play (the bay's tutorial item), which the player closes unless told to leave it.</summary>
 		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay(bool closeFirstVisitTutorial = true)
