@@ -661,8 +661,14 @@ namespace Game.Tests
 			Click("LeftButton");
 			Assert.Equal("Jakku", dordaTo.memoryCard.user.GetCurrentMap());
 
-			// The album.
+			// The album: Unkar's card, locked before his missions; a tap on it opens nothing.
 			Click("AlbumButton");
+			Assert.Equal(WindowId.AlbumPopup, Popup());
+			Transform content = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content");
+			Assert.True(HeadlessHost.RunUntil(() => content.childCount == 1 && content.GetChild(0).name == "AlbumCharacterItem(Clone)", 300));
+			HeadlessHost.Step(5);
+			Assert.Equal(new[] { false, true }, new[] { "Unlocked", "Locked" }.Select(s => content.GetChild(0).Find("States/" + s).gameObject.activeSelf));
+			Click("AlbumCharacterItem(Clone)");
 			Assert.Equal(WindowId.AlbumPopup, Popup());
 			Click("AlbumBackButton");
 			Assert.Equal(WindowId.None, Popup());
@@ -673,6 +679,36 @@ namespace Game.Tests
 			Assert.True(UnitySceneManager.GetSceneByName("Jakku").isLoaded);
 			Assert.True(ObnoNex.Maps.MapFSM.IsInstanceValid);
 			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void Album_ListsJakkuWithUnkarsCard_UnlockedOnceHisMissionsAreActive_AndItsDetailOpens()
+		{
+			DordaTo dordaTo = Boot();
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.SaveGame();
+			EnterDroidBay();
+			EnterMap();
+
+			// The bay's album, over the map: Jakku's chapter holds Unkar's card, unlocked now his missions are active.
+			Click("AlbumButton");
+			Assert.Equal(WindowId.AlbumPopup, Popup());
+			Transform content = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content");
+			Assert.True(HeadlessHost.RunUntil(() => content.childCount == 1 && content.GetChild(0).name == "AlbumCharacterItem(Clone)", 300));
+			HeadlessHost.Step(5);
+			Transform card = content.GetChild(0);
+			Assert.Equal("UNKAR PLUTT", card.Find("Name/Romanic").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal(new[] { true, false, false }, new[] { "Unlocked", "Locked", "Unknown" }.Select(s => card.Find("States/" + s).gameObject.activeSelf));
+
+			// A tap on the card opens his detail: his level and progress; its Back returns to the album.
+			Click("AlbumCharacterItem(Clone)");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.CharacterDetailPopup && WindowManager.Instance.IsReady, 300));
+			Transform detail = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal(new[] { "UNKAR PLUTT", "Level 1" }, new[] { "Name/Romanic", "Level/Romanic" }.Select(p => detail.Find(p).GetComponent<TMPro.TextMeshProUGUI>().text));
+			Assert.Equal("0/100", detail.Find("Progress/Counter").GetComponent<UnityEngine.UI.Text>().text);
+			Click("CharacterDetailBackButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.AlbumPopup, 300));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
