@@ -917,6 +917,19 @@ namespace Game.Tests
 			Assert.True(dordaTo.memoryCard.missions.IsActiveCharacterMissions("Jakku", "Unkar"));
 			Assert.Equal(new[] { "unkar_jakku_collect" }, missions.GetCurrentMapActiveMissions().Select(m => m.id));
 
+			// Level 2's info shows the mission panel: the level, its tiers (the first to play, the second locked),
+			// Unkar's mission with its experience and no tile collected yet. Its Back closes it.
+			Tap(ObnoNex.Maps.MapFSM.Instance.pathDrawer.GetBaseFromLevelIndex(1));
+			Assert.Equal(WindowId.LevelInfoPopup, Popup());
+			Transform levelInfo = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal(new[] { false, true }, new[] { "Normal", "Mission" }.Select(p => levelInfo.Find(p).gameObject.activeSelf));
+			Assert.Equal(new[] { "Level 2", "+100" }, new[] { "Mission/Level/Romanic", "Mission/Character/Experience" }.Select(p => levelInfo.Find(p).GetComponent<TMPro.TextMeshProUGUI>().text));
+			Assert.Equal(new[] { true, false, false, true }, new[] { "Tier1/Base", "Tier1/Locked", "Tier2/Base", "Tier2/Locked" }.Select(p => levelInfo.Find("Mission/" + p).gameObject.activeSelf));
+			Assert.Equal("0/1", levelInfo.Find("Mission/Progress/Count").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(0f, levelInfo.Find("Mission/Progress/Bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
+			Click("LevelInfoBackButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None, 300));
+
 			// Level 2, chosen as the map's level button chooses it. A line that is not red: its fall asks the level's
 			// spawners for a mission tile, which comes in on the top row.
 			UnityEngine.Random.InitState(11);
