@@ -600,6 +600,51 @@ namespace Game.Tests
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
+		[Fact]
+		public void RewardsPopup_AChestOpenedAsAMissionsRewardGrantsWhatWasRolled_Once_AndCloses()
+		{
+			DordaTo dordaTo = Boot();
+			EnterDroidBay();
+			UnityEngine.Random.InitState(3);
+			List<ObnoNex.RewardsSystem.Reward> rolled = null;
+			ObnoNex.RewardsSystem.RewardController.OnChestOpened += (chest, rewards) => rolled = rewards;
+
+			// As the missions manager opens it: its background, then the popup with its title and rewards.
+			WindowManager.Instance.NavigateTo(WindowId.BackgroundPopup);
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.BackgroundPopup && WindowManager.Instance.IsReady, 300));
+			var chestReward = new ObnoNex.RewardsSystem.Reward("SupplyChest", 1, DordaTo.CHEST_FAMILY, "Jakku");
+			WindowManager.Instance.NavigateTo(WindowId.RewardsPopup, new WindowViewConfiguration(new List<object> { "Mission Reward", new List<ObnoNex.RewardsSystem.Reward> { chestReward } }),
+				NavigationActionPriority.ExecuteIfReady);
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.RewardsPopup && WindowManager.Instance.CurrentPopup.GameObject.transform.Find("TapZone").gameObject.activeSelf, 600));
+			Transform popup = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal("SUPPLY CHEST", popup.Find("Subtitle").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.True(popup.Find("TapZone/TapToOpen").gameObject.activeSelf);
+			Assert.Equal(2, rolled.Count);
+
+			// The tap opens the chest and grants what was rolled; its rewards come out of it.
+			Func<int[]> balances = () => new[] { dordaTo.currencyController.HardCoins, dordaTo.currencyController.SoftCoins,
+				dordaTo.itemController.GetPowerUpUsesLeft("Blaster"), dordaTo.itemController.GetPowerUpUsesLeft("LaserCanon") };
+			int[] before = balances();
+			Func<string, int> rolledOf = name => rolled.Where(r => r.name == name).Sum(r => r.quantity);
+			int[] expected = { before[0] + rolledOf("Gems"), before[1] + rolledOf("MemoryDiscs"), before[2] + rolledOf("Blaster"), before[3] + rolledOf("LaserCanon") };
+			Click("TapZone");
+			Assert.Equal(expected, balances());
+			Assert.True(HeadlessHost.RunUntil(() => popup.Find("TapZone").gameObject.activeSelf, 600));
+			Assert.True(popup.Find("TapZone/TapToCollect").gameObject.activeSelf);
+			Assert.Equal(rolled.Select(r => r.name + "_SimpleReward(Clone)"), new[] { 1, 2 }.Select(i => popup.Find("Chest/Rewards/Slot" + i).GetChild(0).name));
+
+			// The next tap sends them to the bay's counters and closes the popup (back to its background), granting
+			// nothing more.
+			bool closed = false;
+			RewardsPopupWindowLogic.OnClose += () => closed = true;
+			Click("TapZone");
+			Assert.True(HeadlessHost.RunUntil(() => closed && Popup() == WindowId.BackgroundPopup, 1200));
+			HeadlessHost.Step(30);
+			Assert.Equal(expected, balances());
+			Assert.Equal(expected[0], (int)Area(ReadSave(), "currencies")["hardCoins"]);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
 		/// <summary>Home's Play: the loading screen takes the player to the droid bay. A new player's first visit
 		/// shows how to play (the bay's tutorial item), which the player closes unless told to leave it.</summary>
 		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay(bool closeFirstVisitTutorial = true)
@@ -633,8 +678,14 @@ namespace Game.Tests
 			Click("LeftButton");
 			Assert.Equal("Jakku", dordaTo.memoryCard.user.GetCurrentMap());
 
-			// The album.
+			// The album: Unkar's card, locked before his missions; a tap on it opens nothing.
 			Click("AlbumButton");
+			Assert.Equal(WindowId.AlbumPopup, Popup());
+			Transform content = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content");
+			Assert.True(HeadlessHost.RunUntil(() => content.childCount == 1 && content.GetChild(0).name == "AlbumCharacterItem(Clone)", 300));
+			HeadlessHost.Step(5);
+			Assert.Equal(new[] { false, true }, new[] { "Unlocked", "Locked" }.Select(s => content.GetChild(0).Find("States/" + s).gameObject.activeSelf));
+			Click("AlbumCharacterItem(Clone)");
 			Assert.Equal(WindowId.AlbumPopup, Popup());
 			Click("AlbumBackButton");
 			Assert.Equal(WindowId.None, Popup());
@@ -645,6 +696,36 @@ namespace Game.Tests
 			Assert.True(UnitySceneManager.GetSceneByName("Jakku").isLoaded);
 			Assert.True(ObnoNex.Maps.MapFSM.IsInstanceValid);
 			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void Album_ListsJakkuWithUnkarsCard_UnlockedOnceHisMissionsAreActive_AndItsDetailOpens()
+		{
+			DordaTo dordaTo = Boot();
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.SaveGame();
+			EnterDroidBay();
+			EnterMap();
+
+			// The bay's album, over the map: Jakku's chapter holds Unkar's card, unlocked now his missions are active.
+			Click("AlbumButton");
+			Assert.Equal(WindowId.AlbumPopup, Popup());
+			Transform content = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content");
+			Assert.True(HeadlessHost.RunUntil(() => content.childCount == 1 && content.GetChild(0).name == "AlbumCharacterItem(Clone)", 300));
+			HeadlessHost.Step(5);
+			Transform card = content.GetChild(0);
+			Assert.Equal("UNKAR PLUTT", card.Find("Name/Romanic").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal(new[] { true, false, false }, new[] { "Unlocked", "Locked", "Unknown" }.Select(s => card.Find("States/" + s).gameObject.activeSelf));
+
+			// A tap on the card opens his detail: his level and progress; its Back returns to the album.
+			Click("AlbumCharacterItem(Clone)");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.CharacterDetailPopup && WindowManager.Instance.IsReady, 300));
+			Transform detail = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal(new[] { "UNKAR PLUTT", "Level 1" }, new[] { "Name/Romanic", "Level/Romanic" }.Select(p => detail.Find(p).GetComponent<TMPro.TextMeshProUGUI>().text));
+			Assert.Equal("0/100", detail.Find("Progress/Counter").GetComponent<UnityEngine.UI.Text>().text);
+			Click("CharacterDetailBackButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.AlbumPopup, 300));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
@@ -688,31 +769,42 @@ namespace Game.Tests
 
 			// The level is won (scene 3_Game is the level play tests' business): its end saves the progress and puts
 			// the tier's rewards in the inbox, and the player goes back to the droid bay, which opens the planet again.
-			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1500);
-			foreach (var reward in blackBoard.Level.tier1)
-			{
-				dordaTo.rewardController.SendRewardToInbox(reward, "Jakku");
-			}
-			dordaTo.SaveGame();
 			var level = blackBoard.Level;
-			dordaTo = Boot(Application.persistentDataPath);
-			blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
-			blackBoard.chapterName = "Jakku";
-			blackBoard.LevelNumber = 1;
-			blackBoard.Level = level;
-			blackBoard.isFarthestLevel = true;
-			blackBoard.isWin = true;
-			blackBoard.cameFromGame = true;
-			Click("PlayButton");
-			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
-			HeadlessHost.Step(30);
-			map = ObnoNex.Maps.MapFSM.Instance;
+			Func<int, List<ObnoNex.RewardsSystem.Reward>, ObnoNex.Maps.MapFSM> wonAndBack = (stars, tier) =>
+			{
+				dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, stars, 1500);
+				foreach (var reward in tier)
+				{
+					dordaTo.rewardController.SendRewardToInbox(reward, "Jakku");
+				}
+				dordaTo.SaveGame();
+				dordaTo = Boot(Application.persistentDataPath);
+				blackBoard = ObnoNex.blackBoard.BlackBoard.Instance;
+				blackBoard.chapterName = "Jakku";
+				blackBoard.LevelNumber = 1;
+				blackBoard.Level = level;
+				blackBoard.isFarthestLevel = stars == 1;
+				blackBoard.isWin = true;
+				blackBoard.cameFromGame = true;
+				Click("PlayButton");
+				Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
+				HeadlessHost.Step(30);
+				return ObnoNex.Maps.MapFSM.Instance;
+			};
+			map = wonAndBack(1, level.tier1);
 
 			// The inbox's discs are collected on the map, the next node opens and the camera has moved on to it.
 			Assert.Equal(510, dordaTo.currencyController.SoftCoins);
 			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
 			Assert.True(map.pathDrawer.GetBaseFromLevelIndex(1).IsUnlocked);
 			Assert.Equal(dordaTo.configuration.progression.GetNodeDistance("Jakku", 1), map.moveCameraBehaviour.T_CurrentDistance, 1);
+
+			// The level again, won at tier 2: its gem and 20 discs reach the player on the map, and are saved.
+			map = wonAndBack(2, level.tier2);
+			Assert.Equal(1, dordaTo.currencyController.HardCoins);
+			Assert.Equal(530, dordaTo.currencyController.SoftCoins);
+			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
+			Assert.Equal(1, (int)Area(ReadSave(), "currencies")["hardCoins"]);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
@@ -841,6 +933,19 @@ namespace Game.Tests
 			EnterMap();
 			Assert.True(dordaTo.memoryCard.missions.IsActiveCharacterMissions("Jakku", "Unkar"));
 			Assert.Equal(new[] { "unkar_jakku_collect" }, missions.GetCurrentMapActiveMissions().Select(m => m.id));
+
+			// Level 2's info shows the mission panel: the level, its tiers (the first to play, the second locked),
+			// Unkar's mission with its experience and no tile collected yet. Its Back closes it.
+			Tap(ObnoNex.Maps.MapFSM.Instance.pathDrawer.GetBaseFromLevelIndex(1));
+			Assert.Equal(WindowId.LevelInfoPopup, Popup());
+			Transform levelInfo = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal(new[] { false, true }, new[] { "Normal", "Mission" }.Select(p => levelInfo.Find(p).gameObject.activeSelf));
+			Assert.Equal(new[] { "Level 2", "+100" }, new[] { "Mission/Level/Romanic", "Mission/Character/Experience" }.Select(p => levelInfo.Find(p).GetComponent<TMPro.TextMeshProUGUI>().text));
+			Assert.Equal(new[] { true, false, false, true }, new[] { "Tier1/Base", "Tier1/Locked", "Tier2/Base", "Tier2/Locked" }.Select(p => levelInfo.Find("Mission/" + p).gameObject.activeSelf));
+			Assert.Equal("0/1", levelInfo.Find("Mission/Progress/Count").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(0f, levelInfo.Find("Mission/Progress/Bar").GetComponent<UnityEngine.UI.Image>().fillAmount);
+			Click("LevelInfoBackButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None, 300));
 
 			// Level 2, chosen as the map's level button chooses it. A line that is not red: its fall asks the level's
 			// spawners for a mission tile, which comes in on the top row.
