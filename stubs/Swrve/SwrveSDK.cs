@@ -1,10 +1,12 @@
 // Stand-in for the Swrve analytics and marketing SDK (SwrveComponent, SwrveSDK, SwrveConfig,
 // ISwrvePushNotificationListener, Swrve.ResourceManager). Nothing reaches any server: what the game sends
 // (named events, IAPs, purchases, currency given, user updates) is recorded in SwrveSDK.Sent for a test to
-// read; there is no remote data, so the user resources stay empty and the resources-updated callback, run
-// on the frame after Init as the SDK does once its resources are loaded, brings nothing new.
+// read. The user resources are what the server would have sent: those held in the JSON file that the setting
+// GAME_SWRVE_RESOURCES names, read when the SDK starts (none by default: no resources); the
+// resources-updated callback runs on the frame after Init, as the SDK runs it once its resources are loaded.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Services;
 using Swrve.ResourceManager;
 using UnityEngine;
@@ -41,6 +43,9 @@ public class SwrveSDK
 {
     const string USER_ID_KEY = "Swrve.userId";
 
+    /// <summary>The setting (an environment variable) that names the user resources' JSON file.</summary>
+    public const string RESOURCES_FILE_SETTING = "GAME_SWRVE_RESOURCES";
+
     /// <summary>One call the game made on the SDK: its kind ("event", "iap", "purchase", "currency_given",
     /// "user_update"), a name (event name, product, item or currency) and the values sent with it.</summary>
     public class SentCall
@@ -76,6 +81,7 @@ public class SwrveSDK
             PlayerPrefs.SetString(USER_ID_KEY, UserId);
             PlayerPrefs.Save();
         }
+        ResourceManager.Load(Environment.GetEnvironmentVariable(RESOURCES_FILE_SETTING));
         ServiceCallbacks.NextFrame(() => ResourcesUpdatedCallback?.Invoke());
     }
 
@@ -128,7 +134,7 @@ namespace Swrve.ResourceManager
         public readonly Dictionary<string, string> Attributes = new Dictionary<string, string>();
     }
 
-    /// <summary>The user's resources (A/B test items, remote values) as the server last sent them: none here.</summary>
+    /// <summary>The user's resources (A/B test items, remote values) as the server last sent them.</summary>
     public class SwrveResourceManager
     {
         public Dictionary<string, SwrveResource> UserResources { get; private set; }
@@ -136,6 +142,28 @@ namespace Swrve.ResourceManager
         public SwrveResourceManager()
         {
             UserResources = new Dictionary<string, SwrveResource>();
+        }
+
+        /// <summary>The resources in a JSON file (none without one), in the server's form: an array of
+        /// resources, each an object of its attributes as strings, its "uid" naming it.</summary>
+        internal void Load(string path)
+        {
+            UserResources = new Dictionary<string, SwrveResource>();
+            if (string.IsNullOrEmpty(path))
+            {
+                return;
+            }
+            var items = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(File.ReadAllText(path),
+                new Newtonsoft.Json.JsonSerializerSettings { DateParseHandling = Newtonsoft.Json.DateParseHandling.None });
+            foreach (var attributes in items)
+            {
+                var resource = new SwrveResource();
+                foreach (var attribute in attributes)
+                {
+                    resource.Attributes[attribute.Key] = attribute.Value;
+                }
+                UserResources[attributes["uid"]] = resource;
+            }
         }
     }
 }

@@ -78,8 +78,9 @@ namespace ObnoNex.RewardsSystem
 		private void CompleteURL()
 		{
 			// The final URL has the form base/appVersion/platform/Production/, so each build reads
-			// content under its own version folder.
-			url = "https://content.example/data/";
+			// content under its own version folder. The base is a setting of the machine
+			// (GAME_CONTENT_URL), e.g. file:///folder/ or a local HTTP listener.
+			url = Environment.GetEnvironmentVariable("GAME_CONTENT_URL");
 			url += string.Format("{0}/{1}/", Application.version, AssetBundles.Utility.GetPlatformName());
             url += "Production/";
 		}
