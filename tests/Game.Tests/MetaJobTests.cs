@@ -22,7 +22,7 @@ namespace Game.Tests
 	{
 		#region Boot
 
-		static readonly string DataPath = FindDataPath();
+		internal static readonly string DataPath = FindDataPath();
 
 		/// <summary>What the scenes that are not written hold (Data/MetaJobs/Resources/Scenes), by scene name.</summary>
 		static readonly Dictionary<string, string> SceneContents = new Dictionary<string, string>
@@ -82,7 +82,7 @@ namespace Game.Tests
 		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown. With a
 		/// persistent folder, a relaunch over what an earlier run saved there (and what beforeLaunch puts there,
 		/// once the earlier run is over).</summary>
-		static DordaTo Boot(string persistentDataPath = null, Action beforeLaunch = null)
+		internal static DordaTo Boot(string persistentDataPath = null, Action beforeLaunch = null)
 		{
 			TestHost.Fresh();
 			if (persistentDataPath != null)
@@ -132,7 +132,7 @@ namespace Game.Tests
 		#endregion
 
 		/// <summary>Runs the host for the given time at one frame a second (a long wait, frame by frame).</summary>
-		static void Wait(float seconds)
+		internal static void Wait(float seconds)
 		{
 			float frameTime = HeadlessHost.FrameTime;
 			HeadlessHost.FrameTime = 1f;
@@ -147,7 +147,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A player's touch on the active button at that path (its end), as the start's click does.</summary>
-		static void Click(string path)
+		internal static void Click(string path)
 		{
 			UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>()
 				.First(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
@@ -160,7 +160,7 @@ namespace Game.Tests
 			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 
-		static WindowId Popup()
+		internal static WindowId Popup()
 		{
 			PopupWindow popup = WindowManager.Instance.CurrentPopup;
 			return popup == null ? WindowId.None : popup.WindowId;
@@ -585,7 +585,7 @@ namespace Game.Tests
 
 		/// <summary>Home's Play: the loading screen takes the player to the droid bay. A new player's first visit
 		/// shows how to play (the bay's tutorial item), which the player closes unless told to leave it.</summary>
-		static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay(bool closeFirstVisitTutorial = true)
+		internal static ObnoNex.DroidBay.DroidBayFSM EnterDroidBay(bool closeFirstVisitTutorial = true)
 		{
 			Click("PlayButton");
 			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.DroidBayMain && WindowManager.Instance.IsReady, 600));
@@ -632,7 +632,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The droid bay's Go on the current memory: the planet's map, once its state machine is free.</summary>
-		static ObnoNex.Maps.MapFSM EnterMap()
+		internal static ObnoNex.Maps.MapFSM EnterMap()
 		{
 			Click("GoButton");
 			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 900));
