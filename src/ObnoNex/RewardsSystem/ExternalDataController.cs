@@ -78,9 +78,13 @@ namespace ObnoNex.RewardsSystem
 		private void CompleteURL()
 		{
 			// The final URL has the form base/appVersion/platform/Production/, so each build reads
-			// content under its own version folder. The base is a setting of the machine
-			// (GAME_CONTENT_URL), e.g. file:///folder/ or a local HTTP listener.
-			url = Environment.GetEnvironmentVariable("GAME_CONTENT_URL");
+			// content under its own version folder. A setting of the machine (GAME_CONTENT_URL), e.g.
+			// file:///folder/ or a local HTTP listener, takes the base's place.
+			url = "https://content.example/data/";
+			if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_CONTENT_URL")))
+			{
+				url = Environment.GetEnvironmentVariable("GAME_CONTENT_URL");
+			}
 			url += string.Format("{0}/{1}/", Application.version, AssetBundles.Utility.GetPlatformName());
             url += "Production/";
 		}
