@@ -253,9 +253,11 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>A tap on the button of that name in the popup shown.</summary>
+        /// <summary>A tap on the button of that name in the popup shown, once it has come in.</summary>
         static void Click(string button)
         {
+            HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady, 300);
+            HeadlessHost.Step(1);
             Transform found = WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button);
             found.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }

@@ -146,9 +146,12 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A player's touch on the active button at that path (its end), as the start's click does.</summary>
+		/// <summary>A player's touch on the active button at that path (its end), as the start's click does, once the
+		/// windows have come in.</summary>
 		static void Click(string path)
 		{
+			HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady, 300);
+			HeadlessHost.Step(1);
 			UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>()
 				.First(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
 			button.onClick.Invoke();
