@@ -719,6 +719,13 @@ namespace Game.Tests
             Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
             Assert.False(BradeVan.Instance.isEnableTouches);
 
+            // The voice button shows the voice's state, as the options window does: on, then off once tapped.
+            Transform voice = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("AndroidPanel/VoiceButton");
+            Assert.Equal(new[] { true, false }, new[] { voice.Find("VoiceOn").gameObject.activeSelf, voice.Find("VoiceOff").gameObject.activeSelf });
+            Click("VoiceButton");
+            Assert.True(Scene.Dorda.c3POAudiosManager.IsVOMuted());
+            Assert.Equal(new[] { false, true }, new[] { voice.Find("VoiceOn").gameObject.activeSelf, voice.Find("VoiceOff").gameObject.activeSelf });
+
             Click("ContinueButton");
             scene.PlayUntilStable();
             Assert.True(BradeVan.Instance.isEnableTouches);

@@ -196,15 +196,11 @@ namespace ObnoNex.UI.Windows
             Singleton<WindowManager>.Instance.NavigateTo(WindowId.AboutPopup, null, NavigationActionPriority.ExecuteIfReady);
         }
 
-        /// <summary>
-        /// Unlike the options window, this passes the new muted flag as the "on" argument of
-        /// UpdateVOUI.
-        /// </summary>
         public void ToogleVO()
         {
             Singleton<DordaTo>.Instance.c3POAudiosManager.SetVOMuted(!Singleton<DordaTo>.Instance.c3POAudiosManager.IsVOMuted());
             bool isVoMuted = Singleton<DordaTo>.Instance.c3POAudiosManager.IsVOMuted();
-            UpdateVOUI(isVoMuted);
+            UpdateVOUI(!isVoMuted);
         }
 
         public void ToggleMusic()
@@ -259,8 +255,7 @@ namespace ObnoNex.UI.Windows
         {
             UpdateFxUI(!Singleton<MasterSoundManager>.Instance.IsSFXMute());
             UpdateMusicUI(!Singleton<MasterSoundManager>.Instance.IsMusicMute());
-            // Passes the muted flag as the "on" state, the same convention ToogleVO uses here.
-            UpdateVOUI(Singleton<DordaTo>.Instance.c3POAudiosManager.IsVOMuted());
+            UpdateVOUI(!Singleton<DordaTo>.Instance.c3POAudiosManager.IsVOMuted());
             UpdateQuality();
         }
 
