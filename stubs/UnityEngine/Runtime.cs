@@ -321,6 +321,7 @@ namespace UnityEngine
                 string t = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
                 obj[kv.Key] = new Newtonsoft.Json.Linq.JObject { { "t", t }, { "v", Newtonsoft.Json.Linq.JToken.FromObject(kv.Value) } };
             }
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllText(FilePath, obj.ToString());
         }
 

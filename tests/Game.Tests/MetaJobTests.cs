@@ -552,6 +552,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void HomeReset_DeletesTheProgressAndQuits_TheNextLaunchIsAFirstLaunch()
+		{
+			DordaTo dordaTo = Boot();
+			string persistent = Application.persistentDataPath;
+			dordaTo.currencyController.IncrementHardCoins(25);
+			dordaTo.SaveGame();
+			dordaTo = Boot(persistent);
+			Assert.Equal(new[] { 2, 25 }, new[] { dordaTo.memoryCard.user.GetBootTimes(), dordaTo.currencyController.HardCoins });
+
+			// The home's reset button deletes the persistent folder (the preferences with it) and quits.
+			Click("ResetButton");
+			Assert.True(Application.HasQuit);
+			Assert.False(Directory.Exists(Path.Combine(persistent, "Json")));
+			HeadlessHost.Shutdown();
+
+			dordaTo = Boot(persistent);
+			Assert.Equal(new[] { 1, 0, 500 }, new[] { dordaTo.memoryCard.user.GetBootTimes(), dordaTo.currencyController.HardCoins, dordaTo.currencyController.SoftCoins });
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
 		public void AChestRoll_DrawsOneRewardPerVariantByWeight_AndGrantsNothingItself()
 		{
 			DordaTo dordaTo = Boot();

@@ -100,6 +100,7 @@ namespace ObnoNex.UI.Windows
 
 			PlayerPrefs.DeleteAll();
 			PlayerPrefs.Save();
+			Singleton<DordaTo>.Instance.memoryCard.ResetData();
 			Application.Quit();
 		}
 
