@@ -1,5 +1,6 @@
 // The start: what Unity does for scene 1_Main, and no more. It points Application's paths at src/ and the
-// persistent data folder, puts MainFSM on a new GameObject (all that scene holds), and runs frames. Typed
+// persistent data folder, puts MainFSM on a new GameObject (all that scene holds) at each load of 1_Main, and
+// runs frames; given the name 1_AgeGate, it opens that scene instead, with AgeGateFSM. Typed
 // commands on standard input deliver what a player's touch would:
 //   click <GameObject name or path>   invokes that Button's onClick
 //   frames <n>                        advances n frames
@@ -23,8 +24,21 @@ static class Program
         HeadlessHost.SetPaths(src, persistent);
         Console.WriteLine("[start] data: " + Application.dataPath + "  persistent: " + Application.persistentDataPath);
 
-        HeadlessHost.OpenScene("1_Main");
-        new GameObject("MainFSM").AddComponent<MainFSM>();
+        // Unity brings a scene's objects each time it loads it: 1_Main holds MainFSM, 1_AgeGate AgeGateFSM.
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name == "1_Main") new GameObject("MainFSM").AddComponent<MainFSM>();
+        };
+        if (args.Length > 0 && args[0] == "1_AgeGate")
+        {
+            HeadlessHost.OpenScene("1_AgeGate");
+            new GameObject("AgeGateFSM").AddComponent<AgeGateFSM>();
+        }
+        else
+        {
+            HeadlessHost.OpenScene("1_Main");
+            new GameObject("MainFSM").AddComponent<MainFSM>();
+        }
         bool ready = HeadlessHost.RunUntil(() => ObnoNex.AppManager.DordaTo.isReady, 3000);
         HeadlessHost.Step(30);
         Console.WriteLine(ready ? "[start] ready" : "[start] not ready after 3000 frames");

@@ -50,7 +50,8 @@ namespace Game.Tests
 			AssetBundles.AssetBundleDownloadManager.SimulateAssetBundleInEditor = false;
 		}
 
-		/// <summary>A scene, once loaded, holds its objects (put in it before anyone else hears it loaded).</summary>
+		/// <summary>A scene, once loaded, holds its objects (put in it before anyone else hears it loaded); 1_Main
+		/// holds MainFSM, as the start puts it there.</summary>
 		static void HoldScenes()
 		{
 			UnitySceneManager.sceneLoaded -= s_SceneHolder;
@@ -60,6 +61,10 @@ namespace Game.Tests
 				if (SceneContents.TryGetValue(scene.name, out content))
 				{
 					UnitySceneManager.MoveGameObjectToScene((GameObject)UnityEngine.Object.Instantiate(LoadTestPrefab(content)), scene);
+				}
+				if (scene.name == DordaTo.MAIN_SCENE)
+				{
+					new GameObject("MainFSM").AddComponent<MainFSM>();
 				}
 			};
 			UnitySceneManager.sceneLoaded += s_SceneHolder;
@@ -79,10 +84,10 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown. With a
-		/// persistent folder, a relaunch over what an earlier run saved there (and what beforeLaunch puts there,
-		/// once the earlier run is over).</summary>
-		static DordaTo Boot(string persistentDataPath = null, Action beforeLaunch = null)
+		/// <summary>A fresh host, and DordaTo booted as the start boots it; the home window is shown (the age gate's
+		/// when the start is given that scene). With a persistent folder, a relaunch over what an earlier run saved
+		/// there (and what beforeLaunch puts there, once the earlier run is over).</summary>
+		static DordaTo Boot(string persistentDataPath = null, Action beforeLaunch = null, string firstScene = DordaTo.MAIN_SCENE)
 		{
 			TestHost.Fresh();
 			if (persistentDataPath != null)
@@ -97,8 +102,15 @@ namespace Game.Tests
 			HoldScenes();
 			// No asset bundles exist here: the bundle manager reads their assets from Resources, as Unity's editor does.
 			AssetBundles.AssetBundleDownloadManager.SimulateAssetBundleInEditor = true;
-			HeadlessHost.OpenScene(DordaTo.MAIN_SCENE);
-			new GameObject("MainFSM").AddComponent<MainFSM>();
+			HeadlessHost.OpenScene(firstScene);
+			if (firstScene == DordaTo.AGEGATE_SCENE)
+			{
+				new GameObject("AgeGateFSM").AddComponent<AgeGateFSM>();
+			}
+			else
+			{
+				new GameObject("MainFSM").AddComponent<MainFSM>();
+			}
 			Assert.True(HeadlessHost.RunUntil(() => DordaTo.isReady, 3000));
 			HeadlessHost.Step(30);
 			return Singleton<DordaTo>.Instance;
@@ -652,6 +664,43 @@ namespace Game.Tests
 			Assert.True(UnitySceneManager.GetSceneByName("Jakku").isLoaded);
 			Assert.True(ObnoNex.Maps.MapFSM.IsInstanceValid);
 			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void DroidBayBack_LoadsScene1MainAgain_WhoseMainFSMShowsTheHomeWindow()
+		{
+			Boot();
+			EnterDroidBay();
+
+			Click("BackButton");
+			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.MAIN_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.HomeMain && WindowManager.Instance.IsReady, 600));
+			Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<MainFSM>().Length);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void AgeGate_RefusesAnEmptyAgeAndZero_SavesAValidAge_AndGoesOnToTheHomeWindow()
+		{
+			DordaTo dordaTo = Boot(firstScene: DordaTo.AGEGATE_SCENE);
+			Assert.Equal(WindowId.AgeConfirmMain, WindowManager.Instance.CurrentWindow.WindowId);
+			var display = WindowManager.Instance.CurrentWindow.GameObject.transform.Find("Display").GetComponent<UnityEngine.UI.Text>();
+
+			// Nothing typed, then 0: both refused, the gate stays.
+			Click("EnterButton");
+			Click("Key0");
+			Click("EnterButton");
+			Assert.Equal("0", display.text);
+			Assert.Equal(WindowId.AgeConfirmMain, WindowManager.Instance.CurrentWindow.WindowId);
+
+			// 17, typed after the 0 is erased: saved, and the game goes on to 1_Main's home window.
+			Click("EraseButton");
+			Click("Key1");
+			Click("Key7");
+			Click("EnterButton");
+			Assert.Equal(17, (int)Area(ReadSave(), "user")["age"]);
+			Assert.True(HeadlessHost.RunUntil(() => UnitySceneManager.GetActiveScene().name == DordaTo.MAIN_SCENE && WindowManager.Instance.CurrentWindow.WindowId == WindowId.HomeMain, 600));
+			Assert.Equal(17, dordaTo.memoryCard.user.GetAge());
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
