@@ -159,15 +159,15 @@ namespace Game.Tests
 		}
 
 		/// <summary>A player's touch on the active button at that path (its end), as the start's click does, once the
-		/// windows have come in.</summary>
-		static void Click(string path)
+		/// windows have come in; then the frames that follow.</summary>
+		static void Click(string path, int frames = 5)
 		{
 			HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady, 300);
 			HeadlessHost.Step(1);
 			UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>()
 				.First(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
 			button.onClick.Invoke();
-			HeadlessHost.Step(5);
+			HeadlessHost.Step(frames);
 		}
 
 		static string PathOf(Transform t)
@@ -591,7 +591,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { 2, 25 }, new[] { dordaTo.memoryCard.user.GetBootTimes(), dordaTo.currencyController.HardCoins });
 
 			// The home's reset button deletes the persistent folder (the preferences with it) and quits.
-			Click("ResetButton");
+			Click("ResetButton", 1);
 			Assert.True(Application.HasQuit);
 			Assert.False(Directory.Exists(Path.Combine(persistent, "Json")));
 			HeadlessHost.Shutdown();
@@ -682,6 +682,52 @@ namespace Game.Tests
 			Assert.True(ObnoNex.Maps.MapFSM.IsInstanceValid);
 			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
 			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		/// <summary>The Android back key, pressed and released once the windows have come in.</summary>
+		static void PressBack()
+		{
+			HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady, 300);
+			Input.SimulateKey(KeyCode.Escape, true);
+			HeadlessHost.Step(1);
+			Input.SimulateKey(KeyCode.Escape, false);
+			HeadlessHost.Step(5);
+		}
+
+		[Fact]
+		public void DroidBayInput_ATapDuringALockDoesNothing_TheBackKeyClosesAPopup_OrAsksToQuit_WhoseYesQuits()
+		{
+			Boot();
+			var droidBay = EnterDroidBay();
+
+			// While a lock context is held (the bay's shop button holds one while the connection is checked), a tap
+			// does nothing; once it is removed, the tap selects the next memory.
+			InputManager.Instance.AddLockContext(InputManagerLockContext.CheckingInternet);
+			Click("RightButton");
+			Assert.Equal("Jakku", droidBay.CurrentMemoryData.memoryName);
+			InputManager.Instance.RemoveLockContext(InputManagerLockContext.CheckingInternet);
+			Click("RightButton");
+			Assert.Equal("Takodana", droidBay.CurrentMemoryData.memoryName);
+
+			// On a popup, the back key runs its back button.
+			Click("Options/OptionsButton");
+			Assert.Equal(WindowId.OptionsPopup, Popup());
+			PressBack();
+			Assert.Equal(WindowId.None, Popup());
+
+			// In the bay, it asks whether to quit; again, the question closes; YES quits.
+			PressBack();
+			Assert.Equal(WindowId.DialogPopup, Popup());
+			Assert.Equal(WindowContext.Dialog_QuitApp, WindowManager.Instance.CurrentPopup.WindowViewConfigurator.Configuration.Context);
+			PressBack();
+			Assert.Equal(WindowId.None, Popup());
+			Assert.False(Application.HasQuit);
+			PressBack();
+			Click("YesButton", 1);
+			Assert.True(Application.HasQuit);
+			HeadlessHost.Shutdown();
+			Assert.Empty(HeadlessHost.Exceptions);
+			ForgetStatics();
 		}
 
 		[Fact]
