@@ -57,7 +57,7 @@ static class Program
                     break;
                 case "frames":
                     int n;
-                    HeadlessHost.Step(int.TryParse(argument, out n) ? n : 1);
+                    HeadlessHost.RunUntil(() => Application.HasQuit, int.TryParse(argument, out n) ? n : 1);
                     break;
                 case "quit":
                     Application.Quit();
