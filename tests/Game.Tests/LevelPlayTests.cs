@@ -253,9 +253,11 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>A tap on the button of that name in the popup shown.</summary>
+        /// <summary>A tap on the button of that name in the popup shown, once it has come in.</summary>
         static void Click(string button)
         {
+            HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady, 300);
+            HeadlessHost.Step(1);
             Transform found = WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button);
             found.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
@@ -716,6 +718,13 @@ namespace Game.Tests
             Assert.Same(scene.Logic.gamePausedMatch3State, scene.Logic.fsm.GetCurrentState());
             Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
             Assert.False(BradeVan.Instance.isEnableTouches);
+
+            // The voice button shows the voice's state, as the options window does: on, then off once tapped.
+            Transform voice = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("AndroidPanel/VoiceButton");
+            Assert.Equal(new[] { true, false }, new[] { voice.Find("VoiceOn").gameObject.activeSelf, voice.Find("VoiceOff").gameObject.activeSelf });
+            Click("VoiceButton");
+            Assert.True(Scene.Dorda.c3POAudiosManager.IsVOMuted());
+            Assert.Equal(new[] { false, true }, new[] { voice.Find("VoiceOn").gameObject.activeSelf, voice.Find("VoiceOff").gameObject.activeSelf });
 
             Click("ContinueButton");
             scene.PlayUntilStable();
