@@ -485,6 +485,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void VerticalTile_ClearsItsWholeColumn_NoneOfItsTilesFallsThroughTheSweep()
+        {
+            Scene scene = Scene.Play("Jakku", 6);
+            scene.PlayUntilStable();
+
+            // The red from (3,3) dragged left lines up four reds in column 2: a vertical tile, which falls to (4,2).
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Left);
+            scene.PlayUntilStable();
+            DirectionalDestroyTile vertical = Assert.IsAssignableFrom<DirectionalDestroyTile>(scene.Tile(4, 2));
+            Assert.Equal(Direction.Vertical, vertical.direction);
+            AbstractTile[] above = Enumerable.Range(0, 4).Select(row => scene.Tile(row, 2)).ToArray();
+            Assert.DoesNotContain(null, above);
+
+            // The red on (3,0) dragged down lines up with the red on (4,1) and the vertical tile: its sweep goes
+            // up the column while the tiles above it would fall into the cells it has passed.
+            scene.Drag(scene.Tile(3, 0), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.True(vertical == null);
+            Assert.True(above.All(tile => tile == null));
+            Assert.DoesNotContain(0, scene.Colors().Cast<int>());
+        }
+
+        [Fact]
         public void PowerUp_PressedThenATileTapped_ClearsTheTilesRow_AndIsSpent()
         {
             Scene scene = Scene.Play("Jakku", 1);
@@ -510,6 +534,50 @@ namespace Game.Tests
             Assert.True(button.transform.Find("Plus").gameObject.activeSelf);
             Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
             Assert.Equal(moves, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void BlasterAndBuzzsaw_PressedThenATileTapped_ClearTheTilesColourAndRow_AndAreSpentOneEach()
+        {
+            Scene scene = Scene.Play("Jakku", 4);
+            scene.PlayUntilStable();
+            var items = Scene.Dorda.itemController;
+            // The first launch's three blasters and two buzzsaws, on the buttons after the laser cannon.
+            Assert.Equal(new[] { 3, 2 }, new[] { items.GetPowerUpUsesLeft("Blaster"), items.GetPowerUpUsesLeft("Buzzsaw") });
+            GameObject blaster = scene.UI.GetPowerUpGameObject(1), buzzsaw = scene.UI.GetPowerUpGameObject(2);
+            Assert.Equal("3", blaster.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
+            int moves = scene.Moves.RemainingMoves;
+            List<AbstractTile> blasted = new List<AbstractTile>();
+            bool matched = false;
+            Match3Logic.OnDestroyMatch += match => matched = true;
+            Match3TurnDirector.OnAnyTileDestroyed += tile => { if (!matched) blasted.Add(tile); };
+
+            // The blaster, then the yellow on (2,2): every yellow goes, and only they, before the board refills.
+            blaster.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
+            List<AbstractTile> yellows = scene.Grid.GetAllTilesInBoard().Where(t => t.tileColor == 3).ToList();
+            scene.Tap(scene.Tile(2, 2));
+            scene.PlayUntilStable();
+
+            Assert.Equal(5, yellows.Count);
+            Assert.True(yellows.All(tile => tile == null));
+            Assert.Equal(yellows.Count, blasted.Count);
+            Assert.Equal(new[] { 2, 2 }, new[] { items.GetPowerUpUsesLeft("Blaster"), items.GetPowerUpUsesLeft("Buzzsaw") });
+            Assert.Equal("2", blaster.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
+
+            // The buzzsaw, then a tile of row 1: the saw clears that row, and only it.
+            buzzsaw.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            AbstractTile[] row = Enumerable.Range(0, scene.Grid.numColumns).Select(col => scene.Tile(1, col)).ToArray();
+            List<AbstractTile> rest = scene.Grid.GetAllTilesInBoard().Except(row).ToList();
+            scene.Tap(row[3]);
+            scene.PlayUntilStable();
+
+            Assert.True(row.All(tile => tile == null));
+            Assert.True(rest.All(tile => tile != null));
+            Assert.Equal(1, items.GetPowerUpUsesLeft("Buzzsaw"));
+            Assert.Equal("1", buzzsaw.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal(moves, scene.Moves.RemainingMoves);
+            Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
         }
 
         [Fact]
@@ -540,6 +608,26 @@ namespace Game.Tests
             Assert.Equal(new BlockerTile[] { blocker }, regenerated);
             Assert.Same(blocker, scene.Tile(4, 0));
             Assert.Equal(7, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void BlockerHitToItsLastLayer_Breaks_AndWinsTheLevel()
+        {
+            Scene scene = Scene.Play("Jakku", 7);
+            scene.PlayUntilStable();
+            MetalBlockerTile blocker = Assert.IsType<MetalBlockerTile>(scene.Tile(4, 0));
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Equal(1, blocker.NumLayers);
+
+            // The laser cannon on the blocker's row takes its last layer: it breaks, and its goal is reached.
+            scene.UI.GetPowerUpGameObject(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            scene.Tap(scene.Tile(4, 3));
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+
+            Assert.True(blocker == null);
+            Assert.Equal(1, scene.Events.Count(e => e == "WinGame"));
+            Assert.True(Scene.Board.isWin);
         }
 
         [Fact]
@@ -598,6 +686,28 @@ namespace Game.Tests
             Assert.DoesNotContain(scene.Grid.GetAllPieces(), p => p.Tile == null);
             Assert.Equal("0/2", stealer.uiCounterPanel.score.text);
             Assert.Equal(13, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void EnemyCounterPanel_RunsToTheLevelsEnd_WhenTheMovesRunOut()
+        {
+            Scene scene = Scene.Play("Jakku", 9);
+            scene.PlayUntilStable();
+            while (scene.Moves.RemainingMoves > 1)
+            {
+                scene.PlayAMove();
+                scene.PlayUntilStable();
+            }
+            scene.PlayAMove();
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.SoftLosePopup, "no more moves were offered");
+
+            // Given up: the level is lost and the counter panel finishes with it.
+            Click("Quit");
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.LosePopup, "the lose popup did not open");
+            Click("Exit");
+            scene.RunUntil(() => scene.Events.Contains("LoseGame"), "the level was not lost");
+            HeadlessHost.Step(5);
+            Assert.Empty(HeadlessHost.Exceptions);
         }
 
         [Fact]
@@ -784,8 +894,9 @@ namespace Game.Tests
 
             Assert.True(colorBomb == null);
             Assert.True(greens.All(tile => tile == null));
-            Assert.Equal(tiles.Count - greens.Count - 1, scene.Grid.GetAllTilesInBoard().Count);
-            Assert.DoesNotContain(scene.Grid.GetAllTilesInBoard(), t => t.tileColor == 2);
+            Assert.Equal(tiles.Count - greens.Count - 1, tiles.Count(t => t != null));
+            // The spawners fill the board again.
+            Assert.Equal(tiles.Count, scene.Grid.GetAllTilesInBoard().Count);
             Assert.Equal(8, scene.Moves.RemainingMoves);
         }
 
@@ -812,6 +923,24 @@ namespace Game.Tests
             Assert.True(outside.All(tile => tile != null));
             Assert.Equal(2, scene.Grid.GetAllTilesInBoard().OfType<TimeBombTile>().Count());
             Assert.Equal(9, scene.Moves.RemainingMoves);
+        }
+
+        [Fact]
+        public void LShapedMatch_OnALevelThatHadNoBombs_MakesABomb_AndItsSpawnersRefillTheBoard()
+        {
+            Scene scene = Scene.Play("Jakku", 6);
+            scene.PlayUntilStable();
+            scene.Events.Clear();
+
+            // (3,2) dragged down: the red coming up lines up with two reds on its right and two above.
+            scene.Drag(scene.Tile(3, 2), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+
+            Assert.Contains("Created " + (int)SpecialTileType.Bomb, scene.Events);
+            BombTile bomb = Assert.Single(scene.Grid.GetAllTilesInBoard().OfType<BombTile>());
+            Assert.Equal(1, bomb.tileColor);
+            Assert.Contains("Spawned", scene.Events);
+            Assert.DoesNotContain(0, scene.Colors().Cast<int>());
         }
     }
 }

@@ -23,6 +23,10 @@ public class PowerUpEffect : AbstractPowerUpAction
 	public GameObject destroyEffectPrefab;
 	public bool needsTargetTile;
 	/// <summary>
+	/// The angle the effect is launched with (a line effect's: 0 along the row, 90 along the column).
+	/// </summary>
+	public float effectAngle;
+	/// <summary>
 	/// The audio event the droid says the first time this power-up is used.
 	/// </summary>
 	public string firstTimeC3POAudio;
@@ -107,7 +111,7 @@ public class PowerUpEffect : AbstractPowerUpAction
 	void LaunchEffect(AbstractTile target)
 	{
 		currentEffect = Instantiate(destroyEffectPrefab).GetComponent<DestroyEffect>();
-		currentEffect.InitAndLaunchEffect(target);
+		currentEffect.InitAndLaunchEffect(target, effectAngle);
 		if (target != null)
 		{
 			// The tap on the tile was the player's part.
