@@ -69,7 +69,11 @@ namespace UnityEngine
         /// <summary>Destroys every object, clears time, scenes, caches and callbacks: a fresh player (for tests).</summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.s_All.ToArray()) Host.DestroyNow(go);
+            // an object made while the others go (a singleton asked for in an OnDestroy) goes too
+            for (int pass = 0; pass < 8 && GameObject.s_All.Count > 0; pass++)
+            {
+                foreach (var go in GameObject.s_All.ToArray()) Host.DestroyNow(go);
+            }
             foreach (var so in ScriptableObject.s_Live.ToArray()) so.m_Destroyed = true;
             ScriptableObject.s_Live.Clear();
             GameObject.s_All.Clear();
