@@ -58,9 +58,10 @@ namespace Game.Tests
         /// <summary>
         /// What scene 3_Game holds around the board: the game camera and the input hub, SWGame with the level's
         /// flow (its LevelDirector gives the characters their turns), the game UI's counter panel factory, the
-        /// layout with its cameras, and Match3Manager with its parts loading the level of src/Resources. The game
-        /// UI's own start (windows, goals, power-ups) is not played: the counter panels are made once it reports
-        /// being initialised.
+        /// layout with its camera and a character position, and Match3Manager with its parts loading the level of
+        /// src/Resources. The game UI's own start (windows, goals, power-ups) is not played: the counter panels are
+        /// made once it reports being initialised. The layouts' actors and camera positions are played in the
+        /// shipped layouts, in their levels.
         /// </summary>
         sealed class GameScene
         {
@@ -69,7 +70,6 @@ namespace Game.Tests
             public GameFlowLogic Flow;
             public GameUiController UI;
             public BaseLayout Layout;
-            public LayoutCamera LayoutCamera;
             public Board Board;
             public Camera GameCamera;
             public GameObject Prefabs;
@@ -116,10 +116,6 @@ namespace Game.Tests
                 scene.Layout = layoutGO.AddComponent<BaseLayout>();
                 scene.Layout.foregroundCamera = MakeCamera("ForegroundCamera", Vector3.zero);
                 scene.Layout.foregroundCamera.transform.SetParent(layoutGO.transform);
-                scene.LayoutCamera = scene.Layout.foregroundCamera.gameObject.AddComponent<LayoutCamera>();
-                scene.LayoutCamera.moveTime = 1f;
-                scene.LayoutCamera.positions = new[] { Point(layoutGO, "Board 1", new Vector3(0f, 0f, -10f)), Point(layoutGO, "Board 2", new Vector3(12f, 2f, -10f)) };
-                scene.Layout.boardSteps = 2;
                 scene.Layout.characterTransforms = new[] { Point(layoutGO, "Character 0", new Vector3(-3f, 2f, 0f)) };
                 scene.Layout.customLevelSettings = new BaseLayout.CustomLevelSetting[0];
                 scene.Layout.otherCameras = new Camera[0];
@@ -282,143 +278,11 @@ namespace Game.Tests
             return behaviour;
         }
 
-        /// <summary>An actor prefab: the controller T on a root with an Animator child, under the inactive holder.</summary>
-        static GameObject ActorPrefab<T>(GameObject holder, string name) where T : AbstractIdleActorController
-        {
-            var prefab = new GameObject(name);
-            prefab.transform.SetParent(holder.transform);
-            var model = new GameObject("Model");
-            model.transform.SetParent(prefab.transform);
-            model.AddComponent<Animator>();
-            prefab.AddComponent<T>();
-            return prefab;
-        }
-
-        static ActorLoader Loader(string name, GameObject prefab, params string[] configuration)
-        {
-            var go = new GameObject(name);
-            ActorLoader loader = go.AddComponent<ActorLoader>();
-            loader.actorPrefab = prefab;
-            loader.actorConfiguration = new List<string>(configuration);
-            return loader;
-        }
-
         static GameObject Holder()
         {
             var holder = new GameObject("Prefabs");
             holder.SetActive(false);
             return holder;
-        }
-
-        [Fact]
-        public void ActorsArriveThroughTheirLoadersAndTheLevelCutsceneStartsOnceAllAreThere()
-        {
-            TestHost.Fresh();
-            GameObject prefabs = Holder();
-            ActorLoader worm1 = Loader("Worm1", ActorPrefab<IdleWormController>(prefabs, "Worm"));
-            ActorLoader worm2 = Loader("Worm2", ActorPrefab<IdleWormController>(prefabs, "Worm"));
-            ActorLoader bb8 = Loader("BB8", ActorPrefab<BB8SparkyActorController>(prefabs, "BB8"));
-            ActorLoader poe = Loader("Poe", ActorPrefab<BB8SparkyActorController>(prefabs, "Poe"));
-            var loaded = new List<ActorLoader>();
-            System.Action<GameObject, ActorLoader> onLoaded = (actor, loader) => loaded.Add(loader);
-            ActorLoader.OnLoadedActorStatic += onLoaded;
-
-            var cutsceneGO = new GameObject("JakkuLevel0");
-            cutsceneGO.SetActive(false);
-            JakkuLevel0FSM cutscene = cutsceneGO.AddComponent<JakkuLevel0FSM>();
-            SetField(cutscene, "worm1Loader", worm1);
-            SetField(cutscene, "worm2Loader", worm2);
-            SetField(cutscene, "bb8ActorLoader", bb8);
-            SetField(cutscene, "poeActorLoader", poe);
-            SetField(cutscene, "dawnAnimator", new GameObject("Dawn").AddComponent<Animator>());
-            cutsceneGO.SetActive(true);
-
-            HeadlessHost.Step();
-            ActorLoader.OnLoadedActorStatic -= onLoaded;
-
-            Assert.Equal(new[] { worm1, worm2, bb8, poe }, loaded.ToArray());
-            Assert.True(worm1.Loaded && worm2.Loaded && bb8.Loaded && poe.Loaded);
-            AbstractIdleActorController bb8Actor = bb8.GetComponentInChildren<AbstractIdleActorController>();
-            Assert.Equal("BB8(Clone)", bb8Actor.name);
-            Assert.Same(bb8Actor.GetComponentInChildren<Animator>(), bb8Actor.myAnimator);
-            // The first state of the cutscene: Poe and BB-8 come in, the worms are hidden.
-            Assert.Same(cutscene.poeBB8State, cutscene.fsm.GetCurrentState());
-            Assert.True(bb8Actor.myAnimator.IsTriggerSet("Enter"));
-            Assert.True(poe.GetComponentInChildren<AbstractIdleActorController>().myAnimator.IsTriggerSet("Enter"));
-            Assert.False(worm1.GetComponentInChildren<AbstractIdleActorController>(true).gameObject.activeSelf);
-
-            cutscene.HandleOnEndBoard();
-            Assert.Same(cutscene.bb8WormScaresState, cutscene.fsm.GetCurrentState());
-            Assert.True(bb8Actor.myAnimator.IsTriggerSet("Exit"));
-        }
-
-        [Fact]
-        public void ALoadedActorTakesItsLoadersConfigurationAndCheersAtTheWin()
-        {
-            TestHost.Fresh();
-            GameObject prefabs = Holder();
-            GameObject shipPrefab = ActorPrefab<ShipIdleFlyingActorController>(prefabs, "Ship");
-            var engine = new GameObject("Engine");
-            engine.transform.SetParent(shipPrefab.transform);
-            shipPrefab.GetComponent<ShipIdleFlyingActorController>().engineObjects = new List<GameObject> { engine };
-            ActorLoader still = Loader("StillShip", shipPrefab, "Still");
-            ActorLoader plain = Loader("Ship", shipPrefab);
-
-            // The loaders place their actors on the first frame; the actors start on the next.
-            HeadlessHost.Step(2);
-            var stillShip = still.GetComponentInChildren<ShipIdleFlyingActorController>();
-            var plainShip = plain.GetComponentInChildren<ShipIdleFlyingActorController>();
-            Assert.True(stillShip.myAnimator.GetBool("Still"));
-            Assert.False(stillShip.engineObjects[0].activeSelf);
-            Assert.False(plainShip.myAnimator.GetBool("Still"));
-            Assert.True(plainShip.engineObjects[0].activeSelf);
-
-            RaiseStatic(typeof(Match3Logic), "OnWinGame");
-            Assert.True(stillShip.myAnimator.IsTriggerSet("Win"));
-
-            // A destroyed actor no longer reacts.
-            UnityEngine.Object.Destroy(plainShip.gameObject);
-            HeadlessHost.Step(2);
-            RaiseStatic(typeof(Match3Logic), "OnWinGame");
-            Assert.Empty(HeadlessHost.Exceptions);
-        }
-
-        [Fact]
-        public void TheRunnerEasesTheTerrainToTheStateSpeedAndRefusesAChangeWhileEasing()
-        {
-            TestHost.Fresh();
-            GameObject prefabs = Holder();
-            ActorLoader bb8 = Loader("BB8", ActorPrefab<BB8SparkyActorController>(prefabs, "BB8"));
-            var terrainGO = new GameObject("Terrain");
-            TerrainMoverController terrain = terrainGO.AddComponent<TerrainMoverController>();
-            terrain.layersRenderers = new Renderer[0];
-            terrain.offsetSpeeds = new float[0];
-            terrain.movingGroups = new List<TerrainMoverController.MovingGroup>();
-            terrain.environmentSpeed = 0f;
-
-            var runnerGO = new GameObject("Runner");
-            runnerGO.SetActive(false);
-            SpeedChangerRunnerLevelsController runner = runnerGO.AddComponent<SpeedChangerRunnerLevelsController>();
-            runner.terrainMover = terrain;
-            runner.actorLoader = bb8;
-            runner.movementStates = new[]
-            {
-                new SpeedChangerRunnerLevelsController.MovementState { name = "Still", environmentSpeed = 0f, changeTime = 1f, actorTrigger = "Stop" },
-                new SpeedChangerRunnerLevelsController.MovementState { name = "Walking", environmentSpeed = 2f, changeTime = 1f, actorTrigger = "Walk" },
-            };
-            runnerGO.SetActive(true);
-            HeadlessHost.Step();
-
-            Assert.True(runner.ChangeMovementState("Walking"));
-            Assert.True(bb8.GetComponentInChildren<AbstractIdleActorController>().myAnimator.IsTriggerSet("Walk"));
-            HeadlessHost.Step(3);
-            Assert.True(terrain.environmentSpeed > 0f && terrain.environmentSpeed < 2f);
-            Assert.False(runner.ChangeMovementState("Still"));
-            Assert.False(runner.ChangeMovementState("Running"));
-
-            HeadlessHost.Advance(1.2f);
-            Assert.Equal(2f, terrain.environmentSpeed);
-            Assert.True(runner.ChangeMovementState("Still"));
         }
 
         [Fact]
@@ -617,39 +481,6 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void WhenABoardEndsTheLayoutCameraMovesToTheNextBoardAndTheLevelGoesOn()
-        {
-            GameScene scene = GameScene.Build();
-            int ended = 0;
-            LayoutCamera.OnCameraEndedMoving += () => ended++;
-            scene.Start();
-            Transform camera = scene.LayoutCamera.transform;
-            Assert.Equal(new Vector3(0f, 0f, -10f), camera.position);
-            Assert.Same(scene.Layout.foregroundCamera, scene.Manager.layoutCamera);
-
-            RaiseStatic(typeof(Match3Logic), "OnEndBoard");
-            Assert.True(scene.Logic.IsFlowLocked);
-            HeadlessHost.Advance(0.5f);
-            Assert.Equal(0, ended);
-            Assert.True(camera.position.x > 0f && camera.position.x < 12f);
-
-            HeadlessHost.Advance(0.6f);
-            Assert.Equal(1, ended);
-            Assert.Equal(new Vector3(12f, 2f, -10f), camera.position);
-            Assert.False(scene.Logic.IsFlowLocked);
-
-            // The last board ends (the level's second board stands in the first one's place): there is nowhere to go,
-            // and the flow goes on by the next frame.
-            scene.Board.levelPosition = 1;
-            RaiseStatic(typeof(Match3Logic), "OnEndBoard");
-            Assert.True(scene.Logic.IsFlowLocked);
-            HeadlessHost.Step(2);
-            Assert.Equal(2, ended);
-            Assert.False(scene.Logic.IsFlowLocked);
-            Assert.Equal(new Vector3(12f, 2f, -10f), camera.position);
-        }
-
         /// <summary>The game started as the start does it (scene 1_Main with MainFSM), until DordaTo is ready.</summary>
         static void Boot(string persistentDataPath)
         {
@@ -714,42 +545,289 @@ namespace Game.Tests
             Assert.Empty(HeadlessHost.Exceptions);
         }
 
+        /// <summary>The actor of the loader of that name in the level's layout.</summary>
+        static T Actor<T>(BaseLayout layout, string loader) where T : AbstractIdleActorController
+        {
+            return layout.GetComponentsInChildren<ActorLoader>().Single(l => l.name == loader).GetComponentInChildren<T>(true);
+        }
+
+        /// <summary>The animator was given the trigger: it is set, or its state has been entered since.</summary>
+        static bool Played(Animator animator, string state)
+        {
+            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
+        }
+
+        static List<ActorLoader> ListenToLoaders()
+        {
+            var loaded = new List<ActorLoader>();
+            ActorLoader.OnLoadedActorStatic += (actor, loader) => loaded.Add(loader);
+            return loaded;
+        }
+
+        /// <summary>When the player can move, every loader of the level's layout has placed its actor.</summary>
+        static BaseLayout Arrived(LevelPlayTests.Scene scene, List<ActorLoader> loaded)
+        {
+            scene.PlayUntilStable();
+            BaseLayout layout = UnityEngine.Object.FindObjectOfType<BaseLayout>();
+            ActorLoader[] loaders = layout.GetComponentsInChildren<ActorLoader>();
+            Assert.Equal(loaders.OrderBy(l => l.name), loaded.OrderBy(l => l.name));
+            Assert.All(loaders, l => Assert.True(l.Loaded && l.GetComponentInChildren<AbstractIdleActorController>() != null, l.name));
+            return layout;
+        }
+
+        /// <summary>Every actor but those left out plays its win trigger at the win.</summary>
+        static void CheeredAtTheWin(LevelPlayTests.Scene scene, BaseLayout layout, params AbstractIdleActorController[] leftOut)
+        {
+            AbstractIdleActorController[] actors = layout.GetComponentsInChildren<AbstractIdleActorController>().Except(leftOut).ToArray();
+            scene.RunUntil(() => actors.All(a => Played(a.myAnimator, a.onWinTrigger)), "not every actor cheered: "
+                + string.Join(" ", actors.Where(a => !Played(a.myAnimator, a.onWinTrigger)).Select(a => a.name)));
+        }
+
+        [Fact]
+        public void Jakku8_TheLayoutsActorsArriveAndAct_ItsCameraMovesToTheSecondBoard_AndTheActorsCheerAtTheWin()
+        {
+            LevelPlayTests.Scene scene = LevelPlayTests.Scene.Play("Jakku", 8);
+            List<ActorLoader> loaded = ListenToLoaders();
+            int cameraMoves = 0;
+            LayoutCamera.OnCameraEndedMoving += () => cameraMoves++;
+            BaseLayout layout = Arrived(scene, loaded);
+            LayoutCamera camera = layout.foregroundCamera.GetComponent<LayoutCamera>();
+            Assert.Equal(camera.positions[0].position, camera.transform.position);
+            var worms = new[] { Actor<IdleWormController>(layout, "Worm1"), Actor<IdleWormController>(layout, "Worm2") };
+            var bb8 = Actor<BB8SparkyActorController>(layout, "BB8");
+            var teedo = Actor<TeedoCoreController>(layout, "Teedo");
+            var runner = Actor<ActorRunnerController>(layout, "Runner");
+            var heroic = Actor<TeedoHeroicController>(layout, "TeedoHeroic");
+
+            // Idling while the player thinks: the worms come up after 3 s and go down 5 s later, BB-8's idle
+            // sparks, Teedo is out of his mound; with the level's 10 moves the runner has a hard time and looks
+            // worried, bouncing along.
+            HeadlessHost.Advance(1.1f);
+            Assert.True(bb8.sparkParticle.isPlaying);
+            Assert.False(teedo.mound.activeSelf);
+            HeadlessHost.Advance(8f);
+            Assert.All(worms, w => Assert.True(Played(w.myAnimator, "Up") && Played(w.myAnimator, "Down")));
+            Assert.Same(runner.hardTimeState, runner.fsm.GetCurrentState());
+            Assert.True(Played(runner.myAnimator, "Worried") && Played(runner.myAnimator, "Bounce"));
+
+            // Board 1 cleared by the player's move: the camera glides to board 2's position. Teedo took a step
+            // toward the end of his path on the move; Poe is glad at half the goal.
+            float teedoX = heroic.transform.position.x;
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Equal(1, scene.Manager.ActiveBoard.levelPosition);
+            Assert.Equal(1, cameraMoves);
+            Assert.Equal(camera.positions[1].position, camera.transform.position);
+            scene.RunUntil(() => !heroic.teedoAnimator.GetBool("Walk"), "Teedo did not stop walking");
+            Assert.Equal(teedoX + heroic.speed * heroic.walkAnimation.length, heroic.transform.position.x, 1);
+            Assert.True(Played(Actor<WinPercentageActorController>(layout, "Poe").myAnimator, "Happy"));
+
+            // No shipped level extends its board or is a battle: their events, as the board extender and the
+            // battle controller raise them, reach the actors that wait for them.
+            RaiseStatic(typeof(BoardExtenderController), "OnPreAwakeAllExpandableBoardPieces", new List<ExpandableBoardPiece>());
+            RaiseStatic(typeof(BattleController), "OnTurnChanged", BattleController.TurnStates.playerTurn);
+            var wreckage = Actor<ReyWreckageController>(layout, "ReyWreckage");
+            var inBoard = Actor<InBoardActorController>(layout, "InBoardActor");
+            Assert.True(Played(inBoard.myAnimator, "Expand"));
+            Assert.True(Played(wreckage.backgroundReyAnimator, "Exit"));
+            scene.RunUntil(() => Played(wreckage.boardReyAnimator, "Enter"), "Rey did not enter the board");
+            var rescue = Actor<TeedoRescueHeroicController>(layout, "TeedoRescueHeroic");
+            Assert.True(Played(rescue.myAnimator, "isCutting"));
+
+            // The win: the goal completed alerts Rey and Teedo, every actor cheers (but the one gone into the board,
+            // which stopped its idle reactions), the nets are shown.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+            Assert.True(Played(Actor<AtAtReyController>(layout, "AtAtRey").myAnimator, "Alert"));
+            Assert.True(Played(rescue.myAnimator, "OnGoalCompleted"));
+            CheeredAtTheWin(scene, layout, inBoard);
+            Assert.False(Played(inBoard.myAnimator, inBoard.onWinTrigger));
+            Assert.Same(runner.winState, runner.fsm.GetCurrentState());
+            var launcher = Actor<TeedoLaunchNetActorController>(layout, "TeedoLaunchNet");
+            scene.RunUntil(() => teedo.net.activeSelf && launcher.netObject.activeSelf, "the nets were not shown");
+            Assert.Equal(1, cameraMoves);
+        }
+
+        [Fact]
+        public void Jakku2_TheNiimaActorsArriveAndAct_AndTheShipFliesTheGameBackToTheDroidBayAtACustomExit()
+        {
+            LevelPlayTests.Scene scene = LevelPlayTests.Scene.Play("Jakku", 2);
+            List<ActorLoader> loaded = ListenToLoaders();
+            BaseLayout layout = Arrived(scene, loaded);
+            var bb8 = Actor<JakkuNiimaBB8Controller>(layout, "NiimaBB8");
+            var falcon = Actor<MilleniumFalconNiimaActorController>(layout, "MilleniumFalcon");
+            var peckers = Actor<IdlePeckersController>(layout, "Peckers");
+            Material glow = falcon.glowLooper._renderer.material;
+            Func<string, ParticleSystem> particle = name => peckers.transform.Find(name).GetComponent<ParticleSystem>();
+
+            // The peckers peck sand and sparks; the ship's glow pulses at its regular power; BB-8 rolls to the back
+            // after ten seconds, along its direction for the length of its clip, and comes to the front ten later.
+            HeadlessHost.Advance(0.6f);
+            Assert.True(particle("Sand").isPlaying && particle("Spark").isPlaying);
+            Assert.False(particle("Feathers").isPlaying);
+            float alpha = glow.GetColor("_Color").a;
+            Vector3 front = bb8.transform.position;
+            HeadlessHost.Advance(9.5f);
+            Assert.NotEqual(alpha, glow.GetColor("_Color").a);
+            Assert.True(glow.GetColor("_Color").a <= falcon.glowLooper.maxRegularValue + 0.05f);
+            Assert.True(Played(bb8.myAnimator, "GoBack"));
+            HeadlessHost.Advance(1.1f);
+            Vector3 back = bb8.transform.position;
+            Assert.True(back.z - front.z > 0.5f && back.x == front.x);
+            HeadlessHost.Advance(10f);
+            Assert.True(Played(bb8.myAnimator, "GoFront"));
+            HeadlessHost.Advance(1.1f);
+            Assert.Equal(front.z, bb8.transform.position.z, 3);
+
+            // No shipped level has irregular cage panels: one destroyed, as the panel raises it, unveils the ship.
+            RaiseStatic(typeof(IrregularCagePanel), "OnIrregularCagePanelDestroyed", new object[] { null });
+            Assert.True(Played(falcon.myAnimator, "Match") && Played(falcon.tarpAnimator, "Match"));
+
+            // Three reds on the bottom row win: they cheer, the peckers' feathers fly, BB-8 stays where it is.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+            CheeredAtTheWin(scene, layout);
+            Assert.True(particle("Feathers").isPlaying);
+            HeadlessHost.Advance(12f);
+            Assert.True(Vector3.Distance(front, bb8.transform.position) < 0.01f);
+
+            // The game has a custom exit (as an FTUE tweak sets it after a win): Continue makes the ship fly away at
+            // full power, and the end of its flight takes the game to the droid bay.
+            scene.Game.SetCustomExit();
+            WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Normal/Continue").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            HeadlessHost.Step(2);
+            Assert.True(Played(falcon.myAnimator, "Fly") && Played(falcon.tarpAnimator, "FlyAway"));
+            Assert.False(LevelPlayTests.Scene.Board.cameFromGame);
+            HeadlessHost.Advance(1f);
+            Assert.True(glow.GetColor("_Color").a > falcon.glowLooper.maxRegularValue);
+            scene.RunUntil(() => LevelPlayTests.Scene.Board.cameFromGame, "the ship did not take the game to the droid bay");
+        }
+
+        [Fact]
+        public void Takodana1_TheShipsFlyAsTheirLoadersSay_TheBarCharacterReactsToConnectionTilesAtMostEveryTwoSeconds_AndAllCheerAtTheWin()
+        {
+            LevelPlayTests.Scene scene = LevelPlayTests.Scene.Play("Takodana", 1);
+            List<ActorLoader> loaded = ListenToLoaders();
+            BaseLayout layout = Arrived(scene, loaded);
+            var ship = Actor<ShipIdleFlyingActorController>(layout, "Ship");
+            var still = Actor<ShipIdleFlyingActorController>(layout, "StillShip");
+            var bar = Actor<TakodanaBarCharacterController>(layout, "TakodanaBarCharacter");
+
+            // The same ship prefab, configured by each loader: one on a short flight, one still with its engine off.
+            Assert.True(ship.myAnimator.GetBool("ShortFlight") && ship.engineObjects[0].activeSelf);
+            Assert.False(ship.myAnimator.GetBool("Still"));
+            Assert.True(still.myAnimator.GetBool("Still") && !still.engineObjects[0].activeSelf);
+            Assert.False(still.myAnimator.GetBool("ShortFlight"));
+
+            // No shipped level has connection tiles: one created, then destroyed, as the tile raises them.
+            HeadlessHost.Advance(2.1f);
+            RaiseStatic(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.SWConnectionTile), "OnCreated", new object[] { null });
+            RaiseStatic(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.SWConnectionTile), "OnDestroyed", new object[] { null });
+            Assert.True(Played(bar.myAnimator, "OnCreate"));
+            Assert.False(Played(bar.myAnimator, "OnDestroy"));
+            HeadlessHost.Advance(2.1f);
+            RaiseStatic(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.SWConnectionTile), "OnDestroyed", new object[] { null });
+            Assert.True(Played(bar.myAnimator, "OnDestroy"));
+
+            // The player plays the board's moves up to the score of the goal.
+            scene.PlayUntilStable();
+            while (!scene.Windows.Contains("WinPopup") && scene.Moves.RemainingMoves > 0)
+            {
+                scene.PlayAMove();
+                scene.RunUntil(() => scene.Windows.Contains("WinPopup") || (scene.Logic.CanPlayerMove && scene.Logic.IsBoardStable && !scene.Logic.IsBoardActive()), "the board did not come to rest");
+            }
+            Assert.Contains("WinGame", scene.Events);
+            CheeredAtTheWin(scene, layout);
+        }
+
+        /// <summary>A copy of a part of the shipped layout, for the layout's code that is not in it.</summary>
+        static GameObject FromLayout(string path)
+        {
+            return (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Layout_Jakku_01").transform.Find(path).gameObject);
+        }
+
+        [Fact]
+        public void TheLevelCutsceneStartsOnceTheLayoutsWormsBB8AndPoeHaveArrived()
+        {
+            LevelPlayTests.Scene scene = LevelPlayTests.Scene.Play("Jakku", 1);
+            scene.PlayUntilStable();
+            ActorLoader worm1 = FromLayout("Actors/Worm1").GetComponent<ActorLoader>(), worm2 = FromLayout("Actors/Worm2").GetComponent<ActorLoader>();
+            ActorLoader bb8 = FromLayout("Actors/BB8").GetComponent<ActorLoader>(), poe = FromLayout("Actors/Poe").GetComponent<ActorLoader>();
+            var cutsceneGO = new GameObject("JakkuLevel0");
+            cutsceneGO.SetActive(false);
+            JakkuLevel0FSM cutscene = cutsceneGO.AddComponent<JakkuLevel0FSM>();
+            SetField(cutscene, "worm1Loader", worm1);
+            SetField(cutscene, "worm2Loader", worm2);
+            SetField(cutscene, "bb8ActorLoader", bb8);
+            SetField(cutscene, "poeActorLoader", poe);
+            SetField(cutscene, "dawnAnimator", new GameObject("Dawn").AddComponent<Animator>());
+            cutsceneGO.SetActive(true);
+
+            HeadlessHost.Step();
+            Assert.True(worm1.Loaded && worm2.Loaded && bb8.Loaded && poe.Loaded);
+            // The first state of the cutscene: Poe and BB-8 come in, the worms are hidden.
+            Assert.Same(cutscene.poeBB8State, cutscene.fsm.GetCurrentState());
+            AbstractIdleActorController bb8Actor = bb8.GetComponentInChildren<AbstractIdleActorController>();
+            Assert.True(bb8Actor.myAnimator.IsTriggerSet("Enter"));
+            Assert.True(poe.GetComponentInChildren<AbstractIdleActorController>().myAnimator.IsTriggerSet("Enter"));
+            Assert.False(worm1.GetComponentInChildren<AbstractIdleActorController>(true).gameObject.activeSelf);
+
+            cutscene.HandleOnEndBoard();
+            Assert.Same(cutscene.bb8WormScaresState, cutscene.fsm.GetCurrentState());
+            Assert.True(bb8Actor.myAnimator.IsTriggerSet("Exit"));
+            Assert.Empty(HeadlessHost.Exceptions);
+        }
+
+        [Fact]
+        public void TheRunnerEasesTheLayoutsTerrainToTheStateSpeedAndRefusesAChangeWhileEasing()
+        {
+            LevelPlayTests.Scene scene = LevelPlayTests.Scene.Play("Jakku", 1);
+            scene.PlayUntilStable();
+            GameObject terrainGO = FromLayout("Actors/Terrain");
+            TerrainMoverController terrain = terrainGO.GetComponent<TerrainMoverController>();
+            var runnerGO = new GameObject("Runner");
+            runnerGO.SetActive(false);
+            SpeedChangerRunnerLevelsController runner = runnerGO.AddComponent<SpeedChangerRunnerLevelsController>();
+            runner.terrainMover = terrain;
+            runner.actorLoader = terrainGO.GetComponentInChildren<ActorLoader>();
+            runner.movementStates = new[]
+            {
+                new SpeedChangerRunnerLevelsController.MovementState { name = "Still", environmentSpeed = 0f, changeTime = 1f, actorTrigger = "Stop" },
+                new SpeedChangerRunnerLevelsController.MovementState { name = "Walking", environmentSpeed = 2f, changeTime = 1f, actorTrigger = "Walk" },
+            };
+            runnerGO.SetActive(true);
+            HeadlessHost.Step();
+
+            Assert.Equal(1f, terrain.environmentSpeed);
+            Assert.True(runner.ChangeMovementState("Walking"));
+            Assert.True(runner.actorLoader.GetComponentInChildren<AbstractIdleActorController>().myAnimator.IsTriggerSet("Walk"));
+            HeadlessHost.Step(3);
+            Assert.True(terrain.environmentSpeed > 1f && terrain.environmentSpeed < 2f);
+            Assert.False(runner.ChangeMovementState("Still"));
+            Assert.False(runner.ChangeMovementState("Running"));
+
+            HeadlessHost.Advance(1.2f);
+            Assert.Equal(2f, terrain.environmentSpeed);
+            Assert.True(runner.ChangeMovementState("Still"));
+            Assert.Empty(HeadlessHost.Exceptions);
+        }
+
         [Fact]
         public void ALoadedActorsRenderersRiseOverTheBoardWhileAPowerUpIsAimedAsTheirRulesSay()
         {
-            TestHost.Fresh();
-            ClearStaticEvents();
-            GameObject layoutGO = new GameObject("Layout");
-            layoutGO.SetActive(false);
-            BaseLayout layout = layoutGO.AddComponent<BaseLayout>();
-            FieldInfo pairs = typeof(BaseLayout).GetField("pairsRenderersLayers", BindingFlags.Instance | BindingFlags.NonPublic);
-            pairs.SetValue(layout, Activator.CreateInstance(pairs.FieldType));
-            layoutGO.SetActive(true);
-
-            GameObject prefabs = Holder();
-            GameObject actor = ActorPrefab<BB8SparkyActorController>(prefabs, "BB8");
-            actor.transform.Find("Model").gameObject.AddComponent<MeshRenderer>();
-            GameObject shadowGO = new GameObject("Shadow");
-            shadowGO.transform.SetParent(actor.transform);
-            shadowGO.AddComponent<MeshRenderer>();
-            shadowGO.AddComponent<RendererRules>().keepInCurrentLayer = true;
-            GameObject sparkGO = new GameObject("Spark");
-            sparkGO.transform.SetParent(actor.transform);
-            sparkGO.AddComponent<MeshRenderer>();
-            sparkGO.AddComponent<RendererRules>().customLayer = "FirstPlane";
-            sparkGO.SetActive(false);
-            ActorLoader loader = Loader("BB8", actor);
-            HeadlessHost.Step();
-
-            Transform loaded = loader.transform.GetChild(0);
-            GameObject model = loaded.Find("Model").gameObject, shadow = loaded.Find("Shadow").gameObject, spark = loaded.Find("Spark").gameObject;
+            LevelPlayTests.Scene scene = LevelPlayTests.Scene.Play("Jakku", 1);
+            scene.PlayUntilStable();
+            Transform bb8 = Actor<BB8SparkyActorController>(UnityEngine.Object.FindObjectOfType<BaseLayout>(), "BB8").transform;
+            GameObject model = bb8.Find("Model").gameObject, shadow = bb8.Find("Shadow").gameObject, spark = bb8.Find("Spark").gameObject;
+            UnityEngine.UI.Button laser = scene.UI.GetPowerUpGameObject(0).GetComponent<UnityEngine.UI.Button>();
             Assert.Equal(0, model.layer);
-            RaiseStatic(typeof(ObnoNex.PowerUps.Abstract.AbstractPowerUp), "OnSelectedPowerUp", new object[] { null });
+
+            laser.onClick.Invoke();
             Assert.Equal("Foreground", LayerMask.LayerToName(model.layer));
             Assert.Equal(0, shadow.layer);
             Assert.Equal("FirstPlane", LayerMask.LayerToName(spark.layer));
 
-            RaiseStatic(typeof(ObnoNex.PowerUps.Abstract.AbstractPowerUp), "OnCancelPowerUp", new object[] { null });
+            laser.onClick.Invoke();
             Assert.Equal(0, model.layer);
             Assert.Equal(0, spark.layer);
         }
