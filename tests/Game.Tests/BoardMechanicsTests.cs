@@ -8,7 +8,6 @@ using ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Controllers;
 using ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Tiles;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Scene = Game.Tests.LevelPlayTests.Scene;
 
 namespace Game.Tests
@@ -20,16 +19,9 @@ namespace Game.Tests
     /// </summary>
     public class BoardMechanicsTests
     {
-        readonly ITestOutputHelper output;
-
-        public BoardMechanicsTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
-
         /// <summary>
         /// A level file of the layout editor's format: rows x cols normal pieces (the top row spawning), normal tiles
-        /// of random colour unless the cell says otherwise, the controllers given.
+        /// of random colour unless the cell says otherwise ("" for no piece), the controllers given.
         /// </summary>
         static string LevelFile(int rows, int cols, string[] spawnable, string controllers, Func<int, int, string> cell = null)
         {
@@ -38,6 +30,10 @@ namespace Game.Tests
                 for (int col = 0; col < cols; col++)
                 {
                     string content = (cell == null ? null : cell(row, col)) ?? "\"Tile\": {\"Id\": \"SWTile_Random\"}";
+                    if (content.Length == 0)
+                    {
+                        continue;
+                    }
                     cells.Add(string.Format("{{\"Row\": {0}, \"Col\": {1}, {2}{3}}}", row, col, content.StartsWith("\"Id\"") ? content : "\"Id\": \"SWBoardPiece_Normal\", " + content,
                         row == 0 ? ", \"Spawner\": {\"FirstTimeSpawnRules\": [], \"TileSpawnRules\": []}" : ""));
                 }
@@ -50,6 +46,12 @@ namespace Game.Tests
         {
             return "\"Tile\": {\"Id\": \"" + id + "\", \"Properties\": {\"Properties\": [{\"Name\": \"NumLayers\", \"ValueType\": 2, \"RawValue\": " + layers
                 + "}, {\"Name\": \"groupIndex\", \"ValueType\": 2, \"RawValue\": 0}]}}";
+        }
+
+        /// <summary>A normal tile of the level file in its colour.</summary>
+        static string Normal(int colour)
+        {
+            return "\"Tile\": {\"Id\": \"SWTile_Normal\", \"Properties\": {\"Properties\": [{\"Name\": \"tileColor\", \"ValueType\": 2, \"RawValue\": " + colour + "}]}}";
         }
 
         static string Cells(params int[] rowCols)
@@ -91,14 +93,7 @@ namespace Game.Tests
             return moves.FirstOrDefault(m => !m.matcheableTiles.Any(t => t is TriggerTile) && line(m, LineCells(m)));
         }
 
-        /// <summary>A move whose line passes beside the cell, away from the others.</summary>
-        static PossibleMatch MoveBeside(Scene scene, BoardCoord cell, params BoardCoord[] away)
-        {
-            PossibleMatch move = FindMove(scene, (m, line) => line.Any(c => Distance(c, cell) == 1) && line.All(c => away.All(a => Distance(c, a) > 1)));
-            Assert.NotNull(move);
-            return move;
-        }
-
+        /// <summary>A move whose line passes more than a cell away from those given.</summary>
         static PossibleMatch MoveAway(Scene scene, params BoardCoord[] away)
         {
             PossibleMatch move = FindMove(scene, (m, line) => line.All(c => away.All(a => Distance(c, a) > 1)));
@@ -113,14 +108,6 @@ namespace Game.Tests
             scene.Drag(move.toMoveTile, d == DirectionToMoveTile.Up ? TileMoveDirection.Top : d == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
                 : d == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
             scene.PlayUntilStable();
-        }
-
-        void Dump(Scene scene, string what)
-        {
-            output.WriteLine(what + ": score " + scene.Manager.scoreSystem.Score + " " + string.Join(" ", scene.Events.Where(e => e.StartsWith("Created") || e == "NewMove")));
-            for (int row = 0; row < scene.Grid.numRows; row++)
-                output.WriteLine(string.Join(" ", Enumerable.Range(0, scene.Grid.numColumns).Select(col => scene.Grid[row, col] == null ? "--" : scene.Tile(row, col) == null ? ".." : scene.Tile(row, col).tileType + ":" + (scene.Tile(row, col) is BlockerTile ? ((BlockerTile)scene.Tile(row, col)).NumLayers : scene.Tile(row, col).tileColor))));
-            scene.Events.Clear();
         }
 
         [Fact]
@@ -162,7 +149,6 @@ namespace Game.Tests
                     given.Add(spawned.Count - before);
                 }
             }
-            output.WriteLine(string.Join(",", given));
             Assert.Contains(0, given);
             Assert.Contains(1, given);
             Assert.All(spawned, t => Assert.IsType<ColorBombTile>(t));
@@ -172,7 +158,7 @@ namespace Game.Tests
             int[,] colours = { { 2, 5, 3, 1, 2 }, { 5, 1, 4, 2, 3 }, { 4, 3, 1, 3, 5 }, { 2, 4, 1, 4, 1 }, { 3, 1, 2, 5, 4 } };
             scene = PlayLevelFile(LevelFile(5, 5, new[] { "SWTile_Drop" }, "{\"Id\": \"SWDropperSpawnerController\", \"IsInfiniteSpawner\": true, \"MaxTilesToSpawnPerTurn\": 1, "
                 + "\"MaxTilesOnBoard\": 1, \"Spawners\": " + Cells(0, 2) + ", \"DeSpawners\": " + Cells(4, 0, 4, 1, 4, 2, 4, 3, 4, 4) + ", \"SpawnRule\": {\"ruleEntries\": [{\"tileToSpawn\": \"SWTile_Drop;1\"}]}}",
-                (row, col) => "\"Tile\": {\"Id\": \"SWTile_Normal\", \"Properties\": {\"Properties\": [{\"Name\": \"tileColor\", \"ValueType\": 2, \"RawValue\": " + colours[row, col] + "}]}}"));
+                (row, col) => Normal(colours[row, col])));
             List<BoardCoord> left = new List<BoardCoord>();
             Match3TurnDirector.OnAnyTileDestroyed += t => { if (t is DropTile) left.Add(t.BoardPiece.BoardPosition); };
             scene.PlayUntilStable();
@@ -211,6 +197,144 @@ namespace Game.Tests
             Assert.Equal(4, four.Count);
             Assert.True(pair.All(coin => four.Any(t => ReferenceEquals(t, coin))));
             Assert.True(four.All(coin => coin == null));
+        }
+
+        [Fact]
+        public void ReplicatorsAndRegenerators_SpreadWhenNotHit_GrowLayers_AndBringTheBlockerBack()
+        {
+            // The replicator of the file: the blocker grower on (5,0), with no piece on its right, spreads a one-layer copy
+            // above it after a move elsewhere.
+            int[,] colours = { { 1, 2, 3, 4, 5 }, { 3, 4, 1, 2, 5 }, { 2, 1, 4, 5, 3 }, { 4, 1, 2, 3, 4 }, { 5, 3, 1, 4, 2 }, { 0, 0, 5, 1, 3 } };
+            Scene scene = PlayLevelFile(LevelFile(6, 5, new string[0], "{\"Id\": \"SWReplicatorController\", \"ReplicationGroups\": [{\"TypeToReplicate\": 16, \"LayersToReplicateWith\": 1, \"TurnsBeforeReplicating\": 1}]}",
+                (row, col) => row == 5 && col == 0 ? Blocker("SWTile_BlockerGrower", 2) : row == 5 && col == 1 ? "" : Normal(colours[row, col])));
+            scene.PlayUntilStable();
+            Func<List<BlockerTile>> group = () => scene.Grid.GetAllTilesInBoard().OfType<BlockerTile>().ToList();
+            BlockerTile grower = Assert.Single(group());
+            // Three purples lined up in the last column.
+            scene.Drag(scene.Tile(2, 3), TileMoveDirection.Right);
+            scene.PlayUntilStable();
+            BlockerTile copy = Assert.IsType<BlockerTile>(scene.Tile(4, 0));
+            Assert.Equal(1, copy.NumLayers);
+            Assert.Equal(2, grower.NumLayers);
+            Assert.Equal(2, group().Count);
+            // Three reds lined up in column 1 beside the copy break it: the group was hit and does not spread.
+            scene.Drag(scene.Tile(4, 2), TileMoveDirection.Left);
+            scene.PlayUntilStable();
+            Assert.True(copy == null);
+            Assert.Same(grower, Assert.Single(group()));
+            // A move away from it: it spreads again.
+            Play(scene, MoveAway(scene, new BoardCoord(5, 0), new BoardCoord(4, 0)));
+            Assert.Equal(2, group().Count);
+            Assert.IsType<BlockerTile>(scene.Tile(4, 0));
+
+            // The layered replicator of the file: a row of one-layer growers with no free cell beside them; each move one
+            // of them grows a layer, up to the group's two.
+            scene = PlayLevelFile(LevelFile(6, 5, new string[0], "{\"Id\": \"SWReplicatorLayeredController\", \"ReplicationLayeredGroups\": [{\"TypeToReplicate\": 16, \"LayersToReplicateWith\": 2, \"TurnsBeforeReplicating\": 1}]}",
+                (row, col) => row == 4 ? "" : row == 5 ? Blocker("SWTile_BlockerGrower", 1) : null));
+            scene.PlayUntilStable();
+            Assert.Equal(5, group().Sum(b => b.NumLayers));
+            for (int move = 1; move <= 2; move++)
+            {
+                Play(scene, MoveAway(scene));
+                Assert.Equal(5, group().Count);
+                Assert.Equal(5 + move, group().Sum(b => b.NumLayers));
+                Assert.All(group(), b => Assert.InRange(b.NumLayers, 1, 2));
+            }
+
+            // The regenerator of the file: the grower broken on (4,0) comes back with two layers two moves later.
+            scene = PlayLevelFile(LevelFile(6, 5, new string[0], "{\"Id\": \"SWRegeneratorController\", \"RegenerationGroups\": [{\"TypeToRegenerate\": 16, \"LayersToRegenerate\": 2, \"TurnsBeforeRegenerating\": 2}]}",
+                (row, col) => row == 4 && col == 0 ? Blocker("SWTile_BlockerGrower", 1) : row == 5 && col < 2 ? "" : Normal(colours[row, col])));
+            scene.PlayUntilStable();
+            BoardCoord cell = new BoardCoord(4, 0);
+            scene.Drag(scene.Tile(4, 2), TileMoveDirection.Left);
+            scene.PlayUntilStable();
+            Assert.Empty(group());
+            Play(scene, MoveAway(scene, cell));
+            Assert.Empty(group());
+            Play(scene, MoveAway(scene, cell));
+            BlockerTile back = Assert.Single(group());
+            Assert.Equal(cell, back.BoardPiece.BoardPosition);
+            Assert.Equal(2, back.NumLayers);
+        }
+
+        [Fact]
+        public void Blockers_LoseTheirLayersAndGo_TheCageLeavesItsGem_TheSurpriseItsTile_HoloLayersLight_QuicksandGrowsBack()
+        {
+            // Takodana 3: a blocker grower of two layers on (6,0), a metal cage of a blue gem on (6,3), a surprise blocker
+            // holding a green bomb on (6,6), three holo-layered pieces of two layers on row 3.
+            Scene scene = Scene.Play("Takodana", 3);
+            scene.PlayUntilStable();
+            BlockerTile grower = Assert.IsType<BlockerTile>(scene.Tile(6, 0));
+            Match3BoardPiece growerPiece = (Match3BoardPiece)grower.BoardPiece;
+            Assert.True(growerPiece.IsBlocked);
+            GameObject goal = Assert.Single(scene.UI.goalFrames);
+            Assert.Equal("3", goal.GetComponent<GoalFrame>().label.text);
+
+            // Three reds lined up in column 0 above it: one layer less. Three greens in column 1 beside it: it goes.
+            scene.Drag(scene.Tile(5, 1), TileMoveDirection.Left);
+            scene.PlayUntilStable();
+            Assert.Equal(1, grower.NumLayers);
+            Assert.Same(grower, scene.Tile(6, 0));
+            scene.Drag(scene.Tile(6, 2), TileMoveDirection.Left);
+            scene.PlayUntilStable();
+            Assert.True(grower == null);
+            Assert.False(growerPiece.IsBlocked);
+            Assert.IsType<SWNormalTile>(scene.Tile(6, 0));
+
+            // On the level played again: three yellows on the holo-layered pieces, each loses a layer.
+            scene = Scene.Play("Takodana", 3);
+            scene.PlayUntilStable();
+            goal = Assert.Single(scene.UI.goalFrames);
+            LayeredBoardPiece[] holo = Enumerable.Range(2, 3).Select(col => Assert.IsType<LayeredBoardPiece>(scene.Grid[3, col])).ToArray();
+            scene.Drag(scene.Tile(2, 4), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.All(holo, piece => Assert.Equal(1, piece.NumLayers));
+            // Lines on them until one has no layer left: it is lit and the goal counts it.
+            for (int move = 0; move < 8 && holo.All(piece => piece.NumLayers > 0); move++)
+            {
+                Play(scene, FindMove(scene, (m, line) => line.Any(c => holo.Any(piece => piece.NumLayers > 0 && piece.BoardPosition.Equals(c)))) ?? MoveAway(scene));
+            }
+            int lit = holo.Count(piece => piece.NumLayers == 0);
+            Assert.True(lit > 0);
+            Assert.Equal((3 - lit).ToString(), goal.GetComponent<GoalFrame>().label.text);
+
+            // Again: three blues lined up with the cage on (6,3), the cage goes and its blue gem takes the piece.
+            scene = Scene.Play("Takodana", 3);
+            scene.PlayUntilStable();
+            List<MetalGemBlockerTile> cages = new List<MetalGemBlockerTile>();
+            MetalGemBlockerTile.OnMetalGemBlockerTileDestroyed += cages.Add;
+            scene.Drag(scene.Tile(5, 2), TileMoveDirection.Right);
+            scene.PlayUntilStable();
+            Assert.Single(cages);
+            Assert.IsType<SWNormalTile>(scene.Tile(6, 3));
+            Assert.Equal(3, scene.Tile(6, 3).tileColor);
+
+            // Again: three purples in column 6 above the surprise blocker, it goes and leaves its green bomb.
+            scene = Scene.Play("Takodana", 3);
+            scene.PlayUntilStable();
+            scene.Drag(scene.Tile(5, 5), TileMoveDirection.Right);
+            scene.PlayUntilStable();
+            BombTile bomb = Assert.IsType<BombTile>(scene.Tile(6, 6));
+            Assert.Equal(2, bomb.tileColor);
+            Assert.False(((Match3BoardPiece)bomb.BoardPiece).IsBlocked);
+
+            // Takodana 4: an island of quicksand of two layers on (5,0) and (5,1). Three reds beside it take a layer of
+            // sand; two moves without a hit, and the sand grows back.
+            scene = Scene.Play("Takodana", 4);
+            scene.PlayUntilStable();
+            QuickSandBlockerTile sand = Assert.IsType<QuickSandBlockerTile>(scene.Tile(5, 1));
+            List<BlockerTile> regrown = new List<BlockerTile>();
+            BlockerTile.OnHasBlockerRegenerated += regrown.Add;
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Equal(1, sand.NumLayers);
+            Assert.Equal(2, ((BlockerTile)scene.Tile(5, 0)).NumLayers);
+            BoardCoord[] island = { new BoardCoord(5, 0), new BoardCoord(5, 1) };
+            Play(scene, MoveAway(scene, island));
+            Assert.Equal(1, sand.NumLayers);
+            Play(scene, MoveAway(scene, island));
+            Assert.Equal(2, sand.NumLayers);
+            Assert.Equal(new BlockerTile[] { sand }, regrown);
         }
     }
 }

@@ -75,14 +75,14 @@ public class BlockerTile : AbstractTile
 	}
 
 	/// <summary>
-	/// The blocker goes: its piece is free again.
+	/// The blocker goes: its piece is free again, unless another blocker already took it.
 	/// </summary>
 	protected override void TileDestroy(bool useEffect, bool usePoints = true, bool useSound = true, bool useBulkFxSound = true)
 	{
 		Match3BoardPiece piece = BoardPiece as Match3BoardPiece;
-		if (piece != null && piece.Tile == this)
+		if (piece != null)
 		{
-			piece.IsBlocked = false;
+			piece.IsBlocked = piece.Tile != this && piece.Tile is BlockerTile;
 		}
 		base.TileDestroy(useEffect, usePoints, useSound, useBulkFxSound);
 	}
