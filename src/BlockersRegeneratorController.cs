@@ -181,10 +181,10 @@ public class BlockersRegeneratorController : AbstractBoardController {
                         possibleTilesToRegen[i].RegenTile();
                     }
                 }
-                else
+                else if (qs.index < qs.blockerTiles.Count)
                 {
                     // The index was stored the previous turn, so a removal from blockerTiles since
-                    // then may move it to another tile.
+                    // then may move it to another tile, or past the last one (nothing regrows).
                     qs.blockerTiles[qs.index].RegenTile();
                 }
                 qs.index = -1;

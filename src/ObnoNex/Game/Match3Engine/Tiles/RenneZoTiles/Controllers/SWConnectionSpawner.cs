@@ -70,6 +70,8 @@ namespace ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Controllers
 			{
 				yield return null;
 			}
+			// Coins destroyed by anything else (a trigger's blast) are no longer grouped.
+			connectionTiles.RemoveAll(tile => tile == null);
 
 			List<SWConnectionTile> tilesToGlow = new List<SWConnectionTile>();
 			List<TileAndBoard> tilesToRemove = new List<TileAndBoard>();
