@@ -368,7 +368,7 @@ public class CagePanel : MonoBehaviour
 		{
 			uiCounterPanelInstance = GameObject.Instantiate(uiCounterPanelPrefab);
 		}
-		counter = uiCounterPanelInstance.GetComponentInChildren<UICounterPanel>();
+		counter = uiCounterPanelInstance.GetComponentInChildren<UICounterPanel>(true);
 		// The counter is set up only once the game UI exists; lives are read at that moment.
 		yield return new WaitUntil(delegate { return ObnoNex.Game.Match3Engine.GameFlow.SWGame.Instance.UI != null; });
 		uiCounterPanelData.tilePair = new DestroyTilesPair(0, false, 0, lives, lives, null);

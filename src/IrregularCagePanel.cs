@@ -223,7 +223,7 @@ public class IrregularCagePanel : MonoBehaviour
 		if (uiCounterPanelInstance == null)
 			uiCounterPanelInstance = (GameObject)Instantiate (uiCounterPanelPrefab);
 
-		counter = uiCounterPanelInstance.GetComponentInChildren<UICounterPanel> ();
+		counter = uiCounterPanelInstance.GetComponentInChildren<UICounterPanel> (true);
 
 		yield return new WaitUntil (() => Singleton<SWGame>.Instance.UI != null);
 

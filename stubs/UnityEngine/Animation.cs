@@ -7,7 +7,8 @@
 // the controller's clip of the same name, else 1 second (Unity's length for a state without motion).
 // A controller given in data (see Serialization.cs) may name its entry state and give its clips animation
 // events: the animator enters the entry state when it is enabled and calls each event when its state's time
-// passes it, on the components of its object, as Unity does.
+// passes it, on the components of its object, as Unity does; the behaviours it puts on its states
+// (stateBehaviours) are told when their state is entered and left.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -107,6 +108,17 @@ namespace UnityEngine
 
         /// <summary>The state the controller enters when the animator starts (Unity keeps it in the controller asset).</summary>
         public string entryState;
+
+        /// <summary>The behaviours on the controller's states (Unity keeps them in the controller asset, on each state).</summary>
+        public AnimatorStateBehaviour[] stateBehaviours = new AnimatorStateBehaviour[0];
+    }
+
+    /// <summary>A StateMachineBehaviour on a state of a controller (not a Unity type: Unity keeps it in the controller asset).</summary>
+    [Serializable]
+    public sealed class AnimatorStateBehaviour
+    {
+        public string state;
+        public StateMachineBehaviour behaviour;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -267,6 +279,7 @@ namespace UnityEngine
         void Enter(int layer, string state, float normalizedTime, bool oneShot)
         {
             var s = Layer(layer);
+            string left = s.name;
             s.name = state;
             s.oneShot = oneShot;
             s.time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * LengthOf(state);
@@ -274,6 +287,16 @@ namespace UnityEngine
             Hash(state);
             PlayedStates.Add(layer + ":" + state);
             WatchEvents(state);
+            var info = StateInfo(layer);
+            foreach (var b in BehavioursOf(left)) b.OnStateExit(this, info, layer < 0 ? 0 : layer);
+            foreach (var b in BehavioursOf(state)) b.OnStateEnter(this, info, layer < 0 ? 0 : layer);
+        }
+
+        IEnumerable<StateMachineBehaviour> BehavioursOf(string state)
+        {
+            var rac = runtimeAnimatorController;
+            return rac == null || rac.stateBehaviours == null ? Enumerable.Empty<StateMachineBehaviour>()
+                : rac.stateBehaviours.Where(b => b != null && b.state == state && b.behaviour != null).Select(b => b.behaviour).ToArray();
         }
 
         /// <summary>The animation step, run lazily: time passes for the states, triggers set in an earlier frame are consumed.</summary>
@@ -333,11 +356,11 @@ namespace UnityEngine
         static readonly List<Animator> s_WithEvents = new List<Animator>();
         static bool s_Registered;
 
-        /// <summary>Animators whose clips have events are stepped every frame, so the events come on time.</summary>
+        /// <summary>Animators whose clips have events, or whose states have behaviours, are stepped every frame, so they come on time.</summary>
         void WatchEvents(string state)
         {
             var clip = ClipOf(state);
-            if (clip == null || clip.events == null || clip.events.Length == 0 || s_WithEvents.Contains(this)) return;
+            if (((clip == null || clip.events == null || clip.events.Length == 0) && !BehavioursOf(state).Any()) || s_WithEvents.Contains(this)) return;
             s_WithEvents.Add(this);
             if (s_Registered) return;
             s_Registered = true;
@@ -379,6 +402,11 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Advance();
+            return StateInfo(layerIndex);
+        }
+
+        AnimatorStateInfo StateInfo(int layerIndex)
+        {
             var s = Layer(layerIndex);
             float len = LengthOf(s.name);
             string layerName = layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ObnoNex.AppManager;
+using UnityEngine;
+using Xunit;
+using Scene = Game.Tests.LevelPlayTests.Scene;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The board controllers, the mega-board level and the board tutorial, each played in its level in scene 3_Game
+    /// as LevelPlayTests builds it: from a level editor's file in the persistent folder where the editor's tokens
+    /// name the controller, else from a shipped level.
+    /// </summary>
+    public class BoardControllerTests
+    {
+        /// <summary>A level editor's board of normal pieces and random tiles, its top row spawning, with the controllers given.</summary>
+        static string LevelFile(int rows, int cols, string controllers)
+        {
+            List<string> cells = new List<string>();
+            for (int row = 0; row < rows; row++)
+                for (int col = 0; col < cols; col++)
+                    cells.Add(string.Format("{{\"Row\": {0}, \"Col\": {1}, \"Id\": \"SWBoardPiece_Normal\", \"Tile\": {{\"Id\": \"SWTile_Random\"}}{2}}}",
+                        row, col, row == 0 ? ", \"Spawner\": {\"FirstTimeSpawnRules\": [], \"TileSpawnRules\": []}" : ""));
+            return "{\"boards\": [{\"NumRows\": " + rows + ", \"NumCols\": " + cols + ", \"MaxColors\": 5, \"SpawnableTiles\": [\"SWTile_Normal\"], "
+                + "\"Cells\": [" + string.Join(", ", cells) + "], \"Controllers\": [" + controllers + "]}]}";
+        }
+
+        /// <summary>Plays the level with the board of the level file put in the persistent folder.</summary>
+        static Scene PlayFile(string chapter, int levelNumber, string level)
+        {
+            return Scene.Play(chapter, levelNumber, booted: () =>
+            {
+                System.IO.Directory.CreateDirectory(DordaTo.LEVELS_PERSISTENT_FULL_PATH + chapter);
+                System.IO.File.WriteAllText(DordaTo.LEVELS_PERSISTENT_FULL_PATH + chapter + "/" + chapter + " " + levelNumber + ".json", level);
+            });
+        }
+
+        [Fact]
+        public void PanelsAndBoardControllers_CoverAndUncover_ExtendReduceAndTunnelTheBoard()
+        {
+            // Panels of the level editor's three panel controllers over the two bottom rows: a square one, the
+            // alternative one, and an irregular one of three cells.
+            string panels = "{\"Id\": \"SWPanelCreatorController\", \"Panels\": [{\"OriginRow\": 4, \"OriginCol\": 0, \"HorizontalSize\": 1, \"VerticalSize\": 1, \"Lives\": 1}]}, "
+                + "{\"Id\": \"SWPanelCreator_AltController\", \"Panels\": [{\"OriginRow\": 4, \"OriginCol\": 2, \"HorizontalSize\": 1, \"VerticalSize\": 1, \"Lives\": 1}]}, "
+                + "{\"Id\": \"SWPanelCreator_IrregularController\", \"IrregularPanels\": [{\"Cells\": [{\"Row\": 4, \"Col\": 4}, {\"Row\": 4, \"Col\": 5}, {\"Row\": 5, \"Col\": 5}], "
+                + "\"MinRow\": 4, \"MaxRow\": 5, \"MinCol\": 4, \"MaxCol\": 5, \"Lives\": 1}]}";
+            Scene scene = PlayFile("Jakku", 14, LevelFile(6, 6, panels));
+            scene.PlayUntilStable();
+            CagePanel[] cages = UnityEngine.Object.FindObjectsOfType<CagePanel>();
+            IrregularCagePanel irregular = Assert.Single(UnityEngine.Object.FindObjectsOfType<IrregularCagePanel>());
+            Assert.Equal(2, cages.Length);
+            AbstractTile covered = scene.Tile(5, 1);
+            Assert.False(covered.IsUserMoveable);
+            Assert.False(covered.CanBeMatched);
+            Assert.True(((Match3BoardPiece)scene.Grid[5, 5]).IsBlocked);
+
+            // Lines made on the row above them hit them: each has one life, and goes, uncovering its cells.
+            for (int moves = 0; moves < 6 && (cages.Any(c => c != null) || irregular != null); moves++)
+            {
+                List<PossibleMatch> possible = new List<PossibleMatch>();
+                scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
+                PossibleMatch move = possible.OrderByDescending(m => m.matcheableTiles.Count(t => t.BoardPiece.BoardPosition.row == 3)).First();
+                scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+                scene.PlayUntilStable();
+            }
+            Assert.True(cages.All(c => c == null) && irregular == null, "a panel was not uncovered");
+            Assert.True(covered.IsUserMoveable);
+            Assert.True(covered.CanBeMatched);
+            Assert.False(((Match3BoardPiece)scene.Grid[5, 5]).IsBlocked);
+            Assert.True(((Match3BoardPiece)scene.Grid[5, 1]).AllowTileFalling);
+        }
+
+        static TileMoveDirection ToDrag(DirectionToMoveTile direction)
+        {
+            return direction == DirectionToMoveTile.Up ? TileMoveDirection.Top
+                : direction == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
+                : direction == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right;
+        }
+    }
+}
