@@ -70,6 +70,34 @@ namespace Game.Tests
             Assert.True(covered.CanBeMatched);
             Assert.False(((Match3BoardPiece)scene.Grid[5, 5]).IsBlocked);
             Assert.True(((Match3BoardPiece)scene.Grid[5, 1]).AllowTileFalling);
+
+            // Jakku 15: a symbol buried under four layered cells is found once lines have cleared them all, and wins.
+            scene = Scene.Play("Jakku", 15);
+            scene.PlayUntilStable();
+            BurriedSymbol symbol = Assert.Single(UnityEngine.Object.FindObjectsOfType<BurriedSymbol>());
+            List<BurriedSymbol> released = new List<BurriedSymbol>();
+            BurriedSymbol.OnBurriedDroidReleased += released.Add;
+            LayeredBoardPiece[] layered = scene.Manager.ActiveBoard.GetComponentsInChildren<LayeredBoardPiece>();
+            Assert.Equal(4, layered.Length);
+            for (int moves = 0; moves < 8 && layered.Any(p => p.NumLayers > 0); moves++)
+            {
+                Assert.Empty(released);
+                PlayTowards(scene, t => t.BoardPiece is LayeredBoardPiece && ((LayeredBoardPiece)t.BoardPiece).NumLayers > 0);
+                scene.PlayUntilStable();
+            }
+            Assert.All(layered, p => Assert.Equal(0, p.NumLayers));
+            scene.RunUntil(() => released.Count > 0, "the symbol was not found");
+            Assert.Equal(new[] { symbol }, released);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the symbol found did not win the level");
+        }
+
+        /// <summary>Plays the move whose line holds the most tiles the test looks for.</summary>
+        static void PlayTowards(Scene scene, Func<AbstractTile, bool> wanted)
+        {
+            List<PossibleMatch> possible = new List<PossibleMatch>();
+            scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
+            PossibleMatch move = possible.OrderByDescending(m => m.matcheableTiles.Count(wanted)).First();
+            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
         }
 
         static TileMoveDirection ToDrag(DirectionToMoveTile direction)

@@ -126,7 +126,8 @@ public class Match3Logic : MonoBehaviour
 
 	#region Public Methods
 	/// <summary>
-	/// Asks for the board to be checked: once nothing moves or waits on it, it becomes stable.
+	/// Asks for the board to be checked: once nothing moves or waits on it, it becomes stable, and
+	/// its goals and moves are checked again (a goal reached off a move wins then).
 	/// </summary>
 	public void TryCheckStableBoard()
 	{
@@ -220,10 +221,10 @@ public class Match3Logic : MonoBehaviour
 				{
 					OnStableBoard();
 				}
-				if (fsm.GetCurrentState() == playingGameState)
-				{
-					CheckEndOfBoard();
-				}
+			}
+			if (fsm.GetCurrentState() == playingGameState)
+			{
+				CheckEndOfBoard();
 			}
 		}
 	}
