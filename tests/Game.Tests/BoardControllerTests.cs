@@ -89,6 +89,25 @@ namespace Game.Tests
             scene.RunUntil(() => released.Count > 0, "the symbol was not found");
             Assert.Equal(new[] { symbol }, released);
             scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the symbol found did not win the level");
+
+            // Jakku 16: the board's two bottom rows wait hidden until six greens have flown to the extender's counter.
+            scene = Scene.Play("Jakku", 16);
+            scene.PlayUntilStable();
+            ExpandableBoardPiece[] hidden = scene.Manager.ActiveBoard.GetComponentsInChildren<ExpandableBoardPiece>();
+            Assert.Equal(12, hidden.Length);
+            AbstractTile under = hidden[0].Tile;
+            Assert.False(under.IsUserMoveable);
+            Assert.False(under.tileModelTransform.gameObject.activeSelf);
+            for (int moves = 0; moves < 6 && !hidden.All(p => p.isAwaken); moves++)
+            {
+                Assert.True(hidden.All(p => !p.isAwaken && p.IsBlocked));
+                PlayTowards(scene, t => t.tileColor == 2);
+                scene.PlayUntilStable();
+            }
+            Assert.True(hidden.All(p => p.isAwaken && !p.IsBlocked && !p.IsEmpty && p.AllowTileFalling), "the board did not extend");
+            Assert.True(under.IsUserMoveable && under.CanBeMatched);
+            Assert.True(under.tileModelTransform.gameObject.activeSelf);
+            Assert.Equal(42, scene.Grid.GetAllTilesInBoard().Count(t => t.IsUserMoveable));
         }
 
         /// <summary>Plays the move whose line holds the most tiles the test looks for.</summary>
