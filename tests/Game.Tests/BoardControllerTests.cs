@@ -108,6 +108,46 @@ namespace Game.Tests
             Assert.True(under.IsUserMoveable && under.CanBeMatched);
             Assert.True(under.tileModelTransform.gameObject.activeSelf);
             Assert.Equal(42, scene.Grid.GetAllTilesInBoard().Count(t => t.IsUserMoveable));
+
+            // Jakku 17: the trash compactor closes in from both sides on the turns it is set to (nine and seven
+            // moves left), the walls told to move each time.
+            scene = Scene.Play("Jakku", 17);
+            scene.PlayUntilStable();
+            List<int> walls = new List<int>();
+            ObnoNex.Game.Match3Engine.LevelControllers.TrashCompactorBoardController.OnWallShouldMove += walls.Add;
+            List<Match3BoardPiece> sides = Enumerable.Range(0, 7).SelectMany(row => new[] { scene.Grid[row, 0], scene.Grid[row, 6] }).Cast<Match3BoardPiece>().ToList();
+            Func<int, string> row = r => string.Concat(Enumerable.Range(0, 7).Select(c => scene.Grid[r, c] == null ? "-" : "o"));
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Equal(new[] { 9 }, walls);
+            Assert.Equal("-ooooo-", row(3));
+            Assert.True(sides.All(p => !p.gameObject.activeSelf));
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Equal("-ooooo-", row(3));
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Equal(new[] { 9, 7 }, walls);
+            Assert.Equal("--ooo--", row(3));
+            Assert.Equal(21, scene.Grid.GetAllTilesInBoard().Count);
+
+            // Jakku 18: the asteroid worm bites the bottom row off on nine and on eight moves left, its jaw
+            // (in the level's layout) rising to it.
+            scene = Scene.Play("Jakku", 18);
+            scene.PlayUntilStable();
+            Transform pivot = GameObject.Find("Worm/Pivot").transform;
+            float jaw = pivot.localPosition.y;
+            Func<string> column = () => string.Concat(Enumerable.Range(0, 7).Select(r => scene.Grid[r, 3] == null ? "-" : "o"));
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Equal("oooooo-", column());
+            Assert.True(pivot.localPosition.y > jaw);
+            jaw = pivot.localPosition.y;
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Equal("ooooo--", column());
+            Assert.True(pivot.localPosition.y > jaw);
+            Assert.Equal(35, scene.Grid.GetAllTilesInBoard().Count);
         }
 
         /// <summary>Plays the move whose line holds the most tiles the test looks for.</summary>
