@@ -150,6 +150,40 @@ namespace Game.Tests
             Assert.Equal(35, scene.Grid.GetAllTilesInBoard().Count);
         }
 
+        [Fact]
+        public void MegaBoardLevel_ShowsItsFirstStep_ThenMovesToTheNextWhenTheScoreReachesIt()
+        {
+            // Jakku 19: a board of ten rows, five seen at a time: the bottom ones first, the top ones from 150 points.
+            Scene scene = Scene.Play("Jakku", 19);
+            scene.PlayUntilStable();
+            StepsMegaBoardLevel mega = UnityEngine.Object.FindObjectOfType<StepsMegaBoardLevel>();
+            Func<string> seen = () => string.Concat(Enumerable.Range(0, 10).Select(r => scene.Tile(r, 2).outOfCamera ? "-" : "o"));
+            Assert.Equal(0, mega.currentStepIndex);
+            Assert.Same(mega.idleState, mega.fsm.GetCurrentState());
+            Assert.Equal(new Vector3(0f, 5f, 0f), scene.Manager.ActiveBoard.transform.position);
+            Assert.Equal("-----ooooo", seen());
+            Assert.True(scene.Tile(0, 2).cantBeTarget);
+
+            PlayTowards(scene, t => !t.outOfCamera);
+            scene.RunUntil(() => mega.currentStepIndex == 1, "the board did not move on");
+            Assert.True(scene.Manager.scoreSystem.Score >= 150);
+            Assert.Same(mega.movingToNextStepState, mega.fsm.GetCurrentState());
+            Assert.False(scene.Manager.tileSwitchInput.IsInputEnabled());
+
+            // It glides to its next step, where the top rows are played and the bottom ones wait out of sight.
+            scene.RunUntil(() => mega.fsm.GetCurrentState() == mega.idleState, "the board did not stop at its step");
+            scene.PlayUntilStable();
+            Assert.Equal(Vector3.zero, scene.Manager.ActiveBoard.transform.position);
+            Assert.Equal("ooooo-----", seen());
+            Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
+            Assert.False(mega.MoveToNextStep());
+            scene.Events.Clear();
+            PlayTowards(scene, t => !t.outOfCamera);
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
+            Assert.Equal(1, mega.currentStepIndex);
+        }
+
         /// <summary>Plays the move whose line holds the most tiles the test looks for.</summary>
         static void PlayTowards(Scene scene, Func<AbstractTile, bool> wanted)
         {
