@@ -64,7 +64,7 @@ public class MegaBoardLevel : MonoBehaviour
 			base.Enter(_parameters);	
 
             // We want to enable the matches behaviour every time that the board is in idle state.
-            Singleton<Match3Manager>.Instance.tileSwitchInput.EnableInput(owner);
+            Singleton<Match3Manager>.Instance.tileSwitchInput.EnableInput(this);
             Singleton<Match3Manager>.Instance.logic.TryCheckStableBoard();
         }
 	}

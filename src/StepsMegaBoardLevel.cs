@@ -34,7 +34,7 @@ public class StepsMegaBoardLevel : MegaBoardLevel
 		{
 			base.Enter(_parameters);
 
-			Singleton<Match3Manager>.Instance.tileSwitchInput.DisableInput(myOwner);
+			Singleton<Match3Manager>.Instance.tileSwitchInput.DisableInput(this);
 
 			// The window is applied on entry, so tiles leaving view are blocked before the scroll
 			// begins.

@@ -184,6 +184,49 @@ namespace Game.Tests
             Assert.Equal(1, mega.currentStepIndex);
         }
 
+        [Fact]
+        public void BoardTutorial_ScriptsItsMatchAtTheStart_ThenItsTriggerLaunchesTheNextTutorialOnTheFirstMatch()
+        {
+            // Jakku 20: the board's tutorial controller scripts a match at the start of the game; its trigger
+            // controller launches an informative tutorial on the first match.
+            Scene scene = Scene.Play("Jakku", 20);
+            scene.RunUntil(() => scene.Windows.Contains("TutorialPopup"), "the board's tutorial did not start");
+            HeadlessHost.Step(30);
+            TutorialMatch match = UnityEngine.Object.FindObjectOfType<TutorialMatch>();
+            OnFirtMatchTutorialTrigger trigger = UnityEngine.Object.FindObjectOfType<OnFirtMatchTutorialTrigger>();
+            Assert.Contains(scene.Manager.ActiveBoard.abstractBoardControllers, c => c is BoardFTUEAnalyticsController);
+            Assert.Equal(new[] { 2, 2, 2 }, new[] { scene.Tile(4, 0).tileColor, scene.Tile(4, 1).tileColor, scene.Tile(3, 2).tileColor });
+            Assert.NotEqual(2, scene.Tile(4, 2).tileColor);
+            Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
+            Assert.False(match.IsFinished());
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialInfo>());
+
+            // Only the tutorial's tile moves.
+            AbstractTile other = scene.Tile(0, 0);
+            scene.Drag(other, TileMoveDirection.Right);
+            HeadlessHost.Step(30);
+            Assert.DoesNotContain("NewMove", scene.Events);
+            Assert.Same(other, scene.Tile(0, 0));
+
+            // The tutorial's move makes its match: the tutorial ends, and the first match launches the next one,
+            // whose popup closes by itself.
+            scene.Drag(scene.Tile(3, 2), TileMoveDirection.Bottom);
+            scene.RunUntil(() => match.IsFinished() && UnityEngine.Object.FindObjectOfType<TutorialInfo>() != null, "the first match launched no tutorial");
+            Assert.Contains("NewMove", scene.Events);
+            scene.RunUntil(() => trigger.IsFinished(), "the launched tutorial did not end");
+            Assert.Equal(2, scene.Windows.Count(w => w == "TutorialPopup"));
+            scene.PlayUntilStable();
+            Assert.Null(WindowManager.Instance.CurrentPopup);
+
+            // The board is the player's again.
+            Assert.True(scene.Tile(0, 0).IsUserMoveable);
+            scene.Events.Clear();
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Contains("NewMove", scene.Events);
+            Assert.Equal(2, scene.Windows.Count(w => w == "TutorialPopup"));
+        }
+
         /// <summary>Plays the move whose line holds the most tiles the test looks for.</summary>
         static void PlayTowards(Scene scene, Func<AbstractTile, bool> wanted)
         {

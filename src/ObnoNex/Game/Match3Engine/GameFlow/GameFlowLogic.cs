@@ -288,6 +288,9 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 			if (actionsAfterStartGame.TryGetValue(levelPosition, out startActions) && startActions.Count > 0)
 			{
 				actionsAfterStartGame.Remove(levelPosition);
+				// The board waits for the start actions (a tutorial) before the player may move; a
+				// tutorial that manages the input opens it while it runs.
+				Singleton<Match3Manager>.Instance.tileSwitchInput.DisableInput(this);
 				int pending = 0;
 				foreach (GameFlowAction action in startActions)
 				{
@@ -298,9 +301,11 @@ namespace ObnoNex.Game.Match3Engine.GameFlow
 				}
 				if (pending > 0)
 				{
-					// The board waits for the start actions (a tutorial) before the player may move.
 					pendingActionsAfterStartGame[levelPosition] = pending;
-					Singleton<Match3Manager>.Instance.tileSwitchInput.DisableInput(this);
+				}
+				else
+				{
+					UnlockInput();
 				}
 			}
 		}

@@ -4,9 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// Turns the player's drags on tiles into swaps. Input is enabled while no owner keeps it disabled
-/// (DisableInput/EnableInput pair by owner). A drag longer than minDragDistance (in tiles) swaps the
-/// dragged tile with its neighbour in the drag's main direction, once per drag. Every drag is
-/// reported through OnTileDragged (tile, drag vector in world units).
+/// (DisableInput/EnableInput pair by owner; an EnableInput from an owner that holds none releases
+/// the latest one, as a tutorial opens the board the level flow holds). A drag longer than
+/// minDragDistance (in tiles) swaps the dragged tile with its neighbour in the drag's main
+/// direction, once per drag. Every drag is reported through OnTileDragged (tile, drag vector in
+/// world units).
 /// </summary>
 public partial class SWTileSwitchInput : MonoBehaviour
 {
@@ -42,7 +44,10 @@ public partial class SWTileSwitchInput : MonoBehaviour
 
 	public void EnableInput(object owner)
 	{
-		disablingOwners.Remove(owner);
+		if (!disablingOwners.Remove(owner) && disablingOwners.Count > 0)
+		{
+			disablingOwners.RemoveAt(disablingOwners.Count - 1);
+		}
 	}
 
 	public void DisableInput(object owner)
