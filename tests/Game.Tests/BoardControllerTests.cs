@@ -59,10 +59,7 @@ namespace Game.Tests
             // Lines made on the row above them hit them: each has one life, and goes, uncovering its cells.
             for (int moves = 0; moves < 6 && (cages.Any(c => c != null) || irregular != null); moves++)
             {
-                List<PossibleMatch> possible = new List<PossibleMatch>();
-                scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
-                PossibleMatch move = possible.OrderByDescending(m => m.matcheableTiles.Count(t => t.BoardPiece.BoardPosition.row == 3)).First();
-                scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
+                PlayTowards(scene, t => t.BoardPiece.BoardPosition.row == 3);
                 scene.PlayUntilStable();
             }
             Assert.True(cages.All(c => c == null) && irregular == null, "a panel was not uncovered");
@@ -148,6 +145,35 @@ namespace Game.Tests
             Assert.Equal("ooooo--", column());
             Assert.True(pivot.localPosition.y > jaw);
             Assert.Equal(35, scene.Grid.GetAllTilesInBoard().Count);
+
+            // Jakku 21, its board from a level editor's file with the tunnel-through controller: the level's worm
+            // digs in, then every two moves tunnels through a column of the board, the tiles it passes gone and
+            // the column filled again from above.
+            scene = PlayFile("Jakku", 21, LevelFile(6, 6, "{\"Id\": \"SWTunnelThroughController\", \"Entries\": [{\"Row\": 0, \"Col\": 3}], "
+                + "\"Exits\": [{\"Row\": 5, \"Col\": 3}], \"Direction\": 3}"));
+            scene.RunUntil(() => scene.Logic.IsBoardStable && scene.Manager.tileSwitchInput.IsInputEnabled(), "the worm did not dig in");
+            TunnelThroughConfiguratorController tunnel = scene.Manager.ActiveBoard.GetComponentInChildren<TunnelThroughConfiguratorController>();
+            Assert.Equal(new[] { new Vector2(0, 3) }, tunnel.entryBoardPieces);
+            Assert.Equal(DirectionToMoveTile.Down, tunnel.direction);
+            List<AbstractTile[]> columns = null;
+            List<string> turns = new List<string>();
+            ObnoNex.Game.WorldRepresentation.Characters.Behaviours.AbstractBaseBehaviour.OnActionStarted += b =>
+            {
+                turns.Add("Started");
+                columns = Enumerable.Range(0, 6).Select(c => Enumerable.Range(0, 6).Select(r => scene.Tile(r, c)).ToArray()).ToList();
+            };
+            ObnoNex.Game.WorldRepresentation.Characters.Behaviours.AbstractBaseBehaviour.OnActionFinished += b => turns.Add("Finished");
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Empty(turns);
+            scene.PlayAMove();
+            scene.RunUntil(() => turns.Contains("Finished"), "the worm took no turn");
+            scene.PlayUntilStable();
+            Assert.Equal(new[] { "Started", "Finished" }, turns);
+            Assert.Single(columns, column => column.All(t => t == null));
+            Assert.Single(columns, column => column.Any(t => t == null));
+            Assert.Equal(36, scene.Grid.GetAllTilesInBoard().Count);
+            Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
         }
 
         [Fact]
