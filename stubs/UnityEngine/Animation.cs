@@ -391,7 +391,7 @@ namespace UnityEngine
         static readonly List<Animator> s_WithEvents = new List<Animator>();
         static bool s_Registered;
 
-        /// <summary>Animators whose clips have events are stepped every frame, so the events come on time.</summary>
+        /// <summary>Animators whose clips have events, or whose states have behaviours, are stepped every frame, so they come on time.</summary>
         void WatchEvents(string state)
         {
             var clip = ClipOf(state);
@@ -439,13 +439,7 @@ namespace UnityEngine
         {
             Advance();
             var s = Layer(layerIndex);
-            float len = LengthOf(s.name);
-            string layerName = layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;
-            return new AnimatorStateInfo
-            {
-                m_FullPath = StringToHash(layerName + "." + s.name), m_ShortName = StringToHash(s.name), m_Length = len,
-                m_NormalizedTime = s.time / len, m_Speed = m_Speed, m_Loop = false
-            };
+            return StateInfo(layerIndex, s.name, s.time / LengthOf(s.name));
         }
 
 
