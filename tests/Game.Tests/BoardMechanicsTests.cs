@@ -137,12 +137,23 @@ namespace Game.Tests
             columns.Clear();
             TileSpawnerBehavior.OnSpawnedTile += t => { if (t.tileType != TileType.Normal) { spawned.Add(t); columns.Add(t.BoardPiece.BoardPosition.col); } };
             scene.PlayUntilStable();
+            // The player swaps each colour bomb away (it clears the colour it meets) until a try has given none, then plays on,
+            // through the spawner's column where there is a move (what a try gives comes in at once).
             List<int> given = new List<int>();
-            for (int move = 0; move < 10; move++)
+            for (int move = 0; move < 15; move++)
             {
-                bool room = scene.Grid.GetAllTilesInBoard().Count(t => t is ColorBombTile) < 2;
+                ColorBombTile[] bombs = scene.Grid.GetAllTilesInBoard().OfType<ColorBombTile>().ToArray();
+                bool room = bombs.Length < 2;
                 int before = spawned.Count;
-                Play(scene, MoveAway(scene));
+                if (bombs.Length > 0 && !given.Contains(0))
+                {
+                    scene.Drag(bombs[0], bombs[0].BoardPiece.BoardPosition.col > 0 ? TileMoveDirection.Left : TileMoveDirection.Right);
+                    scene.PlayUntilStable();
+                }
+                else
+                {
+                    Play(scene, FindMove(scene, (m, line) => line.Any(c => c.col == 2)) ?? scene.FindMove());
+                }
                 Assert.InRange(scene.Grid.GetAllTilesInBoard().Count(t => t is ColorBombTile), 0, 2);
                 if (room)
                 {
