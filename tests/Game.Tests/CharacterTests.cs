@@ -729,11 +729,11 @@ namespace Game.Tests
             RaiseStatic(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.SWConnectionTile), "OnDestroyed", new object[] { null });
             Assert.True(Played(bar.myAnimator, "OnDestroy"));
 
-            // The player plays the board's moves up to the score of the goal.
+            // The player plays the board's biggest moves up to the score of the goal.
             scene.PlayUntilStable();
             while (!scene.Windows.Contains("WinPopup") && scene.Moves.RemainingMoves > 0)
             {
-                scene.PlayAMove();
+                scene.PlayTheBiggestMove();
                 scene.RunUntil(() => scene.Windows.Contains("WinPopup") || (scene.Logic.CanPlayerMove && scene.Logic.IsBoardStable && !scene.Logic.IsBoardActive()), "the board did not come to rest");
             }
             Assert.Contains("WinGame", scene.Events);

@@ -160,7 +160,8 @@ namespace Game.Tests
             /// <summary>Runs frames until the player may move on a board at rest, no popup over it.</summary>
             public void PlayUntilStable(int maxFrames = 3000)
             {
-                bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive() && WindowManager.Instance.CurrentPopup == null, maxFrames);
+                bool done = HeadlessHost.RunUntil(() => Logic.CanPlayerMove && Logic.IsBoardStable && !Logic.IsBoardActive() && WindowManager.Instance.CurrentPopup == null
+                    && Manager.tileSwitchInput.IsInputEnabled(), maxFrames);
                 Assert.Empty(HeadlessHost.Exceptions);
                 Assert.True(done, "the board did not come to rest: " + Describe());
             }
@@ -240,6 +241,15 @@ namespace Game.Tests
             public void PlayAMove()
             {
                 PossibleMatch move = FindMove();
+                Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            }
+
+            /// <summary>Plays the move that lines up the most tiles, as a player after score does.</summary>
+            public void PlayTheBiggestMove()
+            {
+                List<PossibleMatch> moves = new List<PossibleMatch>();
+                Manager.matchesController.FindPossibleMatches(ref moves, true);
+                PossibleMatch move = moves.OrderByDescending(m => m.matcheableTiles.Count).First();
                 Drag(move.toMoveTile, ToDrag(move.directionToMove));
             }
 
@@ -567,15 +577,15 @@ namespace Game.Tests
             Assert.Equal(new[] { 2, 2 }, new[] { items.GetPowerUpUsesLeft("Blaster"), items.GetPowerUpUsesLeft("Buzzsaw") });
             Assert.Equal("2", blaster.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
 
-            // The buzzsaw, then a tile of row 1: the saw clears that row, and only it.
+            // The buzzsaw, then a tile of row 1: the saw clears that row, and only it, before the board refills.
             buzzsaw.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             AbstractTile[] row = Enumerable.Range(0, scene.Grid.numColumns).Select(col => scene.Tile(1, col)).ToArray();
             List<AbstractTile> rest = scene.Grid.GetAllTilesInBoard().Except(row).ToList();
             scene.Tap(row[3]);
-            scene.PlayUntilStable();
+            scene.RunUntil(() => row.All(tile => tile == null), "the saw did not clear the row");
 
-            Assert.True(row.All(tile => tile == null));
             Assert.True(rest.All(tile => tile != null));
+            scene.PlayUntilStable();
             Assert.Equal(1, items.GetPowerUpUsesLeft("Buzzsaw"));
             Assert.Equal("1", buzzsaw.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal(moves, scene.Moves.RemainingMoves);
@@ -899,12 +909,11 @@ namespace Game.Tests
 
             // Swapped with the green above it: every green goes, and only the greens.
             scene.Drag(colorBomb, TileMoveDirection.Top);
-            scene.PlayUntilStable();
+            scene.RunUntil(() => colorBomb == null && greens.All(tile => tile == null), "the greens were not cleared");
 
-            Assert.True(colorBomb == null);
-            Assert.True(greens.All(tile => tile == null));
             Assert.Equal(tiles.Count - greens.Count - 1, tiles.Count(t => t != null));
             // The spawners fill the board again.
+            scene.PlayUntilStable();
             Assert.Equal(tiles.Count, scene.Grid.GetAllTilesInBoard().Count);
             Assert.Equal(8, scene.Moves.RemainingMoves);
         }
@@ -923,14 +932,14 @@ namespace Game.Tests
             scene.Events.Clear();
 
             // The left bomb dragged onto the right one: the pair's blast, centred where the dragged bomb went,
-            // reaches two cells around it; both bombs go and leave a time bomb each.
+            // reaches two cells around it, and no further; both bombs go and leave a time bomb each.
             scene.Drag(left, TileMoveDirection.Right);
-            scene.PlayUntilStable();
+            scene.RunUntil(() => reached.All(tile => tile == null), "the blast did not reach two cells around");
 
             Assert.Contains("NewMove", scene.Events);
-            Assert.True(reached.All(tile => tile == null));
             Assert.True(outside.All(tile => tile != null));
             Assert.Equal(2, scene.Grid.GetAllTilesInBoard().OfType<TimeBombTile>().Count());
+            scene.PlayUntilStable();
             Assert.Equal(9, scene.Moves.RemainingMoves);
         }
 

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using ElmeNex.Core.Utils;
+using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 
 namespace ObnoNex.Game.Turns
 {
@@ -95,10 +96,12 @@ namespace ObnoNex.Game.Turns
 					next.action();
 				}
 
-				// The action changes the board first; its turn is over once it says so or once the
-				// board is stable again.
+				// The action changes the board first; its turn is over once it says so or, while its
+				// behaviour is not in its action, once the board is stable again.
 				yield return null;
-				while (!currentFinished && !manager.logic.IsBoardStable)
+				AbstractBaseBehaviour acting = next.behaviour as AbstractBaseBehaviour;
+				while (!currentFinished && (!manager.logic.IsBoardStable
+					|| (acting != null && acting.fsm.GetCurrentState() == acting.actionState)))
 				{
 					yield return null;
 				}
