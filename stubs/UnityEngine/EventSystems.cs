@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.EventSystems, headless: the pointer handler interfaces, PointerEventData,
 // ExecuteEvents (calls the handlers of a GameObject or of the first parent that has one), and EventSystem
 // with RaycastAll over the UI graphics (screen rectangles of raycast targets under the pointer, topmost
-// first). No device feeds it: a test or the start hands events to ExecuteEvents.
+// first), then over the colliders seen by the cameras that have a PhysicsRaycaster. No device feeds it: a
+// test or the start hands events to ExecuteEvents.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +27,31 @@ namespace UnityEngine.EventSystems
     }
 
     public abstract class BaseRaycaster : UIBehaviour { }
+
+    /// <summary>Lets the event system reach the colliders its camera sees (the world objects' pointer handlers).</summary>
+    [RequireComponent(typeof(Camera))]
+    public class PhysicsRaycaster : BaseRaycaster
+    {
+        public LayerMask eventMask = -1;
+
+        public Camera eventCamera { get { return GetComponent<Camera>(); } }
+
+        /// <summary>The colliders under the pointer, nearest first.</summary>
+        public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var cam = eventCamera;
+            if (cam == null || !cam.enabled) return;
+            var ray = cam.ScreenPointToRay(eventData.position);
+            foreach (var hit in Physics.RaycastAll(ray, cam.farClipPlane, cam.cullingMask & eventMask).OrderBy(h => h.distance))
+            {
+                resultAppendList.Add(new RaycastResult
+                {
+                    gameObject = hit.collider.gameObject, module = this, distance = hit.distance, worldPosition = hit.point, worldNormal = hit.normal,
+                    screenPosition = eventData.position, index = resultAppendList.Count
+                });
+            }
+        }
+    }
 
 
 
@@ -238,6 +264,9 @@ namespace UnityEngine.EventSystems
                     worldPosition = h.Key.transform.position, sortingOrder = canvas.sortingOrder, depth = Depth(h.Key.transform), index = raycastResults.Count
                 });
             }
+            // then the world under the UI, through the physics raycasters of the cameras, the deepest camera first
+            foreach (var r in Object.FindObjectsOfType<PhysicsRaycaster>().Where(r => r.isActiveAndEnabled).OrderByDescending(r => r.eventCamera == null ? 0f : r.eventCamera.depth))
+                r.Raycast(eventData, raycastResults);
         }
 
         static int Depth(Transform t)

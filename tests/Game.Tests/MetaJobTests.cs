@@ -1068,9 +1068,9 @@ namespace Game.Tests
 
 			// Level 2, chosen as the map's level button chooses it. A line that is not red: its fall asks the level's
 			// spawners for a mission tile, which comes in on the top row.
-			UnityEngine.Random.InitState(11);
 			LevelPlayTests.Scene scene = LevelPlayTests.Scene.Open("Jakku", 2);
 			scene.PlayUntilStable();
+			UnityEngine.Random.InitState(11);
 			scene.Drag(scene.Tile(1, 4), TileMoveDirection.Bottom);
 			scene.PlayUntilStable();
 			var missionTile = UnityEngine.Object.FindObjectOfType<ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.MissionTile>();

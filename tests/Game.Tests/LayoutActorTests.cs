@@ -1,0 +1,187 @@
+using System.Collections.Generic;
+using System.Linq;
+using ObnoNex.Game.WorldRepresentation;
+using ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory;
+using ObnoNex.Game.WorldRepresentation.Layout;
+using ObnoNex.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Scene = Game.Tests.LevelPlayTests.Scene;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The layout controllers and actors of the shipped layouts, played in their levels: the Peckers and the Falcon of
+    /// Jakku 2, the walkers of Takodana's bar, the steel pecker in the board extender's board, the free fall's celebration.
+    /// </summary>
+    public class LayoutActorTests
+    {
+        const int Jakku2 = 2;
+        const int Jakku4 = 4;
+        const int BoardExtenderLevel = 16;
+        const int Takodana1 = 1;
+
+        /// <summary>The actor the loader of that name placed in the level's layout.</summary>
+        static GameObject Actor(string loader)
+        {
+            ActorLoader found = Object.FindObjectOfType<BaseLayout>().GetComponentsInChildren<ActorLoader>().Single(l => l.name == loader);
+            Assert.True(found.Loaded, loader);
+            return found.transform.GetChild(found.transform.childCount - 1).gameObject;
+        }
+
+        static bool Played(Animator animator, string state)
+        {
+            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
+        }
+
+        /// <summary>A finger put on the object and lifted, as the event system delivers it to what its raycasters find there first.</summary>
+        static void Tap(Camera camera, Transform target)
+        {
+            var pointer = new PointerEventData(EventSystem.current) { position = camera.WorldToScreenPoint(target.position) };
+            var hits = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(pointer, hits);
+            Assert.Same(target.gameObject, hits.First().gameObject);
+            ExecuteEvents.ExecuteHierarchy(hits[0].gameObject, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(hits[0].gameObject, pointer, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(hits[0].gameObject, pointer, ExecuteEvents.pointerClickHandler);
+            HeadlessHost.Step();
+        }
+
+        static void Click(string button)
+        {
+            HeadlessHost.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.IsReady, 300);
+            HeadlessHost.Step();
+            WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+
+        /// <summary>The player leaves the level from its end popup (the win's Continue, the lose's Exit): the droid bay is loaded and nothing failed.</summary>
+        static void LeaveTheLevel(Scene scene, string button)
+        {
+            Click(button);
+            scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
+            HeadlessHost.Step(5);
+            Assert.Empty(HeadlessHost.Exceptions);
+        }
+
+        [Fact]
+        public void Jakku2_TheUpperAndLowerPeckersEnterInTurn_AndTheFalconsButtonsOnceLoadedTurnOnItsLightsThenWin()
+        {
+            Scene scene = Scene.Play("Jakku", Jakku2);
+            scene.PlayUntilStable();
+            Camera camera = Object.FindObjectOfType<BaseLayout>().foregroundCamera;
+            Animator up = Actor("UpPeckers").GetComponent<Animator>(), down = Actor("Peckers").GetComponent<Animator>();
+            Animator rey = Actor("FalconRey").GetComponent<Animator>(), bb8 = Actor("NiimaBB8").GetComponent<Animator>();
+            Transform falcon = Actor("MilleniumFalcon").transform;
+
+            // The Falcon's first button tapped before Rey has loaded it: nothing is turned on.
+            Tap(camera, falcon.Find("FirstButton"));
+            Assert.False(Played(rey, "LightsOn"));
+
+            // The upper peckers enter after a pause, the lower ones only once the upper ones have ended.
+            scene.RunUntil(() => Played(up, "Enter"), "the upper peckers did not enter");
+            Assert.False(Played(down, "Enter"));
+            scene.RunUntil(() => Played(down, "Enter"), "the lower peckers did not enter");
+
+            // Rey has loaded the first button, BB-8 acting on it: tapped, Rey turns the lights on. The second button is
+            // loaded once she has: tapped before, nothing; after, she wins.
+            Assert.True(Played(bb8, "Action"));
+            Tap(camera, falcon.Find("FirstButton"));
+            Assert.True(Played(rey, "LightsOn"));
+            Tap(camera, falcon.Find("SecondButton"));
+            Assert.False(Played(rey, "Win"));
+            HeadlessHost.Advance(2.1f);
+            Tap(camera, falcon.Find("SecondButton"));
+            Assert.True(Played(rey, "Win"));
+
+            // Three reds on the bottom row win the level; the player leaves it.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+            LeaveTheLevel(scene, "Continue");
+        }
+
+        [Fact]
+        public void Takodana1_HanFinnAndIthanoWalkInTurn_AndBB8DodgesEachToItsSide()
+        {
+            Scene scene = Scene.Play("Takodana", Takodana1);
+            scene.PlayUntilStable();
+            Animator han = Actor("Han").GetComponent<Animator>(), finn = Actor("Finn").GetComponent<Animator>();
+            Animator ithano = Actor("Ithano").GetComponent<Animator>(), bb8 = Actor("BB8").GetComponentInChildren<Animator>();
+
+            // Han walks first; BB-8, on his right, dodges right; Finn follows, then Ithano, whose left BB-8 is on.
+            scene.RunUntil(() => Played(han, "Walk"), "Han did not walk");
+            Assert.False(Played(finn, "Walk"));
+            scene.RunUntil(() => Played(bb8, "DodgeRight"), "BB-8 did not dodge Han");
+            scene.RunUntil(() => Played(finn, "Walk"), "Finn did not follow Han");
+            scene.RunUntil(() => Played(ithano, "Walk"), "Ithano did not follow Finn");
+            scene.RunUntil(() => Played(bb8, "DodgeLeft"), "BB-8 did not dodge Ithano");
+
+            // The player plays the biggest moves up to the goal's score, and leaves the level won.
+            while (!scene.Windows.Contains("WinPopup") && scene.Moves.RemainingMoves > 0)
+            {
+                scene.PlayTheBiggestMove();
+                scene.RunUntil(() => scene.Windows.Contains("WinPopup") || (scene.Logic.CanPlayerMove && scene.Logic.IsBoardStable && !scene.Logic.IsBoardActive()), "the board did not come to rest");
+            }
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+            LeaveTheLevel(scene, "Continue");
+        }
+
+        [Fact]
+        public void BoardExtenderLevel_TheSteelPeckerPecksInTheBoard_AndTheScrapBreaksWhenTheBoardExtends()
+        {
+            Scene scene = Scene.Play("Jakku", BoardExtenderLevel);
+            scene.PlayUntilStable();
+            IdleSteelPeckerController pecker = Actor("SteelPecker").GetComponent<IdleSteelPeckerController>();
+            scene.RunUntil(() => pecker.peckParticle.isPlaying, "the steel pecker did not peck");
+            Assert.False(pecker.breakScrapParticle.isPlaying);
+
+            // Greens played until the hidden rows open: the scrap breaks and the pecker goes, its renderer hidden.
+            ExpandableBoardPiece[] hidden = scene.Manager.ActiveBoard.GetComponentsInChildren<ExpandableBoardPiece>();
+            while (!hidden.All(p => p.isAwaken) && scene.Moves.RemainingMoves > 1)
+            {
+                var possible = new List<PossibleMatch>();
+                scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
+                PossibleMatch move = possible.OrderByDescending(m => m.matcheableTiles.Count(t => t.tileColor == 2)).First();
+                scene.Drag(move.toMoveTile, move.directionToMove == DirectionToMoveTile.Up ? TileMoveDirection.Top : move.directionToMove == DirectionToMoveTile.Down
+                    ? TileMoveDirection.Bottom : move.directionToMove == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
+                scene.PlayUntilStable();
+            }
+            Assert.True(hidden.All(p => p.isAwaken), "the board did not extend");
+            Assert.True(Played(pecker.scrapAnimator, "Break"));
+            Assert.True(pecker.breakScrapParticle.isPlaying);
+            scene.RunUntil(() => !pecker.renderers[0].enabled, "the steel pecker did not go");
+
+            // The moves run out; the player gives up and leaves the level lost.
+            while (scene.Moves.RemainingMoves > 0)
+            {
+                scene.PlayAMove();
+                scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null || (scene.Logic.CanPlayerMove && scene.Logic.IsBoardStable && !scene.Logic.IsBoardActive()), "the board did not come to rest");
+            }
+            Click("Quit");
+            LeaveTheLevel(scene, "Exit");
+        }
+
+        [Fact]
+        public void AWinWithMovesLeft_TheFreeFallsCelebrationShowsBB8AndItsFire_ThenGoes()
+        {
+            Scene scene = Scene.Play("Jakku", Jakku4, ObnoNex.blackBoard.BlackBoard.DifficultEnum.Expert);
+            scene.PlayUntilStable();
+
+            // A red on (3,3) dragged down completes the goal with moves left: the free fall's celebration comes.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.RunUntil(() => Object.FindObjectOfType<WinCelebrationController>() != null, "no celebration");
+            WinCelebrationController celebration = Object.FindObjectOfType<WinCelebrationController>();
+            Assert.Contains("FreeFallPopup", scene.Windows);
+            Assert.Equal((int)ObnoNex.blackBoard.BlackBoard.DifficultEnum.Expert, celebration.myAnimator.GetInteger(celebration.difficultyParameter));
+            Assert.False(celebration.bb8Renderer.enabled);
+            scene.RunUntil(() => celebration.fireParticle.isPlaying, "the celebration's fire did not start");
+            Assert.True(celebration.bb8Renderer.enabled);
+            scene.RunUntil(() => !celebration.fireParticle.isPlaying, "the celebration's fire did not stop");
+            scene.RunUntil(() => celebration == null, "the celebration did not go");
+
+            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
+            LeaveTheLevel(scene, "Continue");
+        }
+    }
+}
