@@ -11,7 +11,10 @@ public static class AudioEventsBroadcaster
 {
 	public static void SendAudioEvent(string eventName, MasterSoundManager.EventOption option = MasterSoundManager.EventOption.PLAY, Action OnFinish = null)
 	{
-		Singleton<MasterSoundManager>.Instance.SendSoundEvent(eventName, option, OnFinish);
+		if (MasterSoundManager.IsInstanceValid)
+		{
+			Singleton<MasterSoundManager>.Instance.SendSoundEvent(eventName, option, OnFinish);
+		}
 	}
 
 	public static void SendAudioEvent(string eventName, float delay, MasterSoundManager.EventOption option = MasterSoundManager.EventOption.PLAY)

@@ -95,10 +95,18 @@ namespace Game.Tests
             Tap(camera, falcon.Find("SecondButton"));
             Assert.True(Played(rey, "Win"));
 
-            // Three reds on the bottom row win the level; the player leaves it.
-            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
-            scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
-            LeaveTheLevel(scene, "Continue");
+            // The player quits the game in the level, the peckers' controller stopping their sound as it goes.
+            try
+            {
+                Application.Quit();
+                HeadlessHost.Step();
+                HeadlessHost.Shutdown();
+                Assert.Empty(HeadlessHost.Exceptions);
+            }
+            finally
+            {
+                MetaJobTests.ForgetStatics();
+            }
         }
 
         [Fact]

@@ -118,7 +118,7 @@ namespace Game.Tests
 
 		/// <summary>What a previous run left in static fields (a new process starts without it): DordaTo's ready
 		/// flag, the singletons' quitting flag and the static events.</summary>
-		static void ForgetStatics()
+		internal static void ForgetStatics()
 		{
 			typeof(DordaTo).GetProperty("isReady").SetValue(null, false);
 			foreach (Type type in typeof(DordaTo).Assembly.GetTypes())
