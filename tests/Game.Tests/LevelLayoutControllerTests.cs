@@ -17,6 +17,7 @@ namespace Game.Tests
     public class LevelLayoutControllerTests
     {
         const int TrashCompactorLevel = 17;
+        const int CrossingDesertLevel = 7;
 
         static T Find<T>(string path) where T : Component
         {
@@ -37,6 +38,15 @@ namespace Game.Tests
             Tap("YesButton");
             Tap("Exit");
             scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
+            HeadlessHost.Step(5);
+            Assert.Empty(HeadlessHost.Exceptions);
+        }
+
+        /// <summary>The win popup's Continue: the level is left with no exception.</summary>
+        static void Continue(Scene scene)
+        {
+            Tap("Continue");
+            scene.RunUntil(() => SceneManager.GetActiveScene().name != "3_Game", "the level was not left");
             HeadlessHost.Step(5);
             Assert.Empty(HeadlessHost.Exceptions);
         }
@@ -64,6 +74,51 @@ namespace Game.Tests
             Assert.True(Played(Find<Animator>("Heroes/Luke"), "Move"));
             Assert.True(Find<ParticleSystem>("Steam/Trash").isPlaying);
             Quit(scene);
+        }
+    
+        [Fact]
+        public void CrossingDesert_AStormHitsReyWhenTheBlockerGrowsBack_SheWalksOnWhenItBreaks_AndCheersAtTheWin()
+        {
+            Scene scene = Scene.Play("Jakku", CrossingDesertLevel);
+            scene.PlayUntilStable();
+            MetalBlockerTile blocker = Assert.IsType<MetalBlockerTile>(scene.Tile(4, 0));
+            ParticleSystem storm = Find<ParticleSystem>("CrossingDesert/SandStorm");
+            Animator rey = GameObject.Find("CrossingDesert/Rey").GetComponentInChildren<Animator>();
+            Vector3 start = rey.transform.position;
+
+            // Hit, then left alone for two moves: the blocker grows its layer back, and the storm hits Rey.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.False(storm.isPlaying);
+            for (int i = 0; i < 2; i++)
+            {
+                PossibleMatch move = scene.FindMoveAwayFrom(new BoardCoord(4, 0));
+                scene.Drag(move.toMoveTile, DragOf(move.directionToMove));
+                scene.PlayUntilStable();
+            }
+            Assert.Equal(2, blocker.NumLayers);
+            Assert.True(storm.isPlaying);
+            Assert.True(Played(rey, "Hit"));
+            Assert.Equal(start, rey.transform.position);
+
+            // The laser cannon and the buzzsaw on its row break it: Rey walks on toward the end, and the level is won.
+            scene.UI.GetPowerUpGameObject(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            scene.Tap(scene.Tile(4, 3));
+            scene.PlayUntilStable();
+            scene.UI.GetPowerUpGameObject(2).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            scene.Tap(scene.Tile(4, 3));
+            scene.RunUntil(() => rey.GetBool("Walk"), "Rey did not walk");
+            scene.RunUntil(() => !rey.GetBool("Walk") && scene.Windows.Contains("WinPopup"), "Rey did not stop or the level was not won");
+            Assert.True(rey.transform.position.x > start.x + 0.5f);
+            Assert.True(Played(rey, "Win"));
+            Continue(scene);
+        }
+
+        static TileMoveDirection DragOf(DirectionToMoveTile direction)
+        {
+            return direction == DirectionToMoveTile.Up ? TileMoveDirection.Top
+                : direction == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
+                : direction == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right;
         }
     }
 }
