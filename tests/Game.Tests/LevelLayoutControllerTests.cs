@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory;
+using ObnoNex.Game.WorldRepresentation.Layout;
 using ObnoNex.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,6 +20,7 @@ namespace Game.Tests
     {
         const int TrashCompactorLevel = 17;
         const int CrossingDesertLevel = 7;
+        const int RunnerLevel = 1;
 
         static T Find<T>(string path) where T : Component
         {
@@ -112,6 +115,30 @@ namespace Game.Tests
             Assert.True(rey.transform.position.x > start.x + 0.5f);
             Assert.True(Played(rey, "Win"));
             Continue(scene);
+        }
+
+        [Fact]
+        public void Runner_BB8FallsAsleepAndTheTerrainStops_AMatchWakesItAndTheTerrainRunsAgain()
+        {
+            Scene scene = Scene.Play("Jakku", RunnerLevel);
+            scene.PlayUntilStable();
+            TerrainMoverController terrain = Find<TerrainMoverController>("Actors/Terrain");
+            Animator bb8 = GameObject.Find("Actors/Terrain/Runner").GetComponentInChildren<ActorRunnerController>().myAnimator;
+            Material ground = Find<MeshRenderer>("Actors/Terrain/Ground").material;
+            Func<float> offset = () => ground.GetTextureOffset("_MainTex").x;
+
+            // Left alone, BB-8 falls asleep and the terrain eases to a stop.
+            scene.RunUntil(() => Played(bb8, "Sleep") && terrain.environmentSpeed == 0f, "BB-8 did not fall asleep");
+            float still = offset();
+            HeadlessHost.Step(10);
+            Assert.Equal(still, offset());
+
+            // A match wakes it: the terrain runs again.
+            scene.PlayAMove();
+            scene.RunUntil(() => Played(bb8, "WakeUp") && terrain.environmentSpeed == 1f, "BB-8 did not wake up");
+            HeadlessHost.Step(10);
+            Assert.NotEqual(still, offset());
+            Quit(scene);
         }
 
         static TileMoveDirection DragOf(DirectionToMoveTile direction)
