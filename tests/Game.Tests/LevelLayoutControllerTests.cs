@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ElmeNex.Core.Utils;
+using ElmeNex.Engine.Particles;
 using ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory;
 using ObnoNex.Game.WorldRepresentation.Layout;
 using ObnoNex.UI;
@@ -21,6 +23,7 @@ namespace Game.Tests
         const int TrashCompactorLevel = 17;
         const int CrossingDesertLevel = 7;
         const int RunnerLevel = 1;
+        const int NightWormLevel = 21;
 
         static T Find<T>(string path) where T : Component
         {
@@ -138,6 +141,34 @@ namespace Game.Tests
             scene.RunUntil(() => Played(bb8, "WakeUp") && terrain.environmentSpeed == 1f, "BB-8 did not wake up");
             HeadlessHost.Step(10);
             Assert.NotEqual(still, offset());
+            Quit(scene);
+        }
+
+        [Fact]
+        public void NightWorm_ALineTileGoingOffBringsTheWormUpInASpurtOfSand_AndScaresBB8()
+        {
+            Scene scene = Scene.Play("Jakku", NightWormLevel);
+            scene.PlayUntilStable();
+            Func<string, AbstractIdleActorController> actor = loader => GameObject.Find("Actors/" + loader).GetComponentInChildren<AbstractIdleActorController>();
+            AbstractIdleActorController worm1 = actor("Worm1"), worm2 = actor("Worm2"), bb8 = actor("BB8");
+            Assert.False(Played(bb8.myAnimator, "ScareRight"));
+
+            // Ten seconds into the night, the red line tile on the bottom row is matched and goes off.
+            HeadlessHost.Advance(Math.Max(0f, 10.5f - Time.timeSinceLevelLoad));
+            AbstractTile line = scene.Tile(5, 0);
+            Assert.Equal(TileType.TILE_DIRECTIONAL, line.tileType);
+            scene.Drag(scene.Tile(4, 2), TileMoveDirection.Bottom);
+            scene.RunUntil(() => line == null, "the line tile did not go off");
+
+            // The first worm comes up and scares BB-8, its sand spurting where it comes out.
+            Assert.True(Played(worm1.myAnimator, "Up") && Played(worm1.myAnimator, "ScareRight"));
+            Assert.True(Played(bb8.myAnimator, "ScareRight"));
+            Assert.False(Played(worm2.myAnimator, "ScareLeft"));
+            HeadlessHost.Advance(0.3f);
+            ParticleSystem sand = Singleton<ParticleSystemManager>.Instance.GetComponentsInChildren<ParticleSystem>().Single(p => p.name == "WormDust");
+            Assert.True(sand.isPlaying);
+            Assert.Contains(sand.transform.position, new[] { worm1.transform.position, worm2.transform.position }.Select(p => p + new Vector3(0f, -0.5f, 0f)));
+            scene.PlayUntilStable();
             Quit(scene);
         }
 
