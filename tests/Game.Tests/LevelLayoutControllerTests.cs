@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ElmeNex.Core.Utils;
 using ElmeNex.Engine.Particles;
@@ -15,8 +14,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The layout controllers that follow a level's events, played in the level whose layout holds them (scene 3_Game
-    /// as LevelPlayTests builds it, the layout loaded from the level's layoutPrefab), then the level quit from the
-    /// pause panel as a player quits it.
+    /// as LevelPlayTests builds it, the layout loaded from the level's layoutPrefab), then the level left as a player
+    /// leaves it (from the pause panel, or the win popup).
     /// </summary>
     public class LevelLayoutControllerTests
     {
@@ -79,9 +78,10 @@ namespace Game.Tests
             Assert.Equal(new[] { 0.3f, 0.3f }, new[] { left.GetFloat("Move"), right.GetFloat("Move") });
             Assert.True(Played(Find<Animator>("Heroes/Luke"), "Move"));
             Assert.True(Find<ParticleSystem>("Steam/Trash").isPlaying);
+            Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Count(p => p.name.StartsWith("TrashCompactorSparks")));
             Quit(scene);
         }
-    
+
         [Fact]
         public void CrossingDesert_AStormHitsReyWhenTheBlockerGrowsBack_SheWalksOnWhenItBreaks_AndCheersAtTheWin()
         {
