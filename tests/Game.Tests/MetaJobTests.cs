@@ -301,17 +301,22 @@ namespace Game.Tests
 			Click("ConnectionLostOkButton");
 
 			// Online (the check reads a local file: no run reaches a server), the store opens after the first-time notice.
+			// The file is read on another thread: a frame runs only once a check under way has read it, so a slow read on
+			// a loaded machine is not taken for no connection.
 			Application.SimulateInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
-			payments.GetComponent<InternetChecker>().urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
+			InternetChecker checker = payments.GetComponent<InternetChecker>();
+			checker.urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
+			FieldInfo check = typeof(InternetChecker).GetField("www", BindingFlags.Instance | BindingFlags.NonPublic);
+			Func<bool> read = () => { WWW www = (WWW)check.GetValue(checker); return www == null || System.Threading.SpinWait.SpinUntil(() => www.isDone, 30000); };
 			payments.ShowMainStorePopUp();
-			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.InAppNotify, 100));
+			Assert.True(HeadlessHost.RunUntil(() => read() && Popup() == WindowId.InAppNotify, 100));
 			Click("InAppNotifyOkButton");
-			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.ShopPopup, 100));
+			Assert.True(HeadlessHost.RunUntil(() => read() && Popup() == WindowId.ShopPopup, 100));
 			Assert.Equal(3, WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<SingleStoreItemPopUpButton>().Length);
 
 			// The billing stand-in answers unpaid: nothing is granted and the error dialog shows.
-			Click("Singles/SingleStoreItem(Clone)");
-			HeadlessHost.Advance(2);
+			Click("Singles/SingleStoreItem(Clone)", 0);
+			Assert.True(HeadlessHost.RunUntil(() => read() && Popup() == WindowId.DialogOkPopup, 100));
 			Assert.Equal(0, dordaTo.currencyController.HardCoins);
 			Assert.Empty(purchased);
 			Assert.Equal(WindowId.DialogOkPopup, Popup());
@@ -320,8 +325,9 @@ namespace Game.Tests
 
 			// The test pays for the next one.
 			Prime31.GoogleIAB.TestLetNextPurchaseSucceed();
-			Click("Singles/SingleStoreItem(Clone)");
-			HeadlessHost.Advance(2);
+			Click("Singles/SingleStoreItem(Clone)", 0);
+			Assert.True(HeadlessHost.RunUntil(() => read() && purchased.Count > 0, 100));
+			HeadlessHost.Step(5);
 			Assert.Equal(50, dordaTo.currencyController.HardCoins);
 			Assert.Equal(new[] { "gems.small" }, purchased);
 
