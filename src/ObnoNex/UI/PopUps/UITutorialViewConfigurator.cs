@@ -74,6 +74,9 @@ namespace ObnoNex.UI.PopUps
                 return;
 
             UITutorialViewConfiguration uITutorialViewConfiguration = configuration.parameters[0] as UITutorialViewConfiguration;
+            // The board's tutorials (TutorialInfo, TutorialMatch, TutorialPowerUp) give their text key first, as a string.
+            if (uITutorialViewConfiguration == null && configuration.parameters[0] is string)
+                uITutorialViewConfiguration = new UITutorialViewConfiguration { text = (string)configuration.parameters[0], hasContinueButton = true };
             if(uITutorialViewConfiguration == null)
                 return;
             
