@@ -106,6 +106,8 @@ namespace UnityEngine
         public static void SimulateTouches(params Touch[] touches)
         {
             s_Touches = touches ?? new Touch[0];
+            // As on a device with simulateMouseWithTouches, the mouse position is the first touch's.
+            if (simulateMouseWithTouches && s_Touches.Length > 0) mousePosition = s_Touches[0].position;
         }
     }
 }
