@@ -6,8 +6,8 @@ using UnityEngine;
 /// Builds the grid of a match-3 board: every Match3BoardPiece below this object takes the cell of
 /// its local position (columns of horizontalTileDistance to the right, rows of
 /// verticalTileDistance downwards from the top piece), the BoardData is filled, pieces are linked,
-/// tiles already placed on pieces are kept and every other playable piece gets a normal tile of a
-/// random colour that makes no match.
+/// tiles already placed on pieces are kept and every other playable piece (not a tunnel piece, which
+/// tiles only pass through) gets a normal tile of a random colour that makes no match.
 /// </summary>
 [RequireComponent(typeof(BoardData))]
 public class Match3BoardRenderer : AbstractBoardRenderer
@@ -286,7 +286,7 @@ public class Match3BoardRenderer : AbstractBoardRenderer
 			for (int col = 0; col < boardData.numColumns; col++)
 			{
 				Match3BoardPiece piece = boardData[row, col] as Match3BoardPiece;
-				if (piece == null || piece.Tile != null || piece.IsEmpty || normalPrefab == null)
+				if (piece == null || piece.Tile != null || piece.IsEmpty || piece.isTunnelPiece || normalPrefab == null)
 				{
 					continue;
 				}

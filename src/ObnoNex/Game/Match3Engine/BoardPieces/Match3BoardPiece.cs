@@ -239,7 +239,8 @@ public class Match3BoardPiece : AbstractBoardPiece
 
 	/// <summary>
 	/// True when this piece can still be filled from above: by the piece above (a tile there, or one
-	/// coming to it) or by its own spawner.
+	/// coming to it) or by its own spawner. A tunnel piece, closed or not, is a way through: its
+	/// column opens to the pieces below it.
 	/// </summary>
 	public bool CanBeFilledFromAbove()
 	{
@@ -252,7 +253,7 @@ public class Match3BoardPiece : AbstractBoardPiece
 		int guard = 0;
 		while (above != null && guard++ < 64)
 		{
-			if (above.IsEmpty || above.isDisabled || above.IsBlocked)
+			if (above.IsEmpty || above.isDisabled || (above.IsBlocked && !above.isTunnelPiece))
 			{
 				return false;
 			}
