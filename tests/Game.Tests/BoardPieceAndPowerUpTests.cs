@@ -65,7 +65,7 @@ namespace Game.Tests
         {
             // Takodana 3 (light every illuminable piece) with a board of the editor: a tunnel of two pieces on (2,2) and
             // (3,2), pieces of empty tiles on row 1, illuminable droids on row 4 (the middle one of two layers, with its
-            // droid), their colours making one move: the red on (5,2) up lines up three reds on row 4.
+            // droid), their colours making one move: the blue on (5,2) up lines up three blues on row 4.
             int[,] colours = { { 1, 2, 3, 4, 5 }, { 3, 4, 5, 1, 2 }, { 5, 1, 0, 2, 3 }, { 2, 3, 0, 5, 1 }, { 4, 5, 1, 3, 3 }, { 1, 2, 3, 4, 5 } };
             List<string> cells = new List<string>();
             for (int row = 0; row < 6; row++)
@@ -95,12 +95,12 @@ namespace Game.Tests
             scene.Drag(scene.Tile(5, 2), TileMoveDirection.Top);
             scene.PlayUntilStable();
 
-            // The reds gone, the tail on (4,2) was free: the tunnel let the tile above it through, and closed again.
+            // The blues gone, the tail on (4,2) was free: the tunnel let the tile above it through, and closed again.
             Assert.NotEmpty(passed);
             Assert.Same(above, passed[0]);
             Assert.All(tunnel, piece => Assert.True(piece.Tile == null && piece.IsBlocked && !piece.AllowTileFalling));
             Assert.True(scene.Tile(1, 2) != null);
-            // The droids under the reds lost a layer: the one of two shows its droid, the others are lit and counted.
+            // The droids under the blues lost a layer: the one of two shows its droid, the others are lit and counted.
             Assert.Equal(0, droids[3].NumLayers);
             Assert.Equal(0, droids[4].NumLayers);
             Assert.True(droids[2].NumLayers < 2);
