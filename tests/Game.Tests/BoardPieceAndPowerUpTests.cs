@@ -120,9 +120,9 @@ namespace Game.Tests
             dordaTo.SaveGame();
             MetaJobTests.EnterDroidBay();
             MetaJobTests.EnterMap();
-            UnityEngine.Random.InitState(11);
             Scene scene = Scene.Open("Jakku", 2);
             scene.PlayUntilStable();
+            UnityEngine.Random.InitState(11);
             Assert.Single(UnityEngine.Object.FindObjectsOfType<MissionSpawnerController>());
             List<AbstractTile> spawned = new List<AbstractTile>();
             TileSpawnerBehavior.OnSpawnedTile += tile => { if (tile is MissionTile) spawned.Add(tile); };

@@ -69,7 +69,7 @@ namespace Game.Tests
         {
             Scene scene = Scene.Play("Jakku", TrashCompactorLevel);
             scene.PlayUntilStable();
-            Assert.True(Played(Find<Animator>("R2D2"), "Enter"));
+            Assert.True(Played(UnityEngine.Object.FindObjectOfType<TrashCompactorR2D2Behaviour>().GetComponent<Animator>(), "Enter"));
             Animator left = Find<Animator>("Walls/LeftWall"), right = Find<Animator>("Walls/RightWall");
             Assert.Equal(new[] { 0f, 0f }, new[] { left.GetFloat("Move"), right.GetFloat("Move") });
 
