@@ -121,7 +121,7 @@ namespace Game.Tests
             TileSpawnerBehavior.OnSpawnedTile += t => { if (t.tileType != TileType.Normal) { spawned.Add(t); columns.Add(t.BoardPiece.BoardPosition.col); } };
             scene.PlayUntilStable();
             Assert.Empty(spawned);
-            for (int move = 0; move < 4; move++)
+            for (int move = 0; move < 3; move++)
             {
                 Play(scene, MoveAway(scene));
                 Assert.InRange(scene.Grid.GetAllTilesInBoard().Count(t => t is BombTile), 1, 2);

@@ -92,10 +92,17 @@ namespace Game.Tests
                 GameObject worldCamera = new GameObject("WorldMiddleGroundCamera");
                 worldCamera.transform.SetParent(game.transform, false);
                 worldCamera.transform.position = new Vector3(0f, 0f, -10f);
+                // The perspective camera, with the point before it that the crystal bombs' magnets fly through.
+                GameObject perspectiveCamera = new GameObject("PerspectiveCamera");
+                perspectiveCamera.transform.SetParent(game.transform, false);
+                perspectiveCamera.transform.position = new Vector3(0f, 0f, -10f);
+                new GameObject("MagnetsMiddle").transform.SetParent(perspectiveCamera.transform, false);
                 GameObject ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/UI/GameUI"));
                 ui.transform.SetParent(game.transform, false);
                 scene.Game = game.AddComponent<SWGame>();
                 scene.Game.worldMiddleGroundCamera = worldCamera.AddComponent<Camera>();
+                scene.Game.perspectiveCamera = perspectiveCamera.AddComponent<Camera>();
+                scene.Game.ortographicCamera = scene.GameCamera;
 
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Tutorials/TutorialBoard"));
 

@@ -359,6 +359,7 @@ namespace ObnoNex.UI
             Match3Logic.OnShowBoard += HandleOnShowBoard;
             AbstractWinCondition.OnCreateAndInitializeGoalInfo += HandleOnCreateAndInitializeGoalInfo;
             BoardShuffleController.OnBoardShuffleFailed += HandleOnBoardShuffleFailed;
+            PipeEffect.OnPipeEffectFinished += UpdateTurnsAnimated;
 
             inBoardMessageController.InitComponent();
 
@@ -419,6 +420,7 @@ namespace ObnoNex.UI
 			Match3Logic.OnShowBoard -= HandleOnShowBoard;
 			AbstractWinCondition.OnCreateAndInitializeGoalInfo -= HandleOnCreateAndInitializeGoalInfo;
 			BoardShuffleController.OnBoardShuffleFailed -= HandleOnBoardShuffleFailed;
+			PipeEffect.OnPipeEffectFinished -= UpdateTurnsAnimated;
 
             if (uiAnimatorObserver != null)
             {

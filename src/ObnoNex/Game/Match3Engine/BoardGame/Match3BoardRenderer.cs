@@ -311,7 +311,8 @@ public class Match3BoardRenderer : AbstractBoardRenderer
 			int color = RuleEntry.genericColors[i % RuleEntry.genericColors.Length];
 			if (!SameColor(row, col - 1, color) || !SameColor(row, col - 2, color))
 			{
-				if (!SameColor(row - 1, col, color) || !SameColor(row - 2, col, color))
+				if ((!SameColor(row - 1, col, color) || !SameColor(row - 2, col, color))
+					&& (!SameColor(row - 1, col, color) || !SameColor(row, col - 1, color) || !SameColor(row - 1, col - 1, color)))
 				{
 					candidates.Add(color);
 				}

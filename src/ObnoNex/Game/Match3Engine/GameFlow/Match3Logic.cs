@@ -372,7 +372,8 @@ public class Match3Logic : MonoBehaviour
 
 	/// <summary>
 	/// Destroys the matches: each earns a trigger tile when it is big enough, its tiles break and go,
-	/// and blockers next to it with collateral hits are hit.
+	/// and blockers next to it with collateral hits are hit. The pipes of a match join and fly to the
+	/// moves (PipeEffect).
 	/// </summary>
 	void DestroyMatches(List<List<AbstractTile>> matches)
 	{
@@ -393,6 +394,13 @@ public class Match3Logic : MonoBehaviour
 			}
 
 			HitCollateralBlockers(match);
+
+			int pipeType = manager.tileTypeAsset.GetTileByName("Pipe");
+			List<AbstractTile> pipes = match.FindAll(tile => tile.tileType == pipeType);
+			if (pipes.Count > 0)
+			{
+				Instantiate(Resources.Load<GameObject>("Game/Effects/PipeEffect")).GetComponent<PipeEffect>().InitializeEffect(pipes);
+			}
 
 			SpawnAction spawnAction = manager.triggerTilesSpawner != null ? manager.triggerTilesSpawner.GetSpawnAction(match, lastMovedTiles, isCreatedByPlayer) : null;
 			if (spawnAction != null)

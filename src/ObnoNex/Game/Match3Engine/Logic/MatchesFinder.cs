@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Finds the matches of the board: three or more tiles of the same colour in a row or in a
-/// column. Lines that share a tile (L and T shapes) make one match.
+/// column, or four in a square of two by two. Lines and squares that share a tile (L and T shapes)
+/// make one match.
 /// </summary>
 public class MatchesFinder
 {
@@ -64,6 +65,13 @@ public class MatchesFinder
 		for (int col = 0; col < board.numColumns; col++)
 		{
 			FindLines(board, 0, col, 1, 0, board.numRows, onlyRestingTiles, lines);
+		}
+		for (int row = 0; row + 1 < board.numRows; row++)
+		{
+			for (int col = 0; col + 1 < board.numColumns; col++)
+			{
+				FindSquare(board, row, col, onlyRestingTiles, lines);
+			}
 		}
 
 		foreach (List<AbstractTile> line in lines)
@@ -142,6 +150,47 @@ public class MatchesFinder
 			}
 		}
 		return longest;
+	}
+
+	/// <summary>
+	/// True when four tiles of the match stand in a square of two by two.
+	/// </summary>
+	public static bool HasSquare(List<AbstractTile> match)
+	{
+		foreach (AbstractTile tile in match)
+		{
+			BoardCoord a = tile.BoardPiece.BoardPosition;
+			int inSquare = 0;
+			foreach (AbstractTile other in match)
+			{
+				BoardCoord b = other.BoardPiece.BoardPosition;
+				if ((b.row == a.row || b.row == a.row + 1) && (b.col == a.col || b.col == a.col + 1))
+				{
+					inSquare++;
+				}
+			}
+			if (inSquare == 4)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	void FindSquare(BoardData board, int row, int col, bool onlyRestingTiles, List<List<AbstractTile>> lines)
+	{
+		List<AbstractTile> square = new List<AbstractTile>();
+		for (int i = 0; i < 4; i++)
+		{
+			AbstractBoardPiece piece = board[row + i / 2, col + i % 2];
+			AbstractTile tile = piece != null ? piece.Tile : null;
+			if (!CanTakePartInMatch(tile, onlyRestingTiles) || (square.Count > 0 && tile.tileColor != square[0].tileColor))
+			{
+				return;
+			}
+			square.Add(tile);
+		}
+		lines.Add(square);
 	}
 
 	void FindLines(BoardData board, int startRow, int startCol, int rowStep, int colStep, int length, bool onlyRestingTiles, List<List<AbstractTile>> lines)

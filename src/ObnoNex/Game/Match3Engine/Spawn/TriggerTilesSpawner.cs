@@ -5,7 +5,7 @@ using UnityEngine;
 /// Creates the trigger tile a match of four or more earns, on the piece of one of its tiles (the
 /// tile the player moved when it is in the match, else where the lines cross, else the middle
 /// one): five or more in a line give a colour bomb, a row and a column crossing give a bomb, four in
-/// a row or a column give a directional tile of that direction.
+/// a row or a column give a directional tile of that direction, four in a square a crystal bomb.
 /// </summary>
 public class TriggerTilesSpawner : MonoBehaviour
 {
@@ -37,6 +37,10 @@ public class TriggerTilesSpawner : MonoBehaviour
 		else if (longestColumn == 4)
 		{
 			tileType = (int)SpecialTileType.Vertical;
+		}
+		else if (MatchesFinder.HasSquare(match))
+		{
+			tileType = (int)SpecialTileType.CrystalBomb;
 		}
 		else
 		{

@@ -4,13 +4,16 @@ using UnityEngine;
 
 /// <summary>
 /// A trigger that sends its trails at targets on the board. Targets offered by the board
-/// (manual targets, gathered through OnCrystalBombSeeksManualTargets) come first; without them any
-/// tile that can be targeted is taken.
+/// (manual targets, gathered through OnCrystalBombSeeksManualTargets) come first; then those of its
+/// action asset (the custom action's groups, then the groups of the action paired with the board's
+/// goal, each group in order of priority); without them any tile that can be targeted is taken.
 /// </summary>
 public class CrystalBombTile : TriggerTile
 {
 	public static event Action<CrystalBombTile> OnCrystalBombSeeksManualTargets;
 	public static event Action<CrystalBombTile, AbstractTile> OnCrystalBombChooseManualTarget;
+
+	public AssetActionForCrystalBomb actionsForCrystalBomb;
 
 	[NonSerialized] public List<AbstractTile> manualTargetsForCryB = new List<AbstractTile>();
 
@@ -86,6 +89,17 @@ public class CrystalBombTile : TriggerTile
 			return target;
 		}
 
+		foreach (List<AbstractTile> group in GetTargetGroups())
+		{
+			List<AbstractTile> validTargets = group.FindAll(tile => tile != null && tile != this && tile != theOtherTileSwitched && IsValidTarget(tile) && !tile.IsMatched);
+			if (validTargets.Count > 0)
+			{
+				target = validTargets[UnityEngine.Random.Range(0, validTargets.Count)];
+				target.cantBeTarget = true;
+				return target;
+			}
+		}
+
 		List<AbstractTile> candidates = new List<AbstractTile>();
 		BoardData boardData = Match3Manager.Instance.boardData;
 		foreach (AbstractTile tile in boardData.GetAllTilesInBoard())
@@ -101,5 +115,40 @@ public class CrystalBombTile : TriggerTile
 			target.cantBeTarget = true;
 		}
 		return target;
+	}
+
+	/// <summary>
+	/// The groups of targets the action asset gives: the custom action's, then those of the action
+	/// paired with one of the board's goals (a pair with no goal serves any board), which searches
+	/// with the asset's generic search.
+	/// </summary>
+	List<List<AbstractTile>> GetTargetGroups()
+	{
+		List<List<AbstractTile>> groups = new List<List<AbstractTile>>();
+		if (actionsForCrystalBomb == null)
+		{
+			return groups;
+		}
+
+		if (actionsForCrystalBomb.customAction != null)
+		{
+			List<List<AbstractTile>> customTargets = actionsForCrystalBomb.customAction.GetCustomTargets();
+			if (customTargets != null)
+			{
+				groups.AddRange(customTargets);
+			}
+		}
+
+		object condition;
+		string action = PairWinConditionAction.GetAction(actionsForCrystalBomb.pairs, out condition);
+		if (!string.IsNullOrEmpty(action))
+		{
+			AbstractActionForCrystalBomb goalAction = Activator.CreateInstance(Type.GetType(action)) as AbstractActionForCrystalBomb;
+			goalAction.abstractCustomSearchTiles = actionsForCrystalBomb.GenericCustomSearchAction;
+			List<List<AbstractTile>> goalTargets = new List<List<AbstractTile>>();
+			goalAction.GetGoalTargets(condition, this, ref goalTargets);
+			groups.AddRange(goalTargets);
+		}
+		return groups;
 	}
 }

@@ -266,33 +266,10 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
 		protected string GetActionFromWinCondition(out object arguments)
 		{
 			arguments = null;
-			if (actionsForWinCondition == null || actionsForWinCondition.pairs == null)
+			if (actionsForWinCondition == null)
 				return string.Empty;
 
-			AbstractWinCondition winConditions = Singleton<Match3Manager>.Instance.WinConditions;
-			if (winConditions != null)
-			{
-				foreach (AbstractWinCondition winCondition in winConditions.GetWinConditions())
-				{
-					foreach (PairWinConditionAction pair in actionsForWinCondition.pairs)
-					{
-						if (winCondition != null && pair.winCondition == winCondition.GetType().Name)
-						{
-							object[] condition = winCondition.GetCondition();
-							arguments = condition.Length > 0 ? condition[0] : null;
-							return pair.action;
-						}
-					}
-				}
-			}
-
-			foreach (PairWinConditionAction pair in actionsForWinCondition.pairs)
-			{
-				if (string.IsNullOrEmpty(pair.winCondition))
-					return pair.action;
-			}
-
-			return string.Empty;
+			return PairWinConditionAction.GetAction(actionsForWinCondition.pairs, out arguments);
 		}
 		#endregion
 
