@@ -18,7 +18,7 @@ public class GrummgarDrinkAnimationsBaseBehaviourActor : AbstractBaseBehaviourAc
     protected float reactionWaitTime = 2f;
     /// <summary>
     /// Guards against finishing twice, since both the timer and the animation event can finish the
-    /// action; it is never reset, so only the first action finishes.
+    /// action; each action clears it when it starts.
     /// </summary>
     private bool isFinishedActionCalled;
 
@@ -47,6 +47,7 @@ public class GrummgarDrinkAnimationsBaseBehaviourActor : AbstractBaseBehaviourAc
     public override void DoAction()
     {
         base.DoAction();
+        isFinishedActionCalled = false;
         StartCoroutine(LogicChain());
     }
 
