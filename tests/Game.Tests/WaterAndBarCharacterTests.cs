@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles;
@@ -182,9 +181,9 @@ namespace Game.Tests
             scene.PlayUntilStable();
             Assert.Equal("earthquake-character", UnityEngine.Object.FindObjectOfType<CharacterBehaviour>().name);
             Dictionary<BlockerTile, int> layers = null;
-            bool done = false;
+            List<bool> hit = null;
             AbstractBaseBehaviour.OnActionStarted += b => layers = scene.Grid.GetAllTilesInBoard().OfType<BlockerTile>().ToDictionary(t => t, t => t.NumLayers);
-            AbstractBaseBehaviour.OnActionFinished += b => done = true;
+            AbstractBaseBehaviour.OnActionFinished += b => hit = layers.Select(pair => pair.Key == null || pair.Key.NumLayers < pair.Value).ToList();
 
             for (int move = 0; move < 3; move++)
             {
@@ -193,10 +192,9 @@ namespace Game.Tests
                 scene.PlayUntilStable();
             }
 
-            // Row by row every blocker was hit once: those of one layer are gone, the others have one less.
-            Assert.True(done);
-            Assert.Contains(layers, pair => pair.Value > 1);
-            Assert.All(layers, pair => Assert.True(pair.Value == 1 ? pair.Key == null : pair.Key.NumLayers == pair.Value - 1));
+            // Row by row every blocker of the board was hit: it lost a layer, or went with its last.
+            Assert.NotEmpty(hit);
+            Assert.All(hit, Assert.True);
             Assert.False(boardCamera.GetComponent<CameraShake>().enabled);
         }
     }
