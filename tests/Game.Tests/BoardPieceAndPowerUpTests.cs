@@ -22,14 +22,7 @@ namespace Game.Tests
     public class BoardPieceAndPowerUpTests
     {
         /// <summary>The Jakku level of the mega board.</summary>
-        const int MegaBoardLevel = 28;
-
-        /// <summary>The map's place of the Jakku level of that number in Json/Levels, as the map chooses it.</summary>
-        static int MapPlace(int levelNumber)
-        {
-            object levels = JsonFx.Json.JsonReader.Deserialize(File.ReadAllText(Application.dataPath + "/Resources/Json/Levels.json"));
-            return Array.IndexOf(LevelDataController.GetCoreNamesFromChapter(levels, "Jakku"), "Jakku " + levelNumber) + 1;
-        }
+        const int MegaBoardLevel = 26;
 
         /// <summary>A cell of a level file: its piece, its properties, a normal tile of the colour (none for 0).</summary>
         static string Cell(int row, int col, string piece, int colour, string properties)
@@ -139,7 +132,7 @@ namespace Game.Tests
             Assert.Null(scene.Manager.tileSpawnerController.GetFirstTileSpawnRule());
 
             // The mega board: a board of nine rows under the level's MegaBoardLevel, played as any board.
-            scene = Scene.Play("Jakku", MapPlace(MegaBoardLevel));
+            scene = Scene.Play("Jakku", MegaBoardLevel);
             scene.PlayUntilStable();
             MegaBoardLevel mega = Assert.Single(UnityEngine.Object.FindObjectsOfType<MegaBoardLevel>());
             Assert.Equal(typeof(MegaBoardLevel), mega.GetType());

@@ -11,10 +11,8 @@ namespace Game.Tests
     /// </summary>
     public class SpecialTileTests
     {
-        /// <summary>Jakku 26, the crystal bomb's level, by its place in Jakku's list (which holds no level 22 to 25 yet).</summary>
-        const int CrystalBombLevel = 22;
-        /// <summary>Jakku 27, the pipes' level, by its place in Jakku's list.</summary>
-        const int PipesLevel = 23;
+        const int CrystalBombLevel = 24;
+        const int PipesLevel = 25;
 
         [Fact]
         public void ASquareMakesACrystalBomb_ItSeeksTheTileUnderTheDrop_WithAColourBombItsColourTurnsToCrystalBombs()

@@ -17,8 +17,6 @@ namespace Game.Tests
     /// </summary>
     public class WaterAndBarCharacterTests
     {
-        // The levels' places in their chapters in this branch: Jakku 34 and 35, Takodana 7, 8 and 9 once the levels
-        // numbered before them are in.
         const int DianogaLevel = 22;
         const int DianogaAlternativeLevel = 23;
         const int BarLevel = 5;
