@@ -290,8 +290,8 @@ public abstract class AbstractSWDestroyEffect_ColorBomb : SWDestroyEffect
     }
 
     /// <summary>
-    /// Full board scan; only valid targets that still affect gravity are frozen and added to the
-    /// cage panels' out-of-match counts.
+    /// Full board scan; only valid targets that still affect gravity are frozen (until the effect
+    /// finishes) and added to the cage panels' out-of-match counts.
     /// </summary>
     private void LoadPreAffectedTiles()
     {
@@ -306,6 +306,7 @@ public abstract class AbstractSWDestroyEffect_ColorBomb : SWDestroyEffect
                     if (IsValidTarget(boardData[row, column].Tile, destroyColor) && boardData[row, column].Tile.gravity.AffectsGravity)
                     {
                         boardData[row, column].Tile.gravity.AffectsGravity = false;
+                        toResetGravityTiles.Add(boardData[row, column].Tile);
 
                         CagePanel.tilesToCountOutOfMatch.Add(boardData[row, column].Tile);
                         IrregularCagePanel.tilesToCountOutOfMatch.Add(boardData[row, column].Tile);
