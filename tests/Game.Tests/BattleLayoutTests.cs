@@ -18,8 +18,8 @@ namespace Game.Tests
     public class BattleLayoutTests
     {
         const int TeedoBattleLevel = 10;
-        const int ScavengersBattleLevel = 22;
-        const int AirBattleLevel = 5;
+        const int ScavengersBattleLevel = 27;
+        const int AirBattleLevel = 8;
 
         static BattleActorController Actor(string loader)
         {
