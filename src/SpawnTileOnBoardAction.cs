@@ -38,6 +38,8 @@ public class SpawnTileOnBoardAction : AbstractAction
 	{
 		base.OnEnter();
 		this.SpawnTiles();
+		// Done once the tiles are on the board, as the other board actions; otherwise its character stops here.
+		base.RaiseOnFinishAction();
 	}
 
 	private void SpawnTiles()
@@ -53,7 +55,13 @@ public class SpawnTileOnBoardAction : AbstractAction
 			// can appear.
 			if (abstractBoardPiece != null)
 			{
+				// The tile the new one takes the place of goes, as in the other spawning actions.
+				AbstractTile replaced = abstractBoardPiece.Tile;
 				ElmeNex.Core.Utils.Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer.SpawnSpecificTileAt(abstractBoardPiece.BoardPosition, this.Data.tileToSpawn.tileType, this.Data.tileToSpawn.tileColor, false);
+				if (replaced != null)
+				{
+					replaced.DestroyGameObject();
+				}
 			}
 		}
 	}
@@ -143,8 +151,9 @@ public class SpawnTileOnBoardAction : AbstractAction
 		public override void Deserialize(object jsonData)
 		{
 			base.Deserialize(jsonData);
-			this.tileToSpawn.Deserialize(jsonData);
 			Dictionary<string, object> jsonDictionary = (Dictionary<string, object>)jsonData;
+			// Read from where Serialize writes it.
+			this.tileToSpawn.Deserialize(jsonDictionary["tileToSpawn"]);
 			this.numberToSpawn = RenneZoUtils.TryGetValue<int>(jsonDictionary, "numberToSpawn", 1);
 			if (jsonDictionary.ContainsKey("positionsOnBoard"))
 			{

@@ -43,6 +43,11 @@ namespace ObnoNex.Game.Turns
 			{
 				actionsReservedPool.Add(reservation);
 			}
+			// Asked on a board already at rest (a collect counter filled once its tiles have flown to it): it acts now.
+			if (currentReservation == null && isActiveAndEnabled && Singleton<Match3Manager>.Instance.logic.IsBoardStable)
+			{
+				StartCoroutine(DirectTurns());
+			}
 		}
 
 		/// <summary>
