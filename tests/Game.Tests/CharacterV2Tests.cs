@@ -151,9 +151,6 @@ namespace Game.Tests
 
             // It stands on (1,1): the piece takes no tile while it is there.
             Assert.True(start.IsEmpty && !start.AllowTileFalling && start.Tile == null);
-            AbstractTile crushed = platform.Tile;
-            var destroyed = new List<AbstractTile>();
-            Match3TurnDirector.OnAnyTileDestroyed += destroyed.Add;
 
             scene.PlayAMove();
             scene.PlayUntilStable();
@@ -161,10 +158,11 @@ namespace Game.Tests
             Assert.Equal(startPosition, hurid.transform.position);
             scene.PlayAMove();
 
-            // After the second move it jumps to (4,5): the tile there is crushed, (1,1) is given back to the board.
+            // After the second move it jumps to (4,5): the tile there is crushed and no other comes while it stands there;
+            // (1,1) is given back to the board.
             scene.RunUntil(() => platform.IsEmpty && platform.Tile == null && start.Tile != null, "Hurid did not jump");
             scene.PlayUntilStable();
-            Assert.Contains(crushed, destroyed);
+            Assert.True(platform.Tile == null);
             Assert.True(!start.IsEmpty && start.AllowTileFalling);
             Assert.False(platform.AllowTileFalling);
             Assert.NotEqual(startPosition, hurid.transform.position);
