@@ -16,11 +16,11 @@ namespace Game.Tests
     /// </summary>
     public class CharacterV2Tests
     {
-        const int ScavengerLevel = 36;
-        const int GonkDroidLevel = 37;
-        const int GonkDroidTemplateLevel = 38;
-        const int HuridLevel = 10;
-        const int HappaboreLevel = 11;
+        const int ScavengerLevel = 28;
+        const int GonkDroidLevel = 29;
+        const int GonkDroidTemplateLevel = 30;
+        const int HuridLevel = 9;
+        const int HappaboreLevel = 10;
 
         const int Yellow = 4, Blue = 3, BlockerGrower = 16;
 
@@ -97,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void GonkDroid_OnceItsYellowsAreCollected_ChargesBlueTilesOfTheGoal_TheLevelsDroidAndTheTemplateOne()
         {
-            // Jakku 37: the droid of the level's characters walks to its place; its counter panel collects yellows.
+            // Jakku 29: the droid of the level's characters walks to its place; its counter panel collects yellows.
             Scene scene = Scene.Play("Jakku", GonkDroidLevel);
             scene.PlayUntilStable();
             TileValueIncrementerBehaviour gonk = Object.FindObjectOfType<TileValueIncrementerBehaviour>();
@@ -119,7 +119,7 @@ namespace Game.Tests
             Assert.All(charged, t => Assert.Equal(Blue, t.tileColor));
             Assert.All(charged, t => Assert.Equal(2, t.TileValue));
 
-            // Jakku 38: the template droid walks in, its counter over it collects yellows, then it electrifies and charges.
+            // Jakku 30: the template droid walks in, its counter over it collects yellows, then it electrifies and charges.
             scene = Scene.Open("Jakku", GonkDroidTemplateLevel);
             scene.PlayUntilStable();
             Character templateDroid = Object.FindObjectOfType<Character>();
