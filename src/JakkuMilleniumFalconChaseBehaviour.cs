@@ -25,6 +25,8 @@ public class JakkuMilleniumFalconChaseBehaviour : MonoBehaviour
 
     void Awake()
     {
+        // Queued before the objective panel, as the ship's entrance; EndDoEnter reports it finished.
+        Singleton<SWGame>.Instance.Logic.AddActionBeforeObjectivePanel(DoEnter);
     }
 
     private void Start()
