@@ -10,14 +10,14 @@ namespace Game.Tests
 {
     /// <summary>
     /// The Millennium Falcon's chase over Jakku: a tie fighter shooting at the board and the Falcon shooting at the tie
-    /// fighter, as level characters (Jakku 39: their prefabs, BaseBehaviour actors) and as V2 characters (Jakku 40: their
+    /// fighter, as level characters (Jakku 31: their prefabs, BaseBehaviour actors) and as V2 characters (Jakku 32: their
     /// CharacterAnimator models, called by the actions of their charactersV2). The levels are played through the
     /// program's own loading, the player's moves as touches.
     /// </summary>
     public class ShooterCharacterTests
     {
-        const int ChaseLevel = 39;
-        const int ChaseV2Level = 40;
+        const int ChaseLevel = 31;
+        const int ChaseV2Level = 32;
 
         static List<string> ListenToTurnsEnded()
         {
@@ -43,7 +43,7 @@ namespace Game.Tests
         [Fact]
         public void TieFighter_EveryTwoMovesFliesOverTheBoard_AndItsShotDestroysTheTileItTargeted()
         {
-            // Jakku 39: on its turn it leaves, its flight passes over the tile it targeted and its shot destroys it.
+            // Jakku 31: on its turn it leaves, its flight passes over the tile it targeted and its shot destroys it.
             Scene scene = Scene.Play("Jakku", ChaseLevel);
             scene.PlayUntilStable();
             List<string> turns = ListenToTurnsEnded();
@@ -59,7 +59,7 @@ namespace Game.Tests
             Assert.NotNull(targeted.Tile);
             Assert.Contains("0:Exit", GameObject.Find("tiefighter-character/Model").GetComponent<Animator>().PlayedStates);
 
-            // Jakku 40: it finds a tile, flies over the board to it and shoots; the tile on that cell is destroyed.
+            // Jakku 32: it finds a tile, flies over the board to it and shoots; the tile on that cell is destroyed.
             scene = Scene.Play("Jakku", ChaseV2Level);
             scene.PlayUntilStable();
             CharacterActions tie = V2Character("TieFighter").Actions;
@@ -78,7 +78,7 @@ namespace Game.Tests
         [Fact]
         public void MilleniumFalcon_EveryThreeMovesShootsTheTieFighter_PuttingOffItsShot_OrMakingItEvadeThenLeave()
         {
-            // Jakku 39: its shot misses the tie fighter, which evades, and sets the tie fighter's count back: it
+            // Jakku 31: its shot misses the tie fighter, which evades, and sets the tie fighter's count back: it
             // shoots after the fifth move instead of the fourth.
             Scene scene = Scene.Play("Jakku", ChaseLevel);
             scene.PlayUntilStable();
@@ -97,7 +97,7 @@ namespace Game.Tests
             scene.RunUntil(() => turns.Count == 3, "the tie fighter took no turn");
             Assert.Equal("tiefighter-character", turns[2]);
 
-            // Jakku 40: at its first shot the tie fighter evades, at its second it is destroyed and leaves the level.
+            // Jakku 32: at its first shot the tie fighter evades, at its second it is destroyed and leaves the level.
             scene = Scene.Play("Jakku", ChaseV2Level);
             scene.PlayUntilStable();
             Character tie = V2Character("TieFighter");
