@@ -13,7 +13,8 @@
 // Field values: numbers, strings, booleans, enums by name; vectors and colours as arrays ([x,y,z], [r,g,b,a])
 // or objects; arrays and lists as JSON arrays; [Serializable] classes as JSON objects. A field that holds a
 // Unity object takes a string: a path inside the prefab ("" is the root, "Child/Grandchild" below it), whose
-// GameObject, Transform or component of the field's type is taken; or "res:Path" for Resources.Load(Path).
+// GameObject, Transform or component of the field's type is taken ("Child#TypeName": its component of that
+// type, where it has several of the field's type); or "res:Path" for Resources.Load(Path).
 // A UnityEvent takes a list of persistent calls: [ { "target": "Child", "method": "OnClick", "arg": 1 } ].
 // An engine asset with no file of its own (an animator controller with its clips and their animation events,
 // a material…) may be written inline as a JSON object of its fields, e.g. "runtimeAnimatorController":
@@ -417,6 +418,13 @@ namespace UnityEngine
                 var art = (Object)Activator.CreateInstance(type, true);
                 art.name = value;
                 return art;
+            }
+            int hash = value.IndexOf('#');
+            if (hash >= 0)
+            {
+                var named = ResolvePath(root, value.Substring(0, hash)).GetComponents(type).FirstOrDefault(x => x.GetType().Name == value.Substring(hash + 1));
+                if (named == null) throw new UnityException("Prefab " + root.name + ": " + value + " is no " + type.Name);
+                return named;
             }
             var go = ResolvePath(root, value);
             if (type == typeof(GameObject) || type == typeof(Object)) return go;

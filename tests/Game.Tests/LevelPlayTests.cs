@@ -96,6 +96,7 @@ namespace Game.Tests
                 ui.transform.SetParent(game.transform, false);
                 scene.Game = game.AddComponent<SWGame>();
                 scene.Game.worldMiddleGroundCamera = worldCamera.AddComponent<Camera>();
+                scene.Game.ortographicCamera = scene.GameCamera;
 
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Tutorials/TutorialBoard"));
 
