@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Json.Levels;
 using ObnoNex.Game.WorldRepresentation.Characters;
+using ObnoNex.UI;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
 using UnityEngine;
 using Xunit;
@@ -19,6 +20,7 @@ namespace Game.Tests
     public class JakkuCharacterTests
     {
         const int UnkarLevel = 30;
+        const int SteelpeckerLevel = 31;
 
         readonly ITestOutputHelper output;
         public JakkuCharacterTests(ITestOutputHelper output) { this.output = output; }
@@ -38,12 +40,44 @@ namespace Game.Tests
             List<string> turns = new List<string>();
             AbstractBaseBehaviour.OnActionStarted += b => turns.Add("Started " + b.myCharacterBehaviour.name);
             AbstractBaseBehaviour.OnActionFinished += b => turns.Add("Finished " + b.myCharacterBehaviour.name);
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < 2; i++)
             {
                 scene.PlayAMove();
                 scene.PlayUntilStable();
-                output.WriteLine("move " + i + ": " + string.Join(", ", turns) + " junk " + scene.Grid.GetAllTilesInBoard().Count(t => t is MetalBlockerTile));
+                output.WriteLine("move " + i + ": " + string.Join(", ", turns) + " junk " + scene.Grid.GetAllTilesInBoard().Count(t => t is MetalBlockerTile) + " blockers " + scene.Grid.GetAllTilesInBoard().Count(t => t.tileType == 9) + " empty " + scene.Grid.GetAllPieces().Count(p => p.Tile == null));
             }
+            List<CharacterBehaviour> dead = new List<CharacterBehaviour>();
+            CharacterBehaviour.OnDead += dead.Add;
+            while (scene.Moves.RemainingMoves > 1 && dead.Count == 0) { scene.PlayTheBiggestMove(); scene.PlayUntilStable(); }
+            output.WriteLine("dead " + string.Join(",", dead.Select(d => d.name + " " + d.Behaviour.fsm.GetCurrentState().GetType().Name)) + " moves " + scene.Moves.RemainingMoves);
+            CharacterBehaviour ch = UnityEngine.Object.FindObjectOfType<CharacterBehaviour>();
+            output.WriteLine("state " + ch.Behaviour.fsm.GetCurrentState().GetType().Name + " anim " + string.Join(",", ch.myAnimator.PlayedStates));
+            Leave(scene);
+        }
+
+        /// <summary>The player spends the level's moves and gives up: the level is lost and left with no exception.</summary>
+        static void Leave(Scene scene)
+        {
+            while (scene.Moves.RemainingMoves > 1)
+            {
+                scene.PlayAMove();
+                scene.PlayUntilStable();
+            }
+            scene.PlayAMove();
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.SoftLosePopup && WindowManager.Instance.IsReady, "no more moves were offered");
+            Tap("Quit");
+            scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == WindowId.LosePopup && WindowManager.Instance.IsReady, "the lose popup did not open");
+            Tap("Exit");
+            scene.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
+            HeadlessHost.Step(10);
+            Assert.Empty(HeadlessHost.Exceptions);
+        }
+
+        static void Tap(string button)
+        {
+            HeadlessHost.Step(1);
+            Transform found = WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button);
+            found.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
     }
 }

@@ -327,7 +327,7 @@ public abstract partial class AbstractTile : MonoBehaviour
 	/// Removes the game object at once, without points, effects or the destroyed event. The piece
 	/// forgets the tile if it still holds it.
 	/// </summary>
-	public void DestroyGameObject()
+	public virtual void DestroyGameObject()
 	{
 		isDestroying = true;
 		if (BoardPiece != null && BoardPiece.Tile == this)

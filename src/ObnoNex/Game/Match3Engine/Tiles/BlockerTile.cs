@@ -87,6 +87,19 @@ public class BlockerTile : AbstractTile
 		base.TileDestroy(useEffect, usePoints, useSound, useBulkFxSound);
 	}
 
+	/// <summary>
+	/// A blocker taken off its piece at once (pecked away, collected) frees the piece as well.
+	/// </summary>
+	public override void DestroyGameObject()
+	{
+		Match3BoardPiece piece = BoardPiece as Match3BoardPiece;
+		if (piece != null && piece.Tile == this)
+		{
+			piece.IsBlocked = false;
+		}
+		base.DestroyGameObject();
+	}
+
 	public override int GetFinalTileType()
 	{
 		return base.GetFinalTileType();
