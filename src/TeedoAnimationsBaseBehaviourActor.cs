@@ -20,7 +20,14 @@ public class TeedoAnimationsBaseBehaviourActor : AbstractBaseBehaviourActor
     private bool isWalking = true;
     public float launchDelay = 1f;
 
+    protected override void Awake()
+    {
+        base.Awake();
+        Match3Logic.OnWinGame += HandleOnWin;
+    }
+
     void OnDestroy() {
+        Match3Logic.OnWinGame -= HandleOnWin;
         StopAllCoroutines();
     }
 
@@ -53,7 +60,7 @@ public class TeedoAnimationsBaseBehaviourActor : AbstractBaseBehaviourActor
 
     private IEnumerator LogicChain()
     {
-        // Only waits for the board; the action finishes solely through OnEndLaunch.
+        // The action finishes solely through OnEndLaunch.
         if (waitForStableBoardToStart)
         {
             while (!Singleton<Match3Manager>.Instance.logic.IsBoardStable)
@@ -61,6 +68,7 @@ public class TeedoAnimationsBaseBehaviourActor : AbstractBaseBehaviourActor
                 yield return null;
             }
         }
+        myAnimator.SetTrigger("Launch");
     }
 
     public void StopWalkSound()

@@ -21,6 +21,7 @@ namespace Game.Tests
     {
         const int UnkarLevel = 30;
         const int SteelpeckerLevel = 31;
+        const int TeedoNetLevel = 33;
 
         readonly ITestOutputHelper output;
         public JakkuCharacterTests(ITestOutputHelper output) { this.output = output; }
@@ -34,7 +35,7 @@ namespace Game.Tests
         [Fact]
         public void Scratch()
         {
-            Scene scene = Scene.Play("Jakku", Place(UnkarLevel));
+            Scene scene = Scene.Play("Jakku", Place(TeedoNetLevel));
             scene.PlayUntilStable();
             foreach (CharacterBehaviour c in UnityEngine.Object.FindObjectsOfType<CharacterBehaviour>()) output.WriteLine(c.name + " " + c.Behaviour);
             List<string> turns = new List<string>();
@@ -44,15 +45,16 @@ namespace Game.Tests
             {
                 scene.PlayAMove();
                 scene.PlayUntilStable();
-                output.WriteLine("move " + i + ": " + string.Join(", ", turns) + " junk " + scene.Grid.GetAllTilesInBoard().Count(t => t is MetalBlockerTile) + " blockers " + scene.Grid.GetAllTilesInBoard().Count(t => t.tileType == 9) + " empty " + scene.Grid.GetAllPieces().Count(p => p.Tile == null));
+                output.WriteLine("move " + i + ": " + string.Join(", ", turns) + " cages " + string.Join(";", scene.Grid.GetAllTilesInBoard().OfType<MetalGemBlockerTile>().Select(t => t.BoardPiece.BoardPosition + "/" + t.tileColor + "/" + (t.GetInnerTileInCage() == null ? "-" : t.GetInnerTileInCage().tileColor.ToString()))) + " blockers " + scene.Grid.GetAllTilesInBoard().Count(t => t.tileType == 9) + " empty " + scene.Grid.GetAllPieces().Count(p => p.Tile == null));
             }
             List<CharacterBehaviour> dead = new List<CharacterBehaviour>();
             CharacterBehaviour.OnDead += dead.Add;
-            while (scene.Moves.RemainingMoves > 1 && dead.Count == 0) { scene.PlayTheBiggestMove(); scene.PlayUntilStable(); }
-            output.WriteLine("dead " + string.Join(",", dead.Select(d => d.name + " " + d.Behaviour.fsm.GetCurrentState().GetType().Name)) + " moves " + scene.Moves.RemainingMoves);
+            while (scene.Moves.RemainingMoves > 1 && !scene.Events.Contains("WinGame") && dead.Count == 0) { scene.PlayTheBiggestMove(); scene.RunUntil(() => scene.Events.Contains("WinGame") || (scene.Logic.CanPlayerMove && scene.Logic.IsBoardStable && !scene.Logic.IsBoardActive() && scene.Manager.tileSwitchInput.IsInputEnabled()), "rest"); }
+            output.WriteLine("life " + UnityEngine.Object.FindObjectOfType<ObnoNex.Game.WorldRepresentation.Characters.Conditions.CharacterDestroyTilesCondition>().tilePair.current + " dead " + string.Join(",", dead.Select(d => d.name + " " + d.Behaviour.fsm.GetCurrentState().GetType().Name)) + " moves " + scene.Moves.RemainingMoves);
             CharacterBehaviour ch = UnityEngine.Object.FindObjectOfType<CharacterBehaviour>();
+            HeadlessHost.Advance(3f); output.WriteLine("win " + scene.Events.Contains("WinGame") + " net " + ch.transform.Find("Behaviour/Net").gameObject.activeSelf);
             output.WriteLine("state " + ch.Behaviour.fsm.GetCurrentState().GetType().Name + " anim " + string.Join(",", ch.myAnimator.PlayedStates));
-            Leave(scene);
+            if (!scene.Events.Contains("WinGame")) Leave(scene);
         }
 
         /// <summary>The player spends the level's moves and gives up: the level is lost and left with no exception.</summary>
