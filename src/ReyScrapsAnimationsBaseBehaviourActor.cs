@@ -136,6 +136,8 @@ public class ReyScrapsAnimationsBaseBehaviourActor : AbstractBaseBehaviourActor
                 if (pendingTilesToDestroy.Count == 0)
                 {
                     allCollected = true;
+                    // Waits a frame at a time for the pick animation's end.
+                    yield return null;
                 }
             }
             // Asks the logic to reevaluate board stability now that no tiles are pending.

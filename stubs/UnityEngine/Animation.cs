@@ -1,5 +1,5 @@
 // Stand-in for Unity's animation: Animator, AnimatorStateInfo, RuntimeAnimatorController, StateMachineBehaviour,
-// the legacy Animation/AnimationState, AnimationClip and Gradient, headless (nothing moves).
+// the legacy Animation/AnimationState, AnimationClip and Gradient, headless (nothing is drawn).
 // There are no controller assets, so the Animator keeps its parameters and the state it is told to play:
 // Play/CrossFade enter the named state at once; a trigger is consumed on the next frame, as Unity's animation
 // step does, entering a state of the trigger's name, which plays for its length and then returns to the
@@ -8,7 +8,8 @@
 // A controller given in data (see Serialization.cs) may name its entry state and give its clips animation
 // events: the animator enters the entry state when it is enabled and calls each event when its state's time
 // passes it, on the components of its object, as Unity does. A clip may also turn objects below the animator on
-// or off when its state is entered (Unity's curves on m_IsActive), and a state may hold state machine
+// or off when its state is entered (Unity's curves on m_IsActive), move them along curves of their local position
+// while its state plays (Unity's curves on m_LocalPosition), and a state may hold state machine
 // behaviours, called on entering, updating and leaving it (each animator gets its own copies, as in Unity).
 using System;
 using System.Collections;
@@ -63,6 +64,18 @@ namespace UnityEngine
         {
             public string path;
             public bool value;
+        }
+
+        /// <summary>The local positions of objects below the animator's object along the clip (Unity's curves on m_LocalPosition).</summary>
+        public PositionCurve[] positionCurves = new PositionCurve[0];
+
+        [Serializable]
+        public sealed class PositionCurve
+        {
+            public string path;
+            public AnimationCurve x;
+            public AnimationCurve y;
+            public AnimationCurve z;
         }
 
         public bool empty { get { return length <= 0f; } }
@@ -292,6 +305,7 @@ namespace UnityEngine
             Hash(state);
             PlayedStates.Add(layer + ":" + state);
             WatchEvents(state);
+            Move(s);
             var clip = ClipOf(state);
             if (clip != null && clip.activeCurves != null)
             {
@@ -362,9 +376,25 @@ namespace UnityEngine
                 var s = kv.Value;
                 float before = s.time;
                 s.time += dt;
+                Move(s);
                 FireEvents(s, before);
                 foreach (var b in BehavioursOf(s.name)) b.OnStateUpdate(this, StateInfo(kv.Key, s.name, s.time / LengthOf(s.name)), kv.Key);
                 if (s.oneShot && s.time >= LengthOf(s.name)) Enter(kv.Key, DefaultState, 0f, false);
+            }
+        }
+
+        /// <summary>Places the objects the state's clip moves where its curves are at the state's time.</summary>
+        void Move(LayerState s)
+        {
+            var clip = ClipOf(s.name);
+            if (clip == null || clip.positionCurves == null) return;
+            foreach (var c in clip.positionCurves)
+            {
+                var t = string.IsNullOrEmpty(c.path) ? transform : transform.Find(c.path);
+                if (t == null) continue;
+                Vector3 p = t.localPosition;
+                t.localPosition = new Vector3(c.x != null && c.x.length > 0 ? c.x.Evaluate(s.time) : p.x, c.y != null && c.y.length > 0 ? c.y.Evaluate(s.time) : p.y,
+                    c.z != null && c.z.length > 0 ? c.z.Evaluate(s.time) : p.z);
             }
         }
 
@@ -395,7 +425,8 @@ namespace UnityEngine
         void WatchEvents(string state)
         {
             var clip = ClipOf(state);
-            bool watched = clip != null && (clip.events != null && clip.events.Length > 0 || clip.activeCurves != null && clip.activeCurves.Length > 0);
+            bool watched = clip != null && (clip.events != null && clip.events.Length > 0 || clip.activeCurves != null && clip.activeCurves.Length > 0
+                || clip.positionCurves != null && clip.positionCurves.Length > 0);
             if (!watched && BehavioursOf(state).Length == 0 || s_WithEvents.Contains(this)) return;
             s_WithEvents.Add(this);
             if (s_Registered) return;

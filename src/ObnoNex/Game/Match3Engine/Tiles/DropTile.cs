@@ -54,7 +54,8 @@ public class DropTile : AbstractTile
 				pendingActionsBeforeDestroy--;
 			}
 		}
-		if (pendingActionsBeforeDestroy <= 0)
+		// An action may have finished its hold at once (collected the drop itself).
+		if (pendingActionsBeforeDestroy <= 0 && !isDestroying)
 		{
 			ForceTileDestroy(true, true, true, true);
 		}
