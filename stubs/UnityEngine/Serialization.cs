@@ -13,8 +13,8 @@
 // Field values: numbers, strings, booleans, enums by name; vectors and colours as arrays ([x,y,z], [r,g,b,a])
 // or objects; arrays and lists as JSON arrays; [Serializable] classes as JSON objects. A field that holds a
 // Unity object takes a string: a path inside the prefab ("" is the root, "Child/Grandchild" below it), whose
-// GameObject, Transform or component of the field's type is taken ("Child#TypeName": its component of that
-// type, where it has several of the field's type); or "res:Path" for Resources.Load(Path).
+// GameObject, Transform or component of the field's type is taken ("Child:TypeName" takes the component of that
+// type among several of the field's type on the object); or "res:Path" for Resources.Load(Path).
 // A UnityEvent takes a list of persistent calls: [ { "target": "Child", "method": "OnClick", "arg": 1 } ].
 // An engine asset with no file of its own (an animator controller with its clips and their animation events,
 // a material…) may be written inline as a JSON object of its fields, e.g. "runtimeAnimatorController":
@@ -419,16 +419,10 @@ namespace UnityEngine
                 art.name = value;
                 return art;
             }
-            int hash = value.IndexOf('#');
-            if (hash >= 0)
-            {
-                var named = ResolvePath(root, value.Substring(0, hash)).GetComponents(type).FirstOrDefault(x => x.GetType().Name == value.Substring(hash + 1));
-                if (named == null) throw new UnityException("Prefab " + root.name + ": " + value + " is no " + type.Name);
-                return named;
-            }
-            var go = ResolvePath(root, value);
+            int colon = value.IndexOf(':');
+            var go = ResolvePath(root, colon < 0 ? value : value.Substring(0, colon));
             if (type == typeof(GameObject) || type == typeof(Object)) return go;
-            var c = go.GetComponent(type);
+            var c = colon < 0 ? go.GetComponent(type) : go.GetComponents(type).FirstOrDefault(x => x.GetType().Name == value.Substring(colon + 1));
             if (c == null) throw new UnityException("Prefab " + root.name + ": " + value + " has no " + type.Name);
             return c;
         }

@@ -17,16 +17,10 @@ namespace Game.Tests
     /// </summary>
     public class JakkuCharacterTests
     {
-        const int UnkarLevel = 30;
-        const int SteelpeckerLevel = 31;
-        const int ReyLevel = 32;
-        const int TeedoNetLevel = 33;
-
-        /// <summary>The level's place in the chapter's list, as the map and the BlackBoard count it.</summary>
-        static int Place(int number)
-        {
-            return Array.IndexOf(LevelDataController.GetCoreNamesFromChapter(LevelDataController.GetChaptersObject(), "Jakku"), "Jakku " + number) + 1;
-        }
+        const int UnkarLevel = 33;
+        const int SteelpeckerLevel = 34;
+        const int ReyLevel = 35;
+        const int TeedoNetLevel = 36;
 
         /// <summary>Plays the level until the character's turn has ended, handing back the cells its turn targeted.</summary>
         static List<AbstractBoardPiece> PlayUntilTheTurnOf(Scene scene, string character, Action<List<AbstractBoardPiece>> onFinished)
@@ -55,7 +49,7 @@ namespace Game.Tests
         [Fact]
         public void Unkar_ThrowsJunkOnTheGoalsTiles_AndHisJunkThrowerOnOtherTiles()
         {
-            Scene scene = Scene.Play("Jakku", Place(UnkarLevel));
+            Scene scene = Scene.Play("Jakku", UnkarLevel);
             scene.PlayUntilStable();
             CharacterBehaviour unkar = UnityEngine.Object.FindObjectsOfType<CharacterBehaviour>().Single(c => c.name == "unkar-character");
             Dictionary<AbstractBoardPiece, int> colours = null;
@@ -78,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void Steelpecker_PecksAnImmortalBlockerAwayEachTurn_AndDiesWhenNoneIsLeft()
         {
-            Scene scene = Scene.Play("Jakku", Place(SteelpeckerLevel));
+            Scene scene = Scene.Play("Jakku", SteelpeckerLevel);
             scene.PlayUntilStable();
             CharacterBehaviour steelpecker = UnityEngine.Object.FindObjectsOfType<CharacterBehaviour>().Single(c => c.name == "steelpecker-character");
             Func<int> blockers = () => scene.Grid.GetAllTilesInBoard().Count(t => t.tileType == 9);
@@ -101,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void Rey_ThrowsScrapsThatLandAsPortionsInTheTopRows()
         {
-            Scene scene = Scene.Play("Jakku", Place(ReyLevel));
+            Scene scene = Scene.Play("Jakku", ReyLevel);
             scene.PlayUntilStable();
             CharacterBehaviour rey = UnityEngine.Object.FindObjectOfType<CharacterBehaviour>();
             Assert.Equal("rey-character", rey.name);
@@ -121,7 +115,7 @@ namespace Game.Tests
         [Fact]
         public void TeedoNet_LaunchesHisNet_AndItsNetsCageTheGemsHePicked()
         {
-            Scene scene = Scene.Play("Jakku", Place(TeedoNetLevel));
+            Scene scene = Scene.Play("Jakku", TeedoNetLevel);
             scene.PlayUntilStable();
             CharacterBehaviour teedo = UnityEngine.Object.FindObjectOfType<CharacterBehaviour>();
             Dictionary<AbstractBoardPiece, AbstractTile> gems = null;
