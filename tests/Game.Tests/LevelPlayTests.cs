@@ -103,6 +103,10 @@ namespace Game.Tests
                 scene.Game.worldMiddleGroundCamera = worldCamera.AddComponent<Camera>();
                 scene.Game.perspectiveCamera = perspectiveCamera.AddComponent<Camera>();
                 scene.Game.ortographicCamera = scene.GameCamera;
+                // The camera that renders the board, which the earthquake shakes.
+                GameObject boardCamera = new GameObject("RenderBoardCamera");
+                boardCamera.AddComponent<CameraShake>().enabled = false;
+                scene.Game.renderBoardCamera = boardCamera.AddComponent<Camera>();
 
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Tutorials/TutorialBoard"));
 

@@ -110,8 +110,6 @@ namespace Game.Tests
         public void TakodanasBar_IthanoAndGrummgarThrowCoinsOntoTheBoardOnTheirTurns_AndIthanoApprovesWhenTheyAreCollected()
         {
             Scene scene = Scene.Play("Takodana", BarLevel);
-            // What SWGame holds in scene 3_Game: the board's orthographic camera, that the thrown coins fly in.
-            scene.Game.ortographicCamera = scene.GameCamera;
             scene.PlayUntilStable();
             Dictionary<string, List<AbstractBoardPiece>> targets = new Dictionary<string, List<AbstractBoardPiece>>();
             AbstractBaseBehaviour.OnActionFinished += b => targets[b.myCharacterBehaviour.name] = ((BaseBehaviour)b).targetPieces.ToList();
@@ -172,10 +170,6 @@ namespace Game.Tests
         public void Earthquake_ShakesTheBoardEveryThreeMoves_EachBlockerLosingALayer()
         {
             Scene scene = Scene.Play("Takodana", EarthquakeLevel);
-            // What SWGame holds in scene 3_Game: the camera that renders the board, which shakes.
-            GameObject boardCamera = new GameObject("RenderBoardCamera");
-            boardCamera.AddComponent<CameraShake>().enabled = false;
-            scene.Game.renderBoardCamera = boardCamera.AddComponent<Camera>();
             scene.PlayUntilStable();
             Assert.Equal("earthquake-character", UnityEngine.Object.FindObjectOfType<CharacterBehaviour>().name);
             Dictionary<BlockerTile, int> layers = null;
@@ -193,7 +187,7 @@ namespace Game.Tests
             // Row by row every blocker of the board was hit: it lost a layer, or went with its last.
             Assert.NotEmpty(hit);
             Assert.All(hit, Assert.True);
-            Assert.False(boardCamera.GetComponent<CameraShake>().enabled);
+            Assert.False(scene.Game.renderBoardCamera.GetComponent<CameraShake>().enabled);
         }
     }
 }
