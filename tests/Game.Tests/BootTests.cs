@@ -206,7 +206,7 @@ namespace Game.Tests
             Assert.Equal("Get 1000 points", jakku.puzzle.Single().objectives.Values.Single().GetData().text);
             Assert.Equal(25, takodana.movesToComplete);
             Assert.Equal("Get 2500 points", takodana.puzzle.Single().objectives.Values.Single().GetData().text);
-            Assert.Equal(36, Core.Json.Levels.LevelDataController.GetCoreLevelsCount(DordaTo.Instance.gameLevels, "Jakku"));
+            Assert.Equal(38, Core.Json.Levels.LevelDataController.GetCoreLevelsCount(DordaTo.Instance.gameLevels, "Jakku"));
         }
 
         [Fact]
