@@ -77,11 +77,13 @@ public class TileSpawnerBehavior : MonoBehaviour
 	#region Public Methods
 	public void InitComponent()
 	{
-		if (boardPiece == null)
+		// A copy made by CloneComponent (a spawner moved to a neighbouring piece) holds the
+		// original's piece and queue; it takes the ones of its own object.
+		if (boardPiece == null || boardPiece.gameObject != gameObject)
 		{
 			boardPiece = GetComponent<Match3BoardPiece>();
 		}
-		if (spawnerQueue == null && boardPiece != null)
+		if ((spawnerQueue == null || spawnerQueue.gameObject != gameObject) && boardPiece != null)
 		{
 			spawnerQueue = boardPiece.GetComponent<SpawnerQueue>();
 			if (spawnerQueue == null)
