@@ -622,8 +622,8 @@ namespace Game.Tests
             Assert.Equal(teedoX + heroic.speed * heroic.walkAnimation.length, heroic.transform.position.x, 1);
             Assert.True(Played(Actor<WinPercentageActorController>(layout, "Poe").myAnimator, "Happy"));
 
-            // No shipped level extends its board or is a battle: their events, as the board extender and the
-            // battle controller raise them, reach the actors that wait for them.
+            // Jakku 8 neither extends its board nor is a battle: those events, as the board extender and the battle
+            // controller raise them in the levels that have them, reach this layout's actors that wait for them.
             RaiseStatic(typeof(BoardExtenderController), "OnPreAwakeAllExpandableBoardPieces", new List<ExpandableBoardPiece>());
             RaiseStatic(typeof(BattleController), "OnTurnChanged", BattleController.TurnStates.playerTurn);
             var wreckage = Actor<ReyWreckageController>(layout, "ReyWreckage");
