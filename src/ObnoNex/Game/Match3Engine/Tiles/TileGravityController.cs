@@ -56,11 +56,12 @@ public class TileGravityController : MonoBehaviour
 	#region Public Methods
 	/// <summary>
 	/// One step of the fall. A tile that is switching, being destroyed, waiting in a spawner queue
-	/// or out of gravity does not move.
+	/// or out of gravity does not move; one being destroyed while told to stop at its next piece
+	/// (a falling bomb going off) still ends its fall there.
 	/// </summary>
 	public void UpdateFall(float deltaTime)
 	{
-		if (tile == null || tile.isTileSwitching || tile.isDestroying || isWaitingInSpawnQueue || !affectsGravity)
+		if (tile == null || tile.isTileSwitching || (tile.isDestroying && !stopAtNextBoardPiece) || isWaitingInSpawnQueue || !affectsGravity)
 		{
 			return;
 		}
