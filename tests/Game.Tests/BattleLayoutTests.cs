@@ -29,7 +29,7 @@ namespace Game.Tests
 
         static bool Played(BattleActorController actor, string state)
         {
-            return actor.myAnimator.IsTriggerSet(state) || actor.myAnimator.PlayedStates.Contains("0:" + state);
+            return LevelPlayTests.Played(actor.myAnimator, state);
         }
 
         static ParticleSystem HitParticle(BattleActorController actor)
@@ -50,33 +50,10 @@ namespace Game.Tests
                 scene.Manager.matchesController.FindPossibleMatches(ref moves, true);
                 PossibleMatch move = moves.OrderByDescending(m => m.matcheableTiles.Count(t => ((BattleBoardPiece)t.BoardPiece).ownedBy != BattleBoardPiece.PieceOwnedBy.player))
                     .ThenByDescending(m => m.matcheableTiles.Count).First();
-                scene.Drag(move.toMoveTile, move.directionToMove == DirectionToMoveTile.Up ? TileMoveDirection.Top : move.directionToMove == DirectionToMoveTile.Down
-                    ? TileMoveDirection.Bottom : move.directionToMove == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
+                scene.Play(move);
                 scene.RunUntil(() => scene.Windows.Contains("WinPopup") || (scene.Logic.IsBoardStable && !scene.Logic.IsBoardActive()
                     && scene.Manager.tileSwitchInput.IsInputEnabled()), "the turn did not come back to the player");
             }
-        }
-
-        /// <summary>The player leaves the level from the pause menu (losing it, a life being spent); the game goes back to the droid bay.</summary>
-        static void Quit(Scene scene)
-        {
-            scene.PlayUntilStable();
-            scene.UI.transform.Find("Top/Pause").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Click(scene, WindowId.PausePopup, "ExitButton");
-            Click(scene, WindowId.QuitLevelPopup, "YesButton");
-            Click(scene, WindowId.LosePopup, "Exit");
-            scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
-            HeadlessHost.Step(30);
-            Assert.Empty(HeadlessHost.Exceptions);
-        }
-
-        /// <summary>The player taps the button of that name once the popup has come in.</summary>
-        static void Click(Scene scene, WindowId popup, string button)
-        {
-            scene.RunUntil(() => WindowManager.Instance.IsReady && WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == popup,
-                "the popup " + popup + " did not open");
-            HeadlessHost.Step(1);
-            WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
         [Fact]
@@ -91,7 +68,7 @@ namespace Game.Tests
             BattleActorController rey = Actor("ReyBattle"), teedo = Actor("TeedoBattle");
             Assert.True(Played(teedo, "Attack") && Played(rey, "Hit") && Played(rey, "Attack") && Played(teedo, "Hit"));
             scene.RunUntil(() => HitParticle(rey).isPlaying && HitParticle(teedo).isPlaying, "the hit particles were not played");
-            Quit(scene);
+            scene.QuitFromThePauseMenu();
 
             // Jakku 27, Rey and BB-8 against two henchmen: Rey hits the first on the player's turns; either henchman
             // attacks on the enemy's, the first hitting Rey, the second BB-8.
@@ -102,7 +79,7 @@ namespace Game.Tests
             Assert.True(Played(rey, "Attack") && Played(henchman1, "Hit") && Played(rey, "Hit") && Played(bb8, "Hit"));
             scene.RunUntil(() => HitParticle(henchman1).isPlaying && HitParticle(rey).isPlaying && HitParticle(bb8).isPlaying, "the hit particles were not played");
             Assert.False(HitParticle(henchman2).isPlaying);
-            Quit(scene);
+            scene.QuitFromThePauseMenu();
 
             // Takodana 8, the X-wing against two TIE fighters: its engine glows, it shoots left or right, hitting the
             // TIE on that side; a TIE's attack hits it. Six seconds after the win it shoots both down: each goes off
@@ -124,7 +101,7 @@ namespace Game.Tests
             scene.RunUntil(() => tie1.transform.position.x <= tie1At.x - 100f && tie2.transform.position.x >= tie2At.x + 150f, "the TIE fighters did not go off");
             Assert.True(Played(tie1, "Destroy") && Played(tie2, "Destroy"));
             scene.RunUntil(() => xwing.myAnimator.PlayedStates.Count(s => s == "0:Win") > cheers, "the X-wing did not cheer");
-            Click(scene, WindowId.WinPopup, "Continue");
+            LevelPlayTests.Click(WindowId.WinPopup, "Continue");
             scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
             HeadlessHost.Step(30);
             Assert.Empty(HeadlessHost.Exceptions);

@@ -59,7 +59,7 @@ namespace Game.Tests
             // Lines made on the row above them hit them: each has one life, and goes, uncovering its cells.
             for (int moves = 0; moves < 6 && (cages.Any(c => c != null) || irregular != null); moves++)
             {
-                PlayTowards(scene, t => t.BoardPiece.BoardPosition.row == 3);
+                scene.PlayTowards(t => t.BoardPiece.BoardPosition.row == 3);
                 scene.PlayUntilStable();
             }
             Assert.True(cages.All(c => c == null) && irregular == null, "a panel was not uncovered");
@@ -79,7 +79,7 @@ namespace Game.Tests
             for (int moves = 0; moves < 8 && layered.Any(p => p.NumLayers > 0); moves++)
             {
                 Assert.Empty(released);
-                PlayTowards(scene, t => t.BoardPiece is LayeredBoardPiece && ((LayeredBoardPiece)t.BoardPiece).NumLayers > 0);
+                scene.PlayTowards(t => t.BoardPiece is LayeredBoardPiece && ((LayeredBoardPiece)t.BoardPiece).NumLayers > 0);
                 scene.PlayUntilStable();
             }
             Assert.All(layered, p => Assert.Equal(0, p.NumLayers));
@@ -98,7 +98,7 @@ namespace Game.Tests
             for (int moves = 0; moves < 6 && !hidden.All(p => p.isAwaken); moves++)
             {
                 Assert.True(hidden.All(p => !p.isAwaken && p.IsBlocked));
-                PlayTowards(scene, t => t.tileColor == 2);
+                scene.PlayTowards(t => t.tileColor == 2);
                 scene.PlayUntilStable();
             }
             Assert.True(hidden.All(p => p.isAwaken && !p.IsBlocked && !p.IsEmpty && p.AllowTileFalling), "the board did not extend");
@@ -190,7 +190,7 @@ namespace Game.Tests
             Assert.Equal("-----ooooo", seen());
             Assert.True(scene.Tile(0, 2).cantBeTarget);
 
-            PlayTowards(scene, t => !t.outOfCamera);
+            scene.PlayTowards(t => !t.outOfCamera);
             scene.RunUntil(() => mega.currentStepIndex == 1, "the board did not move on");
             Assert.True(scene.Manager.scoreSystem.Score >= 150);
             Assert.Same(mega.movingToNextStepState, mega.fsm.GetCurrentState());
@@ -204,7 +204,7 @@ namespace Game.Tests
             Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
             Assert.False(mega.MoveToNextStep());
             scene.Events.Clear();
-            PlayTowards(scene, t => !t.outOfCamera);
+            scene.PlayTowards(t => !t.outOfCamera);
             scene.PlayUntilStable();
             Assert.Contains("NewMove", scene.Events);
             Assert.Equal(1, mega.currentStepIndex);
@@ -251,22 +251,6 @@ namespace Game.Tests
             scene.PlayUntilStable();
             Assert.Contains("NewMove", scene.Events);
             Assert.Equal(2, scene.Windows.Count(w => w == "TutorialPopup"));
-        }
-
-        /// <summary>Plays the move whose line holds the most tiles the test looks for.</summary>
-        static void PlayTowards(Scene scene, Func<AbstractTile, bool> wanted)
-        {
-            List<PossibleMatch> possible = new List<PossibleMatch>();
-            scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
-            PossibleMatch move = possible.OrderByDescending(m => m.matcheableTiles.Count(wanted)).First();
-            scene.Drag(move.toMoveTile, ToDrag(move.directionToMove));
-        }
-
-        static TileMoveDirection ToDrag(DirectionToMoveTile direction)
-        {
-            return direction == DirectionToMoveTile.Up ? TileMoveDirection.Top
-                : direction == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
-                : direction == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right;
         }
     }
 }

@@ -104,9 +104,7 @@ namespace Game.Tests
         /// <summary>The player drags the move's tile and the board comes to rest.</summary>
         static void Play(Scene scene, PossibleMatch move)
         {
-            DirectionToMoveTile d = move.directionToMove;
-            scene.Drag(move.toMoveTile, d == DirectionToMoveTile.Up ? TileMoveDirection.Top : d == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
-                : d == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
+            scene.Play(move);
             scene.PlayUntilStable();
         }
 

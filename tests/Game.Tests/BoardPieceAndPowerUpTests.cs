@@ -125,8 +125,7 @@ namespace Game.Tests
             List<PossibleMatch> possible = new List<PossibleMatch>();
             scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
             PossibleMatch noRed = possible.First(m => m.matcheableTiles.All(t => t.tileColor != 1));
-            scene.Drag(noRed.toMoveTile, noRed.directionToMove == DirectionToMoveTile.Up ? TileMoveDirection.Top : noRed.directionToMove == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
-                : noRed.directionToMove == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
+            scene.Play(noRed);
             scene.PlayUntilStable();
             Assert.IsType<MissionTile>(Assert.Single(spawned));
             Assert.Null(scene.Manager.tileSpawnerController.GetFirstTileSpawnRule());

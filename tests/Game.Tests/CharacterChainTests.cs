@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ObnoNex.Game.WorldRepresentation.Characters;
 using ObnoNex.Game.WorldRepresentation.Characters.Behaviours;
-using ObnoNex.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Scene = Game.Tests.LevelPlayTests.Scene;
 
@@ -57,28 +55,6 @@ namespace Game.Tests
             return scene.Grid.GetAllTilesInBoard().Any(t => t != null && t.tileColor == Purple);
         }
 
-        /// <summary>Pause, Exit, the question's Yes and the lose popup's Exit: the level is left for the droid bay with no exception.</summary>
-        static void Quit(Scene scene)
-        {
-            scene.PlayUntilStable();
-            scene.UI.transform.Find("Top/Pause").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Click(WindowId.PausePopup, "ExitButton");
-            Click(WindowId.QuitLevelPopup, "YesButton");
-            Click(WindowId.LosePopup, "Exit");
-            scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
-            HeadlessHost.Step(30);
-            Assert.Empty(HeadlessHost.Exceptions);
-        }
-
-        static void Click(WindowId popup, string button)
-        {
-            Assert.True(HeadlessHost.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == popup
-                && WindowManager.Instance.IsReady, 600), popup + " did not open");
-            HeadlessHost.Step(1);
-            WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button)
-                .GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        }
-
         [Fact]
         public void Jakku37_TheTileDestroyerDestroysItsTargets_TheBoardExpanderMovesItOntoTheBoardThenOff_OpeningARowEachTurn_ThenCollectsThePurples()
         {
@@ -127,7 +103,7 @@ namespace Game.Tests
             }
             Assert.Equal(destroyerTurns, turns.Count(t => t == "tiledestroyer-character"));
             Assert.False(AnyPurple(scene));
-            Quit(scene);
+            scene.QuitFromThePauseMenu();
         }
 
         [Fact]
@@ -155,7 +131,7 @@ namespace Game.Tests
             scene.PlayUntilStable();
             Assert.True(!target.IsBlocked && target.AllowTileFalling);
             Assert.True(hidden.tileModelTransform.gameObject.activeSelf && hidden.CanBeMatched && hidden.IsUserMoveable);
-            Quit(scene);
+            scene.QuitFromThePauseMenu();
         }
 
         [Fact]
@@ -173,7 +149,7 @@ namespace Game.Tests
             Assert.True(crack == null);
             scene.PlayUntilStable();
             scene.PlayAMove();
-            Quit(scene);
+            scene.QuitFromThePauseMenu();
         }
     }
 }

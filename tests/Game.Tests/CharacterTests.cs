@@ -551,12 +551,6 @@ namespace Game.Tests
             return layout.GetComponentsInChildren<ActorLoader>().Single(l => l.name == loader).GetComponentInChildren<T>(true);
         }
 
-        /// <summary>The animator was given the trigger: it is set, or its state has been entered since.</summary>
-        static bool Played(Animator animator, string state)
-        {
-            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
-        }
-
         static List<ActorLoader> ListenToLoaders()
         {
             var loaded = new List<ActorLoader>();
@@ -579,8 +573,8 @@ namespace Game.Tests
         static void CheeredAtTheWin(LevelPlayTests.Scene scene, BaseLayout layout, params AbstractIdleActorController[] leftOut)
         {
             AbstractIdleActorController[] actors = layout.GetComponentsInChildren<AbstractIdleActorController>().Except(leftOut).ToArray();
-            scene.RunUntil(() => actors.All(a => Played(a.myAnimator, a.onWinTrigger)), "not every actor cheered: "
-                + string.Join(" ", actors.Where(a => !Played(a.myAnimator, a.onWinTrigger)).Select(a => a.name)));
+            scene.RunUntil(() => actors.All(a => LevelPlayTests.Played(a.myAnimator, a.onWinTrigger)), "not every actor cheered: "
+                + string.Join(" ", actors.Where(a => !LevelPlayTests.Played(a.myAnimator, a.onWinTrigger)).Select(a => a.name)));
         }
 
         [Fact]
@@ -606,9 +600,9 @@ namespace Game.Tests
             Assert.True(bb8.sparkParticle.isPlaying);
             Assert.False(teedo.mound.activeSelf);
             HeadlessHost.Advance(8f);
-            Assert.All(worms, w => Assert.True(Played(w.myAnimator, "Up") && Played(w.myAnimator, "Down")));
+            Assert.All(worms, w => Assert.True(LevelPlayTests.Played(w.myAnimator, "Up") && LevelPlayTests.Played(w.myAnimator, "Down")));
             Assert.Same(runner.hardTimeState, runner.fsm.GetCurrentState());
-            Assert.True(Played(runner.myAnimator, "Worried") && Played(runner.myAnimator, "Bounce"));
+            Assert.True(LevelPlayTests.Played(runner.myAnimator, "Worried") && LevelPlayTests.Played(runner.myAnimator, "Bounce"));
 
             // Board 1 cleared by the player's move: the camera glides to board 2's position. Teedo took a step
             // toward the end of his path on the move; Poe is glad at half the goal.
@@ -620,7 +614,7 @@ namespace Game.Tests
             Assert.Equal(camera.positions[1].position, camera.transform.position);
             scene.RunUntil(() => !heroic.teedoAnimator.GetBool("Walk"), "Teedo did not stop walking");
             Assert.Equal(teedoX + heroic.speed * heroic.walkAnimation.length, heroic.transform.position.x, 1);
-            Assert.True(Played(Actor<WinPercentageActorController>(layout, "Poe").myAnimator, "Happy"));
+            Assert.True(LevelPlayTests.Played(Actor<WinPercentageActorController>(layout, "Poe").myAnimator, "Happy"));
 
             // Jakku 8 neither extends its board nor is a battle: those events, as the board extender and the battle
             // controller raise them in the levels that have them, reach this layout's actors that wait for them.
@@ -628,20 +622,20 @@ namespace Game.Tests
             RaiseStatic(typeof(BattleController), "OnTurnChanged", BattleController.TurnStates.playerTurn);
             var wreckage = Actor<ReyWreckageController>(layout, "ReyWreckage");
             var inBoard = Actor<InBoardActorController>(layout, "InBoardActor");
-            Assert.True(Played(inBoard.myAnimator, "Expand"));
-            Assert.True(Played(wreckage.backgroundReyAnimator, "Exit"));
-            scene.RunUntil(() => Played(wreckage.boardReyAnimator, "Enter"), "Rey did not enter the board");
+            Assert.True(LevelPlayTests.Played(inBoard.myAnimator, "Expand"));
+            Assert.True(LevelPlayTests.Played(wreckage.backgroundReyAnimator, "Exit"));
+            scene.RunUntil(() => LevelPlayTests.Played(wreckage.boardReyAnimator, "Enter"), "Rey did not enter the board");
             var rescue = Actor<TeedoRescueHeroicController>(layout, "TeedoRescueHeroic");
-            Assert.True(Played(rescue.myAnimator, "isCutting"));
+            Assert.True(LevelPlayTests.Played(rescue.myAnimator, "isCutting"));
 
             // The win: the goal completed alerts Rey and Teedo, every actor cheers (but the one gone into the board,
             // which stopped its idle reactions), the nets are shown.
             scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
             scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
-            Assert.True(Played(Actor<AtAtReyController>(layout, "AtAtRey").myAnimator, "Alert"));
-            Assert.True(Played(rescue.myAnimator, "OnGoalCompleted"));
+            Assert.True(LevelPlayTests.Played(Actor<AtAtReyController>(layout, "AtAtRey").myAnimator, "Alert"));
+            Assert.True(LevelPlayTests.Played(rescue.myAnimator, "OnGoalCompleted"));
             CheeredAtTheWin(scene, layout, inBoard);
-            Assert.False(Played(inBoard.myAnimator, inBoard.onWinTrigger));
+            Assert.False(LevelPlayTests.Played(inBoard.myAnimator, inBoard.onWinTrigger));
             Assert.Same(runner.winState, runner.fsm.GetCurrentState());
             var launcher = Actor<TeedoLaunchNetActorController>(layout, "TeedoLaunchNet");
             scene.RunUntil(() => teedo.net.activeSelf && launcher.netObject.activeSelf, "the nets were not shown");
@@ -670,18 +664,18 @@ namespace Game.Tests
             HeadlessHost.Advance(9.5f);
             Assert.NotEqual(alpha, glow.GetColor("_Color").a);
             Assert.True(glow.GetColor("_Color").a <= falcon.glowLooper.maxRegularValue + 0.05f);
-            Assert.True(Played(bb8.myAnimator, "GoBack"));
+            Assert.True(LevelPlayTests.Played(bb8.myAnimator, "GoBack"));
             HeadlessHost.Advance(1.1f);
             Vector3 back = bb8.transform.position;
             Assert.True(back.z - front.z > 0.5f && back.x == front.x);
             HeadlessHost.Advance(10f);
-            Assert.True(Played(bb8.myAnimator, "GoFront"));
+            Assert.True(LevelPlayTests.Played(bb8.myAnimator, "GoFront"));
             HeadlessHost.Advance(1.1f);
             Assert.Equal(front.z, bb8.transform.position.z, 3);
 
             // No shipped level has irregular cage panels: one destroyed, as the panel raises it, unveils the ship.
             RaiseStatic(typeof(IrregularCagePanel), "OnIrregularCagePanelDestroyed", new object[] { null });
-            Assert.True(Played(falcon.myAnimator, "Match") && Played(falcon.tarpAnimator, "Match"));
+            Assert.True(LevelPlayTests.Played(falcon.myAnimator, "Match") && LevelPlayTests.Played(falcon.tarpAnimator, "Match"));
 
             // Three reds on the bottom row win: they cheer, the peckers' feathers fly, BB-8 stays where it is.
             scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
@@ -696,7 +690,7 @@ namespace Game.Tests
             scene.Game.SetCustomExit();
             WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Normal/Continue").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             HeadlessHost.Step(2);
-            Assert.True(Played(falcon.myAnimator, "Fly") && Played(falcon.tarpAnimator, "FlyAway"));
+            Assert.True(LevelPlayTests.Played(falcon.myAnimator, "Fly") && LevelPlayTests.Played(falcon.tarpAnimator, "FlyAway"));
             Assert.False(LevelPlayTests.Scene.Board.cameFromGame);
             HeadlessHost.Advance(1f);
             Assert.True(glow.GetColor("_Color").a > falcon.glowLooper.maxRegularValue);
@@ -723,11 +717,11 @@ namespace Game.Tests
             HeadlessHost.Advance(2.1f);
             RaiseStatic(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.SWConnectionTile), "OnCreated", new object[] { null });
             RaiseStatic(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.SWConnectionTile), "OnDestroyed", new object[] { null });
-            Assert.True(Played(bar.myAnimator, "OnCreate"));
-            Assert.False(Played(bar.myAnimator, "OnDestroy"));
+            Assert.True(LevelPlayTests.Played(bar.myAnimator, "OnCreate"));
+            Assert.False(LevelPlayTests.Played(bar.myAnimator, "OnDestroy"));
             HeadlessHost.Advance(2.1f);
             RaiseStatic(typeof(ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.SWConnectionTile), "OnDestroyed", new object[] { null });
-            Assert.True(Played(bar.myAnimator, "OnDestroy"));
+            Assert.True(LevelPlayTests.Played(bar.myAnimator, "OnDestroy"));
 
             // The player plays the board's biggest moves up to the score of the goal.
             scene.PlayUntilStable();

@@ -38,20 +38,12 @@ namespace Game.Tests
             List<PossibleMatch> moves = new List<PossibleMatch>();
             scene.Manager.matchesController.FindPossibleMatches(ref moves, true);
             PossibleMatch move = moves.FirstOrDefault(m => m.matcheableTiles.All(t => t.tileColor == color)) ?? moves.First();
-            DirectionToMoveTile d = move.directionToMove;
-            scene.Drag(move.toMoveTile, d == DirectionToMoveTile.Up ? TileMoveDirection.Top : d == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
-                : d == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
+            scene.Play(move);
         }
 
         static List<AbstractTile> Charged(Scene scene)
         {
             return scene.Grid.GetAllTilesInBoard().Where(t => t != null && t.GetComponentInChildren<TileIncremented>() != null).ToList();
-        }
-
-        /// <summary>The animator was given the trigger: it is set, or its state has been entered since.</summary>
-        static bool Played(Animator animator, string state)
-        {
-            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
         }
 
         static Match3BoardPiece Piece(Scene scene, int row, int col)
@@ -113,7 +105,7 @@ namespace Game.Tests
             }
 
             // Its turn: it electrifies and charges three blue tiles (the goal's colour), each worth two from then on.
-            Assert.True(Played(droid.myAnimator, "Electrify"));
+            Assert.True(LevelPlayTests.Played(droid.myAnimator, "Electrify"));
             List<AbstractTile> charged = Charged(scene);
             Assert.InRange(charged.Count, 1, 3);
             Assert.All(charged, t => Assert.Equal(Blue, t.tileColor));
@@ -132,7 +124,7 @@ namespace Game.Tests
                 scene.PlayUntilStable();
             }
             scene.RunUntil(() => templateDroid.Actions.CurrentAction is CollectTileAction, "the droid did not charge tiles");
-            Assert.True(Played(animator.MyAnimator, "Electrify"));
+            Assert.True(LevelPlayTests.Played(animator.MyAnimator, "Electrify"));
             charged = Charged(scene);
             Assert.InRange(charged.Count, 1, 3);
             Assert.All(charged, t => Assert.Equal(Blue, t.tileColor));
@@ -166,7 +158,7 @@ namespace Game.Tests
             Assert.True(!start.IsEmpty && start.AllowTileFalling);
             Assert.False(platform.AllowTileFalling);
             Assert.NotEqual(startPosition, hurid.transform.position);
-            Assert.True(Played(animator.MyAnimator, "jumpLong"));
+            Assert.True(LevelPlayTests.Played(animator.MyAnimator, "jumpLong"));
         }
 
         [Fact]
@@ -202,7 +194,7 @@ namespace Game.Tests
                 for (int col = (int)place.x; col < Mathf.Min(place.x + 2, scene.Grid.numColumns); col++)
                     area.Add(scene.Tile(row, col));
             scene.RunUntil(() => area.All(t => t == null), "the happabore did not stamp");
-            Assert.True(Played(animator.MyAnimator, "Stamp"));
+            Assert.True(LevelPlayTests.Played(animator.MyAnimator, "Stamp"));
             scene.PlayUntilStable();
         }
     }

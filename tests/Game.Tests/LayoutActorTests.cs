@@ -31,11 +31,6 @@ namespace Game.Tests
             return found.transform.GetChild(found.transform.childCount - 1).gameObject;
         }
 
-        static bool Played(Animator animator, string state)
-        {
-            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
-        }
-
         /// <summary>A finger put on the object and lifted, as the event system delivers it to what its raycasters find there first.</summary>
         static void Tap(Camera camera, Transform target)
         {
@@ -49,17 +44,10 @@ namespace Game.Tests
             HeadlessHost.Step();
         }
 
-        static void Click(string button)
-        {
-            HeadlessHost.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.IsReady, 300);
-            HeadlessHost.Step();
-            WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        }
-
         /// <summary>The player leaves the level from its end popup (the win's Continue, the lose's Exit): the droid bay is loaded and nothing failed.</summary>
         static void LeaveTheLevel(Scene scene, string button)
         {
-            Click(button);
+            LevelPlayTests.Click(button);
             scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
             HeadlessHost.Step(5);
             Assert.Empty(HeadlessHost.Exceptions);
@@ -77,23 +65,23 @@ namespace Game.Tests
 
             // The Falcon's first button tapped before Rey has loaded it: nothing is turned on.
             Tap(camera, falcon.Find("FirstButton"));
-            Assert.False(Played(rey, "LightsOn"));
+            Assert.False(LevelPlayTests.Played(rey, "LightsOn"));
 
             // The upper peckers enter after a pause, the lower ones only once the upper ones have ended.
-            scene.RunUntil(() => Played(up, "Enter"), "the upper peckers did not enter");
-            Assert.False(Played(down, "Enter"));
-            scene.RunUntil(() => Played(down, "Enter"), "the lower peckers did not enter");
+            scene.RunUntil(() => LevelPlayTests.Played(up, "Enter"), "the upper peckers did not enter");
+            Assert.False(LevelPlayTests.Played(down, "Enter"));
+            scene.RunUntil(() => LevelPlayTests.Played(down, "Enter"), "the lower peckers did not enter");
 
             // Rey has loaded the first button, BB-8 acting on it: tapped, Rey turns the lights on. The second button is
             // loaded once she has: tapped before, nothing; after, she wins.
-            Assert.True(Played(bb8, "Action"));
+            Assert.True(LevelPlayTests.Played(bb8, "Action"));
             Tap(camera, falcon.Find("FirstButton"));
-            Assert.True(Played(rey, "LightsOn"));
+            Assert.True(LevelPlayTests.Played(rey, "LightsOn"));
             Tap(camera, falcon.Find("SecondButton"));
-            Assert.False(Played(rey, "Win"));
+            Assert.False(LevelPlayTests.Played(rey, "Win"));
             HeadlessHost.Advance(2.1f);
             Tap(camera, falcon.Find("SecondButton"));
-            Assert.True(Played(rey, "Win"));
+            Assert.True(LevelPlayTests.Played(rey, "Win"));
 
             // The player quits the game in the level, the peckers' controller stopping their sound as it goes.
             try
@@ -118,12 +106,12 @@ namespace Game.Tests
             Animator ithano = Actor("Ithano").GetComponent<Animator>(), bb8 = Actor("BB8").GetComponentInChildren<Animator>();
 
             // Han walks first; BB-8, on his right, dodges right; Finn follows, then Ithano, whose left BB-8 is on.
-            scene.RunUntil(() => Played(han, "Walk"), "Han did not walk");
-            Assert.False(Played(finn, "Walk"));
-            scene.RunUntil(() => Played(bb8, "DodgeRight"), "BB-8 did not dodge Han");
-            scene.RunUntil(() => Played(finn, "Walk"), "Finn did not follow Han");
-            scene.RunUntil(() => Played(ithano, "Walk"), "Ithano did not follow Finn");
-            scene.RunUntil(() => Played(bb8, "DodgeLeft"), "BB-8 did not dodge Ithano");
+            scene.RunUntil(() => LevelPlayTests.Played(han, "Walk"), "Han did not walk");
+            Assert.False(LevelPlayTests.Played(finn, "Walk"));
+            scene.RunUntil(() => LevelPlayTests.Played(bb8, "DodgeRight"), "BB-8 did not dodge Han");
+            scene.RunUntil(() => LevelPlayTests.Played(finn, "Walk"), "Finn did not follow Han");
+            scene.RunUntil(() => LevelPlayTests.Played(ithano, "Walk"), "Ithano did not follow Finn");
+            scene.RunUntil(() => LevelPlayTests.Played(bb8, "DodgeLeft"), "BB-8 did not dodge Ithano");
 
             // The player plays the biggest moves up to the goal's score, and leaves the level won.
             while (!scene.Windows.Contains("WinPopup") && scene.Moves.RemainingMoves > 0)
@@ -148,15 +136,11 @@ namespace Game.Tests
             ExpandableBoardPiece[] hidden = scene.Manager.ActiveBoard.GetComponentsInChildren<ExpandableBoardPiece>();
             while (!hidden.All(p => p.isAwaken) && scene.Moves.RemainingMoves > 1)
             {
-                var possible = new List<PossibleMatch>();
-                scene.Manager.matchesController.FindPossibleMatches(ref possible, true);
-                PossibleMatch move = possible.OrderByDescending(m => m.matcheableTiles.Count(t => t.tileColor == 2)).First();
-                scene.Drag(move.toMoveTile, move.directionToMove == DirectionToMoveTile.Up ? TileMoveDirection.Top : move.directionToMove == DirectionToMoveTile.Down
-                    ? TileMoveDirection.Bottom : move.directionToMove == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
+                scene.PlayTowards(t => t.tileColor == 2);
                 scene.PlayUntilStable();
             }
             Assert.True(hidden.All(p => p.isAwaken), "the board did not extend");
-            Assert.True(Played(pecker.scrapAnimator, "Break"));
+            Assert.True(LevelPlayTests.Played(pecker.scrapAnimator, "Break"));
             Assert.True(pecker.breakScrapParticle.isPlaying);
             scene.RunUntil(() => !pecker.renderers[0].enabled, "the steel pecker did not go");
 
@@ -166,7 +150,7 @@ namespace Game.Tests
                 scene.PlayAMove();
                 scene.RunUntil(() => WindowManager.Instance.CurrentPopup != null || (scene.Logic.CanPlayerMove && scene.Logic.IsBoardStable && !scene.Logic.IsBoardActive()), "the board did not come to rest");
             }
-            Click("Quit");
+            LevelPlayTests.Click("Quit");
             LeaveTheLevel(scene, "Exit");
         }
 

@@ -29,39 +29,13 @@ namespace Game.Tests
             return GameObject.Find(path).GetComponent<T>();
         }
 
-        /// <summary>The animator was given the trigger: it is set, or its state has been entered since.</summary>
-        static bool Played(Animator animator, string state)
-        {
-            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
-        }
-
-        /// <summary>Pause, Exit, the question's Yes and the lose popup's Exit: the level is left for the droid bay with no exception.</summary>
-        static void Quit(Scene scene)
-        {
-            scene.UI.transform.Find("Top/Pause").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Tap("ExitButton");
-            Tap("YesButton");
-            Tap("Exit");
-            scene.RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
-            HeadlessHost.Step(5);
-            Assert.Empty(HeadlessHost.Exceptions);
-        }
-
         /// <summary>The win popup's Continue: the level is left with no exception.</summary>
         static void Continue(Scene scene)
         {
-            Tap("Continue");
+            LevelPlayTests.Click("Continue");
             scene.RunUntil(() => SceneManager.GetActiveScene().name != "3_Game", "the level was not left");
             HeadlessHost.Step(5);
             Assert.Empty(HeadlessHost.Exceptions);
-        }
-
-        static void Tap(string button)
-        {
-            HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady && WindowManager.Instance.CurrentPopup != null, 300);
-            HeadlessHost.Step(1);
-            WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button)
-                .GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
         [Fact]
@@ -69,17 +43,17 @@ namespace Game.Tests
         {
             Scene scene = Scene.Play("Jakku", TrashCompactorLevel);
             scene.PlayUntilStable();
-            Assert.True(Played(UnityEngine.Object.FindObjectOfType<TrashCompactorR2D2Behaviour>().GetComponent<Animator>(), "Enter"));
+            Assert.True(LevelPlayTests.Played(UnityEngine.Object.FindObjectOfType<TrashCompactorR2D2Behaviour>().GetComponent<Animator>(), "Enter"));
             Animator left = Find<Animator>("Walls/LeftWall"), right = Find<Animator>("Walls/RightWall");
             Assert.Equal(new[] { 0f, 0f }, new[] { left.GetFloat("Move"), right.GetFloat("Move") });
 
             scene.PlayAMove();
             scene.PlayUntilStable();
             Assert.Equal(new[] { 0.3f, 0.3f }, new[] { left.GetFloat("Move"), right.GetFloat("Move") });
-            Assert.True(Played(Find<Animator>("Heroes/Luke"), "Move"));
+            Assert.True(LevelPlayTests.Played(Find<Animator>("Heroes/Luke"), "Move"));
             Assert.True(Find<ParticleSystem>("Steam/Trash").isPlaying);
             Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Count(p => p.name.StartsWith("TrashCompactorSparks")));
-            Quit(scene);
+            scene.QuitFromThePauseMenu();
         }
 
         [Fact]
@@ -99,12 +73,12 @@ namespace Game.Tests
             for (int i = 0; i < 2; i++)
             {
                 PossibleMatch move = scene.FindMoveAwayFrom(new BoardCoord(4, 0));
-                scene.Drag(move.toMoveTile, DragOf(move.directionToMove));
+                scene.Play(move);
                 scene.PlayUntilStable();
             }
             Assert.Equal(2, blocker.NumLayers);
             Assert.True(storm.isPlaying);
-            Assert.True(Played(rey, "Hit"));
+            Assert.True(LevelPlayTests.Played(rey, "Hit"));
             Assert.Equal(start, rey.transform.position);
 
             // The laser cannon and the buzzsaw on its row break it: Rey walks on toward the end, and the level is won.
@@ -116,7 +90,7 @@ namespace Game.Tests
             scene.RunUntil(() => rey.GetBool("Walk"), "Rey did not walk");
             scene.RunUntil(() => !rey.GetBool("Walk") && scene.Windows.Contains("WinPopup"), "Rey did not stop or the level was not won");
             Assert.True(rey.transform.position.x > start.x + 0.5f);
-            Assert.True(Played(rey, "Win"));
+            Assert.True(LevelPlayTests.Played(rey, "Win"));
             Continue(scene);
         }
 
@@ -131,17 +105,17 @@ namespace Game.Tests
             Func<float> offset = () => ground.GetTextureOffset("_MainTex").x;
 
             // Left alone, BB-8 falls asleep and the terrain eases to a stop.
-            scene.RunUntil(() => Played(bb8, "Sleep") && terrain.environmentSpeed == 0f, "BB-8 did not fall asleep");
+            scene.RunUntil(() => LevelPlayTests.Played(bb8, "Sleep") && terrain.environmentSpeed == 0f, "BB-8 did not fall asleep");
             float still = offset();
             HeadlessHost.Step(10);
             Assert.Equal(still, offset());
 
             // A match wakes it: the terrain runs again.
             scene.PlayAMove();
-            scene.RunUntil(() => Played(bb8, "WakeUp") && terrain.environmentSpeed == 1f, "BB-8 did not wake up");
+            scene.RunUntil(() => LevelPlayTests.Played(bb8, "WakeUp") && terrain.environmentSpeed == 1f, "BB-8 did not wake up");
             HeadlessHost.Step(10);
             Assert.NotEqual(still, offset());
-            Quit(scene);
+            scene.QuitFromThePauseMenu();
         }
 
         [Fact]
@@ -151,7 +125,7 @@ namespace Game.Tests
             scene.PlayUntilStable();
             Func<string, AbstractIdleActorController> actor = loader => GameObject.Find("Actors/" + loader).GetComponentInChildren<AbstractIdleActorController>();
             AbstractIdleActorController worm1 = actor("Worm1"), worm2 = actor("Worm2"), bb8 = actor("BB8");
-            Assert.False(Played(bb8.myAnimator, "ScareRight"));
+            Assert.False(LevelPlayTests.Played(bb8.myAnimator, "ScareRight"));
 
             // Ten seconds into the night, the red line tile on the bottom row is matched and goes off.
             HeadlessHost.Advance(Math.Max(0f, 10.5f - Time.timeSinceLevelLoad));
@@ -161,22 +135,15 @@ namespace Game.Tests
             scene.RunUntil(() => line == null, "the line tile did not go off");
 
             // The first worm comes up and scares BB-8, its sand spurting where it comes out.
-            Assert.True(Played(worm1.myAnimator, "Up") && Played(worm1.myAnimator, "ScareRight"));
-            Assert.True(Played(bb8.myAnimator, "ScareRight"));
-            Assert.False(Played(worm2.myAnimator, "ScareLeft"));
+            Assert.True(LevelPlayTests.Played(worm1.myAnimator, "Up") && LevelPlayTests.Played(worm1.myAnimator, "ScareRight"));
+            Assert.True(LevelPlayTests.Played(bb8.myAnimator, "ScareRight"));
+            Assert.False(LevelPlayTests.Played(worm2.myAnimator, "ScareLeft"));
             HeadlessHost.Advance(0.3f);
             ParticleSystem sand = Singleton<ParticleSystemManager>.Instance.GetComponentsInChildren<ParticleSystem>().Single(p => p.name == "WormDust");
             Assert.True(sand.isPlaying);
             Assert.Contains(sand.transform.position, new[] { worm1.transform.position, worm2.transform.position }.Select(p => p + new Vector3(0f, -0.5f, 0f)));
             scene.PlayUntilStable();
-            Quit(scene);
-        }
-
-        static TileMoveDirection DragOf(DirectionToMoveTile direction)
-        {
-            return direction == DirectionToMoveTile.Up ? TileMoveDirection.Top
-                : direction == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
-                : direction == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right;
+            scene.QuitFromThePauseMenu();
         }
     }
 }

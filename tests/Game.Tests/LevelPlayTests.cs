@@ -251,8 +251,7 @@ namespace Game.Tests
             /// <summary>Plays the move the board shows first.</summary>
             public void PlayAMove()
             {
-                PossibleMatch move = FindMove();
-                Drag(move.toMoveTile, ToDrag(move.directionToMove));
+                Play(FindMove());
             }
 
             /// <summary>Plays the move that lines up the most tiles, as a player after score does.</summary>
@@ -260,8 +259,35 @@ namespace Game.Tests
             {
                 List<PossibleMatch> moves = new List<PossibleMatch>();
                 Manager.matchesController.FindPossibleMatches(ref moves, true);
-                PossibleMatch move = moves.OrderByDescending(m => m.matcheableTiles.Count).First();
+                Play(moves.OrderByDescending(m => m.matcheableTiles.Count).First());
+            }
+
+            /// <summary>Plays the move whose line holds the most tiles the player is after.</summary>
+            public void PlayTowards(Func<AbstractTile, bool> wanted)
+            {
+                List<PossibleMatch> moves = new List<PossibleMatch>();
+                Manager.matchesController.FindPossibleMatches(ref moves, true);
+                Play(moves.OrderByDescending(m => m.matcheableTiles.Count(wanted)).First());
+            }
+
+            /// <summary>The move's tile dragged to where it lines up.</summary>
+            public void Play(PossibleMatch move)
+            {
                 Drag(move.toMoveTile, ToDrag(move.directionToMove));
+            }
+
+            /// <summary>The player leaves the level from the pause menu (Exit, the question's Yes, the lose popup's Exit, a life
+            /// spent): the game goes back to the droid bay with no exception.</summary>
+            public void QuitFromThePauseMenu()
+            {
+                PlayUntilStable();
+                UI.transform.Find("Top/Pause").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Click(WindowId.PausePopup, "ExitButton");
+                Click(WindowId.QuitLevelPopup, "YesButton");
+                Click(WindowId.LosePopup, "Exit");
+                RunUntil(() => SceneManager.GetActiveScene().name == "2_DroidBay", "the level was not left");
+                HeadlessHost.Step(30);
+                Assert.Empty(HeadlessHost.Exceptions);
             }
 
             public int[,] Colors()
@@ -275,12 +301,26 @@ namespace Game.Tests
         }
 
         /// <summary>A tap on the button of that name in the popup shown, once it has come in.</summary>
-        static void Click(string button)
+        internal static void Click(string button)
         {
-            HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady, 300);
+            HeadlessHost.RunUntil(() => WindowManager.Instance.IsReady && WindowManager.Instance.CurrentPopup != null, 300);
             HeadlessHost.Step(1);
             Transform found = WindowManager.Instance.CurrentPopup.GameObject.GetComponentsInChildren<Transform>().First(t => t.name == button);
             found.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+
+        /// <summary>A tap on the button of that name in that popup, once it has come in.</summary>
+        internal static void Click(WindowId popup, string button)
+        {
+            Assert.True(HeadlessHost.RunUntil(() => WindowManager.Instance.CurrentPopup != null && WindowManager.Instance.CurrentPopup.WindowId == popup
+                && WindowManager.Instance.IsReady, 600), popup + " did not open");
+            Click(button);
+        }
+
+        /// <summary>The animator was given the trigger: it is set, or its state has been entered since.</summary>
+        internal static bool Played(Animator animator, string state)
+        {
+            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
         }
 
         static TileMoveDirection ToDrag(DirectionToMoveTile direction)

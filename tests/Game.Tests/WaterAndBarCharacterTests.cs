@@ -28,18 +28,8 @@ namespace Game.Tests
         /// <summary>The player lines up the most tiles of the colour the board offers.</summary>
         static void PlayColour(Scene scene, int colour)
         {
-            List<PossibleMatch> moves = new List<PossibleMatch>();
-            scene.Manager.matchesController.FindPossibleMatches(ref moves, true);
-            PossibleMatch move = moves.OrderByDescending(m => m.matcheableTiles.Count(t => t.tileColor == colour)).First();
-            DirectionToMoveTile d = move.directionToMove;
-            scene.Drag(move.toMoveTile, d == DirectionToMoveTile.Up ? TileMoveDirection.Top : d == DirectionToMoveTile.Down ? TileMoveDirection.Bottom
-                : d == DirectionToMoveTile.Left ? TileMoveDirection.Left : TileMoveDirection.Right);
+            scene.PlayTowards(t => t.tileColor == colour);
             scene.PlayUntilStable();
-        }
-
-        static bool Played(Animator animator, string state)
-        {
-            return animator.IsTriggerSet(state) || animator.PlayedStates.Contains("0:" + state);
         }
 
         [Fact]
@@ -72,7 +62,7 @@ namespace Game.Tests
                 PlayColour(scene, Green);
             }
             Assert.True(dead);
-            Assert.True(Played(dianoga.myAnimator, "Die"));
+            Assert.True(LevelPlayTests.Played(dianoga.myAnimator, "Die"));
             scene.RunUntil(() => dianoga == null, "the Dianoga did not go");
         }
 
@@ -126,7 +116,7 @@ namespace Game.Tests
             Assert.All(targets.Values, pieces => Assert.Equal(2, pieces.Count));
             Assert.All(targets.Values.SelectMany(p => p), piece => Assert.IsType<CoinTile>(piece.Tile));
             CharacterBehaviour ithano = UnityEngine.Object.FindObjectsOfType<CharacterBehaviour>().Single(c => c.name == "captainithano-character");
-            Assert.True(Played(ithano.myAnimator, "ThrowCoins"));
+            Assert.True(LevelPlayTests.Played(ithano.myAnimator, "ThrowCoins"));
 
             // Three coins together are collected: Ithano approves.
             int collected = 0;
@@ -137,7 +127,7 @@ namespace Game.Tests
                 scene.PlayUntilStable();
             }
             Assert.True(collected >= 3);
-            Assert.True(Played(ithano.myAnimator, "Aprobation"));
+            Assert.True(LevelPlayTests.Played(ithano.myAnimator, "Aprobation"));
         }
 
         [Fact]
@@ -161,7 +151,7 @@ namespace Game.Tests
 
             // Every yellow of the board turned blue (those the blue lines took are gone).
             Assert.True(done);
-            Assert.True(Played(splash.myAnimator, "DoAction"));
+            Assert.True(LevelPlayTests.Played(splash.myAnimator, "DoAction"));
             Assert.Contains(yellows, t => t != null);
             Assert.All(yellows.Where(t => t != null), t => Assert.Equal(Blue, t.tileColor));
         }
