@@ -378,6 +378,7 @@ public class Match3Logic : MonoBehaviour
 	void DestroyMatches(List<List<AbstractTile>> matches)
 	{
 		Match3Manager manager = Match3Manager.Instance;
+		int pipeType = manager.tileTypeAsset.GetTileByName("Pipe");
 		foreach (List<AbstractTile> match in matches)
 		{
 			bool isCreatedByPlayer = false;
@@ -395,7 +396,6 @@ public class Match3Logic : MonoBehaviour
 
 			HitCollateralBlockers(match);
 
-			int pipeType = manager.tileTypeAsset.GetTileByName("Pipe");
 			List<AbstractTile> pipes = match.FindAll(tile => tile.tileType == pipeType);
 			if (pipes.Count > 0)
 			{
