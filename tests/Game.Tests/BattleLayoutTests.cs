@@ -60,13 +60,15 @@ namespace Game.Tests
         public void BattleLevels_TheirActorsAttackAndShowTheirHitsAsTheTurnsChange_TheTieFightersGoDownAfterTheWin()
         {
             // Jakku 10, Rey against Teedo: Teedo attacks on his turn and his blow hits Rey; on the player's turn Rey
-            // attacks and hits Teedo. Each shows its hit particle.
+            // attacks and hits Teedo, and the layout's rescuing Teedo cuts. Each fighter shows its hit particle.
             Scene scene = Scene.Play("Jakku", TeedoBattleLevel);
             List<BattleController.TurnStates> turns = new List<BattleController.TurnStates>();
             BattleController.OnTurnChanged += turns.Add;
             PlayUntil(scene, () => turns.Contains(BattleController.TurnStates.playerTurn));
             BattleActorController rey = Actor("ReyBattle"), teedo = Actor("TeedoBattle");
             Assert.True(Played(teedo, "Attack") && Played(rey, "Hit") && Played(rey, "Attack") && Played(teedo, "Hit"));
+            TeedoRescueHeroicController rescue = UnityEngine.Object.FindObjectOfType<TeedoRescueHeroicController>();
+            Assert.True(LevelPlayTests.Played(rescue.myAnimator, "isCutting"));
             scene.RunUntil(() => HitParticle(rey).isPlaying && HitParticle(teedo).isPlaying, "the hit particles were not played");
             scene.QuitFromThePauseMenu();
 

@@ -616,26 +616,13 @@ namespace Game.Tests
             Assert.Equal(teedoX + heroic.speed * heroic.walkAnimation.length, heroic.transform.position.x, 1);
             Assert.True(LevelPlayTests.Played(Actor<WinPercentageActorController>(layout, "Poe").myAnimator, "Happy"));
 
-            // Jakku 8 neither extends its board nor is a battle: those events, as the board extender and the battle
-            // controller raise them in the levels that have them, reach this layout's actors that wait for them.
-            RaiseStatic(typeof(BoardExtenderController), "OnPreAwakeAllExpandableBoardPieces", new List<ExpandableBoardPiece>());
-            RaiseStatic(typeof(BattleController), "OnTurnChanged", BattleController.TurnStates.playerTurn);
-            var wreckage = Actor<ReyWreckageController>(layout, "ReyWreckage");
-            var inBoard = Actor<InBoardActorController>(layout, "InBoardActor");
-            Assert.True(LevelPlayTests.Played(inBoard.myAnimator, "Expand"));
-            Assert.True(LevelPlayTests.Played(wreckage.backgroundReyAnimator, "Exit"));
-            scene.RunUntil(() => LevelPlayTests.Played(wreckage.boardReyAnimator, "Enter"), "Rey did not enter the board");
+            // The win: the goal completed alerts Rey and Teedo, every actor cheers, the nets are shown.
             var rescue = Actor<TeedoRescueHeroicController>(layout, "TeedoRescueHeroic");
-            Assert.True(LevelPlayTests.Played(rescue.myAnimator, "isCutting"));
-
-            // The win: the goal completed alerts Rey and Teedo, every actor cheers (but the one gone into the board,
-            // which stopped its idle reactions), the nets are shown.
             scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
             scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
             Assert.True(LevelPlayTests.Played(Actor<AtAtReyController>(layout, "AtAtRey").myAnimator, "Alert"));
             Assert.True(LevelPlayTests.Played(rescue.myAnimator, "OnGoalCompleted"));
-            CheeredAtTheWin(scene, layout, inBoard);
-            Assert.False(LevelPlayTests.Played(inBoard.myAnimator, inBoard.onWinTrigger));
+            CheeredAtTheWin(scene, layout);
             Assert.Same(runner.winState, runner.fsm.GetCurrentState());
             var launcher = Actor<TeedoLaunchNetActorController>(layout, "TeedoLaunchNet");
             scene.RunUntil(() => teedo.net.activeSelf && launcher.netObject.activeSelf, "the nets were not shown");

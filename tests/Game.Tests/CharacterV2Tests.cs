@@ -52,7 +52,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Jakku36_TheScavengerDropsScrapOnANormalTileEveryTwoMoves_AndLeavesAfterThreeDrops()
+        public void Jakku28_TheScavengerDropsScrapOnANormalTileEveryTwoMoves_AndLeavesAfterThreeDrops()
         {
             Scene scene = Scene.Play("Jakku", ScavengerLevel);
             scene.PlayUntilStable();
@@ -132,7 +132,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Takodana10_HuridStandsOnAHoleOfTheBoard_AndEveryTwoMovesJumpsToItsOtherPlatform_CrushingTheTileThere()
+        public void Takodana9_HuridStandsOnAHoleOfTheBoard_AndEveryTwoMovesJumpsToItsOtherPlatform_CrushingTheTileThere()
         {
             Scene scene = Scene.Play("Takodana", HuridLevel);
             scene.PlayUntilStable();
@@ -162,7 +162,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Takodana11_TheHappaboreShakesScrapOntoTheBoard_ThenStampsATwoByTwoAreaFlat()
+        public void Takodana10_TheHappaboreShakesScrapOntoTheBoard_ThenStampsATwoByTwoAreaFlat()
         {
             Scene scene = Scene.Play("Takodana", HappaboreLevel);
             scene.PlayUntilStable();

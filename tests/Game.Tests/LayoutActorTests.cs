@@ -132,7 +132,7 @@ namespace Game.Tests
             scene.RunUntil(() => pecker.peckParticle.isPlaying, "the steel pecker did not peck");
             Assert.False(pecker.breakScrapParticle.isPlaying);
 
-            // Greens played until the hidden rows open: the scrap breaks and the pecker goes, its renderer hidden.
+            // Greens played until the hidden rows open: the pecker expands, the scrap breaks and the pecker goes, its renderer hidden.
             ExpandableBoardPiece[] hidden = scene.Manager.ActiveBoard.GetComponentsInChildren<ExpandableBoardPiece>();
             while (!hidden.All(p => p.isAwaken) && scene.Moves.RemainingMoves > 1)
             {
@@ -140,6 +140,7 @@ namespace Game.Tests
                 scene.PlayUntilStable();
             }
             Assert.True(hidden.All(p => p.isAwaken), "the board did not extend");
+            Assert.True(LevelPlayTests.Played(pecker.myAnimator, pecker.onExpand));
             Assert.True(LevelPlayTests.Played(pecker.scrapAnimator, "Break"));
             Assert.True(pecker.breakScrapParticle.isPlaying);
             scene.RunUntil(() => !pecker.renderers[0].enabled, "the steel pecker did not go");

@@ -72,14 +72,17 @@ namespace Game.Tests
             Scene scene = Scene.Play("Jakku", DianogaAlternativeLevel);
             scene.PlayUntilStable();
             Assert.Equal("dianogaalternative-character", UnityEngine.Object.FindObjectOfType<CharacterBehaviour>().name);
-            List<AbstractTile> before = null;
-            List<BoardCoord> caughtAt = new List<BoardCoord>();
+            List<AbstractTile> before = null, matched = new List<AbstractTile>();
+            List<BoardCoord> caughtAt = new List<BoardCoord>(), headAt = new List<BoardCoord>();
             List<DianogaTile> heads = new List<DianogaTile>();
-            AbstractBaseBehaviour.OnActionStarted += b => before = scene.Grid.GetAllTilesInBoard();
+            AbstractBaseBehaviour.OnActionStarted += b => { before = scene.Grid.GetAllTilesInBoard(); matched.Clear(); };
+            // The old head's leaving lets its column fall, and a match made there during the turn is no catch.
+            Match3TurnDirector.OnAnyTileDestroyed += t => matched.Add(t);
             AbstractBaseBehaviour.OnActionFinished += b =>
             {
-                caughtAt.Add(before.Single(t => t == null && !(t is DianogaTile)).BoardPiece.BoardPosition);
+                caughtAt.Add(before.Single(t => t == null && !(t is DianogaTile) && !matched.Any(m => ReferenceEquals(m, t))).BoardPiece.BoardPosition);
                 heads.Add(scene.Grid.GetAllTilesInBoard().OfType<DianogaTile>().Single());
+                headAt.Add(heads.Last().BoardPiece.BoardPosition);
             };
 
             for (int move = 0; move < 4; move++)
@@ -91,7 +94,7 @@ namespace Game.Tests
             // Each catch left the Dianoga's head in the cell of the tile it took; the next catch took the first
             // head away.
             Assert.Equal(2, heads.Count);
-            Assert.Equal(caughtAt, heads.Select(h => h.BoardPiece.BoardPosition));
+            Assert.Equal(caughtAt, headAt);
             Assert.True(heads[0] == null);
             Assert.Same(heads[1], scene.Grid.GetAllTilesInBoard().OfType<DianogaTile>().Single());
         }
