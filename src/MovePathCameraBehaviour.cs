@@ -99,8 +99,7 @@ public class MovePathCameraBehaviour : MonoBehaviour
         List<MapNodesSetting> nodes = DordaTo.Instance.configuration.progression.ProgressionData.mapNodesSettings;
         for (int i = 0; i < nodes.Count; ++i)
         {
-            // A positive maxPathLength for the current map node limits the path; the computed
-            // value is not stored in T_maxDistance here.
+            // A positive maxPathLength for the current map node limits the path.
             if (nodes[i].name == MapFSM.Instance.pathDrawer.name)
                 if (nodes[i].maxPathLength > 0)
                 { maxDistance = nodes[i].maxPathLength; }
@@ -120,6 +119,7 @@ public class MovePathCameraBehaviour : MonoBehaviour
         }
 
         T_MinDistance = minDistance;
+        T_maxDistance = maxDistance;
 
         pathAnimator.animationObject = MapFSM.Instance.cameraMap.transform;
         // Seek takes a fraction of the path length, so the distance is divided by pathLength.

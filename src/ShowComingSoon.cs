@@ -51,7 +51,7 @@ public class ShowComingSoon : FlowAction
     protected override bool CheckCondition()
     {
         return animationMapState.isFarthestLevelBlackBoardCached && animationMapState.cameFromGameBlackBoardCached && animationMapState.isWinBlackboardCached &&
-                nextLevelIndex >= Singleton<DordaTo>.Instance.configuration.progression.GetNodeCount(mapFSM.pathDrawer.name) &&  //is last level in chapter
+                nextLevelIndex + 1 >= Singleton<DordaTo>.Instance.configuration.progression.GetNodeCount(mapFSM.pathDrawer.name) &&  //is last level in chapter
                 IsTimeToShowComingSoon();
     }
 

@@ -81,10 +81,9 @@ public class ShowNextPlanet : FlowAction
 
         (WindowManager.Instance.CurrentWindow.WindowViewConfigurator as DroidBayWindow).EnableTopButtons(this);
 
+        WindowManager.Instance.OnWindowShown += OnWindowShown;
         // Uses ExecuteIfReady, while the coming-soon popup uses ExecuteWhenReady.
         WindowManager.Instance.NavigateTo(WindowId.NextPlanetPopup, windowViewConfiguration, NavigationActionPriority.ExecuteIfReady);
-
-        WindowManager.Instance.OnWindowShown += OnWindowShown;
     }
 
     private void OnWindowShown(Window window)

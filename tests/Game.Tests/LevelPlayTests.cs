@@ -71,6 +71,7 @@ namespace Game.Tests
                 Board.LevelNumberToStart = 0;
                 Board.Difficulty = difficulty;
                 Board.wasAlreadyCompleted = false;
+                Board.isFarthestLevel = levelNumber - 2 == Dorda.memoryCard.progression.FarthestLevelFinished(chapter, "coreMemories");
                 Board.Level = LevelDataController.GetCoreMemory(Dorda.gameLevels, chapter, levelNumber - 1);
                 SceneManager.LoadScene("3_Game");
                 HeadlessHost.Step();

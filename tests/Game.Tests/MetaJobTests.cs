@@ -29,6 +29,7 @@ namespace Game.Tests
 		{
 			{ DordaTo.DROIDBAY_SCENE, "Scenes/DroidBay" },
 			{ DordaTo.JAKKU_MAP, "Scenes/Jakku" },
+			{ DordaTo.TAKODANA_MAP, "Scenes/Takodana" },
 		};
 
 		static UnityEngine.Events.UnityAction<Scene, LoadSceneMode> s_SceneHolder;
@@ -878,7 +879,7 @@ namespace Game.Tests
 			EnterDroidBay();
 			var map = EnterMap();
 			PathDrawer path = map.pathDrawer;
-			Assert.Equal(4, path.GetNodesCount());
+			Assert.Equal(38, path.GetNodesCount());
 			Assert.True(path.GetBaseFromLevelIndex(0).IsUnlocked);
 			Assert.False(path.GetBaseFromLevelIndex(1).IsUnlocked);
 			Assert.IsType<ObnoNex.Maps.Bases.HeroicLevelButton>(path.GetBaseFromLevelIndex(2));
@@ -930,6 +931,61 @@ namespace Game.Tests
 			Assert.Equal(530, dordaTo.currencyController.SoftCoins);
 			Assert.Null(dordaTo.memoryCard.inbox.GetRewardsFromLocation("Jakku")?.FirstOrDefault());
 			Assert.Equal(1, (int)Area(ReadSave(), "currencies")["hardCoins"]);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void Map_JakkusLastLevelWon_AsksForARating_UnlocksTakodanaAndOffersIt_TakodanasLastLevelWon_SaysMoreIsComingSoon()
+		{
+			var logged = new List<string>();
+			Application.LogCallback log = (message, stack, type) => logged.Add(message);
+			Application.logMessageReceived += log;
+			DordaTo dordaTo = Boot();
+			// Takodana's map bundle was downloaded on an earlier launch (there is no network here).
+			PlayerPrefs.SetInt("maps/takodana", 1);
+			EnterDroidBay();
+			Assert.Equal(38, EnterMap().pathDrawer.GetNodesCount());
+
+			// A planet's last level, chosen as the map's button chooses it, and won: its goal's reds all collected but
+			// one, then a move towards the reds. The win's Continue goes back to the map through the droid bay.
+			Action<string, int> winTheLastLevel = (chapter, level) =>
+			{
+				UnityEngine.Random.InitState(11);
+				LevelPlayTests.Scene scene = LevelPlayTests.Scene.Open(chapter, level);
+				scene.PlayUntilStable();
+				foreach (DestroyTilesPair pair in UnityEngine.Object.FindObjectsOfType<WinCollectTiles>().SelectMany(goal => goal.destroyTiles))
+				{
+					pair.current = pair.number - 1;
+				}
+				scene.PlayTowards(tile => tile.tileColor == 1);
+				scene.RunUntil(() => scene.Windows.Contains("WinPopup") && WindowManager.Instance.IsReady, "the level was not won");
+				Click("Continue");
+			};
+
+			// Jakku 38, the 38th node's level: its win unlocks Takodana. On the map, after the eighth level, the rate
+			// prompt comes first; its Rate opens the store's page and closes it. Then Takodana is offered, and the map
+			// is free, its camera on the last node.
+			Assert.True(dordaTo.memoryCard.progression.IsLockedProgression("Takodana", "coreMemories"));
+			winTheLastLevel("Jakku", 38);
+			Assert.False(dordaTo.memoryCard.progression.IsLockedProgression("Takodana", "coreMemories"));
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.RatePopup, 3000));
+			Click("RateButton");
+			Assert.Equal("market://details?id=com.game.match3", Application.OpenedUrls.Last());
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.NextPlanetPopup && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Wait(10);
+			Assert.Equal(dordaTo.configuration.progression.GetNodeDistance("Jakku", 37), ObnoNex.Maps.MapFSM.Instance.moveCameraBehaviour.T_CurrentDistance, 1);
+
+			// Its button takes the player to Takodana's map, whose last level won says more is coming soon; OK closes it.
+			Click("NextPlanetButton");
+			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.pathDrawer.name == "Takodana"
+				&& ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
+			Assert.Equal(10, ObnoNex.Maps.MapFSM.Instance.pathDrawer.GetNodesCount());
+			winTheLastLevel("Takodana", 10);
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.ComingSoonPopup, 3000));
+			Click("ComingSoonOkButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Application.logMessageReceived -= log;
+			Assert.DoesNotContain(logged, message => message.Contains("Window not found"));
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
