@@ -855,10 +855,29 @@ namespace Game.Tests
 		}
 
 		/// <summary>The droid bay's Go on the current memory: the planet's map, once its state machine is free.</summary>
-		internal static ObnoNex.Maps.MapFSM EnterMap()
+		internal static ObnoNex.Maps.MapFSM EnterMap(bool closeMissionDialogue = true)
 		{
 			Click("GoButton");
-			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 900));
+			return OnTheMap(closeMissionDialogue);
+		}
+
+		static bool MapIsFree()
+		{
+			return ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState();
+		}
+
+		/// <summary>The map once its state machine is free. A mission activated on the way opens its character's
+		/// dialogue (there it stops unless told to close it), then the missions popup; the player closes both.</summary>
+		internal static ObnoNex.Maps.MapFSM OnTheMap(bool closeMissionDialogue = true)
+		{
+			Assert.True(HeadlessHost.RunUntil(() => MapIsFree() || Popup() == WindowId.CharacterDialoguePopup, 1200));
+			if (closeMissionDialogue && Popup() == WindowId.CharacterDialoguePopup)
+			{
+				Click("CharacterDialogueOkButton");
+				Assert.True(HeadlessHost.RunUntil(() => MapIsFree() && Popup() == WindowId.MissionsPopup, 900));
+				Click("MissionsBackButton");
+				Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None, 300));
+			}
 			HeadlessHost.Step(10);
 			return ObnoNex.Maps.MapFSM.Instance;
 		}
@@ -912,9 +931,7 @@ namespace Game.Tests
 				blackBoard.isWin = true;
 				blackBoard.cameFromGame = true;
 				Click("PlayButton");
-				Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
-				HeadlessHost.Step(30);
-				return ObnoNex.Maps.MapFSM.Instance;
+				return OnTheMap();
 			};
 			map = wonAndBack(1, level.tier1);
 
@@ -1136,6 +1153,93 @@ namespace Game.Tests
 			Assert.Equal(new[] { 100 }, (int[])((Dictionary<string, object>[])unkar["chapters"]).Single()["levelsAchievedXP"]);
 			Assert.Equal(5, (int)((Dictionary<string, object>[])Area(save, "items")["powerUps"]).Single(p => (string)p["name"] == "Blaster")["quantity"]);
 			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void DroidBayButtons_TheMemoryDiscsAndTheMessagesButtonsOpenTheirPopups_WhichClose()
+		{
+			Boot();
+			var droidBay = EnterDroidBay();
+
+			Click("TopPanel/Shards/MemoryDiscButton");
+			Assert.Equal(WindowId.MemoryLockedPopup, Popup());
+			Click("MemoryLockedBackButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None, 300));
+
+			Click("MessagesButton");
+			Assert.Equal(WindowId.MessagesPopup, Popup());
+			Click("MessagesBackButton");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None, 300));
+
+			// The bay goes on.
+			Click("RightButton");
+			Assert.Equal("Takodana", droidBay.CurrentMemoryData.memoryName);
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void MissionLose_OutOfMovesWithTheMissionsTileNotSaved_ItsPopupWarnsOfTheLoss_GivingUpLosesTheLevel()
+		{
+			DordaTo dordaTo = Boot();
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.SaveGame();
+			EnterDroidBay();
+			EnterMap();
+
+			// Level 2: Unkar's mission tile comes in on the top row and the laser cannon sends it to its indicator.
+			LevelPlayTests.Scene scene = LevelPlayTests.Scene.Open("Jakku", 2);
+			scene.PlayUntilStable();
+			UnityEngine.Random.InitState(11);
+			scene.Drag(scene.Tile(1, 4), TileMoveDirection.Bottom);
+			scene.PlayUntilStable();
+			scene.UI.GetPowerUpGameObject(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			scene.Tap(UnityEngine.Object.FindObjectOfType<ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.MissionTile>());
+			scene.RunUntil(() => dordaTo.missionsManager.GetCurrentCollectedTilesNotSaved() == 1, "the mission tile did not reach its indicator");
+			scene.PlayUntilStable();
+
+			// Down to its last move (set here), which lines up no red: the goal is not reached. Quitting the extra
+			// moves' offer warns that the tile is lost; giving up loses the level and goes back to the droid bay.
+			scene.Moves.RemainingMoves = 1;
+			scene.PlayTowards(t => t.tileColor != 1);
+			LevelPlayTests.Click(WindowId.SoftLosePopup, "Quit");
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.LoseMissionExpertPopup, 300));
+			Assert.Equal("-1", WindowManager.Instance.CurrentPopup.GameObject.transform.Find("MissionTiles/Amount").GetComponent<TMPro.TextMeshProUGUI>().text);
+			LevelPlayTests.Click("GiveUp");
+			LevelPlayTests.Click(WindowId.LosePopup, "Exit");
+			scene.RunUntil(() => scene.Events.Contains("LoseGame") && UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE, "the level was not lost");
+			Assert.DoesNotContain("WinGame", scene.Events);
+		}
+
+		[Fact]
+		public void MissionDialogue_UnkarsMissionActivatedOnTheMap_HisDialogueTellsIt_ItsOkShowsTheMissionAndTheMapGoesOn()
+		{
+			DordaTo dordaTo = Boot();
+			dordaTo.memoryCard.progression.AddOrUpdateProgression("Jakku", "coreMemories", 0, 1, 1000);
+			dordaTo.SaveGame();
+			EnterDroidBay();
+			EnterMap(false);
+
+			Assert.Equal(WindowId.CharacterDialoguePopup, Popup());
+			Transform dialogue = WindowManager.Instance.CurrentPopup.GameObject.transform;
+			Assert.Equal("Bring me a mission tile from level 2 and you will not regret it.", dialogue.Find("Message").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(HeadlessHost.RunUntil(() => dialogue.Find("Character/unkar-dialogue") != null, 300));
+
+			// Its OK: the missions popup follows, and once that is closed the map is free; the activation is not told
+			// again.
+			OnTheMap();
+			Assert.Equal(WindowId.None, Popup());
+			Assert.True(dordaTo.missionsManager.missionsDataController.IsProcessedActiveMission("unkar_jakku_collect"));
+			Assert.Empty(HeadlessHost.Exceptions);
+		}
+
+		[Fact]
+		public void LoadingScreen_ShowsATipInThePlayersLanguage()
+		{
+			Boot();
+			Click("PlayButton", 1);
+			Transform tip = UnityEngine.Object.FindObjectOfType<ObnoNex.Menu.Loading.LoadingScreen>().tipTransform;
+			Assert.True(tip != null && tip.childCount == 1);
+			Assert.True(HeadlessHost.RunUntil(() => tip.GetChild(0).GetComponent<UnityEngine.UI.Text>().text.StartsWith("Match"), 30));
 		}
 	}
 }
