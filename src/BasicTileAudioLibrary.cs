@@ -120,7 +120,7 @@ public class BasicTileAudioLibrary : AbstractAudioLibrary {
 		}
 
 		// Only entries with this tile's type apply, and only to slots still blank, so the first
-		// non-blank match wins. Matched and falling never come from this list.
+		// non-blank match wins.
 		int tileType = tile.GetTileType();
 
 		if (autoEvents != null)
@@ -132,10 +132,14 @@ public class BasicTileAudioLibrary : AbstractAudioLibrary {
 					created   = (string.IsNullOrEmpty (created  ) ? event2.created   : created);
 					activated = (string.IsNullOrEmpty (activated) ? event2.activated : activated);
 					destroyed = (string.IsNullOrEmpty (destroyed) ? event2.destroyed : destroyed);
+					matched   = (string.IsNullOrEmpty (matched  ) ? event2.matched   : matched);
+					falling   = (string.IsNullOrEmpty (falling  ) ? event2.falling   : falling);
 
 					freeFallCreated   = (string.IsNullOrEmpty (freeFallCreated  ) ? event2.freeFallCreated   : freeFallCreated);
 					freeFallActivated = (string.IsNullOrEmpty (freeFallActivated) ? event2.freeFallActivated : freeFallActivated);
 					freeFallDestroyed = (string.IsNullOrEmpty (freeFallDestroyed) ? event2.freeFallDestroyed : freeFallDestroyed);
+					freeFallMatched   = (string.IsNullOrEmpty (freeFallMatched  ) ? event2.freeFallMatched   : freeFallMatched);
+					freeFallFalling   = (string.IsNullOrEmpty (freeFallFalling  ) ? event2.freeFallFalling   : freeFallFalling);
 				}
 			}
 		}

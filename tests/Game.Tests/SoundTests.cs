@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ElmeNex.Core.Utils;
 using ElmeNex.Engine.Audio;
 using UnityEngine;
 using Xunit;
+using Scene = Game.Tests.LevelPlayTests.Scene;
 
 namespace Game.Tests
 {
@@ -108,6 +110,36 @@ namespace Game.Tests
             Assert.True(master.IsMusicMute());
             Assert.False(master.IsSFXMute());
             Assert.Equal(0f, Volume(master, "MasterSfxVolume"));
+        }
+
+        [Fact]
+        public void InALevel_TheSwapTheLandingAndALineTileMadeAndSetOff_SendTheirEvents_AndEveryTileHasItsEvents()
+        {
+            Scene scene = Scene.Play("Jakku", 6);
+            var heard = new List<string>();
+            foreach (string name in new[] { "Board_Switch_Forward", "Board_TileBounced", "Board_DirectionalCreated", "Board_DirectionalActivate" })
+            {
+                AddBankEvent(MasterSoundManager.Instance, "SFX", name)._onEventNotify += (type, played, info, go) => heard.Add(played);
+            }
+            var unset = new List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (message.Contains("no audio event set")) unset.Add(message); };
+            Application.logMessageReceived += log;
+            scene.PlayUntilStable();
+            heard.Clear();
+
+            // (3,3) dragged down makes four reds on the bottom row: the swap, the horizontal tile made where the red
+            // went, the tiles above falling into the gap and landing.
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Assert.Equal(new[] { "Board_DirectionalCreated", "Board_Switch_Forward", "Board_TileBounced" }, heard.Distinct().OrderBy(n => n, StringComparer.Ordinal));
+            Assert.IsType<DirectionalDestroyTile>(scene.Tile(4, 3));
+
+            // The red above (4,2) dragged down lines it up with the horizontal tile, which goes off.
+            scene.Drag(scene.Tile(3, 2), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            Application.logMessageReceived -= log;
+            Assert.Contains("Board_DirectionalActivate", heard);
+            Assert.Empty(unset);
         }
 
         [Fact]

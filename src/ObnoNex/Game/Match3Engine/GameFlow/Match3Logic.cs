@@ -230,7 +230,7 @@ public class Match3Logic : MonoBehaviour
 	}
 
 	/// <summary>
-	/// True while something is still happening on the board: tiles falling, switching, matched or
+	/// True while something is still happening on the board: tiles falling or bouncing, switching, matched or
 	/// being destroyed or held, gaps waiting for tiles, turns waiting, destroy effects running, the
 	/// board locked.
 	/// </summary>
@@ -274,7 +274,8 @@ public class Match3Logic : MonoBehaviour
 					continue;
 				}
 				if (tile.IsMoving || tile.isTileSwitching || tile.isDestroying || tile.IsMatched || tile.HasPendingAction
-					|| (tile.gravity != null && tile.gravity.isWaitingInSpawnQueue) || piece.GetNextPieceToFallTo() != null)
+					|| (tile.gravity != null && (tile.gravity.isWaitingInSpawnQueue || (tile.gravity.bounce != null && tile.gravity.bounce.isBouncing)))
+					|| piece.GetNextPieceToFallTo() != null)
 				{
 					return true;
 				}
@@ -387,6 +388,10 @@ public class Match3Logic : MonoBehaviour
 				tile.IsMatched = true;
 				tile.matchedWithTiles = new List<AbstractTile>(match);
 				isCreatedByPlayer |= lastMovedTiles.Contains(tile);
+				if (tile.audioLibrary != null)
+				{
+					tile.audioLibrary.ReproduceMatchAudio();
+				}
 			}
 
 			if (OnDestroyMatch != null)

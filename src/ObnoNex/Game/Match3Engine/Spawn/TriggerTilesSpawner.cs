@@ -93,7 +93,7 @@ public class TriggerTilesSpawner : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts the trigger on the piece and reports it created (OnTileCreated).
+	/// Puts the trigger on the piece, reports it created (OnTileCreated) and sounds it.
 	/// </summary>
 	protected virtual void SpawnTile(SpawnAction spawnAction)
 	{
@@ -115,6 +115,10 @@ public class TriggerTilesSpawner : MonoBehaviour
 			trigger.matchedWithTiles = new List<AbstractTile>(spawnAction.tile.matchedWithTiles);
 		}
 		Match3TurnDirector.RaiseOnTileCreated(trigger);
+		if (trigger.audioLibrary != null)
+		{
+			trigger.audioLibrary.ReproduceCreatedAudio();
+		}
 	}
 
 	AbstractTile ChooseTargetTile(List<AbstractTile> match, ICollection<AbstractTile> movedTiles)

@@ -27,6 +27,8 @@ public class TileGravityController : MonoBehaviour
 	[NonSerialized] public Match3BoardPiece toSpawnToPiece;
 	[NonSerialized] public bool isWaitingInSpawnQueue;
 
+	[NonSerialized] public TileBounceEffect bounce;
+
 	Match3BoardPiece startingBoardPiece;
 	#endregion
 
@@ -45,6 +47,7 @@ public class TileGravityController : MonoBehaviour
 		{
 			tile = GetComponent<AbstractTile>();
 		}
+		bounce = GetComponent<TileBounceEffect>();
 	}
 
 	void Update()
@@ -137,7 +140,7 @@ public class TileGravityController : MonoBehaviour
 
 	/// <summary>
 	/// The tile stops on its piece: speed and spawn state are cleared and it shows ahead of the
-	/// spawner mask again.
+	/// spawner mask again. Having fallen from another piece, it bounces and sounds its fall.
 	/// </summary>
 	void Land()
 	{
@@ -149,6 +152,17 @@ public class TileGravityController : MonoBehaviour
 		tile.ActivateCollider();
 		tile.IsMoving = false;
 
+		if (startingBoardPiece != tile.BoardPiece)
+		{
+			if (bounce != null)
+			{
+				bounce.CallBounceEffect(tile);
+			}
+			if (tile.audioLibrary != null)
+			{
+				tile.audioLibrary.ReproduceFallAudio();
+			}
+		}
 		startingBoardPiece = null;
 
 		if (Match3Manager.IsInstanceValid && Match3Manager.Instance.logic != null)
