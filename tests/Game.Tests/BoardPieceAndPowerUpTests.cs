@@ -19,10 +19,16 @@ namespace Game.Tests
     /// persistent folder, the mega board in its shipped level, the mission spawner as the missions manager starts
     /// it for a level with a character's mission, the power-ups from their buttons in the game UI.
     /// </summary>
-    public class BoardPieceAndPowerUpTests
+    public class BoardPieceAndPowerUpTests : IDisposable
     {
         /// <summary>The Jakku level of the mega board.</summary>
         const int MegaBoardLevel = 26;
+
+        /// <summary>What the meta-game boot set on the host (the scenes it fills, the bundles from Resources) is undone.</summary>
+        public void Dispose()
+        {
+            new MetaJobTests().Dispose();
+        }
 
         /// <summary>A cell of a level file: its piece, its properties, a normal tile of the colour (none for 0).</summary>
         static string Cell(int row, int col, string piece, int colour, string properties)
