@@ -24,12 +24,13 @@ namespace Game.Tests
 
 		internal static readonly string DataPath = FindDataPath();
 
-		/// <summary>What the scenes that are not written hold (Data/MetaJobs/Resources/Scenes), by scene name.</summary>
+		/// <summary>What the scenes that are not written hold (Data/MetaJobs/Resources/Scenes), by scene name. A planet's
+		/// map scene holds the map, its path drawer named for the planet.</summary>
 		static readonly Dictionary<string, string> SceneContents = new Dictionary<string, string>
 		{
 			{ DordaTo.DROIDBAY_SCENE, "Scenes/DroidBay" },
-			{ DordaTo.JAKKU_MAP, "Scenes/Jakku" },
-			{ DordaTo.TAKODANA_MAP, "Scenes/Takodana" },
+			{ DordaTo.JAKKU_MAP, "Scenes/Map" },
+			{ DordaTo.TAKODANA_MAP, "Scenes/Map" },
 		};
 
 		static UnityEngine.Events.UnityAction<Scene, LoadSceneMode> s_SceneHolder;
@@ -61,7 +62,12 @@ namespace Game.Tests
 				string content;
 				if (SceneContents.TryGetValue(scene.name, out content))
 				{
-					UnitySceneManager.MoveGameObjectToScene((GameObject)UnityEngine.Object.Instantiate(LoadTestPrefab(content)), scene);
+					GameObject prefab = LoadTestPrefab(content);
+					if (content == "Scenes/Map")
+					{
+						prefab.GetComponent<ObnoNex.Maps.MapFSM>().pathDrawer.name = scene.name;
+					}
+					UnitySceneManager.MoveGameObjectToScene((GameObject)UnityEngine.Object.Instantiate(prefab), scene);
 				}
 				if (scene.name == DordaTo.MAIN_SCENE)
 				{
@@ -988,19 +994,18 @@ namespace Game.Tests
 			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.RatePopup, 3000));
 			Click("RateButton");
 			Assert.Equal("market://details?id=com.game.match3", Application.OpenedUrls.Last());
-			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.NextPlanetPopup && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.NextPlanetPopup && MapIsFree(), 600));
 			Wait(10);
 			Assert.Equal(dordaTo.configuration.progression.GetNodeDistance("Jakku", 37), ObnoNex.Maps.MapFSM.Instance.moveCameraBehaviour.T_CurrentDistance, 1);
 
 			// Its button takes the player to Takodana's map, whose last level won says more is coming soon; OK closes it.
 			Click("NextPlanetButton");
-			Assert.True(HeadlessHost.RunUntil(() => ObnoNex.Maps.MapFSM.IsInstanceValid && ObnoNex.Maps.MapFSM.Instance.pathDrawer.name == "Takodana"
-				&& ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 1200));
+			Assert.True(HeadlessHost.RunUntil(() => MapIsFree() && ObnoNex.Maps.MapFSM.Instance.pathDrawer.name == "Takodana", 1200));
 			Assert.Equal(10, ObnoNex.Maps.MapFSM.Instance.pathDrawer.GetNodesCount());
 			winTheLastLevel("Takodana", 10);
 			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.ComingSoonPopup, 3000));
 			Click("ComingSoonOkButton");
-			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None && ObnoNex.Maps.MapFSM.Instance.IsInFreeState(), 600));
+			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.None && MapIsFree(), 600));
 			Application.logMessageReceived -= log;
 			Assert.DoesNotContain(logged, message => message.Contains("Window not found"));
 			Assert.Empty(HeadlessHost.Exceptions);
