@@ -63,7 +63,7 @@ public abstract class AbstractActionForCrystalBomb
             CagePanel cPanel = auxTile.gameObject.transform.parent.GetComponent<CagePanel>();
             if (cPanel != null)
             {
-                if (cPanel.Layer > auxLayer || (cPanel.Layer == auxLayer && cPanel.SortingOrder > auxSortingOrder))
+                if (topMostAuxiliarTile == null || cPanel.Layer > auxLayer || (cPanel.Layer == auxLayer && cPanel.SortingOrder > auxSortingOrder))
                 {
                     auxLayer = cPanel.Layer;
                     auxSortingOrder = cPanel.SortingOrder;
