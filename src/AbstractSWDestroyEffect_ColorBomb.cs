@@ -266,10 +266,13 @@ public abstract class AbstractSWDestroyEffect_ColorBomb : SWDestroyEffect
 
 
 
-        // Always rewound here, which assumes vibrateSequence was created; with vibratesCB off it
-        // is never assigned.
-        vibrateSequence.Rewind();
-        vibrateSequence.Kill();
+        // Rewound here only when vibrateSequence was created; with vibratesCB off it is never
+        // assigned.
+        if (vibrateSequence != null)
+        {
+            vibrateSequence.Rewind();
+            vibrateSequence.Kill();
+        }
 
         triggerListener.GetComponent<Collider>().enabled = true;
 
