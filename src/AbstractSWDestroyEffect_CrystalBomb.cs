@@ -167,8 +167,9 @@ public abstract class AbstractSWDestroyEffect_CrystalBomb : SWDestroyEffect
             ownerTile.theOtherTileSwitched.BoardPiece.RemoveTile();
         }
         
-        // Every trail but the last runs concurrently; the loop waits only for the last, so the
-        // finish event can fire while earlier trails are still flying.
+        // Every trail but the last runs concurrently; the loop waits only for the last, and the
+        // earlier trails are awaited before the finish event fires.
+        List<Coroutine> pendingTrails = new List<Coroutine>();
         for (int index = 0; index < trailsToLaunch; index++)
         {
             targetTile = (ownerTile as CrystalBombTile).GetBestTarget();
@@ -210,7 +211,7 @@ public abstract class AbstractSWDestroyEffect_CrystalBomb : SWDestroyEffect
                     }
                     else
                     {
-                        StartCoroutine(MoveTrailAndDoLogic(oneOfTheTargetTiles, oneOfTheTargetLocks, trail));
+                        pendingTrails.Add(StartCoroutine(MoveTrailAndDoLogic(oneOfTheTargetTiles, oneOfTheTargetLocks, trail)));
                     }
                 }
 
@@ -299,7 +300,7 @@ public abstract class AbstractSWDestroyEffect_CrystalBomb : SWDestroyEffect
                 }
                 else
                 {
-                    StartCoroutine(MoveTrailAndDoLogicForLayeredPiece(oneOfTheTargetPieces, oneOfTheTargetLocks, trail));
+                    pendingTrails.Add(StartCoroutine(MoveTrailAndDoLogicForLayeredPiece(oneOfTheTargetPieces, oneOfTheTargetLocks, trail)));
                 }
 
                 isTargettingLayeredPiece = false;
@@ -308,6 +309,11 @@ public abstract class AbstractSWDestroyEffect_CrystalBomb : SWDestroyEffect
 
 
        
+
+        foreach (Coroutine pending in pendingTrails)
+        {
+            yield return pending;
+        }
 
         if (OnEffectFinished != null) {
             OnEffectFinished (this);
