@@ -144,15 +144,21 @@ public class ActionsGroup : AbstractAction
     public override void ForcedStateExit()
     {
         base.ForcedStateExit();
-        CurrentAction.ForcedStateExit();
-        CurrentAction.OnExit();
-        CurrentAction.OnFinishAction -= HandleOnFinishActionsGroup;
+        if (CurrentAction != null)
+        {
+            CurrentAction.ForcedStateExit();
+            CurrentAction.OnExit();
+            CurrentAction.OnFinishAction -= HandleOnFinishActionsGroup;
+        }
         currentActionIndex = -1;
     }
     public override void ForcedStateEnter()
     {
         base.ForcedStateEnter();
-        CurrentAction.ForcedStateEnter();
+        if (CurrentAction != null)
+        {
+            CurrentAction.ForcedStateEnter();
+        }
     }
 
     public void NextActionInActionGroup()
@@ -188,18 +194,36 @@ public class ActionsGroup : AbstractAction
             // If it is a loop action excuting extra loop skip this action
             if (CurrentAction.data.executeAfterLoops > 0 && executedLoops >= CurrentAction.data.executeAfterLoops)
             {
-                // Skipping recurses straight to the next child; if every child is skipped in a
-                // looping group this never returns.
+                // Skipping recurses straight to the next child; once every child is skipped the
+                // group finishes instead.
+                if (Data.actions.All(a => a.data.executeAfterLoops > 0 && executedLoops >= a.data.executeAfterLoops))
+                {
+                    currentActionIndex = -1;
+                    RaiseOnFinishAction();
+                    return;
+                }
                 NextActionInActionGroup();
                 return;
             }
 
             StartCoroutine(ExecuteNextAction());
         }
+        else if (Data.loop && currentActionIndex == Data.actions.Count - 1)
+        {
+            // A looping group skips its gated last child on the next frame, so children that all
+            // wait on unset keys are polled once a frame instead of recursing without end.
+            StartCoroutine(SkipAfterFrame(CurrentAction));
+        }
         else
         {
             HandleOnFinishActionsGroup();
         }
+    }
+
+    private IEnumerator SkipAfterFrame(AbstractAction skipped)
+    {
+        yield return null;
+        if (CurrentAction == skipped) HandleOnFinishActionsGroup();
     }
 
     private IEnumerator ExecuteNextAction()
@@ -311,15 +335,20 @@ public class ActionsGroup : AbstractAction
                 CurrentAction.OnFinishAction -= HandleOnFinishActionsGroup;
                 CurrentAction.ForcedStateExit();
 
+                int targetIndex = i;
                 if (CurrentAction.data.destroyAfterExecute)
                 {
+                    if (currentActionIndex < i)
+                    {
+                        targetIndex--;
+                    }
                     CurrentAction.DestroyComponent();
                     Data.actions.Remove(CurrentAction);
                     currentActionIndex--;
                 }
 
                 // Set one before the target because NextActionInActionGroup increments before use.
-                currentActionIndex = i - 1;
+                currentActionIndex = targetIndex - 1;
                 NextActionInActionGroup();
 
             }
@@ -375,7 +404,7 @@ public class ActionsGroup : AbstractAction
 
         public ActionsGroupData(ActionsGroupData other) : base(other)
         {
-            actions = new List<AbstractAction>(other.actions);
+            actions = other.actions != null ? new List<AbstractAction>(other.actions) : new List<AbstractAction>();
             loop = other.loop;
         }
 
