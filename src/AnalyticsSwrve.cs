@@ -678,9 +678,9 @@ void SendEvent(string eventName, Dictionary<string, object> dict)
 	                                
 	if(dict != null)
 	{
-		// A null value, such as a null missionId or mapID, throws NullReferenceException here and
-		// the event is not sent. Ints become e.g. "5" and bools "True"/"False".
-		myDic = dict.ToDictionary(k => k.Key, k => k.Value.ToString());
+		// A null value, such as a null missionId or mapID, is sent as an empty string. Ints become
+		// e.g. "5" and bools "True"/"False".
+		myDic = dict.ToDictionary(k => k.Key, k => k.Value == null ? string.Empty : k.Value.ToString());
 	}              
 	
 	SDK.NamedEvent(eventName, myDic);	
@@ -732,9 +732,9 @@ void UserUpdate(Dictionary<string, object> dict)
 	if(logEvents)
 		Debug.Log("<color=yellow>[Analytics SWRVE] UserUpdate: " + eventValues + "</color>");
 
-	// Every value is converted with ToString, so a null value (e.g. a null planetName) throws and
-	// no update is sent.
-	SDK.UserUpdate(dict.ToDictionary(k => k.Key, k => k.Value.ToString()));
+	// Every value is converted with ToString; a null value (e.g. a null planetName) is sent as an
+	// empty string.
+	SDK.UserUpdate(dict.ToDictionary(k => k.Key, k => k.Value == null ? string.Empty : k.Value.ToString()));
 }
 
 int GetPercentCompletedFormated(float objectiveCompleted)
