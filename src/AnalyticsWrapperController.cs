@@ -1261,6 +1261,7 @@ return appStoreId;
 
     private void HandleOnLevelLoaded() {
         powerUpsUsedInLevel = 0;
+        SetStepElapsedTimeInit();
         SetLastLevel();
         SetLastLevelTier();
         SetMaxLevel();
