@@ -6,7 +6,7 @@ using UnityEngine;
 public class BackgroundDisplacement : MonoBehaviour 
 {
     public Renderer backgroundRenderer;
-    public string firstTextureChannel = "_Maintex";
+    public string firstTextureChannel = "_MainTex";
     public bool hasSecondChannel;
     public string secondTextureChannel = "_SecondTex";
 
