@@ -69,7 +69,7 @@ public class BasicSpawnerController : AbstractSpawnerController
 
 		for (int row = 0; row < boardData.numRows; row ++) {
 			for (int col = 0; col < boardData.numColumns; col ++) {
-				if ( boardData[row, col].Tile != null) {
+				if ( boardData[row, col] != null && boardData[row, col].Tile != null) {
 					foreach (int type in tileTypes) {
 						if (type == boardData[row, col].Tile.tileType) {
 							
@@ -118,9 +118,8 @@ public class BasicSpawnerController : AbstractSpawnerController
 			tilesOnBoard[tile.tileType].Add(tile);
 			Debug.Log ("Added to dictionary: " + tilesOnBoard[tile.tileType]);
 
-			// The cap here counts only this tile's type, while TileDestroyed compares the total
-			// over all tracked types.
-			if (ammountTilesToSpawn <= 0 || tilesOnBoard [tile.tileType].Count >= maxTilesOnBoard) {
+			// The cap here compares the total over all tracked types, as TileDestroyed does.
+			if (ammountTilesToSpawn <= 0 || spawnedTiles >= ammountTilesToSpawn || GetSpawnedTilesCount () >= maxTilesOnBoard) {
 				Debug.Log ("> isSpecialSpawn set to FALSE");
 				// The designer wants unlimited tiles in board.
 				// Disable special spawn.
