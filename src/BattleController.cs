@@ -315,7 +315,8 @@ public abstract class BattleController : AbstractBoardController
         {
             ActorTurnPasser();
             yield return StartCoroutine(CheckForEnemyActions());
-            yield return StartCoroutine(ExecuteActions());
+            if (turn == TurnStates.enemyTurn)
+                yield return StartCoroutine(ExecuteActions());
         }
         else
         {
@@ -346,8 +347,9 @@ public abstract class BattleController : AbstractBoardController
         // The extra-move count is reset here so the cap applies to each enemy turn separately.
         currentEnemyExtraMoves = 0;
 
-        // Control returns to the player only after the board has been stable both before and after
-        // a 0.1 second pause. This catches cascades that restart right after settling.
+        // After an enemy turn, control returns to the player only after the board has been stable
+        // both before and after a 0.1 second pause. This catches cascades that restart right after
+        // settling. With no enemy turn the player keeps it, so no turn change is announced.
         if (turn == TurnStates.enemyTurn)
         {
             while (true)
@@ -361,6 +363,10 @@ public abstract class BattleController : AbstractBoardController
                 }
             }
             ChangeTurnToPlayer();
+        }
+        else
+        {
+            ChangeTurnToPlayer(false);
         }
     }
 
@@ -430,7 +436,7 @@ public abstract class BattleController : AbstractBoardController
         StopAllCoroutines();
     }
 
-    private void ChangeTurnToPlayer()
+    private void ChangeTurnToPlayer(bool raiseTurnChanged = true)
     {
         Debug.Log("TURNO DEL JUGADOR", Color.cyan);
         turn = TurnStates.playerTurn;
@@ -459,7 +465,7 @@ public abstract class BattleController : AbstractBoardController
 
         Singleton<SWGame>.Instance.UI.EnablePowerUpsInput(this);
 
-        if (OnTurnChanged != null)
+        if (raiseTurnChanged && OnTurnChanged != null)
         {
             OnTurnChanged(turn);
         }

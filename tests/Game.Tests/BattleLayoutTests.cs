@@ -108,5 +108,24 @@ namespace Game.Tests
             HeadlessHost.Step(30);
             Assert.Empty(HeadlessHost.Exceptions);
         }
+
+        [Fact]
+        public void ABattleEnemyActingEverySecondMove_LeavesTheBoardToThePlayerAfterTheFirst_AndTakesItsTurnAfterTheSecond()
+        {
+            // Jakku 10 with Teedo set to act every second move: the first move passes him no turn, so the board comes
+            // back to the player with no turn change; the second move gives him his turn.
+            Scene scene = Scene.Play("Jakku", TeedoBattleLevel);
+            scene.PlayUntilStable();
+            UnityEngine.Object.FindObjectOfType<BattleController>().turnsBeforeActing = 2;
+            List<BattleController.TurnStates> turns = new List<BattleController.TurnStates>();
+            BattleController.OnTurnChanged += turns.Add;
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.Empty(turns);
+            scene.PlayAMove();
+            scene.RunUntil(() => turns.Contains(BattleController.TurnStates.playerTurn), "the enemy's turn did not come and go");
+            Assert.Equal(BattleController.TurnStates.enemyTurn, turns[0]);
+            scene.QuitFromThePauseMenu();
+        }
     }
 }
