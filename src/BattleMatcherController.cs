@@ -141,7 +141,9 @@ public class BattleMatcherController : BattleController
                     
                 // Queries the matches again instead of reusing the list checked above, so the
                 // chooser sees the board as of this frame.
-                enemyPossibleMatch = AIMatchPriorityChooser(GetAllPossibleMatches());
+                List<PossibleMatch> currentMatches = GetAllPossibleMatches();
+                if (currentMatches != null && currentMatches.Count > 0)
+                    enemyPossibleMatch = AIMatchPriorityChooser(currentMatches);
             }
             
             yield return null;
