@@ -46,11 +46,14 @@ public class BoardExtenderController : AbstractBoardController
         if (this.sendSpecificTileToUI != _sendSpecificTileToUI)
             return;
 
+        if (this.tilePair.current >= this.tilePair.number)
+            return;
+
         // Adds the tile value, not 1, so a single tile can advance the counter by more than one.
         this.tilePair.current += tile.TileValue;
 
-        // Values arriving after the target is reached also satisfy this check and start the
-        // awakening coroutine again.
+        // Values arriving after the target is reached are ignored above, so the awakening
+        // coroutine starts only once.
         if (this.tilePair.current >= this.tilePair.number)
         {
             this.uiCounterPanel.FinishPanelUI();
