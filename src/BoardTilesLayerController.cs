@@ -105,6 +105,12 @@ public class TutorialBoardTilesLayerController : MonoBehaviour
     {
         StopAllCoroutines();
     }
+	void OnDisable()
+	{
+		// Coroutines stop when the object is disabled, so the guard flags are released here.
+		lockProcessing = false;
+		lockingMovement = false;
+	}
 	#endregion
 
 	#region Public
@@ -351,6 +357,11 @@ public class TutorialBoardTilesLayerController : MonoBehaviour
 		tileLayersMatrix = null;
 		
 		DestroyImmediate( tutorialTileLayersContent );
+		if( backgroundContent != null )
+		{
+			DestroyImmediate( backgroundContent );
+		}
+		backgroundLayer = null;
 	}
 
 	private void GenerateTileLayer( AbstractTile boardTile, Camera camera, GameObject parent, int row, int col )
@@ -633,6 +644,7 @@ public class TutorialBoardTilesLayerController : MonoBehaviour
 		bg.transform.position = new Vector3( cameraPos.x,
 											cameraPos.y,	
 											parentPos.z );
+		backgroundContent = bg;
 		backgroundLayer = bg.GetComponent<TutorialEmptyLayer>();
 	}
 	#endregion
