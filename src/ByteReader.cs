@@ -134,9 +134,8 @@ public class ByteReader
 
 				ln = ln.Replace("\\n", "\n");
 				line = line + "\n" + ln;
-				// Moves wordStart past the newline just joined on, so scanning resumes on the new
-				// text.
-				++wordStart;
+				// wordStart still marks the start of the quoted field, so scanning resumes from
+				// there.
 			}
 			else
 			{
@@ -171,7 +170,7 @@ public class ByteReader
 						}
 						else if (line[i + 1] != '"')
 						{
-							list.Add(line.Substring(wordStart, i - wordStart));
+							list.Add(line.Substring(wordStart, i - wordStart).Replace("\"\"", "\""));
 							insideQuotes = false;
 
 							if (line[i + 1] == ',')

@@ -69,16 +69,19 @@ namespace Game.Tests
         public void CsvRowsKeepQuotedCommasAndQuotes()
         {
             TestHost.Fresh();
-            var reader = new ByteReader(Encoding.UTF8.GetBytes("KEY,COMMENT,EN,ES\ngreeting,a comment,\"Hello, world\",\"Hola\"\n"));
+            var reader = new ByteReader(Encoding.UTF8.GetBytes("KEY,COMMENT,EN,ES\ngreeting,a comment,\"Hello, world\",\"Hola\"\n"
+                + "quote,\"two\nlines\",\"say \"\"hi\"\"\",end\n"));
 
             BetterList<string> header = reader.ReadCSV();
             BetterList<string> row = reader.ReadCSV();
+            BetterList<string> quoted = reader.ReadCSV();
 
             Assert.Equal(4, header.size);
             Assert.Equal("ES", header[3]);
             Assert.Equal(4, row.size);
             Assert.Equal("Hello, world", row[2]);
             Assert.Equal("Hola", row[3]);
+            Assert.Equal(new[] { "quote", "two\nlines", "say \"hi\"", "end" }, new[] { quoted[0], quoted[1], quoted[2], quoted[3] });
             Assert.Null(reader.ReadCSV());
         }
 
