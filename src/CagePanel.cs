@@ -322,9 +322,9 @@ public class CagePanel : MonoBehaviour
             }
         }
 
-        // The auxiliary tile becomes targetable again only when every listener of this cage is
-        // valid for its layer.
-        if (allListenersOfThisLayerAreValid)
+        // The auxiliary tile becomes targetable again only while the cage is alive and every
+        // listener of this cage is valid for its layer.
+        if (allListenersOfThisLayerAreValid && !isDead)
         {
             auxiliarTile.cantBeTarget = false;
         }
@@ -713,6 +713,7 @@ public class CagePanel : MonoBehaviour
 	{
 		// ShuffleBlock is raised here and lowered only in OnDieAnimationOver, so shuffling stays
 		// blocked from the break until the die animation finishes.
+		pendingDestruction = true;
 		Match3Manager.Instance.boardShuffleController.ShuffleBlock++;
 		UnblockAllAfectedTilesAndPieces();
 		RemoveAllListeners();
@@ -742,6 +743,7 @@ public class CagePanel : MonoBehaviour
 		foreach (var l in listeners)
 		{
 			l.OnNeighborTileDestroy -= HandleOnNeighborTileDestroy;
+			listenersCollection.Remove(l);
 			Destroy(l);
 		}
 		listeners.Clear();
