@@ -47,6 +47,8 @@ public class CharacterActions : CharacterController {
 	private bool initAndReady = false;
 	private bool gameEnded = false;
 	protected int currentActionIndex = -1;
+	private int skippedInRow = 0;
+	private Coroutine skipCoroutine;
 
 
 	public override void InitController()
@@ -107,12 +109,23 @@ public class CharacterActions : CharacterController {
             }
             else if (CurrentAction != null  && CurrentAction.IsInitiated)
             {
+        	    skippedInRow = 0;
         	    StartCoroutine(ExecuteNextAction());
             }
+        }
+        else if (++skippedInRow >= actions.Count) {
+	        skippedInRow = 0;
+	        skipCoroutine = StartCoroutine(SkipAfterFrame());
         }
         else {
 	        HandleOnFinishAction();
         }
+    }
+
+    private IEnumerator SkipAfterFrame()
+    {
+        yield return null;
+        HandleOnFinishAction();
     }
 
     private IEnumerator ExecuteNextAction(){
@@ -307,6 +320,7 @@ public class CharacterActions : CharacterController {
 
                 if (CurrentAction.data.destroyAfterExecute)
                 {
+                    if (currentActionIndex < i) i--;
                     CurrentAction.DestroyComponent();
                     actions.Remove(CurrentAction);
                     currentActionIndex--;
@@ -314,6 +328,7 @@ public class CharacterActions : CharacterController {
 
                 // One before the target because NextAction increments first.
                 currentActionIndex = i - 1;
+                if (skipCoroutine != null) StopCoroutine(skipCoroutine);
 
                 NextAction();
                 // Runs after NextAction so the forced enter reaches the newly selected action.
