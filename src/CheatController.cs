@@ -21,10 +21,10 @@ public class CheatController : MonoBehaviour
     private float sizeHeight;
     private float sizeWidth;
     /// <summary>
-    /// The field initializer reads Screen.height. It is recomputed in OnEnable and on each toggle
+    /// The value is derived from Screen.height. It is recomputed in OnEnable and on each toggle
     /// so the panel follows the current resolution.
     /// </summary>
-    private int minHeight = (int)(Screen.height * 0.03F);
+    private int minHeight;
     private int exitButtonSize = 30;
 	
     public static event Action OnHardCoinsValueChanged;
