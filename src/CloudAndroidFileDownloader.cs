@@ -26,6 +26,7 @@ public class CloudAndroidFileDownloader : IFileDownloader
     private ISavedGameClient savedGameClient;
     private ISavedGameMetadata game;
     private SavedGameRequestStatus lastSaveRedquestStatus;
+    private float lastSaveTime;
 
     private byte[] data;
 
@@ -162,9 +163,10 @@ public class CloudAndroidFileDownloader : IFileDownloader
         saving = true;
 
         SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder();
-        // Played time is Time.time, seconds since app start, not total play time; with
-        // UseLongestPlaytime this value decides which version wins a later conflict.
-        builder = builder.WithUpdatedPlayedTime(TimeSpan.FromSeconds(Time.time)).WithUpdatedDescription("Saved game at " + DateTime.Now);
+        // Played time is the stored total plus the seconds since the last save in this session;
+        // with UseLongestPlaytime this value decides which version wins a later conflict.
+        builder = builder.WithUpdatedPlayedTime(game.TotalTimePlayed + TimeSpan.FromSeconds(Time.time - lastSaveTime)).WithUpdatedDescription("Saved game at " + DateTime.Now);
+        lastSaveTime = Time.time;
 
         Texture2D savedImage = getScreenshot();
         if (savedImage != null)
@@ -284,13 +286,12 @@ public class CloudAndroidFileDownloader : IFileDownloader
     }
 
     /// <summary>
-    /// Target texture is fixed at 540x960; the read rectangle scales height by integer Screen.width
-    /// / 540, e.g. width 1080 gives 2 * 960 = 1920.
+    /// Target texture is fixed at 540x960; the read rectangle is clamped to it and to the screen.
     /// </summary>
     private Texture2D getScreenshot()
     {
         Texture2D snapshot = new Texture2D(540, 960);
-        snapshot.ReadPixels(new Rect(0, 0, Screen.width, (Screen.width / 540) * 960), 0, 0);
+        snapshot.ReadPixels(new Rect(0, 0, Mathf.Min(Screen.width, 540), Mathf.Min(Screen.height, 960)), 0, 0);
         return snapshot;
     }
 }

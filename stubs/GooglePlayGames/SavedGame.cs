@@ -23,6 +23,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
     public interface ISavedGameMetadata
     {
+        TimeSpan TotalTimePlayed { get; }
     }
 
     public interface ISavedGameClient
