@@ -46,6 +46,8 @@ public class CloudManager : MonoBehaviour
     #region ROUTINES
     private Coroutine loadCoroutine;
     private Coroutine storeCoroutine;
+    private Coroutine loadTimeoutCoroutine;
+    private Coroutine storeTimeoutCoroutine;
     #endregion
 
     InternetChecker internetChecker;
@@ -186,7 +188,9 @@ public class CloudManager : MonoBehaviour
         }
 
         if (logCloud) Debug.Log("[CloudManager] Start timeout for store save game");
-        StartCoroutine(StartStoreSaveGameTimeoutChecking());
+        if (storeTimeoutCoroutine != null)
+            StopCoroutine(storeTimeoutCoroutine);
+        storeTimeoutCoroutine = StartCoroutine(StartStoreSaveGameTimeoutChecking());
 
         if (logCloud) Debug.Log("[CloudManager] Init store save game in cloud");
         savingFileInCloud = true;
@@ -267,7 +271,9 @@ public class CloudManager : MonoBehaviour
     {
         if (logCloud) Debug.Log("[CloudManager] Start timeout for loading save game");
         // Se activa el timeout en caso de que la descarga tarde demasiado
-        StartCoroutine(StartLoadSaveGameTimeoutChecking());
+        if (loadTimeoutCoroutine != null)
+            StopCoroutine(loadTimeoutCoroutine);
+        loadTimeoutCoroutine = StartCoroutine(StartLoadSaveGameTimeoutChecking());
 
         if (logCloud) Debug.Log("[CloudManager] Init loading save game from cloud");
         loadingFileFromCloud = true;
