@@ -220,8 +220,9 @@ public class CollectTileAction : AbstractAction
         public CollectTileActionData(CollectTileActionData other)
         {
             // destroyData is shared with the editor data rather than copied, so progress written
-            // through the checker also changes the editor copy. recipeOffset is not copied.
+            // through the checker also changes the editor copy. recipeOffset is shared the same way.
             this.destroyData = other.destroyData;
+            this.recipeOffset = other.recipeOffset;
             this.destroyAfterExecute = other.destroyAfterExecute;
             this.spriteName = other.spriteName;
         }
