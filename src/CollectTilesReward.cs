@@ -203,6 +203,11 @@ public class CollectTilesReward : MonoBehaviour
         // Cloning the renderer's material leaves the shared material unchanged, and OnDestroy
         // frees the clone.
         tileMaterialInstance = Instantiate(renderer.material); // We need an instance so we dont modify the actual prefab
+        tileMaterialInstance.mainTexture = sprite.texture;
+        // The sprite is one region of its atlas texture, so the material shows only that region.
+        Rect rect = sprite.textureRect;
+        tileMaterialInstance.mainTextureOffset = new Vector2(rect.x / sprite.texture.width, rect.y / sprite.texture.height);
+        tileMaterialInstance.mainTextureScale = new Vector2(rect.width / sprite.texture.width, rect.height / sprite.texture.height);
         renderer.material = tileMaterialInstance;
         return true;
     }
