@@ -634,12 +634,11 @@ namespace Core.Json.Areas
 						}
 						
 						List<ProgressMission> progressMissions = level.progressMissions;
-						// A null progress list skips the whole level, including its expert and
-						// collect missions. Likewise a null expert list skips that level's collect
-						// missions.
+						// A null progress or expert list is treated as empty, so the other mission
+						// lists of that level are still searched.
 						if (progressMissions == null)
 						{
-							continue;
+							progressMissions = new List<ProgressMission>();
 						}
 						
 						for (int indexProgress = 0; indexProgress < progressMissions.Count; indexProgress++)
@@ -663,7 +662,7 @@ namespace Core.Json.Areas
 						List<ExpertMission> expertMissions = level.expertMissions;
 						if (expertMissions == null)
 						{
-							continue;
+							expertMissions = new List<ExpertMission>();
 						}
 						
 						for (int indexExpert = 0; indexExpert < expertMissions.Count; indexExpert++)
@@ -796,29 +795,32 @@ namespace Core.Json.Areas
 			
 			// Basandome en la info del capitulo, buscar toda la info.
 			List<LevelMissions> levels = outChapterOut.levelMissions;
-			// Unlike GetMissionInfo, this pass has no null checks. It relies on every level and
-			// mission list before the match being non-null.
+			// Like GetMissionInfo, this pass skips null levels and treats null mission lists as
+			// empty.
 			for (int indexLevel = 0; indexLevel < levels.Count; indexLevel++)
 			{
 				LevelMissions level = levels[indexLevel];
+				if (level == null)
+				{
+					continue;
+				}
 				
 				List<ProgressMission> progressMissions = level.progressMissions;
-				for (int indexProgress = 0; indexProgress < progressMissions.Count; indexProgress++)
+				for (int indexProgress = 0; progressMissions != null && indexProgress < progressMissions.Count; indexProgress++)
 				{
 					Mission progressMission = progressMissions[indexProgress];
 					result++;
 					if (progressMission.id == missionId)
 					{
 						isIdFound = true;
-						// A break leaves only the inner loop. Later mission types of the same
-						// level are still counted, so the position is right only if the id is the
-						// last one counted in that level.
+						// A break leaves only the inner loop. The later loops check isIdFound, so
+						// later mission types of the same level are not counted.
 						break;
 					}
 				}
 
 				List<ExpertMission> expertMissions = level.expertMissions;
-				for (int indexExpert = 0; indexExpert < expertMissions.Count; indexExpert++)
+				for (int indexExpert = 0; !isIdFound && expertMissions != null && indexExpert < expertMissions.Count; indexExpert++)
 				{
 					Mission expertMission = expertMissions[indexExpert];
 					result++;
@@ -830,7 +832,7 @@ namespace Core.Json.Areas
 				}
 
 				List<CollectTileMission> collectMissions = level.collectTileMissions;
-				for (int indexCollect = 0; indexCollect < collectMissions.Count; indexCollect++)
+				for (int indexCollect = 0; !isIdFound && collectMissions != null && indexCollect < collectMissions.Count; indexCollect++)
 				{
 					Mission collectMission = collectMissions[indexCollect];
 					result++;
