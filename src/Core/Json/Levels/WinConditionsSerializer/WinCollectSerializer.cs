@@ -39,8 +39,8 @@ namespace Core.Json.Levels.WinConditionsSerializer
                 data.thumbnails[i] = this.destroyTiles[i].specificTileThumbnail;
             }
 
-            // Reads slot 0, so an empty destroyTiles list throws IndexOutOfRange here.
-            if(data.hasColor[0])
+            // Reads slot 0 only when there is at least one goal.
+            if(data.hasColor.Length > 0 && data.hasColor[0])
             {
                 // hasColor.Length counts every goal, so two goals give the generic text even when
                 // only the first one is a colour.
