@@ -57,6 +57,7 @@ public class DirectorAction : StateMachineBehaviour
     /// Cleared on exit so the repeats scheduled on enter stop scheduling more.
     /// </summary>
     bool canDoAction = true;
+    int actionRun = 0;
 
     void OnDestroy()
     {
@@ -83,16 +84,20 @@ public class DirectorAction : StateMachineBehaviour
     /// Each call runs the action once and schedules the next while loops remain. With loops 3 it
     /// runs three times; with -1 it never reaches zero.
     /// </summary>
-    private void DoDelayedAction(Animator animator, float delay, int loops)
+    private void DoDelayedAction(Animator animator, float delay, int loops, bool isRepeat = false)
     {
+        int run = actionRun;
         if (canDoAction)
             RenneZoUtils.Instance.DoAfterSeconds(delayOnEnter, () =>
             {
+                // The first run fires even after an early exit, as the battle layouts' attack
+                // states rely on; the repeats stop at exit, so a re-entry runs the only chain.
+                if (isRepeat && run != actionRun) return;
                 DoAction(animator);
                 // A value of -1 is never decremented, so the action keeps repeating.
                 if (loops > 0) loops--;
 
-                if (loops > 0 || loops == -1) DoDelayedAction(animator, delay, loops);
+                if ((loops > 0 || loops == -1) && run == actionRun) DoDelayedAction(animator, delay, loops, true);
             });
     }
 
@@ -103,6 +108,7 @@ public class DirectorAction : StateMachineBehaviour
         // Reset so the normalized-time action can fire again on the next entry.
         delayedEventCalled = false;
         canDoAction = false;
+        actionRun++;
     }
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
