@@ -42,8 +42,11 @@ public class DroppersSelectorLimiterBaseBehaviourHelper : AbstractBaseBehaviourH
 		if (obj != baseBehaviour)
 			return;
 
-		// Assumes the first win condition is a drop condition; anything else fails the cast here.
-		DestroyTilesPair destroyTilesPair = (Match3Manager.Instance.WinConditions.GetWinConditions() [0] as SWDropWinCondition).destroyTiles [0];
+		// Only limits targets when the first win condition is a drop condition.
+		SWDropWinCondition dropWinCondition = Match3Manager.Instance.WinConditions.GetWinConditions() [0] as SWDropWinCondition;
+		if (dropWinCondition == null)
+			return;
+		DestroyTilesPair destroyTilesPair = dropWinCondition.destroyTiles [0];
 
 		// Caps targets to drops still needed, e.g. goal 10, collected 6, alive 2 leaves 2. The
 		// remainder can be zero or negative.
