@@ -114,6 +114,8 @@ namespace ElmeNex.Engine.Audio
 
 		protected string currentSnapshotName;
 
+		private Coroutine transitionCoroutine;
+
 		protected AudioMixerSnapshot PauseSnapshot{
 			get {return audioMixer.FindSnapshot(pauseSnapshotName);}
 		}
@@ -254,7 +256,7 @@ namespace ElmeNex.Engine.Audio
 		public	void	ToogleTransitionToSnapshotPause(bool doPause, float transitionTime = 1.0f)
 		{
 			if(doPause){
-				StartCoroutine(DoTransition(PauseSnapshot, transitionTime));
+				StartTransition(PauseSnapshot, transitionTime);
 			}
 			else{
 				// Leaving pause goes to the snapshot mapped to the loaded scene, not to whatever
@@ -266,7 +268,7 @@ namespace ElmeNex.Engine.Audio
 		public	void	ToogleTransitionToSnapshotSlowMo(bool doSlowMo, float transitionTime = 1.0f)
 		{
 			if(doSlowMo){
-				StartCoroutine(DoTransition(SlowMotionSnapshot, transitionTime));
+				StartTransition(SlowMotionSnapshot, transitionTime);
 			}
 			else{
 				// Like unpausing, this returns to the scene's snapshot, not to the one active
@@ -277,8 +279,16 @@ namespace ElmeNex.Engine.Audio
 
 		public	void	TransitionToSnapshot(string sceneName, float transitionTime = 1.0f)
 		{
-			StartCoroutine(DoTransition(audioMixer.FindSnapshot(SnapshotData.GetSnapshotForScene(snapshotData,sceneName).snapshotName), transitionTime));
+			SnapshotData sceneData = SnapshotData.GetSnapshotForScene(snapshotData,sceneName);
+			string targetName = sceneData != null ? sceneData.snapshotName : defaultSnapshotName;
+			StartTransition(audioMixer.FindSnapshot(targetName), transitionTime);
 			
+		}
+
+		private void StartTransition(AudioMixerSnapshot toSnapshot, float transitionTime)
+		{
+			if(transitionCoroutine != null) StopCoroutine(transitionCoroutine);
+			transitionCoroutine = StartCoroutine(DoTransition(toSnapshot, transitionTime));
 		}
 		
 		protected IEnumerator DoTransition(AudioMixerSnapshot toSnapshot, float transitionTime)
