@@ -115,7 +115,7 @@ public class EmptyTunnelBoardPiece : Match3BoardPiece {
 		}
 		// Once the last tile that entered the tunnel leaves the piece above the tail, the back
 		// gate can close.
-		if(isTunnelLeader && sender == tailPiece.TopLink && tile == null && oldTile != null && oldTile == tilesInTunnel[tilesInTunnel.Count-1] && isClosingGates ){	
+		if(isTunnelLeader && isClosingGates && tailPiece != null && sender == tailPiece.TopLink && tile == null && oldTile != null && tilesInTunnel.Count > 0 && oldTile == tilesInTunnel[tilesInTunnel.Count-1] ){	
 			CloseBackGate();
 		}
 		if(sender!= this){
@@ -153,7 +153,7 @@ public class EmptyTunnelBoardPiece : Match3BoardPiece {
 	private void HandleOnAnyTileDestroyed(AbstractTile obj) {
 		// A tile destroyed on the tail frees it, but the gates wait until the tail allows falling
 		// again.
-		if(isTunnelLeader && tailPiece == obj.BoardPiece  && !AllowTileFalling && !isClosingGates && !tilesInTunnel.Contains(tile)&& !hasOpenGates){
+		if(isTunnelLeader && tailPiece != null && tailPiece == obj.BoardPiece  && !AllowTileFalling && !isClosingGates && !tilesInTunnel.Contains(tile)&& !hasOpenGates){
 			StartCoroutine(WaitForAllowFallToActivateToOpenGates(tailPiece));
 		}
 			
