@@ -150,8 +150,10 @@ public class FTUEAnalyticsController : MonoBehaviour {
 
         int origStepIndex = this.GetOriginalStepIndex(stepId);
         // Stores the position after the reached step; e.g. reaching id index 4 saves 5, so a
-        // restart resumes from step 5.
-        this.SaveNextStep(origStepIndex + 1);
+        // restart resumes from step 5. The saved value is never lowered.
+        if (origStepIndex + 1 > this.GetNextStep()) {
+            this.SaveNextStep(origStepIndex + 1);
+        }
 
         // Removing the sent steps must follow the sends, which look them up in stepsIntances.
         this.RemoveItems(stepId);
