@@ -89,7 +89,7 @@ public class FindTileAction : AbstractAction
 				if (aux != null && aux.Length > 0)
 				{
 					//is json to data
-					var arrayZones = (Dictionary<string, object>[])jsonData["excludeZones"];
+					var arrayZones = aux.OfType<Dictionary<string, object>>().ToArray();
 					if (arrayZones != null)
 					{
 						foreach (var zoneDic in arrayZones)
@@ -185,7 +185,8 @@ public class FindTileAction : AbstractAction
 
 	/// <summary>
 	/// Fallback order: the user-defined tile, then the first win-condition tile type found on the
-	/// board, then any normal tile; the result is shuffled in every case.
+	/// board, then any normal tile, each fallback only when its flag is set; the result is shuffled
+	/// in every case.
 	/// </summary>
 	private List<AbstractTile> FindValidTiles(AbstractActionData.TileSpawnInfo tileInfo)
 	{
@@ -193,8 +194,11 @@ public class FindTileAction : AbstractAction
 		
 		if (foundTiles == null || foundTiles.Count == 0)
 		{
-			foundTiles = FindByWinCondition(tileInfo);
-			if (foundTiles == null || foundTiles.Count == 0)
+			if (Data.findTileTypeByWinConditionIfNotExist)
+			{
+				foundTiles = FindByWinCondition(tileInfo) ?? foundTiles;
+			}
+			if ((foundTiles == null || foundTiles.Count == 0) && Data.findNormalTilesIfNotExist)
 			{
 				foundTiles = FindOtherNormal(tileInfo);
 			}
