@@ -325,8 +325,11 @@ public class GoalFrame : MonoBehaviour
         if (order < 2)
         {
             GoalFrame nextFrame = Singleton<SWGame>.Instance.UI.goalFrames[order + 1].GetComponent<GoalFrame>();
-            nextFrame.DesubscribeAndShutDownSpecificTileSender();
-            nextFrame.InitializeSendSpecificTile(nextFrame.tilePair);
+            if (nextFrame.usesSendSpecificTileToUi == true)
+            {
+                nextFrame.DesubscribeAndShutDownSpecificTileSender();
+                nextFrame.InitializeSendSpecificTile(nextFrame.tilePair);
+            }
             // Clears the win condition's waiting flag so the next sequence can start counting.
             winCond.isWaiting = false;
 
