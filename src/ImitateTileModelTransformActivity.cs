@@ -1,11 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Copies the active state of the sibling tile's model onto this object.
+/// Mirrors the active state of the sibling tile's model in the visibility of this object.
 /// </summary>
 public class ImitateTileModelTransformActivity : MonoBehaviour {
 
 	GameObject objectToImitate;
+	bool shown = true;
 
 	void Start () {
 		// includeInactive is true so the tile is found even while it is hidden.
@@ -16,15 +17,21 @@ public class ImitateTileModelTransformActivity : MonoBehaviour {
 		if(objectToImitate == null || gameObject == null)
 			return;
 
-		if(objectToImitate.activeSelf && !gameObject.activeSelf)
+		if(objectToImitate.activeSelf && !shown)
 		{
-			gameObject.SetActive(true);
+			SetShown(true);
 			return;
 		}
-		else if(!objectToImitate.activeSelf && gameObject.activeSelf)
+		else if(!objectToImitate.activeSelf && shown)
 		{
-			gameObject.SetActive(false);
+			SetShown(false);
 			return;
 		}
+	}
+
+	private void SetShown(bool value) {
+		shown = value;
+		foreach (Renderer r in GetComponentsInChildren<Renderer>(true))
+			r.enabled = value;
 	}
 }
