@@ -122,12 +122,19 @@ public class InternetChecker : MonoBehaviour
             Debug.Log("UpdateIpMode");
             bool stopCheck = true;
 
-            // Any finished ping or request counts as available; its result and any error are not
-            // inspected.
+            // A finished ping counts as available only when a reply came back; a finished request
+            // only when it has no error.
             if (this.ping.isDone)
             {
                 Debug.Log("UpdateIpMode isDone");
-                InternetAvailable();
+                if (this.ping.time >= 0)
+                {
+                    InternetAvailable();
+                }
+                else
+                {
+                    InternetIsNotAvailable();
+                }
             }
             else if (Time.time - pingStartTime < waitingTime)
             {
@@ -155,7 +162,14 @@ public class InternetChecker : MonoBehaviour
 
             if (www.isDone)
             {
-                InternetAvailable();
+                if (string.IsNullOrEmpty(www.error))
+                {
+                    InternetAvailable();
+                }
+                else
+                {
+                    InternetIsNotAvailable();
+                }
             }
             else if (Time.time - pingStartTime < waitingTime)
             {

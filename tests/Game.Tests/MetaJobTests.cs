@@ -312,9 +312,14 @@ namespace Game.Tests
 			// a loaded machine is not taken for no connection.
 			Application.SimulateInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
 			InternetChecker checker = payments.GetComponent<InternetChecker>();
-			checker.urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
 			FieldInfo check = typeof(InternetChecker).GetField("www", BindingFlags.Instance | BindingFlags.NonPublic);
 			Func<bool> read = () => { WWW www = (WWW)check.GetValue(checker); return www == null || System.Threading.SpinWait.SpinUntil(() => www.isDone, 30000); };
+			// On a network whose check fails (here a file that is not there), the store does not open either.
+			checker.urlAddress = "file://" + Application.dataPath + "/Resources/Json/Missing.json";
+			payments.ShowMainStorePopUp();
+			Assert.True(HeadlessHost.RunUntil(() => read() && Popup() == WindowId.ConnectionLostPopup, 100));
+			Click("ConnectionLostOkButton");
+			checker.urlAddress = "file://" + Application.dataPath + "/Resources/Json/Levels.json";
 			payments.ShowMainStorePopUp();
 			Assert.True(HeadlessHost.RunUntil(() => read() && Popup() == WindowId.InAppNotify, 100));
 			Click("InAppNotifyOkButton");
