@@ -536,6 +536,7 @@ public class IrregularCagePanel : MonoBehaviour
     {
         // Shuffling is held off from destruction until the die animation finishes, where
         // OnDieAnimationOver releases it; without an animator that happens at once.
+        pendingDestruction = true;
         Match3Manager.Instance.boardShuffleController.ShuffleBlock++;
         UnblockAllAfectedTilesAndPieces();
         RemoveAllListeners();
@@ -564,6 +565,7 @@ public class IrregularCagePanel : MonoBehaviour
         foreach (NeighbourMatchesListener index in listeners)
         {
             index.OnNeighborTileDestroy -= HandleOnNeighborTileDestroy;
+            listenersCollection.Remove(index);
             Destroy(index);
 		}
 		listeners.Clear();
