@@ -117,11 +117,11 @@ public class LayeredBoardPiece : Match3BoardPiece {
 	}
 
 	/// <summary>
-	/// Going from zero to a positive count re-subscribes, since the handler left when the layers
-	/// ran out.
+	/// Going from zero or below (ForceDestroy leaves -1) to a positive count re-subscribes, since
+	/// the handler left when the layers ran out.
 	/// </summary>
 	public void ManualSetLayers (int newLayers) {
-		if (NumLayers == 0 && newLayers > 0) {
+		if (NumLayers <= 0 && newLayers > 0) {
 			Match3TurnDirector.OnAnyTileDestroyed += HandleOnAnyTileDestroyed;
 		}
 		NumLayers = newLayers;
