@@ -96,6 +96,10 @@ public class LevelInfo
             if (System.IO.File.Exists(source))
             {
                 System.IO.File.Move(source, destiny);
+                if (System.IO.File.Exists(source + ".meta"))
+                {
+                    System.IO.File.Move(source + ".meta", destiny + ".meta");
+                }
             }
             else
             {
