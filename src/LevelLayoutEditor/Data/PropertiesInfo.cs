@@ -109,6 +109,8 @@ namespace LevelLayoutEditor.Data
 					} else {
 						this.RawValue = 0.0f;
 					}
+				} else if (this.RawValue is int || this.RawValue is long) {
+					this.RawValue = System.Convert.ToSingle(this.RawValue);
 				}
 				return (float)this.RawValue;
 			}
