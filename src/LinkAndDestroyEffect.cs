@@ -225,6 +225,24 @@ public class LinkAndDestroyEffect : SWDestroyEffect
     {
         this.StopAllCoroutines();
 
+        if (this.vibrateSequences.Count > 0)
+        {
+            foreach (Match3BoardPiece boardPiece in this.piecesSelected)
+            {
+                if (boardPiece != null && boardPiece.Tile != null)
+                {
+                    boardPiece.Tile.gravity.AffectsGravity = true;
+                }
+            }
+        }
+
+        this.StopVibrationForSurvivorTiles();
+
+        if (this.tilesSelected != null)
+        {
+            this.LockUnlokSelectedBoardPiece(true);
+        }
+
         this.DeselectAll();
         this.CancelDestroyEffect();
 
