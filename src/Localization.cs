@@ -239,10 +239,10 @@ public class Localization : MonoBehaviour
 
         var languages = new string[knownLanguages.Length];
 
-        // csvLine[i + 2] assumes each row has as many cells as the header.
+        // Cells past the end of a short row count as missing translations.
         for (int i = 0; i < knownLanguages.Length; i++)
         {
-            if (!string.IsNullOrEmpty(csvLine[i + 2]))
+            if (i + 2 < csvLine.size && !string.IsNullOrEmpty(csvLine[i + 2]))
             {
                 languages[i] = csvLine[i + 2].Replace("\"\"", "\"");
             }
