@@ -114,10 +114,14 @@ using ElmeNex.Core.Utils;
             return true;
         }
 
-        // For non-Latin languages, only the legacy Text and TextMesh components are used; TextMesh
-        // Pro labels are hidden instead.
+        // For non-Latin languages, only the legacy Text and TextMesh components and the non-romanic
+        // selector are used; TextMesh Pro labels are hidden instead.
         if(!textIsRomanic)
         {
+            myLocalizeNonRomanicSelector = GetComponent<LocalizeNonRomanicSelector> ();
+            if (myLocalizeNonRomanicSelector != null) {
+                return true;
+            }
             gameObject.SetActive (false);           
             return false;
         }
