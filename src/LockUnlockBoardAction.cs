@@ -67,8 +67,8 @@ public class LockUnlockBoardAction : AbstractAction {
             updateRender = RenneZoUtils.TryGetValue(jsonObject, "updateRender", true);
 
             size = new SizeOnBoard();
-            // Size reads its own keys from the same dictionary rather than from the nested "size"
-            // entry written by Serialize.
+            // Size is handed the whole dictionary and reads the nested "size" entry written by
+            // Serialize itself.
             size.Deserialize(jsonData);
         }
     }
@@ -162,7 +162,11 @@ public class LockUnlockBoardAction : AbstractAction {
 		for (int i = 0; i < boardPieces.Count; i++)
 		{
 			Match3BoardPiece piece = (Match3BoardPiece)boardPieces[i];
-			// Unlike LockBoard, null pieces are not skipped here.
+			// As in LockBoard, null pieces are skipped.
+			if (piece == null)
+			{
+				continue;
+			}
 			piece.ResetToInitialCachedData(Data.setEmpty, false, Data.setAllowFall);
 
 			if (Data.updateRender && boardPieces[i] is ExpandableBoardPiece) {
