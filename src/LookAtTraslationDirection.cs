@@ -13,9 +13,9 @@ public class LookAtTraslationDirection : MonoBehaviour
 
 	private void Update()
 	{
-		// Movement since Start, not since the last frame, because previousPosition is never
-		// updated. Zero movement skips the LookAt.
+		// Movement since the last frame. Zero movement skips the LookAt.
 		direction = transform.position - previousPosition;
+		previousPosition = transform.position;
 		direction.Normalize();
 
 		if (direction != Vector3.zero)
