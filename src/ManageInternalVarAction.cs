@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using ObnoNex.Utils;
 
 /// <summary>
-/// Adds a fixed step to a float each time the action is entered and raises the finish event when
-/// the running value equals the target.
+/// Adds a fixed step to a float each time the action is entered and finishes on every entry; only
+/// when the running value equals the target does it set keySettedOnFinish.
 /// </summary>
 public class ManageInternalVarAction : AbstractAction {
 
@@ -34,7 +34,8 @@ public class ManageInternalVarAction : AbstractAction {
 	public override void OnEnter () {
 		base.OnEnter();
 		ManageVal();
-		if(OnFinishAction!=null){
+		// ManageVal has already finished the action when the value reached finalVal.
+		if(value != Data.finalVal && OnFinishAction!=null){
 			OnFinishAction();
 		}
 	}
