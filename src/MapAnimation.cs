@@ -34,11 +34,15 @@ public class MapAnimation : FlowAction
         CustomActionEnterMapListener.OnActionCompleted += OnCustomActionCompleted;
         Singleton<InputManager>.Instance.AddLockContext(InputManagerLockContext.MapFlowAction);
 
-        foreach (CustomActionEnterMapListener.CustomActionEnterMap cam in Singleton<DordaTo>.Instance.flowManagerController.QueuedCustomActions)
+        List<CustomActionEnterMapListener.CustomActionEnterMap> queued = new List<CustomActionEnterMapListener.CustomActionEnterMap>(Singleton<DordaTo>.Instance.flowManagerController.QueuedCustomActions);
+        foreach (CustomActionEnterMapListener.CustomActionEnterMap cam in queued)
         {
-            // The key is added before Invoke, so a synchronous completion finds it to remove. Keys
+            // Every key is added before any Invoke, so a synchronous completion finds it to remove. Keys
             // that are duplicated or never reported keep the step waiting.
             animationsPlaying.Add(cam.custom_action_key);
+        }
+        foreach (CustomActionEnterMapListener.CustomActionEnterMap cam in queued)
+        {
             cam.unityEvent.Invoke();
         }
     }
