@@ -66,6 +66,7 @@ public class MissionButtonController : MonoBehaviour {
 	[SerializeField] private bool iscompleted;
 	private bool isConfigured;
 	[SerializeField] private bool isEntryAnimFinished;
+	private bool isCollecting;
 	private bool hasToPlayAppearAnim;
 	private List<int> levelsTargetToGo;
 	private MissionsPopupConfigurator missionsPopUpConfigurator;
@@ -112,6 +113,7 @@ public class MissionButtonController : MonoBehaviour {
 		}
 
 		missionId = missionData.id;
+		isCollecting = false;
 		this.missionsPopUpConfigurator = missionsPopUpConfigurator;
 		this.missionData = missionData;
 		ConfigureMission (missionData);
@@ -327,6 +329,10 @@ public class MissionButtonController : MonoBehaviour {
 		if (string.IsNullOrEmpty (missionId)) {
 			return;
 		}
+		if (isCollecting) {
+			return;
+		}
+		isCollecting = true;
 		(Singleton<WindowManager>.Instance.CurrentWindow.WindowViewConfigurator as ObnoNex.UI.Windows.DroidBayWindow).DisableBackButton();
 		StartCoroutine (CollectProcess());
 	}
