@@ -184,8 +184,7 @@ public class MoveCameraBehaviour : MonoBehaviour
         {
             if (isTranslation)
             {
-                // World space, because T_Axis is a world axis; the drag path uses Translate's
-                // default self space.
+                // World space, because T_Axis is a world axis; the drag path does the same.
                 cameraTransform.Translate(EndTouching(T_Axis, T_delta, T_inertiaDamp, T_sensibility, T_sensibilityBorders, T_springBackSpeed, T_MinDistance, T_maxDistance, ref T_CurrentDistance, ref T_displacement, ref T_inertia), Space.World);
             }
 
@@ -233,7 +232,7 @@ public class MoveCameraBehaviour : MonoBehaviour
                     // Positive when the finger moves down the screen, since screen y grows upward.
                     T_delta = lastPosition.y - obj.fingerEvent.Position.y;
                     T_delta = inverseTranslation ? T_delta * -1 : T_delta;
-                    cameraTransform.Translate(StartTouching(T_Axis, T_delta / Screen.height, T_sensibility, T_sensibilityBorders, T_MinDistance, T_maxDistance, ref T_CurrentDistance, ref T_inertia));
+                    cameraTransform.Translate(StartTouching(T_Axis, T_delta / Screen.height, T_sensibility, T_sensibilityBorders, T_MinDistance, T_maxDistance, ref T_CurrentDistance, ref T_inertia), Space.World);
                 }
 
                 if (isRotation)
