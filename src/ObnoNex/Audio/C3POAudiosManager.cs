@@ -51,22 +51,23 @@ namespace ObnoNex.Audio
 
 		private void HandleOnLanguageSetted(string language)
 		{
-			// Without a saved choice, languages in disableOnLanguage turn isEnabled off; the saved
-			// mute preference is never written here, so the language check runs again on every
-			// language change.
+			// Without a saved choice, languages in disableOnLanguage turn isEnabled off and mute the
+			// voice; the saved mute preference is never written here, so the language check runs
+			// again on every language change.
 			bool hasCustomSettings = PlayerPrefs.HasKey(playerPrefskey_VO);
 			if (!hasCustomSettings)
 			{
+				Singleton<MasterSoundManager>.Instance.SetVOMute(false);
 				foreach(ForceLanguagesEnum lang in disableOnLanguage)
 				{
 					if(lang.ToString().Equals(language))
 					{
 						this.isEnabled = false;
+						Singleton<MasterSoundManager>.Instance.SetVOMute(true);
 						Debug.LogWarning("DISABLE VO BY LANGUAGE!!!!!");
 						break;
 					}
 				}
-				Singleton<MasterSoundManager>.Instance.SetVOMute(false);
 			}
 			else
 			{
