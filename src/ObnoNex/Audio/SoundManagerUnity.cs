@@ -132,8 +132,8 @@ namespace ObnoNex.Audio
         }
 
         /// <summary>
-        /// Pointer lists are followed recursively, so the pack is stored under the target list's
-        /// context name, not the one asked for.
+        /// Pointer lists are followed recursively; the target's events are stored under both the
+        /// target list's context name and the one asked for.
         /// </summary>
         protected bool LoadSoundEventList(SoundEventList soundEventList)
         {
@@ -149,7 +149,13 @@ namespace ObnoNex.Audio
             if (soundEventList.pointerToList != null)
             {
                 Debug.Log("[SoundManagerUnity] Asked list " + soundEventList.contextName + " is a pointer to list " + soundEventList.pointerToList.contextName + ". Loading that one instead.");
-                return this.LoadSoundEventList(soundEventList.pointerToList);
+                if (!this.LoadSoundEventList(soundEventList.pointerToList))
+                {
+                    return false;
+                }
+                SoundManagerUnity.SoundEventPack target = this.soundEventPacks[this.soundEventPacks.Count - 1];
+                this.soundEventPacks.Add(new SoundManagerUnity.SoundEventPack(soundEventList.contextName, target.soundEvents, target.lifeSpan));
+                return true;
             }
             if (soundEventList.SoundEvents == null || soundEventList.SoundEvents.Count == 0)
             {
