@@ -103,6 +103,7 @@ namespace ObnoNex.DroidBay
         private bool finishedLoading;
         private bool finishedTransition;
         private bool isChecking = false;
+        private Coroutine progressBarCoroutine;
 
         public DroidBayFSM() : base() {}
 
@@ -161,7 +162,7 @@ namespace ObnoNex.DroidBay
 
             // Load new atlas portrait
             StopCoroutine("LoadPortraitAtlas");
-            StartCoroutine(LoadPortraitAtlas());
+            StartCoroutine("LoadPortraitAtlas");
         }
         /// <summary>
         /// Wraps around: going forward from the last memory selects index 0.
@@ -185,7 +186,7 @@ namespace ObnoNex.DroidBay
 
             // Load new atlas portrait
             StopCoroutine("LoadPortraitAtlas");
-            StartCoroutine(LoadPortraitAtlas());
+            StartCoroutine("LoadPortraitAtlas");
         }
 
         /// <summary>
@@ -383,7 +384,7 @@ namespace ObnoNex.DroidBay
             InitWindow();
 
             StopCoroutine("LoadPortraitAtlas");
-            StartCoroutine(LoadPortraitAtlas());
+            StartCoroutine("LoadPortraitAtlas");
 
             if (BlackBoard.Instance.cameFromGame)
                 DordaTo.Instance.configuration.assetBundles.AutoLoadBundles();
@@ -650,7 +651,8 @@ namespace ObnoNex.DroidBay
             // Stops the download tracking for the memory being left before the hologram changes.
             // Otherwise the old chapter's events would keep filling a bar that is now hidden.
             BundlesController.OnAssetBundleDownloaded -= BundlesController_OnAssetBundleDownloaded;
-            StopCoroutine("LoadProgressBar");
+            if (progressBarCoroutine != null)
+                StopCoroutine(progressBarCoroutine);
             (WindowManager.Instance.CurrentWindow.WindowViewConfigurator as DroidBayWindow).progressBarGo.SetActive(false);
 
             if (planetDistorsion != null)
@@ -882,7 +884,7 @@ namespace ObnoNex.DroidBay
             BlackBoard.Instance.cameFromMap = true;
 
             StopCoroutine("LoadPortraitAtlas");
-            StartCoroutine(LoadPortraitAtlas());
+            StartCoroutine("LoadPortraitAtlas");
 
             //activate the loading
             StartLoadingPlanet(chapter, false);
@@ -1049,7 +1051,7 @@ namespace ObnoNex.DroidBay
 
                 DordaTo.Instance.externalDataController.bundlesController.LoadBundles(bundles.bundlesNeeded);
                 
-                StartCoroutine(LoadProgressBar(chapter, bundles.bundlesNeeded));
+                progressBarCoroutine = StartCoroutine(LoadProgressBar(chapter, bundles.bundlesNeeded));
             }
         }
 
@@ -1065,7 +1067,7 @@ namespace ObnoNex.DroidBay
             BundlesController bundlesController = DordaTo.Instance.externalDataController.bundlesController;
 
             // Update the GFX
-            BundlesController_OnAssetBundleDownloaded(string.Empty);
+            window.progressBarImage.fillAmount = currentBundlesLoaded / (float)(bundlesNeeded.Length);
 
             var wait = new WaitForSeconds(1.5f);
             while (true)
@@ -1092,7 +1094,7 @@ namespace ObnoNex.DroidBay
                             if (!CurrentMemoryData.Locked)
                             {
                                 StopCoroutine("LoadPortraitAtlas");
-                                StartCoroutine(LoadPortraitAtlas());
+                                StartCoroutine("LoadPortraitAtlas");
                                 (WindowManager.Instance.CurrentWindow.WindowViewConfigurator as DroidBayWindow).goButton.gameObject.SetActive(true);
                             }
 
