@@ -178,7 +178,6 @@ namespace ObnoNex.FTUESystem
 
         private void ExecuteTweak(FTUEProgressionTweak progressionTweak)
         {
-            // A condition with no case below is accepted by CheckTweak but starts nothing.
             switch (progressionTweak.progressionCondition)
             {
                 case FTUEProgressionCondition.SplashToGameLevel0:
@@ -216,6 +215,9 @@ namespace ObnoNex.FTUESystem
                     break;
                 case FTUEProgressionCondition.HideAlbumButton:
                     owner.StartCoroutine(HideAlbumButton(progressionTweak));
+                    break;
+                case FTUEProgressionCondition.SendVOAudioEvent:
+                    owner.StartCoroutine(SendVOAudioEvent(progressionTweak));
                     break;
 
                 case FTUEProgressionCondition.CustomActionUnlockGate:
