@@ -109,7 +109,7 @@ namespace ObnoNex.Game.Characters.InGame.Controllers.Animators
                     else
                     {
                         // If the tile is missing or there is no target, the action finishes and
-                        // the state lock stays on. Note that attacking also stays true.
+                        // the state lock stays on. The attacking flag is cleared.
                         ForceFinish();
                     }
                 }
@@ -182,6 +182,7 @@ namespace ObnoNex.Game.Characters.InGame.Controllers.Animators
 
         void ForceFinish()
         {
+            attacking = false;
             LockCharacterChangeState(true);
             RaiseManualFinish();
         }
