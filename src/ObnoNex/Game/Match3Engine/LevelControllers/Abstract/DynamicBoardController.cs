@@ -97,8 +97,8 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers.Abstract
             canReduceBoard = true;
             foreach (int entry in doActionOnTurns)
             {
-                // One OneUseAction per configured turn. A turn listed twice gives two entries, and
-                // both can fire in the same check.
+                // One OneUseAction per configured turn. A turn listed twice gives two entries, but
+                // only the first of them fires in a check.
                 oneUseActions.Add(new OneUseAction(entry));
             }
             Match3TurnDirector.OnNewMove += HandleOnNewMove;
@@ -143,6 +143,7 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers.Abstract
                         actionsQueued = 1;
                         StartAction(actionsQueued);
                         action.hasActed = true;
+                        break;
                     }
                 }
             }
@@ -233,6 +234,7 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers.Abstract
                 MoveSpawnersToTheirNewBoardPiece(list.toDestroyPieces);
                 foreach (Match3BoardPiece piece in list.toDestroyPieces)
                 {
+                    if (piece == null) continue;
                     BoardCoord coords = piece.BoardPosition;
                     piece.DisableBoardPiece(true);
                     if(Singleton<Match3Manager>.IsInstanceValid == true && Singleton<Match3Manager>.Instance.boardData != null)
