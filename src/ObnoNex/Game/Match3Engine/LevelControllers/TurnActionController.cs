@@ -75,6 +75,7 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers
 			BaseBehaviour.OnInputEnabledEarly -= HandleOnInputEnabledEarly;
             AbstractBaseBehaviour.OnActionStarted -= HandleOnActionStarted;
             AbstractBaseBehaviour.OnActionFinished -= HandleOnActionFinished;
+            DisableOnNewMove();
 			
 			StopAllCoroutines();
         }
@@ -215,7 +216,8 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers
             // disable if it is the last turn
             if (actionsLaunched > -1)
             {
-                actionsLaunched--;
+                if (actionsLaunched > 0)
+                    actionsLaunched--;
                 if (actionsLaunched == 0)
                     DisableOnNewMove();
             }
@@ -265,6 +267,8 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers
             {
                 ManageAction();
             }
+            else
+                isWaitingToManageAction = false;
         }
 
         //if we pass child number of movements for acting it will act otherwise not
@@ -292,7 +296,8 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers
 
         private void EnableOnNewMove()
         {
-            if (!isSubscribedToNewMove)
+            // Once the last allowed action has run (actionsLaunched 0), moves are no longer counted.
+            if (!isSubscribedToNewMove && actionsLaunched != 0)
             {
                 Match3TurnDirector.OnNewMove += HandleOnNewMove;
 
