@@ -189,9 +189,9 @@ namespace ObnoNex.Game.Match3Engine.LevelLoader
                                 Destroy(child.gameObject);
                             }
 
-                            // Objectives are read with the child index i, while backgrounds use
-                            // levelPosition; the two match only when every child has a Board.
-                            LoadWinConditions(multipleWinCondition, this.levelLoaded.puzzle[i].objectives);
+                            // Objectives are read with levelPosition, the same index the
+                            // backgrounds use.
+                            LoadWinConditions(multipleWinCondition, this.levelLoaded.puzzle[bPrefab.levelPosition].objectives);
                             // Every board gets the same move limit, because it is taken from the
                             // level and not from the board's puzzle entry.
                             LoadLoseConditions(loseCondition, this.levelLoaded);
