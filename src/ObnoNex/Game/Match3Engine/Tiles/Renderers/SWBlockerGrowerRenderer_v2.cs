@@ -21,6 +21,8 @@ namespace ObnoNex.Game.Match3Engine.Tiles.Renderers
 
         private bool initiated;
 
+        private int redrawVersion;
+
         protected override void Start()
         {
             base.Start();
@@ -61,6 +63,7 @@ namespace ObnoNex.Game.Match3Engine.Tiles.Renderers
             List<AbstractTile> listToRenderOthers = new List<AbstractTile>();
             if (this.ownerTile != null)
             {
+                redrawVersion++;
                 // The cast assumes the board piece is a Match3BoardPiece; any other type gives
                 // null and the next line throws.
                 var thisBoardPiece = this.ownerTile.BoardPiece as Match3BoardPiece;
@@ -385,13 +388,14 @@ namespace ObnoNex.Game.Match3Engine.Tiles.Renderers
 
         /// <summary>
         /// Runs after the given delay. It first clears the whole group and then shows the one
-        /// chosen object. If the object has been destroyed in the meantime, the whole step is
-        /// skipped and the group is left unchanged.
+        /// chosen object. If the object has been destroyed in the meantime, or a newer redraw has
+        /// run, the whole step is skipped and the group is left unchanged.
         /// </summary>
         private void DelayActive(GameObject go, GrowerParts parts, float time = 0)
         {
+            int version = redrawVersion;
             Singleton<RenneZoUtils>.Instance.DoAfterSeconds(time, () => {
-                if (go != null) 
+                if (go != null && version == redrawVersion) 
                 {
                     parts.EnableAll(false);
                     go.SetActive(true);
@@ -400,14 +404,16 @@ namespace ObnoNex.Game.Match3Engine.Tiles.Renderers
         }
 
         /// <summary>
-        /// Clears every group except the one passed in, after the given delay. The groups do not
+        /// Clears every group except the one passed in, after the given delay, unless a newer
+        /// redraw has run by then. The groups do not
         /// override Equals, so the check compares references and is true only for the same field
         /// instance.
         /// </summary>
         private void DeactiveAllWithout(GrowerParts noDeactive, float time = 0)
         {
+            int version = redrawVersion;
             Singleton<RenneZoUtils>.Instance.DoAfterSeconds(time, () => {
-                if (noDeactive != null)
+                if (noDeactive != null && version == redrawVersion)
                 {
                     if (!noDeactive.Equals(alone)) alone.EnableAll(false);
                     if (!noDeactive.Equals(left)) left.EnableAll(false);
