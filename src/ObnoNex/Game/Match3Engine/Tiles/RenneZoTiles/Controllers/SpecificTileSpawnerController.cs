@@ -92,6 +92,7 @@ namespace ObnoNex.Game.Match3Engine.Tiles.RenneZoTiles.Controllers
 			canSpawn = false;
 			tilesSpawnedThisTurn = 0;
 			tileTypeCount = 0;
+			totalTilesDestroyed = 0;
 
 			toIgnoreTypes = new List<int>();
 
