@@ -335,6 +335,7 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory {
             // cancelling the bounce.
             if (RenneZoUtils.IsInstanceValid && this != null) {
                 RenneZoUtils.Instance.CancelInvoke(this, DoBounce);
+                RenneZoUtils.Instance.CancelInvoke(this, DoLookAtCameraWorried);
             }
         }
         private void ScoreSystem_OnScoreUpdated() {
@@ -396,9 +397,10 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.ActorsCoreMemory {
         /// Called from Match3Logic.OnStableBoard.
         /// </summary>
         private void HandleOnStableBoard() {
-            // Assumes the lose condition is LoseMoves; 10 or fewer moves left switches to HardTime
+            // With a LoseMoves lose condition, 10 or fewer moves left switches to HardTime
             // unless the level is already won.
-            if ((Match3Manager.Instance.LoseCondition as LoseMoves).RemainingMoves <= 10) {
+            LoseMoves loseMoves = Match3Manager.Instance.LoseCondition as LoseMoves;
+            if (loseMoves != null && loseMoves.RemainingMoves <= 10) {
                 if (fsm.GetCurrentState() != hardTimeState && fsm.GetCurrentState() != winState) {
                     ChangeStateToHardTime();
                 }
