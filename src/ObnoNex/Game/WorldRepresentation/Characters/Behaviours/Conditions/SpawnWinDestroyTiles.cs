@@ -31,7 +31,8 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Conditions
                         {
                             // Only settled tiles qualify: anything switching, being destroyed,
                             // matched or broken is already leaving its cell.
-                            if (tempData[fil, column].Tile != null
+                            if (tempData[fil, column] != null
+                                && tempData[fil, column].Tile != null
                                 && !tempData[fil, column].Tile.cantBeTarget
                                 && tempData[fil, column].Tile.tileColor == tilePair.tileColor
                                 && !tempData[fil, column].Tile.isTileSwitching
