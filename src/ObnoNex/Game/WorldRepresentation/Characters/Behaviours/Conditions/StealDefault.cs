@@ -23,7 +23,8 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours.Conditions
                 {
                     // Unlike the other target pickers, this does not skip tiles that are
                     // switching, destroying, matched or broken.
-                    if (tempData[fil, column].Tile != null
+                    if (tempData[fil, column] != null
+                        && tempData[fil, column].Tile != null
                         && tempData[fil, column].Tile.tileType == TileType.Normal
                         && !tempData[fil, column].Tile.cantBeTarget)
                     {
