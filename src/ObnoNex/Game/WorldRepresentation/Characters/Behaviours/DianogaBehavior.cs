@@ -230,6 +230,7 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
             IsBlockingShuffle = false;
 			SendSpecificTileToUI.ShutDownSpecificTileSenderToUI(this.destroyCondition.tilePair);
 
+            DianogaTentacleBehaviour.OnTentacleEnded -= HandleOnTentacleEnded;
             StartCoroutine(DianogaDeathAnims());
 
             ChangeStateToDead();
