@@ -191,9 +191,8 @@ namespace ObnoNex.Game.WorldRepresentation.Layout.Jakku
 
         private bool IsClose()
         {
-            // Measures this object's position while Walk moves reyAnimator's transform, so both
-            // must be the same object for the end check to work.
-            return (transform.position - displacementEnd.position).sqrMagnitude < 0.5f;
+            // Measures the position of reyAnimator's transform, which is the one Walk moves.
+            return (reyAnimator.transform.position - displacementEnd.position).sqrMagnitude < 0.5f;
         }
 
         private IEnumerator Walk()
