@@ -140,8 +140,6 @@ namespace ObnoNex.Maps
 			{
 				AssetBundleDownloadManager.LoadAssetBundle(heroicImagesBundle, false, null);
 			}
-
-				AssetBundleDownloadManager.LoadAssetBundle(heroicImagesBundle, false, null);
 		}
 
 		IEnumerator ActiveMapCameraNextFrame()
@@ -239,11 +237,15 @@ namespace ObnoNex.Maps
 		}
 
 		/// <summary>
-		/// Runs on every window exit, including the two popups that did not lock, so the counter
-		/// may go below zero; EnableInput clamps it at zero.
+		/// Runs on every window exit except the two popups that did not lock, so each unlock
+		/// matches a lock; EnableInput clamps the counter at zero.
 		/// </summary>
 		void HandleOnExitWindow(WindowId windowId)
 		{
+			if (windowId == WindowId.BoxUpTutorialPopup)
+				return;
+			if (windowId == WindowId.MissionsPopup)
+				return;
 			StartCoroutine(ExitWindowDelayed());
 		}
 
