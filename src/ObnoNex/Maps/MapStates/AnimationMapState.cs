@@ -199,6 +199,7 @@ namespace ObnoNex.Maps.MapStates
         private void InitScanning() 
         {
             scanningTimer = 0;
+            scanningWasFinished = false;
 
             cameraPosition = myOwner.cameraMap.transform.position;
 			myOwner.moveCameraBehaviour.enabled = true;
@@ -268,13 +269,13 @@ namespace ObnoNex.Maps.MapStates
 
         private void UpdateBases()
         {
-            for(int i = 0; i < bases.Length; i++) 
+            for(int i = 0; bases != null && i < bases.Length; i++) 
             {
                 // The Lerp clamps t, so falloff holds at baseFinalFallof even if the timer
                 // overshoots 1.
                 bases[i].fallof = Mathf.Lerp(0, baseFinalFallof, scanningTimer);
             }
-            for(int i = 0; i < heroics.Length; i++) 
+            for(int i = 0; heroics != null && i < heroics.Length; i++) 
             {
                 heroics[i].fallof = Mathf.Lerp(0, baseFinalFallof, scanningTimer);
             }
