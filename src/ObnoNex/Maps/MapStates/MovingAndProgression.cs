@@ -126,6 +126,7 @@ namespace ObnoNex.Maps.MapStates
         #region ON COMMAND EVENTS
         public void HandleOnAutoMovingEnded(bool isForced)
         {
+            MovePathCameraBehaviour.OnAutoMovingEnded -= HandleOnAutoMovingEnded;
             // Stored so ManageRate can skip popups when the user interrupted the auto-move.
             this.isForced = isForced;
             
@@ -146,6 +147,7 @@ namespace ObnoNex.Maps.MapStates
 
         private void EndMoving()
         {
+            MovePathCameraBehaviour.OnAutoMovingEnded -= HandleOnAutoMovingEnded;
             // The live blackboard flags are cleared so the next visit to the map does not replay
             // progression; the state keeps its cached copies.
             Singleton<BlackBoard>.Instance.isWin = false;
