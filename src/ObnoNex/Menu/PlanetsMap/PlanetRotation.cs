@@ -20,6 +20,11 @@ namespace ObnoNex.Menu.PlanetsMap
 
         private Vector3 targetRotation;
 
+        private void Awake()
+        {
+            targetRotation = transform.localRotation.eulerAngles;
+        }
+
         /// <summary>
         /// Adds speed times frame time to the current Euler angle on each enabled axis. Disabled
         /// axes are reset to 0 every frame.
@@ -33,19 +38,19 @@ namespace ObnoNex.Menu.PlanetsMap
 
         float GetX()
         {
-            // Adding to eulerAngles read back from a quaternion can behave oddly near the 90
-            // degree limit on the X axis.
-            return transform.localRotation.eulerAngles.x + (Time.deltaTime * rotationSpeedX);
+            // The angle is accumulated locally rather than read back from the quaternion,
+            // which would fold near the 90 degree limit on the X axis.
+            return targetRotation.x + (Time.deltaTime * rotationSpeedX);
         }
 
         float GetY()
         {
-            return transform.localRotation.eulerAngles.y + (Time.deltaTime * rotationSpeedY);
+            return targetRotation.y + (Time.deltaTime * rotationSpeedY);
         }
 
         float GetZ()
         {
-            return transform.localRotation.eulerAngles.z + (Time.deltaTime * rotationSpeedZ);
+            return targetRotation.z + (Time.deltaTime * rotationSpeedZ);
         }
     }
 }
