@@ -47,8 +47,8 @@ namespace ObnoNex.Missions.View
         /// </summary>
         private int playingRewardsCount;
         /// <summary>
-        /// Guards ExecuteMapMissionsProcess. It is only reset to false when a planet starts
-        /// loading, so setting it also makes later calls return early.
+        /// Guards ExecuteMapMissionsProcess. It is reset to false when a sequence finishes or a
+        /// planet starts loading, so while it is set later calls return early.
         /// </summary>
         private bool runningMissionProcess;
         /// <summary>
@@ -169,6 +169,7 @@ namespace ObnoNex.Missions.View
         {
             if (runningMissionProcess) return;
 
+            runningMissionProcess = true;
             StartCoroutine(MapMissionsProcessLogic(newCollectTileMissionId, newCollectTileSpriteName, newActiveMissionId, newCompletedMissionId, newPulsatingMissionId));
         }
 
@@ -271,9 +272,11 @@ namespace ObnoNex.Missions.View
         private void HandleOnStartLoadingPlanet(string planet)
         {
             StopDroidBayMissionsView();
-            // Cancels any running sequence mid-wait. Its handlers may stay subscribed, and the
-            // input lock and the finish event are not undone here.
+            // Cancels any running sequence mid-wait, then drops its handlers and releases the input
+            // lock. The finish event is not raised, so its mission ids stay unsaved and show again.
             StopAllCoroutines();
+            DesubscribeMapProccessEvents();
+            UnlockInput();
             // The -1 marks the count as not tracking any reward batch.
             playingRewardsCount = -1;
             runningMissionProcess = false;
@@ -370,6 +373,8 @@ namespace ObnoNex.Missions.View
             // Drops any one-shot handler whose event never fired, for example after a step exited
             // early.
             DesubscribeMapProccessEvents();
+
+            runningMissionProcess = false;
 
             if (OnFinishMapMissionsProcess != null)
             {
