@@ -89,6 +89,10 @@ namespace ObnoNex.PowerUps.Abstract
 				powerUpActionInst.OnActionComplete -= HandleOnActionComplete;
 				powerUpActionInst.OnManualPartEnded -= HandleOnManualPartEnded;
 			}
+
+			Match3Logic.OnLoseConditionReached -= HandleOnLoseConditionReached;
+			Match3Logic.OnLoseConditionReachedSolved -= HandleOnLoseConditionReachedSolved;
+			Match3Logic.OnFreeFall -= HandleOnFreeFall;
 		}
 
 		public abstract void UpdateUses();
