@@ -106,9 +106,12 @@ namespace ObnoNex.RewardsSystem
 			}
 
 			// Marks the two bundled chapters as already present so AreLevelsDownloaded never tries
-			// to fetch them online; these keys must match the chapter names used for the folders.
-			PlayerPrefs.SetInt("Jakku_levelsJson", 1);
-            PlayerPrefs.SetInt("Jakku Level 0_levelsJson", 1);
+			// to fetch them online, keeping a newer version DownloadLevels stored; these keys must
+			// match the chapter names used for the folders.
+			if (PlayerPrefs.GetInt("Jakku_levelsJson", 0) == 0)
+				PlayerPrefs.SetInt("Jakku_levelsJson", 1);
+            if (PlayerPrefs.GetInt("Jakku Level 0_levelsJson", 0) == 0)
+                PlayerPrefs.SetInt("Jakku Level 0_levelsJson", 1);
 			PlayerPrefs.Save();
 
             configurationLoaded = true;
@@ -131,11 +134,11 @@ namespace ObnoNex.RewardsSystem
                 fromConfig = Resources.Load("Json/Levels") as TextAsset;
                 ExternalDataController.SaveDataInPath(DordaTo.JSON_PERSISTENT_FULL_PATH, levelsFileName, fromConfig.text);
 
-                if (Directory.Exists(DordaTo.JSON_PERSISTENT_FULL_PATH + "Jakku"))
-                    Directory.Delete(DordaTo.JSON_PERSISTENT_FULL_PATH + "Jakku", true);
+                if (Directory.Exists(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku"))
+                    Directory.Delete(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku", true);
 
-                if (Directory.Exists(DordaTo.JSON_PERSISTENT_FULL_PATH + "Jakku Level 0"))
-                    Directory.Delete(DordaTo.JSON_PERSISTENT_FULL_PATH + "Jakku Level 0", true);
+                if (Directory.Exists(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku Level 0"))
+                    Directory.Delete(DordaTo.LEVELS_PERSISTENT_FULL_PATH + "Jakku Level 0", true);
 
 				if (Directory.Exists(DordaTo.TRANSLATION_PERSISTENT_FULL_PATH))
 					Directory.Delete(DordaTo.TRANSLATION_PERSISTENT_FULL_PATH, true);
