@@ -88,6 +88,7 @@ namespace ObnoNex.RewardsSystem.Rewards
 
 			if (disableAnimation)
 			{
+				LaunchFinishAsyncExecution();
 				yield break;
 			}
 
@@ -106,6 +107,7 @@ namespace ObnoNex.RewardsSystem.Rewards
 			// launch sound plays.
 			if (go == null || droidBayWindow == null)
 			{
+				LaunchFinishAsyncExecution();
 				yield break;
 			}
 
