@@ -348,6 +348,11 @@ namespace ObnoNex.RewardsSystem.Rewards
                 yield return null;
             }
 
+            if (MapFSM.IsInstanceValid)
+            {
+                MapFSM.Instance.animationMapState.lockAutoMove = false;
+            }
+
             // heroicLevelButton is assigned inside MoveToHeroic. It stays null if MoveToHeroic
             // stopped early because MapFSM was gone.
             if (heroicLevelButton != null)
@@ -381,6 +386,7 @@ namespace ObnoNex.RewardsSystem.Rewards
             // particle is created.
             if (disableAnimation)
             {
+                LaunchFinishAsyncExecution();
                 return true;
             }
 
