@@ -49,6 +49,8 @@ namespace ObnoNex.RewardsSystem.Rewards
             Singleton<DordaTo>.Instance.memoryCard.inbox.RemoveReward(location, reward.name);
             Singleton<DordaTo>.Instance.SaveGame();
 
+            StartCoroutine(LogiChain());
+
             return true;
         }
 
