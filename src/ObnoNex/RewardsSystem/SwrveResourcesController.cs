@@ -579,9 +579,8 @@ namespace ObnoNex.RewardsSystem
                 case "mapnodessettings":
                     conf.SetMapNodeSettings(conf.progression.DeserializeNodesFromJson(data));
                     break;
-                // Callers lower-case keys, so this mixed-case key is never matched from those
-                // paths.
-                case "costHardCoinsPerTime":
+                // Callers lower-case keys, so this key is written in lower case.
+                case "costhardcoinspertime":
                     conf.settings.CostHardCoinsPerTime = conf.settings.DeserializeCostHardCoinsPerTime(data);
                     break;
             }
