@@ -1054,9 +1054,9 @@ namespace ObnoNex.UI
             // The index passed is this frame's position in goalFrames, so it matches the anchor
             // used by ConfigureGoalFrame.
             gf.InitComponent(winCond, spr, text, usesSendSpecific, _tilePair, goalFrames.Count - 1);
-            // Only the first goal frame overall keeps its tile sender for a sequential goal;
-            // frames after it are shut down.
-            if (winCond is WinCollectTilesSequential && goalFrames.Count > 1)
+            // Only the first frame of a sequential goal keeps its tile sender; its later
+            // frames are shut down.
+            if (winCond is WinCollectTilesSequential && frames.Count > 1)
             {
                 gf.DesubscribeAndShutDownSpecificTileSender();
             }
