@@ -30,6 +30,7 @@ namespace ObnoNex.UI.Planet
 
         private List<Animator> animators;
         private Dictionary<Animator, string> animatorStates;
+        private List<GameObject> spawnedIcons;
 
         /// <summary>
         /// Unity calls this when the component is reset in the editor, to fill in default mirrored
@@ -128,7 +129,7 @@ namespace ObnoNex.UI.Planet
             }
 
             // With exactly two rewards, both slots are placed at their configured x positions.
-            // Otherwise the right slot is hidden, and it is never shown again in this method.
+            // Otherwise the right slot is hidden.
             if (tier.Count == 2) 
             {
                 if (left_RewardUi != null) 
@@ -139,6 +140,7 @@ namespace ObnoNex.UI.Planet
                 if (right_RewardUi != null) 
                 {
                     right_RewardUi.rectTransform.anchoredPosition3D = new Vector3(rewardsDetailedPositions[1].x, right_RewardUi.rectTransform.anchoredPosition3D.y, right_RewardUi.rectTransform.anchoredPosition3D.z);
+                    right_RewardUi.rectTransform.gameObject.SetActive(true);
                 }
 
                 if (separator) 
@@ -170,6 +172,18 @@ namespace ObnoNex.UI.Planet
             // current icons.
             animatorStates = new Dictionary<Animator, string>();
 
+            if (spawnedIcons != null) 
+            {
+                foreach (GameObject spawned in spawnedIcons) 
+                {
+                    if (spawned != null) 
+                    {
+                        Destroy(spawned);
+                    }
+                }
+            }
+            spawnedIcons = new List<GameObject>();
+
             foreach (Reward reward in tier) 
             {
                 if (index == 0) 
@@ -184,9 +198,10 @@ namespace ObnoNex.UI.Planet
                 if (rewardIcon != null) 
                 {
                     string prefabName = Singleton<DordaTo>.Instance.configuration.settings.GetIconFromKeyAndQuantity(reward.name, reward.quantity);
-                    // Each call instantiates new icon prefabs under the slot, and earlier ones are
-                    // not removed here.
+                    // Each call instantiates new icon prefabs under the slot; those from the
+                    // previous call are destroyed above.
                     GameObject item = Instantiate(Resources.Load("Game/Items/" + prefabName) as GameObject);
+                    spawnedIcons.Add(item);
                     item.transform.SetParent(rewardIcon);
                     (item.transform as RectTransform).anchoredPosition3D = Vector3.zero;
                     (item.transform as RectTransform).localScale = Vector3.one;
@@ -229,6 +244,7 @@ namespace ObnoNex.UI.Planet
                 if (right_big_reward_icon) 
                 {
                     (right_big_reward_icon.transform as RectTransform).anchoredPosition3D = new Vector3(rewardsIconsPositions[1].x, (right_big_reward_icon.transform as RectTransform).anchoredPosition3D.y, (right_big_reward_icon.transform as RectTransform).anchoredPosition3D.z);
+                    right_big_reward_icon.gameObject.SetActive(true);
                 }
             }
             else 
