@@ -121,7 +121,7 @@ namespace ObnoNex.UI.PopUps
         {
             // The prefab is picked by reward count, e.g. 3 rewards loads "AlbumDetailItem_x3".
             GameObject source = Resources.Load<GameObject>(string.Format("{0}{1}", ALBUM_DETAIL_ITEM_PREFIX, rewards.Count));
-            GameObject albumDetailInstance = GameObject.Instantiate<GameObject>(source);
+            GameObject albumDetailInstance = source != null ? GameObject.Instantiate<GameObject>(source) : null;
             if (albumDetailInstance == null)
             {
                 Debug.LogError("No existe AlbumDetailItem con la cantidad de items de" + rewards.Count);
