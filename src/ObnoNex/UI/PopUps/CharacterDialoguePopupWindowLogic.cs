@@ -64,8 +64,8 @@ namespace ObnoNex.UI.PopUps
             }
 
 
-            // On load failure characterInstance stays null, so WaitAndExit would then throw on
-            // exit.
+            // On load failure characterInstance stays null, so WaitAndExit skips the character's
+            // disappear animation on exit.
             if (prefab == null)
             {
                 Debug.LogError("[CharacterDialoguePopupWindowLogic] ERROR: Character prefab could not be loaded");
@@ -94,7 +94,10 @@ namespace ObnoNex.UI.PopUps
         {
             // Both exit animations start before the wait so they play while the popup is still
             // open.
-            characterInstance.GetComponentInChildren<CharacterDialogueController>().Disappear();
+            if (characterInstance != null)
+            {
+                characterInstance.GetComponentInChildren<CharacterDialogueController>().Disappear();
+            }
             (Singleton<WindowManager>.Instance.CurrentPopup.WindowViewConfigurator as CharacterDialogueWindowConfigurator).QuitBackground();
             yield return new WaitForSeconds(waitTime);
             base.ExitButton();
