@@ -16,6 +16,9 @@ namespace ObnoNex.UI.PopUps
         public Animator backgroundAnimator;
         public Animator[] hologramProgress;
 
+        private WindowId exitWindowId;
+        private string exitVoFx;
+
         protected override void DynamicConfigure(WindowViewConfiguration conf)
         {
             base.DynamicConfigure(conf);
@@ -45,15 +48,12 @@ namespace ObnoNex.UI.PopUps
             WindowId myId = Singleton<WindowManager>.Instance.CurrentPopup.WindowId;
             (Singleton<WindowManager>.Instance.CurrentPopup.WindowLogic as CharacterDialoguePopupWindowLogic).InstantiateCharacter(bundle, prefab);
 
-            // Replays the voice line on exit. A new handler is added on every configure and never
-            // removed, so handlers pile up across openings.
-            RenneZoWindowLogic.OnExit += (id) =>
-            {
-                if (id.Equals(myId))
-                {
-                    Singleton<DordaTo>.Instance.c3POAudiosManager.PlayVO(voFx, 0);
-                }
-            };
+            // Replays the voice line on exit. The handler is registered once per configurator and
+            // removes itself after its popup closes.
+            exitWindowId = myId;
+            exitVoFx = voFx;
+            RenneZoWindowLogic.OnExit -= OnWindowExit;
+            RenneZoWindowLogic.OnExit += OnWindowExit;
 
             messageText.text = message;
 
@@ -65,6 +65,15 @@ namespace ObnoNex.UI.PopUps
             }
 
             
+        }
+
+        private void OnWindowExit(WindowId id)
+        {
+            if (id.Equals(exitWindowId))
+            {
+                RenneZoWindowLogic.OnExit -= OnWindowExit;
+                Singleton<DordaTo>.Instance.c3POAudiosManager.PlayVO(exitVoFx, 0);
+            }
         }
 
         public void QuitBackground()
