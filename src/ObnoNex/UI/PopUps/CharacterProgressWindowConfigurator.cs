@@ -404,7 +404,11 @@ namespace ObnoNex.UI.PopUps
 
         public void ChangeCurrentLevelText()
         {
-            currentLevelText.text = "LEVEL " + (currentLevel + 1);
+            string levelText = string.Format(DordaTo.Instance.localization.Get("level"), currentLevel + 1);
+            if (DordaTo.Instance.localization.IsRomanic)
+                currentLevelText.text = levelText;
+            else
+                currentLevelTextNonRomanic.text = levelText;
         }
 
         /// <summary>
