@@ -89,7 +89,7 @@ namespace ObnoNex.UI.PopUps
             }
 
             string characeterBundle = characterViewConfiguration.characterBundle;
-            string characterPrefabName = characterViewConfiguration.characterPrefabName;
+            string characterPrefabName = characterViewConfiguration.characterPrefabName ?? string.Empty;
             if (!string.IsNullOrEmpty(characeterBundle) || !string.IsNullOrEmpty(characterPrefabName))
             {
                 InstantiateCharacter(characeterBundle, characterPrefabName);
