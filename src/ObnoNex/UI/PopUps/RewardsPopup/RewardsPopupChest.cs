@@ -83,6 +83,12 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
 			}
 
 			// chestController stays null if loading failed or the prefab lacks the component.
+			if (chestController == null)
+			{
+				Debug.LogError("Chest controller not found: " + box.prefabName);
+				yield break;
+			}
+
 			chestController.EnterChest(callback);
 		}
 
