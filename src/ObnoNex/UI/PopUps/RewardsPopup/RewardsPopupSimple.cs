@@ -114,6 +114,7 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
 		public IEnumerator CloseAll()
 		{
 			//rewards items
+			int pendingMoves = simpleRewards.Count;
 			for (int i = simpleRewards.Count - 1; i >= 0; i--)
 			{
 				SimpleReward reward = simpleRewards[i];
@@ -123,8 +124,9 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
 				reward.MoveTo(configuration, exitUI, Singleton<WindowManager>.Instance.Canvas.worldCamera, () =>
 				{
 					simpleRewards.Remove(reward);
+					pendingMoves--;
 					
-					if (simpleRewards.Count == 0)
+					if (pendingMoves == 0)
 					{
 						var rp = Singleton<WindowManager>.Instance.CurrentPopup.GameObject.GetComponent<RewardsPopupWindowView>();
 						
@@ -136,8 +138,8 @@ namespace ObnoNex.UI.PopUps.RewardsPopup
 				yield return new WaitForSeconds(Random.Range(0.1f, 0.3f));
 			}
 			
-			// Clearing here runs before the delayed move callbacks, so their Remove finds nothing
-			// and Count is already 0.
+			// Clearing here runs before the delayed move callbacks; they count pendingMoves, not
+			// simpleRewards.Count.
 			simpleRewards.Clear();
 		}
 		
