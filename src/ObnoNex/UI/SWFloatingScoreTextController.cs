@@ -26,10 +26,11 @@ namespace ObnoNex.UI
         protected override IEnumerator AnimateGradient(){
             float time = 0f;
             yield return new WaitForSeconds(timeDisplayed);
-            // time never changes inside the loop, so once the wait ends this coroutine keeps
-            // yielding every frame.
+            // Once the wait ends, animValue follows the elapsed fading time every frame.
             while (time <= timeFading)
             {
+                time += Time.deltaTime;
+                animValue = Mathf.InverseLerp(0f, timeFading, time);
                 yield return null;
             }
         }
