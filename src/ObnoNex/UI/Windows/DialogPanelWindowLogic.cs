@@ -182,9 +182,10 @@ namespace ObnoNex.UI.Windows
 		{
 			if (pendingAction != null) 
 			{
-				// The stored action is never cleared, so it runs again if the window is hidden
-				// again.
-				pendingAction ();
+				// The stored action is cleared before it runs, so it runs only once.
+				System.Action action = pendingAction;
+				pendingAction = null;
+				action ();
 			}
 
 			base.WindowHidden (window);
