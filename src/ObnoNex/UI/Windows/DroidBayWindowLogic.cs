@@ -57,6 +57,10 @@ namespace ObnoNex.UI.Windows
 		/// CloseMissionsPopup returns.
 		/// </summary>
 		private bool _hideMissionsButtonAfterClose = false;
+		/// <summary>
+		/// Handle of the pending delayed open, if any.
+		/// </summary>
+		private Coroutine _showMissionPopupDelayedCoroutine = null;
 
 		#endregion Private Fields
 
@@ -253,15 +257,18 @@ namespace ObnoNex.UI.Windows
 
 			this.showingMissionsPopup = true;
 
-			// Stopping by name only works because the delayed coroutine is started from a method
-			// with the same name.
-			this.StopCoroutine("ShowMissionPopupDelayed");
+			// Any pending delayed open is stopped through its stored handle.
+			if (this._showMissionPopupDelayedCoroutine != null)
+			{
+				this.StopCoroutine(this._showMissionPopupDelayedCoroutine);
+				this._showMissionPopupDelayedCoroutine = null;
+			}
 
 			if (isDelayed)
 			{
 				// The flag is already true during the wait, so the delayed open cannot be queued
 				// twice.
-				this.StartCoroutine(this.ShowMissionPopupDelayed(missionsIdToShow, missionsIdToDisableEntryAnim));
+				this._showMissionPopupDelayedCoroutine = this.StartCoroutine(this.ShowMissionPopupDelayed(missionsIdToShow, missionsIdToDisableEntryAnim));
 			}
 			else
 			{
@@ -281,6 +288,12 @@ namespace ObnoNex.UI.Windows
 			}
 
 			this.showingMissionsPopup = false;
+
+			if (this._showMissionPopupDelayedCoroutine != null)
+			{
+				this.StopCoroutine(this._showMissionPopupDelayedCoroutine);
+				this._showMissionPopupDelayedCoroutine = null;
+			}
 
 			this._hideMissionsButtonAfterClose = hideMissionsButtonAfterClose;
 
@@ -318,6 +331,7 @@ namespace ObnoNex.UI.Windows
 		{
 			yield return new WaitForSeconds(this.timeToOpenMissionPopup);
 
+			this._showMissionPopupDelayedCoroutine = null;
 			this.OpenMissionsPopup(missionsIdToShow, missionsIdToDisableEntryAnim);
 		}
 
@@ -332,8 +346,8 @@ namespace ObnoNex.UI.Windows
 			if (missionsData == null
 				|| missionsData.Count == 0)
 			{
-				// The flag set by ShowMissionsPopup stays true here, so later show requests are
-				// ignored until CloseMissionsPopup runs.
+				// Nothing opens, so the flag set by ShowMissionsPopup is cleared.
+				this.showingMissionsPopup = false;
 				return;
 			}
 
