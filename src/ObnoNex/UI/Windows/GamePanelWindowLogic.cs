@@ -34,9 +34,13 @@ namespace ObnoNex.UI.Windows
         protected override void WindowHidden(Window window)
         {
             // Exit wins if both were requested; the action runs before the base hide handling.
-            if (pendingExit)
+            bool exit = pendingExit;
+            bool retry = pendingRetry;
+            pendingExit = false;
+            pendingRetry = false;
+            if (exit)
                 DoExit();
-            else if (pendingRetry)
+            else if (retry)
                 DoRetry();
 
             base.WindowHidden(window);
