@@ -319,9 +319,9 @@ namespace ObnoNex.UI.Windows
                 seconds = ElmeNex.Core.Utils.Singleton<ObnoNex.Utils.RenneZoUtils>.Instance.GetSeconds(time);
                 timeInfoText.text = ElmeNex.Core.Utils.Singleton<ObnoNex.Utils.RenneZoUtils>.Instance.GetStringFromSeconds(seconds);
 
-                // Reprices only at exact minute boundaries and only when the minute actually
-                // changes, so the text is not rewritten every frame.
-                if (seconds % 60 == 0 && minute != seconds / 60)
+                // Reprices only when the whole minute actually changes, so the text is not
+                // rewritten every frame.
+                if (minute != seconds / 60)
                 {
                     hardCoinCostText.text = ElmeNex.Core.Utils.Singleton<ObnoNex.AppManager.DordaTo>.Instance.configuration.settings.GetCostPerMinute(seconds / 60).ToString();
                     minute = seconds / 60;
