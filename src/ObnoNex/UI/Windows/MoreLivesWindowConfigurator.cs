@@ -112,6 +112,11 @@ namespace ObnoNex.UI.Windows
 		{
 			bool isLifeAtMax = DordaTo.Instance.healthController.IsLifeAtMax();
 
+			this.refillButton.gameObject.SetActive(true);
+			this.unlimitedOkButton.gameObject.SetActive(false);
+			this.normalTimer.SetActive(true);
+			this.unlimitedTimer.SetActive(false);
+
 			// Exactly one of the two panels is active.
 			this.notFullPanel.SetActive(!isLifeAtMax);
 			this.fullPanel.SetActive(isLifeAtMax);
