@@ -110,13 +110,6 @@ namespace ObnoNex.UI.Windows
                 AudioEventsBroadcaster.SendAudioEvent(this.appearAudioEvent, MasterSoundManager.EventOption.PLAY);
             }
 
-            // OnEntryAnimationEnded is raised when any animation starts, for both entry and exit,
-            // and not when it ends.
-            if (OnEntryAnimationEnded != null)
-            {
-                OnEntryAnimationEnded(this.Window.WindowId);
-            }
-
             base.WindowAnimationStarted(window, guiAnimationContext);
         }
 
@@ -147,6 +140,12 @@ namespace ObnoNex.UI.Windows
             if (window.WindowId == this.Window.WindowId && guiAnimationContext == GUIAnimationContext.Exit && OnExitAnimationEnded != null)
             {
                 OnExitAnimationEnded(this.Window.WindowId);
+            }
+
+            // Only this window's own entry animation raises OnEntryAnimationEnded, once it ends.
+            if (window.WindowId == this.Window.WindowId && guiAnimationContext == GUIAnimationContext.Entry && OnEntryAnimationEnded != null)
+            {
+                OnEntryAnimationEnded(this.Window.WindowId);
             }
 
             base.WindowAnimationEnded(window, guiAnimationContext);
