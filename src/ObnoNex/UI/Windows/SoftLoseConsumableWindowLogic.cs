@@ -60,8 +60,8 @@ namespace ObnoNex.UI.Windows
         public static event Action OnLoseGame;
 
         /// <summary>
-        /// Runs on every pre-show, so the timer handler is added once per showing. OnDestroy
-        /// removes only one of these additions.
+        /// Runs on every pre-show; the timer handler is removed before it is added, so only one
+        /// subscription is held. OnDestroy removes it.
         /// </summary>
         public void Initialize()
         {
@@ -69,6 +69,7 @@ namespace ObnoNex.UI.Windows
 
             // Listeners for updating the life counter
 
+            HealthController.OnTimerReachedZero -= UpdateLifeCounter;
             HealthController.OnTimerReachedZero += UpdateLifeCounter;
             UpdateLifeCounter();
 
