@@ -237,6 +237,10 @@ namespace ObnoNex.UI.Windows.Store
             // The first bundle is built twice: once in the first slot, and again as index 0 of the
             // full list. Example: three bundles give four instances, one visible and three in the
             // hidden list.
+            if (firstBundleShopItemsContent != null)
+            {
+                firstBundleShopItemsContent.gameObject.SetActive(true);
+            }
             GenerateBundleStoreItem(bundlesStoreInfoList[0], firstBundleShopItemsContent);
 
             if (bundlesStoreInfoList.Count > 1)
