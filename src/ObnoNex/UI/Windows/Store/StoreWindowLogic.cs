@@ -52,6 +52,8 @@ namespace ObnoNex.UI.Windows.Store
             {
                 WindowManager.Instance.Back(true, NavigationActionPriority.ExecuteIfReady);
                 pendingContinue = false;
+                if (OnStoreClosed != null)
+                    OnStoreClosed();
             }
         }
 
@@ -91,6 +93,9 @@ namespace ObnoNex.UI.Windows.Store
                         if (pendingContinue)
                         {
                             WindowManager.Instance.Back(true, NavigationActionPriority.ExecuteIfReady);
+                            pendingContinue = false;
+                            if (OnStoreClosed != null)
+                                OnStoreClosed();
                         }
                         break;
                 }
