@@ -1176,9 +1176,11 @@ namespace ObnoNex.Utils {
 					id = GOAL_TYPE_MULTI;
 				}
 				foreach (AbstractWinConditionSerializer winCondition in dictionaryQuantityAndSpritesPerGoal.Keys) {
-					// GetData is called again without the null check used above, so an objective
-					// whose data is null throws here.
+					// GetData is called again; an objective whose data is null is skipped here.
 					winConditionData = winCondition.GetData ( );
+					if (winConditionData == null) {
+						continue;
+					}
 					boardGoals = new GoalWinConditionData();
 					boardGoals.title = winConditionData.title;
 					boardGoals.id = id;
