@@ -111,7 +111,7 @@ namespace Game.Tests
             Assert.True((first.position - target.position).magnitude < 0.01f);
             Assert.True((second.position - target.position).magnitude < 0.01f);
             Assert.Equal(Vector3.zero, second.localScale);
-            Assert.Equal(2, done);
+            Assert.Equal(1, done);
 
             HeadlessHost.Advance(0.5f);
             Assert.True(sender == null);

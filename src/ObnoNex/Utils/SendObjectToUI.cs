@@ -64,6 +64,8 @@ namespace ObnoNex.Utils
 
         protected virtual IEnumerator MoveTo(Vector3 _destination, Action _OnDone)
         {
+            // The last object still there finishes the move; a missing one is skipped below.
+            int lastIndex = Array.FindLastIndex(objects, o => o != null);
             for (int a = 0; a < objects.Length; a++)
             {
                 if (objects[a] == null)
@@ -80,11 +82,12 @@ namespace ObnoNex.Utils
                           , pathType: PathType.CatmullRom, pathMode: PathMode.Full3D)
                     .SetEase(movementCurve);
 
-                // The lambda captures the loop variable itself, so it reads a's value when the
-                // tween finishes, not when it was created.
+                // The lambda captures a per-iteration copy of the index, so it reads the value
+                // from when the tween was created.
+                int index = a;
                 objects[a].DOScale(finalScale, duration).SetEase(scaleCurve).OnComplete(() =>
                 {
-                    if (a == objects.Length)
+                    if (index == lastIndex)
                     {
                         if (finalParticle != null)
                         {
