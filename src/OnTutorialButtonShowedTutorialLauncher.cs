@@ -27,8 +27,8 @@ public class OnTutorialButtonShowedTutorialLauncher : AbstractTutorialLauncher
 
         string id = tutorialButton.buttonId;
 
-        // An unset tutorialButtonId matches only a button whose buttonId is equally unset.
-        if (tutorialButtonId == id) {
+        // An unset tutorialButtonId matches any tutorial button.
+        if (string.IsNullOrEmpty (tutorialButtonId) || tutorialButtonId == id) {
             TutorialButton.OnShowTutorialButton -= HandleOnShowTutorialButton;
             PlayTutorialItems ();
         }
