@@ -131,10 +131,11 @@ public class OpenMissionsPopupTutorialItem : AbstractTutorialItem
 
     private DroidBayWindowLogic GetDroidBayUI()
     {
-        if (Singleton<WindowManager>.IsInstanceValid
-            && Singleton<WindowManager>.Instance.CurrentWindow != null
-            && Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic == null)
+        if (!Singleton<WindowManager>.IsInstanceValid
+            || Singleton<WindowManager>.Instance.CurrentWindow == null
+            || Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic == null)
         {
+            return null;
         }
 
         return Singleton<WindowManager>.Instance.CurrentWindow.WindowLogic as DroidBayWindowLogic;
