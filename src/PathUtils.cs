@@ -44,7 +44,7 @@ using System.IO;
 	        }
 	        // Returns everything before the last '/', without it. For example, "a/b/c.png" gives
 	        // "a/b".
-	        return fullPath.Substring(0, fullPath.LastIndexOf("/"));
+	        return fullPath.Substring(0, Math.Max(0, fullPath.LastIndexOf("/")));
 	    }
 	
 		/**
