@@ -141,6 +141,7 @@ public class PaymentsPopUpsManager : MonoBehaviour
     public void CloseVirtualStorePopUp()
     {
         if (Singleton<WindowManager>.Instance.IsReady &&
+            Singleton<WindowManager>.Instance.CurrentPopup != null &&
             Singleton<WindowManager>.Instance.CurrentPopup.WindowId == lastWindowId)
         {
             Singleton<WindowManager>.Instance.Back(true);
