@@ -221,8 +221,8 @@ public class PromotionsController : MonoBehaviour
 
 	/// <summary>
 	/// Scans every promotion that is in its time window and has device configs. Returns true at
-	/// once if the current promotion is still valid; otherwise the last such promotion in the list
-	/// becomes current.
+	/// once if the current promotion is still valid; otherwise the last such promotion that lists
+	/// this device becomes current.
 	/// </summary>
 	private bool CheckPromotions ()
 	{
@@ -235,9 +235,12 @@ public class PromotionsController : MonoBehaviour
 				{
 					return true;
 				}
-				this.currentPromotion = promotions[i];
 				this.storeDeviceConfigs = this.promotions[i].devicesConfig;
-				hasPromotion = UpdateDeviceConfig(promotions[i]);
+				if (UpdateDeviceConfig(promotions[i]))
+				{
+					this.currentPromotion = promotions[i];
+					hasPromotion = true;
+				}
 			}
 		}
 
@@ -259,10 +262,10 @@ public class PromotionsController : MonoBehaviour
 	private bool UpdateDeviceConfig(SwrvePromotionJson promotion)
 	{
 		string deviceId = Singleton<AppManager.DordaTo>.Instance.configuration.store.GetDeviceId();
-		currentStoreDevice = GetDeviceConfig(deviceId);
-		if(currentStoreDevice != null)
+		StoreDeviceConfig deviceConfig = GetDeviceConfig(deviceId);
+		if(deviceConfig != null)
 		{
-			currentStoreDevice = Singleton<AppManager.DordaTo>.Instance.configuration.store.ApplyConfig(currentStoreDevice);
+			currentStoreDevice = Singleton<AppManager.DordaTo>.Instance.configuration.store.ApplyConfig(deviceConfig);
 			return true;
 		}
 		return false;
@@ -441,7 +444,7 @@ public class PromotionsController : MonoBehaviour
 	{
 		// Every branch decrements the counter exactly once, so the total set above reaches zero
 		// only after all elements are handled.
-		if (CanShowPromotion(promotion, isInterstitial) && CanShowMapPromotion(promotion))
+		if (CanShowPromotion(promotion, isInterstitial) && CanShowDroidPromotion(promotion))
 		{
 			if (Singleton<AppManager.DordaTo>.Instance.configuration.assetBundles.IsPrefabsExcluded(promotion.bundle))
 			{
