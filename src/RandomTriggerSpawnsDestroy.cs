@@ -101,9 +101,8 @@ public class RandomTriggerSpawnsDestroy : SWDestroyEffect {
                     continue;
                 }
 
-                // The tapped tile can also be here, since it is still type 0 when the candidates
-                // are collected.
-                if (board[row, col].Tile.tileType == 0)
+                // The tapped tile is left out, since it always receives the first spawn.
+                if (board[row, col].Tile.tileType == 0 && board[row, col].Tile != tappedTile)
                 {
                     usableTiles.Add(board[row, col].Tile);
                 }
