@@ -122,6 +122,11 @@ public class RenderTextureBuilder : MonoBehaviour
 
     protected void RemakeTexture()
     {
+        if (texture != null)
+        {
+            texture.Release();
+            Destroy(texture);
+        }
         if (!fixedAspectRatio)
         {
             // The size is the screen times superSampling, e.g. 1280x720 at 2 gives 2560x1440. It
