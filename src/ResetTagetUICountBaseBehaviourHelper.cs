@@ -28,7 +28,9 @@ public class ResetTagetUICountBaseBehaviourHelper : AbstractBaseBehaviourHelper
 
 	void HandleOnResetTargetUICounter(BaseBehaviour _baseBehaviour)
 	{
-		// Reacts to every behaviour's reset event, not only its own.
+		// Reacts only to the reset event raised by its own behaviour.
+		if (_baseBehaviour != baseBehaviour)
+			return;
 		ResetTargetCharactersUI();
 	}
 
