@@ -51,7 +51,7 @@ public class SWAutoMatcherTester : MonoBehaviour
 	float initialTimeOnStart;
 	float currentTotalSeconds;
 	bool isDoingSwitches;
-	float originalTimeScale;
+	float originalTimeScale = -1f;
 
 	#region Callbacks
 	/// <summary>
@@ -72,7 +72,8 @@ public class SWAutoMatcherTester : MonoBehaviour
 	/// </summary>
 	void OnDestroy()
 	{
-		Time.timeScale = originalTimeScale;
+		if( originalTimeScale >= 0f)
+			Time.timeScale = originalTimeScale;
 		Match3Logic.OnStableBoard -= HandleOnStableBoard;
 		Match3Logic.OnShowBoard -= HandleOnShowBoard;
 	}
@@ -309,6 +310,11 @@ public class SWAutoMatcherTester : MonoBehaviour
 			#endregion
 
 			foundValidMatch = CheckIfPossibleMatchIsStillValid( chosenPossibleMatch);
+			if( !foundValidMatch)
+			{
+				possibleMatchesWithTriggers.Remove( chosenPossibleMatch);
+				possibleMatchesWithoutTriggers.Remove( chosenPossibleMatch);
+			}
 		}
 
 		chosenPossibleMatches.Add( chosenPossibleMatch);
