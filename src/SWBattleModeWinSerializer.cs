@@ -45,9 +45,8 @@ public class SWBattleModeWinSerializer : AbstractWinConditionSerializer, IClonea
 		player01Key = serialized.ContainsKey("player01Key") ? (string)serialized["player01Key"] : "Rey";
 		player02Key = serialized.ContainsKey("player02Key") ? (string)serialized["player02Key"] : "Teedo";
 
-		// The indexer throws KeyNotFoundException when "thumbnail" is missing; only a present null
-		// value skips the load.
-		if (serialized["thumbnail"] != null)
+		// A missing "thumbnail" key or a null value skips the load.
+		if (serialized.ContainsKey("thumbnail") && serialized["thumbnail"] != null)
 		{
 			string thumbnailName = (serialized["thumbnail"] as Dictionary<string, object>)["name"] as string;
 
