@@ -101,7 +101,8 @@ public class SWDestroyEffect_BasicColorBomb : AbstractSWDestroyEffect_ColorBomb
         var aux = tile;
         return (aux != null && aux.isDestructible &&
                aux.tileColor == destroyColor &&
-               !aux.isDestroying && !aux.isBroken && !aux.cantBeTarget);
+               !aux.isDestroying && !aux.isBroken && !aux.cantBeTarget &&
+               !alreadyHitByEffectTile.Contains(aux));
     }
 
     protected override void LaunchWaitForEffectFinish()
