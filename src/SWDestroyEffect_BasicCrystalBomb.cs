@@ -73,9 +73,6 @@ public class SWDestroyEffect_BasicCrystalBomb : AbstractSWDestroyEffect_CrystalB
 
                     StartCoroutine(AttractTileFromBoard(oneOfTheTargets));
 
-                    var boardPiece = oneOfTheTargets.BoardPiece as Match3BoardPiece;
-                    TryToColateralHitBlockers(boardPiece, oneOfTheTargets);
-
                     RequestSFX(2);
                 }
 
@@ -92,6 +89,10 @@ public class SWDestroyEffect_BasicCrystalBomb : AbstractSWDestroyEffect_CrystalB
                 {
                     Destroy(trail);
                 }
+            }
+            else if (trail != null)
+            {
+                Destroy(trail);
             }
         }
         else
@@ -143,10 +144,10 @@ public class SWDestroyEffect_BasicCrystalBomb : AbstractSWDestroyEffect_CrystalB
         copiedTileGraphics.transform.position = toAbsorbTile.transform.position;
 
         //nao deixa o efeito de partiula de explosao spawnar
+        var auxPiece = toAbsorbTile.BoardPiece as Match3BoardPiece;
         toAbsorbTile.tileGraphicController.NullifyDestroyRendererPrefab();
         toAbsorbTile.Destroy(true, true, true, true);
 
-        var auxPiece = toAbsorbTile.BoardPiece as Match3BoardPiece;
         TryToColateralHitBlockers(auxPiece, toAbsorbTile);
 
         var beAbsorbedTween = copiedTileGraphics.transform.DOMove(trail.transform.position, attractTileDuration);
