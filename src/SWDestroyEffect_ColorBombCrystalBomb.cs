@@ -73,7 +73,8 @@ public class SWDestroyEffect_ColorBombCrystalBomb : AbstractSWDestroyEffect_Colo
 
         if (tile != null && Match3Manager.IsInstanceValid
             && Match3Manager.Instance.ActiveBoard != null
-            && Match3Manager.Instance.ActiveBoard.boardRenderer != null)
+            && Match3Manager.Instance.ActiveBoard.boardRenderer != null
+            && tile.BoardPiece != null)
         {
             // The spawned bomb stays inert and free of gravity until its delay ends.
             newTile = Match3Manager.Instance.ActiveBoard.boardRenderer.SpawnSpecificTileAt(tile.BoardPiece.BoardPosition, (int)SerializableMatch3TileType.CrystalBomb, destroyColor);
