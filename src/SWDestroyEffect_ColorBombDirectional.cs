@@ -69,7 +69,7 @@ public class SWDestroyEffect_ColorBombDirectional : AbstractSWDestroyEffect_Colo
     {
         AbstractTile newTile = null;
         yield return new WaitForSeconds(effectOnTileDelay);
-        if (tile != null)
+        if (tile != null && tile.BoardPiece != null && Match3Manager.Instance.ActiveBoard != null)
         {
             int type;
             // Random.Range with integers excludes the upper bound, so 0 and 1 are each picked half
