@@ -27,6 +27,8 @@ public class SWFastForward : MonoBehaviour
     void OnDestroy()
     {
         DesubscribeFreeFall();
+        DesubscribeInput();
+        ResetSpeed();
     }
 
     #endregion
