@@ -91,16 +91,16 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             // whatever they were before.
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                            // Writes world rotation from a cached local rotation; the two agree
-                            // only while the parent has no rotation.
-                            meshFilter.transform.rotation = initialLocalRot[0];
+                            // Restores the cached local rotation, so any parent rotation still
+                            // applies.
+                            meshFilter.transform.localRotation = initialLocalRot[0];
                         } 
                         else if (!left && top) // piece top neighbourd
                         { 
                             meshFilter.mesh = normalBorder;
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                            meshFilter.transform.rotation = initialLocalRot[0];
+                            meshFilter.transform.localRotation = initialLocalRot[0];
                         }
                         else if (left && !top) // piece left neighbourd
                         { 
@@ -111,7 +111,7 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             // A border on the left side is the top border turned by -90 degrees
                             // about z.
                             lrot.z = lrot.z - 90;
-                            meshFilter.transform.rotation = Quaternion.Euler(lrot);
+                            meshFilter.transform.localRotation = Quaternion.Euler(lrot);
                         }
                         else if (left && top) // piece left & top neighbourd
                         { 
@@ -121,7 +121,7 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
 
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                            meshFilter.transform.rotation = initialLocalRot[0];
+                            meshFilter.transform.localRotation = initialLocalRot[0];
 
                             meshFilter.mesh = topleft ? normal : corner;
                         }
@@ -138,14 +138,14 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             // Right corners mirror the left-corner meshes on x.
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, true);
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                            meshFilter.transform.rotation = initialLocalRot[1];
+                            meshFilter.transform.localRotation = initialLocalRot[1];
                         }
                         else if (!right && top) // piece top neighbourd
                         {
                             meshFilter.mesh = normalBorder;
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, true);
 							meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                            meshFilter.transform.rotation = initialLocalRot[1];
+                            meshFilter.transform.localRotation = initialLocalRot[1];
                         }
                         else if (right && !top) // piece right neighbourd
                         {
@@ -154,7 +154,7 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
                             Vector3 lrot = initialLocalRot[1].eulerAngles;
                             lrot.z = lrot.z - 90;
-                            meshFilter.transform.rotation = Quaternion.Euler(lrot);
+                            meshFilter.transform.localRotation = Quaternion.Euler(lrot);
                         }
                         else if (right && top) // piece right & top neighbourd
                         {
@@ -165,14 +165,14 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                                 meshFilter.mesh = normal;
                                 meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                                 meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                                meshFilter.transform.rotation = initialLocalRot[1];
+                                meshFilter.transform.localRotation = initialLocalRot[1];
                             } 
                             else 
                             {
                                 meshFilter.mesh = corner;
                                 meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, true);
                                 meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                                meshFilter.transform.rotation = initialLocalRot[1];
+                                meshFilter.transform.localRotation = initialLocalRot[1];
                             }
                         }
                         break;
@@ -190,14 +190,14 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                             // Bottom corners mirror the top-corner meshes on y.
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, true);
-                            meshFilter.transform.rotation = initialLocalRot[2];
+                            meshFilter.transform.localRotation = initialLocalRot[2];
                         }
                         else if (!left && bottom) // piece bottom neighbourd
                         {
                             meshFilter.mesh = normalBorder;
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                            meshFilter.transform.rotation = initialLocalRot[2];
+                            meshFilter.transform.localRotation = initialLocalRot[2];
                         }
                         else if (left && !bottom) // piece left neighbourd
                         {
@@ -209,7 +209,7 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             // since scale is reset to 1 in this branch.
                             lrot.x = lrot.x + 180;
                             lrot.y = lrot.y + 180;
-                            meshFilter.transform.rotation = Quaternion.Euler(lrot);
+                            meshFilter.transform.localRotation = Quaternion.Euler(lrot);
                         }
                         else if (left && bottom) // piece left & bottom neighbourd
                         {
@@ -219,14 +219,14 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                                 meshFilter.mesh = normal;
                                 meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                                 meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                                meshFilter.transform.rotation = initialLocalRot[2];
+                                meshFilter.transform.localRotation = initialLocalRot[2];
                             }
                             else
                             {
                                 meshFilter.mesh = corner;
                                 meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                                 meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, true);
-                                meshFilter.transform.rotation = initialLocalRot[2];
+                                meshFilter.transform.localRotation = initialLocalRot[2];
                             }
                         }
                         break;
@@ -243,14 +243,14 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             meshFilter.mesh = rounded;
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, true);
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, true);
-                            meshFilter.transform.rotation = initialLocalRot[3];
+                            meshFilter.transform.localRotation = initialLocalRot[3];
                         }
                         else if (!right && bottom) // piece bottom neighbourd
                         {
                             meshFilter.mesh = normalBorder;
                             meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, true);
                             meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                            meshFilter.transform.rotation = initialLocalRot[3];
+                            meshFilter.transform.localRotation = initialLocalRot[3];
                         }
                         else if (right && !bottom) // piece right neighbourd
                         {
@@ -260,7 +260,7 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                             lrot.z = lrot.z - 90;
                             lrot.x = lrot.x + 180;
                             lrot.y = lrot.y + 180;
-                            meshFilter.transform.rotation = Quaternion.Euler(lrot);
+                            meshFilter.transform.localRotation = Quaternion.Euler(lrot);
                         }
                         else if (right && bottom) // piece right & bottom neighbourd
                         {
@@ -270,14 +270,14 @@ public class SWMeshNeighbourRenderer : SWNeighbourRender
                                 meshFilter.mesh = normal;
                                 meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, false);
                                 meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, false);
-                                meshFilter.transform.rotation = initialLocalRot[3];
+                                meshFilter.transform.localRotation = initialLocalRot[3];
                             }
                             else
                             {
                                 meshFilter.mesh = corner;
                                 meshFilter.transform.localScale = FlipX(meshFilter.transform.localScale, true);
                                 meshFilter.transform.localScale = FlipY(meshFilter.transform.localScale, true);
-                                meshFilter.transform.rotation = initialLocalRot[3];
+                                meshFilter.transform.localRotation = initialLocalRot[3];
                             }
                         }
                         break;
