@@ -25,14 +25,17 @@ public abstract class SWNeighbourRender : TileSpriteRenderer
 	protected override void Awake()
     {
         base.Awake();
-        // Static events hold this instance; they are released only when the owning tile is
-        // destroyed.
+        // Static events hold this instance; they are released when the owning tile or this
+        // renderer is destroyed.
         Match3TurnDirector.OnTileCreated += Match3TurnDirector_OnTileCreated;
         Match3TurnDirector.OnAnyTileDestroyed += Match3TurnDirector_OnAnyTileDestroyed;
     }
 
     void OnDestroy()
     {
+        Match3TurnDirector.OnTileCreated -= Match3TurnDirector_OnTileCreated;
+        Match3TurnDirector.OnAnyTileDestroyed -= Match3TurnDirector_OnAnyTileDestroyed;
+
         if (myBoardPieceRenderer != null)
         {
             myBoardPieceRenderer.OnBoardPieceRendererUpdated -= HandleOnBoardPieceRendererUpdated;
