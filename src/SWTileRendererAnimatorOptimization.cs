@@ -17,7 +17,7 @@ public class SWTileRendererAnimatorOptimization : StateMachineBehaviour
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        if (!endStateReached && stateInfo.normalizedTime >= stateInfo.length)
+        if (!endStateReached && stateInfo.normalizedTime >= 1f)
         {
             endStateReached = true;
             // Both layers must be at rest: layer 0 ending needs layer 1 on "Empty", layer 1 ending
