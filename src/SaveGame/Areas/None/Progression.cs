@@ -275,9 +275,9 @@ namespace SaveGame.Areas.None
         public int GetStarsAchievedUntilFarthestLevel(string chapter, string progression)
         {
             // Goes through the DordaTo singleton instead of this instance, and counts stars from
-            // the "coreMemories" progression whatever key is passed.
+            // the progression whose key is passed.
             int farthestLevelIndex = Singleton<DordaTo>.Instance.memoryCard.progression.FarthestLevelFinished(chapter, progression);
-            int starsAchived = GetStarsAchievedUntilLevel(chapter, "coreMemories", farthestLevelIndex);
+            int starsAchived = GetStarsAchievedUntilLevel(chapter, progression, farthestLevelIndex);
             return starsAchived;
         }
 
