@@ -312,11 +312,11 @@ namespace SaveGame.Areas
 
         public int GetStarsAchievedUntilFarthestLevel(string chapter, string progression)
         {
-            // The farthest level comes from the given progression, but stars are always summed
-            // over "coreMemories".
+            // The farthest level comes from the given progression, and stars are summed over the
+            // same progression.
             int farthestLevelIndex = Singleton<DordaTo>.Instance.memoryCard.progression.FarthestLevelFinished(chapter, progression);
 
-            return GetStarsAchievedUntilLevel(chapter, "coreMemories", farthestLevelIndex);
+            return GetStarsAchievedUntilLevel(chapter, progression, farthestLevelIndex);
         }
 
         public int GetStarsAchievedUntilLevel(string chapter, string progressionKey, int farthestLevelIndex) {
@@ -500,7 +500,7 @@ namespace SaveGame.Areas
             {
                 ProgressionSlot p = GetProgression(chapter, progressionKey);
 
-                if (p.gatesWithSkip.Count > 0)
+                if (p != null && p.gatesWithSkip.Count > 0)
                 {
                     return true;
                 }
