@@ -57,9 +57,9 @@ public class ScrollRectPositionFitter : MonoBehaviour
 		// content gives an offset of -300.
 		float scrollOffset = (scrollHeight / 2) - (contentHeight / 2);
 
-		// The offset is added to the current position, so each height change shifts the content
-		// again from where it was.
-		contentRectTransform.anchoredPosition = new Vector2(contentRectTransform.localPosition.x, contentRectTransform.localPosition.y + scrollOffset);
+		// The offset is set as the position, so each height change centres the content again
+		// rather than shifting it from where it was.
+		contentRectTransform.anchoredPosition = new Vector2(contentRectTransform.localPosition.x, scrollOffset);
 	}
 
 	//disable mouse action if not necessary (if all items are visible, no need of scroll)
@@ -79,11 +79,15 @@ public class ScrollRectPositionFitter : MonoBehaviour
 		float contentHeight = contentRectTransform.rect.height;
 		float scrollHeight = scrollRectTransform.rect.height;
 
-		// This only ever disables scrolling. Nothing here turns it back on if the content later
+		// This disables scrolling while the content fits, and turns it back on if the content later
 		// grows past the viewport.
 		if(scrollHeight >= contentHeight)
 		{
 			scrollRect.enabled = false;
+		}
+		else
+		{
+			scrollRect.enabled = true;
 		}
 	}
 
