@@ -162,13 +162,13 @@ public class SelectTargetsBaseBehaviourActor : AbstractBaseBehaviourActor
                 // Random.Range with int bounds excludes the maximum, so the index is always valid.
                 randomValue = UnityEngine.Random.Range(0, priorityTargets.Count);
                 targets.Add(priorityTargets[randomValue]);
-                priorityTargets.RemoveAt(randomValue);
+                priorityTargets.RemoveAll(p => p == targets[targets.Count - 1]);
             }
             else if (posibleTargets.Count > 0)
             {
                 randomValue = UnityEngine.Random.Range(0, posibleTargets.Count);
                 targets.Add(posibleTargets[randomValue]);
-                posibleTargets.RemoveAt(randomValue);
+                posibleTargets.RemoveAll(p => p == targets[targets.Count - 1]);
             }
             else if(targetNormalTilesWhenNoTarget && plainTargets.Count > 0)
             {
