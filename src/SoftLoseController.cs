@@ -43,7 +43,7 @@ public class SoftLoseController : Singleton<SoftLoseController>
             ++popUpIndex;
         }
 
-        if (popUpIndex < popUpIds.Count)
+        if (popUpIndex >= 0 && popUpIndex < popUpIds.Count)
         {
             return popUpIds[popUpIndex];
         }
