@@ -157,9 +157,7 @@ public class SoundManagerFabric : SoundManagerBase
                 else
                 {
                     // In this branch the asset is neither excluded nor flagged as downloaded. It
-                    // is instantiated from Resources and OnLoaded fires, then the coroutine
-                    // returns early. The instance is not parented under compPath, not passed to
-                    // FabricManager.LoadAsset, and gets no audioEvents.
+                    // is instantiated from Resources and then registered below like other loads.
                     if (DebugController.IsInstanceValid && DebugController.Instance.ShowLogs("SoundFabric"))
                     {
                         Debug.Log("SoundManagerFabric - LoadAssetAsync (installed, not loaded)- " + asset.assetName + " -- YA ESTA EN LOCAL NO HAY QUE DESCARGARLO, LO CARGO....");
@@ -174,11 +172,6 @@ public class SoundManagerFabric : SoundManagerBase
                     {
                         Debug.LogError("Resources.Load of " + asset.assetName + " is null");
                     }
-                    if (OnLoaded != null)
-                    {
-                        OnLoaded();
-                    }
-                    yield break;
                 }
             }
             else
@@ -258,6 +251,11 @@ public class SoundManagerFabric : SoundManagerBase
                 {
                     Debug.Log("<color=purple>--------------</color>loaded sound: " + prefab);
                 }
+            }
+            else
+            {
+                newAsset = loadedAssets.Find(a => a.assetName == asset.assetName);
+                newAsset.isCurrentlyLoaded = true;
             }
 
             // the loadedOnScene variable and the IF here are only to avoid reinstantiate the same fabric event every time...
