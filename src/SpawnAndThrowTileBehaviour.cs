@@ -117,6 +117,11 @@ public class SpawnAndThrowTileBehaviour : AbstractBaseBehaviour
         {
             fakeTile = SpawnFakeTile();
             targetPiece = GetTargetBoardPiece();
+            if (targetPiece == null)
+            {
+                GameObject.Destroy(fakeTile);
+                break;
+            }
 
             ThrowTile(fakeTile, targetPiece);
 
@@ -165,7 +170,8 @@ public class SpawnAndThrowTileBehaviour : AbstractBaseBehaviour
         }
 
         // Random.Range with ints excludes the upper bound, so every listed cell can be chosen.
-        target = availableCellsOnBoard[UnityEngine.Random.Range(0, availableCellsOnBoard.Count)];
+        if (availableCellsOnBoard.Count > 0)
+            target = availableCellsOnBoard[UnityEngine.Random.Range(0, availableCellsOnBoard.Count)];
 
         return target;
     }
