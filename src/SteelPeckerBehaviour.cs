@@ -55,9 +55,10 @@ public class SteelPeckerBehaviour : ObnoNex.Game.WorldRepresentation.Characters.
     System.Type fetcher = System.Type.GetType(type);
     var obj = System.Activator.CreateInstance(fetcher);
     candidates = (obj as AbstractActionForWinCondition).GetTargets(arguments);
-    // Only the first list is counted, matching SeekTarget, which also prefers the first non-empty
-    // list.
-    inmortalBlockersCount = candidates[0].Count;
+    // Only the first non-empty list is counted, matching SeekTarget, which also prefers the first
+    // non-empty list.
+    var firstNonEmpty = candidates.FirstOrDefault(c => c.Count > 0);
+    inmortalBlockersCount = firstNonEmpty != null ? firstNonEmpty.Count : 0;
   }
 
   public override void UpdateFromJson(Core.Json.Levels.CharactersSerializer.AbstractCharacterSerializer jsonData, int boardNumber)
