@@ -21,7 +21,6 @@ public class StepsMegaBoardLevel : MegaBoardLevel
 	public class MovingToNextStepState : FSM.FSMState
 	{
 		private StepsMegaBoardLevel myOwner;
-		private Vector3 direction;
 
 		public override void Init()
 		{
@@ -49,11 +48,9 @@ public class StepsMegaBoardLevel : MegaBoardLevel
 			base.Update();
 
 			// updates the moving board position
-			direction = myOwner.levelSteps[myOwner.currentStepIndex].positionReference.position - myOwner.movingObject.position;
-			direction.Normalize();
 			// The board moves at a constant speed of movementSpeed units per second, not with
 			// easing.
-			myOwner.movingObject.position += direction * Time.deltaTime * myOwner.movementSpeed;
+			myOwner.movingObject.position = Vector3.MoveTowards(myOwner.movingObject.position, myOwner.levelSteps[myOwner.currentStepIndex].positionReference.position, Time.deltaTime * myOwner.movementSpeed);
 
 			// if we're near enough the position we change the state to idle
 			if ((myOwner.movingObject.position - myOwner.levelSteps[myOwner.currentStepIndex].positionReference.position).sqrMagnitude < 0.002f)

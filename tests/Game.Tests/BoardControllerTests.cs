@@ -211,6 +211,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MegaBoardLevel_OnASlowDevice_StillStopsAtItsNextStep()
+        {
+            // Jakku 19 at 15 frames a second: a frame of the board's glide reaches past the step's stopping distance,
+            // and the board still stops there and gives the board back to the player.
+            Scene scene = Scene.Play("Jakku", 19);
+            scene.PlayUntilStable();
+            StepsMegaBoardLevel mega = UnityEngine.Object.FindObjectOfType<StepsMegaBoardLevel>();
+            float frameTime = HeadlessHost.FrameTime;
+            HeadlessHost.FrameTime = 1f / 15f;
+            try
+            {
+                scene.PlayTowards(t => !t.outOfCamera);
+                scene.RunUntil(() => mega.currentStepIndex == 1, "the board did not move on");
+                scene.RunUntil(() => mega.fsm.GetCurrentState() == mega.idleState, "the board did not stop at its step");
+            }
+            finally
+            {
+                HeadlessHost.FrameTime = frameTime;
+            }
+            scene.PlayUntilStable();
+            Assert.Equal(Vector3.zero, scene.Manager.ActiveBoard.transform.position);
+        }
+
+        [Fact]
         public void BoardTutorial_ScriptsItsMatchAtTheStart_ThenItsTriggerLaunchesTheNextTutorialOnTheFirstMatch()
         {
             // Jakku 20: the board's tutorial controller scripts a match at the start of the game; its trigger
