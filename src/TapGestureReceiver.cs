@@ -19,8 +19,8 @@ public class TapGestureReceiver : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Fires OnTap only when the tap position lies inside the collider's world bounds; without a
-	/// collider taps are ignored.
+	/// Fires OnTap only when a ray from the main camera through the tap position hits the collider;
+	/// without a collider taps are ignored.
 	/// </summary>
 	void HandleOnGesture(TapGesture gesture)
 	{
@@ -29,7 +29,9 @@ public class TapGestureReceiver : MonoBehaviour
 
 		if(colliderToApply != null)
 		{
-			if (colliderToApply.bounds.Contains(gesture.Position))
+			Camera cam = Camera.main;
+			RaycastHit hit;
+			if (cam != null && colliderToApply.Raycast(cam.ScreenPointToRay(gesture.Position), out hit, Mathf.Infinity))
 			{
 				OnTap.Invoke();
 			}
