@@ -46,33 +46,12 @@ public class TargetGoalUIWrapper : MonoBehaviour
             List<QuantitySprite> itemsData = new List<QuantitySprite>();
             QuantitySprite quantitySprite;
 
-            // index counts the items within this goal; it drives the level-specific overrides
-            // below.
-            int index = 0;
             foreach (var quantity in goal.goals)
             {
                 quantitySprite = new QuantitySprite();
-
-                // testing allerta HARDCODED 14 PARA QUE AVANCE
-                if (Singleton<BlackBoard>.Instance.LevelNumber == 27 && Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap() == "Takodana" && boardIndex == 0 && index == 0)
-                {
-                    index++;
-                    quantitySprite.quantity = "14";
-                }
-                // testing allerta HARDCODED 9 PARA QUE AVANCE
-                else if (Singleton<BlackBoard>.Instance.LevelNumber == 27 && Singleton<DordaTo>.Instance.memoryCard.user.GetCurrentMap() == "Takodana" && boardIndex == 0 && index == 2)
-                {
-                    index++;
-                    quantitySprite.quantity = "9";
-                }
-                else
-                {
-                    index++;
-                    // Quantities stay strings from here to the view; empty ones are filtered out
-                    // later by TargetGoalUIBundleItem.
-                    quantitySprite.quantity = quantity.quantity;
-                }
-
+                // Quantities stay strings from here to the view; empty ones are filtered out
+                // later by TargetGoalUIBundleItem.
+                quantitySprite.quantity = quantity.quantity;
                 quantitySprite.sprite = quantity.sprite;
                 itemsData.Add(quantitySprite);
             }
