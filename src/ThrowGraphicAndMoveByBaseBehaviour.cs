@@ -86,7 +86,8 @@ public class ThrowGraphicAndMoveByBaseBehaviour : AbstractBaseBehaviourActor
 				}
 			}
 
-			baseBehaviour.EnableInputEarly();
+			if (enableInputEarly)
+				baseBehaviour.EnableInputEarly();
 		}
 
 		// A graphic skipped by LaunchMovement never increments the counter, so it is not waited
