@@ -136,7 +136,7 @@ public class ThrowGraphicAtCharacterBaseBehaviourActor : AbstractBaseBehaviourAc
 			// currentTargetIndex survives between actions, so it can exceed a list that has since
 			// shrunk; e.g. index 3 with 2 targets gives index 1.
 			if(indexOffset >= targetTransforms.Count)
-				indexOffset = Mathf.Abs(targetTransforms.Count - currentTargetIndex);
+				indexOffset = currentTargetIndex % targetTransforms.Count;
 
 			graphic = SpawnGraphic();
 			ThrowGraphic(graphic, targetTransforms[indexOffset]);
