@@ -64,6 +64,7 @@ public class TravelAnimHelper : AnimHelper {
         path.Add(exitV3);
 
         obj.transform.position = entryV3;
+        var traveller = obj;
 
         AudioEventsBroadcaster.SendAudioEvent(travelStartAudioEvent, MasterSoundManager.EventOption.PLAY);
 
@@ -75,7 +76,7 @@ public class TravelAnimHelper : AnimHelper {
                 .SetEase(moveAnimCurve)
                 .SetSpeedBased()
                 .OnComplete(() => {
-                    Object.Destroy(obj);
+                    Object.Destroy(traveller);
                 });
 
 		// Travellin to Piece Audio/Finish Method
