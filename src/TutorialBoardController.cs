@@ -1162,12 +1162,12 @@ public class TutorialBoardController : Singleton<TutorialBoardController>
         // count is 2 or more, or the board has no color other than the avoided ones, the tile is
         // left as it is. The method always returns null, so callers never add a tile to their
         // affected list.
-        if (auxCounter.count == 0)
+        if (auxCounter != null && auxCounter.count == 0)
         {
             tileToReplace.DestroyGameObject();
             Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer.SpawnSpecificTileAt(auxBoardPice.BoardPosition, (int)TileType.NORMAL, auxCounter.color, false);
         }
-        else if (auxCounter.count == 1)
+        else if (auxCounter != null && auxCounter.count == 1)
         {
             tileToReplace.DestroyGameObject();
             Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer.SpawnSpecificTileAt(auxBoardPice.BoardPosition, (int)TileType.NORMAL, auxCounter.color, false);
