@@ -39,10 +39,22 @@ public class TutorialGameUIController : Singleton<TutorialGameUIController>
 		}
 	}
 
+	private IEnumerator DelayedDeactivatePowerUp()
+	{
+		yield return new WaitUntil(()=> SWGame.Instance.UI != null );
+		DeactivateAllPowerUps();
+	}
+
 	public void DeactivateAllPowerUps()
 	{
 		if( !SWGame.IsInstanceValid )
 		{
+			return;
+		}
+		if( SWGame.Instance.UI == null )
+		{
+			// When the UI does not exist yet, the deactivation is retried once the UI appears.
+			StartCoroutine( DelayedDeactivatePowerUp() );
 			return;
 		}
 		for( int a = 0; a <SWGame.Instance.UI.GetPowerUpGameObjectCount(); ++a )
