@@ -251,8 +251,8 @@ public class TutorialMapController : Singleton<TutorialMapController>
             return;
         }
 
-        // The check is on DroidBayFSM, yet the calls below use MapFSM and DordaTo.
-        if (!DroidBayFSM.IsInstanceValid)
+        // The calls below use MapFSM and DordaTo, so both must be present.
+        if (!MapFSM.IsInstanceValid || !DordaTo.IsInstanceValid)
         {
             return;
         }
