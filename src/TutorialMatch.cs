@@ -129,6 +129,10 @@ public class TutorialMatch : AbstractTutorial {
         if (Singleton<WindowManager>.IsInstanceValid) {
             Singleton<WindowManager>.Instance.OnBack -= HandleOnBack;
         }
+        // With no tutorial popup left to close, the tutorial ends here.
+        if (!Singleton<WindowManager>.IsInstanceValid || Singleton<WindowManager>.Instance.CurrentPopup == null || Singleton<WindowManager>.Instance.CurrentPopup.WindowId != tutorialPopUpId) {
+            tutorialFinished = true;
+        }
         foreach (GameObject obj in darkness) {
             Destroy(obj);
         }
@@ -203,9 +207,8 @@ public class TutorialMatch : AbstractTutorial {
     }
 
     void HandleWindowAnimationEnd(Window window, GUIAnimationContext animation) {
-        if (window.WindowId == tutorialPopUpId && animation == GUIAnimationContext.Exit) {
-            // Any exit animation of the tutorial popup sets this, whichever of the two popups it
-            // was.
+        if (window.WindowId == tutorialPopUpId && animation == GUIAnimationContext.Exit && isTutorialMatchDone && (!hasSecondTutorialPopUp || endTutorialPopUpIsFinished)) {
+            // Only the exit of the last tutorial popup, after the match is done, sets this.
             tutorialFinished = true;
         }
     }
@@ -280,8 +283,10 @@ public class TutorialMatch : AbstractTutorial {
 
         //Now the solution
         auxMatchTile = SetAuxiliarTileForMatch();
-        // Read before the null check below, so a null aux tile fails here.
-        auxTileColor = auxMatchTile.tileColor;
+        // The aux tile may be null, so its colour is only read when it exists.
+        if (auxMatchTile != null) {
+            auxTileColor = auxMatchTile.tileColor;
+        }
 
         //Correct neighbor tiles that would create an extra (or unexpected) match
         if (hasAutoCorrectNeighborTiles) {
@@ -298,7 +303,7 @@ public class TutorialMatch : AbstractTutorial {
                         auxTileColor = UnityEngine.Random.Range(1, Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer.maximumNumBoardColors + 1);
                     }
                     auxMatchTile = Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer.SpawnSpecificTileAt(auxMatchTile.BoardPiece.BoardPosition, auxMatchTile.tileType, auxTileColor);
-                    Destroy(previousAuxiliarTile);
+                    Destroy(previousAuxiliarTile.gameObject);
                 }
                 neighborTilesToCorrectColor.Add(auxMatchTile);
             }
@@ -328,12 +333,12 @@ public class TutorialMatch : AbstractTutorial {
             }
         }
         // smallestColor stays null when every colour is excluded, for example with only one or two
-        // board colours.
-        if (smallestColor.count == 0) {
+        // board colours; the tile is then left as it is.
+        if (smallestColor != null && smallestColor.count == 0) {
             //Destroy this tile and replace it with one with no matches possible
             tileToReplace.DestroyGameObject();
             Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer.SpawnSpecificTileAt(auxPiece.BoardPosition, 0, smallestColor.color);
-        } else if (smallestColor.count == 1) {
+        } else if (smallestColor != null && smallestColor.count == 1) {
             //Just change the correct color
             Destroy(tileToReplace.gameObject); 
             Singleton<Match3Manager>.Instance.ActiveBoard.boardRenderer.SpawnSpecificTileAt(auxPiece.BoardPosition, 0, smallestColor.color);
@@ -447,7 +452,7 @@ public class TutorialMatch : AbstractTutorial {
             }
         }
         // handling the moved tile
-        if (auxMatchTile.BoardPiece != null && auxMatchTile.canHaveColor) {
+        if (auxMatchTile != null && auxMatchTile.BoardPiece != null && auxMatchTile.canHaveColor) {
             //cast the boardpiece to see neighbor tiles
             auxPiece = auxMatchTile.BoardPiece as Match3BoardPiece;
             for (var i = 0; i < 8; i = i + 2) {
@@ -542,14 +547,17 @@ public class TutorialMatch : AbstractTutorial {
         BoardData boardData = Singleton<Match3Manager>.Instance.boardData;
         for (var i = 0; i < extraTilesToHighlight.Count; ++i) {
             AbstractTile theTileToHighlight = boardData[extraTilesToHighlight[i].row, extraTilesToHighlight[i].col].Tile;
-            HighlightTile(theTileToHighlight);
+            if (theTileToHighlight != null) {
+                HighlightTile(theTileToHighlight);
+                highlightedSprites.Add(theTileToHighlight.tileGraphicController.GetRendererComponent().spriteRenderer);
+            }
         }
     }
 
     void HighlightTile(AbstractTile tile) {
         SpriteRenderer spriteRendererComp = tile.tileGraphicController.GetRendererComponent().spriteRenderer;
         // This renderer is usually also returned by GetComponentsInChildren below, so it gets +200
-        // in total. UnLockBoard relies on that and removes 200 from it.
+        // in total. UnLockBoard relies on that and removes 200 from it in total.
         spriteRendererComp.sortingOrder += 100;
 
         SpriteRenderer[] renderers = tile.gameObject.GetComponentsInChildren<SpriteRenderer>();
@@ -642,15 +650,15 @@ public class TutorialMatch : AbstractTutorial {
         foreach (AbstractTile tile in allInvolvedTiles) {
             auxRend = tile.tileGraphicController.GetRendererComponent();
             if (auxRend != null) {
-                // Removes 200, but HighlightTile added 100 to this renderer. That renderer is also
+                // Removes the 100 HighlightTile added to this renderer. That renderer is also
                 // a child SpriteRenderer, so the loop below removes its other 100.
-                auxRend.spriteRenderer.sortingOrder -= 200;
+                auxRend.spriteRenderer.sortingOrder -= 100;
             }
         }
         if(auxMatchTile != null) {
             auxRend = auxMatchTile.tileGraphicController.GetRendererComponent();
             if (auxRend != null) {
-                auxRend.spriteRenderer.sortingOrder -= 200;
+                auxRend.spriteRenderer.sortingOrder -= 100;
             }
         }
 
