@@ -140,7 +140,7 @@ public class TutorialsManager : MonoBehaviour
         RemoveTutorialTimers(itemsById);
         
 		if(OnRemovedTutorialItems != null){
-			OnRemovedTutorialItems(itemsById);
+			OnRemovedTutorialItems(new List<AbstractTutorialItem> { item });
 		}
     }
     #endregion
@@ -189,10 +189,13 @@ public class TutorialsManager : MonoBehaviour
 		}
 		
 		tutorialItemByItemIdDict.Clear();
+		tutorialItemByGroupIdDict.Clear();
+		tutorialItemTimers.Clear();
 	    pendingItemsQueue.Clear();
 		itemGameObjectNames.Clear();
         itemsIds.Clear();
         currentItem = null;
+        SendFinishRunningTutorials();
     }
     
     public bool HasRegisters()
@@ -260,8 +263,7 @@ public class TutorialsManager : MonoBehaviour
 	{
 		for (int i = 0; i < tutorialGroupItems.Count; i++) {
 			AbstractTutorialItem item = tutorialGroupItems [i];
-			if (!string.IsNullOrEmpty (currentGroupId) && 
-				!string.IsNullOrEmpty (item.groupId) && 
+			if (!string.IsNullOrEmpty (item.groupId) && 
 				currentGroupId != item.groupId && 
 			    HasBeenExecutedTutorialGroup (item.groupId)) {
 				continue;
