@@ -96,18 +96,17 @@ public class Version_None
 
     void UpdateProgression ()
     {
+        // -1 means no level was finished.
+        int lastLevelFinished = -1;
         if (progression.ExistProgression (CHAPTER, "coreMemories")) {
-            int lastLevelFinished = progression.FarthestLevelFinished (CHAPTER, "coreMemories");
-            // -1 means no level was finished.
-            if (lastLevelFinished > -1) {
-                ChangeStars (lastLevelFinished);
-                // Index 54 is the 55th level, so finishing it unlocks Takodana.
-                if (lastLevelFinished >= 54) {
-                    progression.AddProgression ("Takodana", "coreMemories");
-                    progression.LockProgression ("Takodana", "coreMemories", false);
-                }
+            lastLevelFinished = progression.FarthestLevelFinished (CHAPTER, "coreMemories");
+            // Index 54 is the 55th level, so finishing it unlocks Takodana.
+            if (lastLevelFinished >= 54) {
+                progression.AddProgression ("Takodana", "coreMemories");
+                progression.LockProgression ("Takodana", "coreMemories", false);
             }
         }
+        ChangeStars (lastLevelFinished);
     }
 
     /// <summary>

@@ -111,6 +111,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASaveOfTheOldFormatWithNoLevelFinished_KeepsItsCoinsAsHardCoins()
+        {
+            var old = new SaveGame.Slots.None.ObbeNia_None();
+            old.currencies.softCoins = 40;
+            Directory.CreateDirectory(Path.Combine(persistent, "Json"));
+            File.WriteAllText(Path.Combine(persistent, "Json", "SaveGame.json"), JsonFx.Json.JsonWriter.Serialize(old));
+
+            Boot();
+
+            Assert.Equal(40, DordaTo.Instance.currencyController.HardCoins);
+            Assert.Equal(0, DordaTo.Instance.currencyController.SoftCoins);
+        }
+
+        [Fact]
         public void TheDeviceLanguageLocalisesTheViews()
         {
             Application.systemLanguage = SystemLanguage.French;
