@@ -83,7 +83,10 @@ public class WaitForBoardEventAction : AbstractAction
 		// The first entry leaves the counter hidden; later entries show and unblock it.
 		if (!this.firstExecute)
 		{
-			this.uiCounter.SetVisible(true);
+			if (this.uiCounter != null)
+			{
+				this.uiCounter.SetVisible(true);
+			}
 			this.BlockUI(false);
 		}
 		this.firstExecute = false;
@@ -172,7 +175,10 @@ public class WaitForBoardEventAction : AbstractAction
 	private void UpdateUICounter(int current, int number)
 	{
 		// Shows the remaining count, number minus current.
-		this.uiCounter.SetText(string.Format("{0}", number - current));
+		if (this.uiCounter != null)
+		{
+			this.uiCounter.SetText(string.Format("{0}", number - current));
+		}
 	}
 
 	private void BlockUI(bool val)
