@@ -17,9 +17,11 @@ public class WaitForWindowManagerEvent : AbstractTutorialItem
 
     private bool tutorialFinished;
 
+    private bool windowEventReceived;
+
     /// <summary>
-    /// Subscribes in Awake, so events are heard from creation on. PlayTutorial then clears the
-    /// flag.
+    /// Subscribes in Awake, so events are heard from creation on. PlayTutorial then keeps the
+    /// flag set if an awaited event already arrived.
     /// </summary>
     protected override void Awake()
     {
@@ -49,7 +51,7 @@ public class WaitForWindowManagerEvent : AbstractTutorialItem
 
     public override void PlayTutorial()
     {
-        tutorialFinished = false;
+        tutorialFinished = windowEventReceived;
     }
 
     public override bool IsPlayingTutorial()
@@ -70,6 +72,7 @@ public class WaitForWindowManagerEvent : AbstractTutorialItem
                 Singleton<WindowManager>.Instance.OnWindowShown -= OnWindowShown;
             }
 
+            windowEventReceived = true;
             tutorialFinished = true;
         }
     }
@@ -83,6 +86,7 @@ public class WaitForWindowManagerEvent : AbstractTutorialItem
                 Singleton<WindowManager>.Instance.OnWindowHidden -= OnWindowHidden;
             }
 
+            windowEventReceived = true;
             tutorialFinished = true;
         }
     }
