@@ -96,6 +96,7 @@ public class WaitingForAlbumPopupConfiguredTutorialItem : AbstractTutorialItem
         if (lockBackInTransition && albumPopupWindowConfigurator != null)
         {
             albumPopupWindowConfigurator.backButton.interactable = true;
+            albumPopupWindowLogic.DisableCardInteraction = false;
         }
 
         tutorialFinished = true;
