@@ -48,7 +48,10 @@ public class WaitingForPopupShown : AbstractTutorialItem
     public override void PlayTutorial()
     {
         // The map stays locked until a matching handler unlocks it.
-        Singleton<TutorialMapController>.Instance.LockMap();
+        if (!eventThrowed)
+        {
+            Singleton<TutorialMapController>.Instance.LockMap();
+        }
         StartCoroutine(LogicChain());
     }
 
