@@ -248,17 +248,17 @@ public class WinCollectTilesSequential : AbstractWinCondition
 	{
 		var status = new WinConditionStatusData(1);
 		status.isTile[0] = true;
-		// Status always describes the last target, whichever one is in progress.
-		status.isByColor[0] = destroyTiles.Last().isByColor;
+		// Status describes the target currently in progress.
+		status.isByColor[0] = destroyTiles[numberOfSequencesCompleted].isByColor;
 		if(status.isByColor[0])
 		{
-			status.tileData[0] = destroyTiles.Last().tileColor;
+			status.tileData[0] = destroyTiles[numberOfSequencesCompleted].tileColor;
 		}
 		else
 		{
-			status.tileData[0] = destroyTiles.Last().tileType;
+			status.tileData[0] = destroyTiles[numberOfSequencesCompleted].tileType;
 		}
-		status.remaining[0] = destroyTiles.Last().number - destroyTiles.Last().current;
+		status.remaining[0] = destroyTiles[numberOfSequencesCompleted].number - destroyTiles[numberOfSequencesCompleted].current;
 		
 		return status;
 	}
