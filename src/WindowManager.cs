@@ -66,6 +66,7 @@ public class WindowManager : PersistentSingleton<WindowManager>
     private MemoryManagement preLoadManagement;
     private MemoryManagement unLoadManagement;
 
+    private readonly List<bool> queuedBackForces = new List<bool>();
     private bool preLoadDaemonRunning = false;
     private bool postUoadDaemonRunning = false;
 
@@ -696,7 +697,9 @@ public class WindowManager : PersistentSingleton<WindowManager>
                     Debugger.LogWarning("Window manager not in stable condition. Aborting back.");
                     return;
                 case NavigationActionPriority.ExecuteWhenReady:
+                    int queuedCount = NavigationQueue.Count;
                     EnqueueNavigationAction(new WindowAndNavigationAction(NavigationAction.Back, null));
+                    if (NavigationQueue.Count > queuedCount) queuedBackForces.Add(force);
                     return;
             }
         }
@@ -905,9 +908,10 @@ public class WindowManager : PersistentSingleton<WindowManager>
                 break;
             case NavigationAction.Back:
                 Debugger.LogDebug("Processing navigation queue: Back");
-                // Queued back actions run forced, so a queued back also closes a popup that cannot
-                // be dismissed.
-                Back(true);
+                // Queued back actions run with the force flag given when they were queued.
+                bool queuedForce = queuedBackForces.Count > 0 && queuedBackForces[0];
+                if (queuedBackForces.Count > 0) queuedBackForces.RemoveAt(0);
+                Back(queuedForce);
                 break;
             case NavigationAction.ClosePopup:
                 Debugger.LogDebug("Processing navigation queue: " + windowAndNavigationAction);
