@@ -682,7 +682,7 @@ namespace ObnoNex.Missions.Data
 				}
 				// The three loops are chained through the discard flag so that a level stops being
 				// checked after its first uncollected mission.
-				foreach (ProgressMission mission in levelMissions.progressMissions) {
+				foreach (ProgressMission mission in levelMissions.progressMissions ?? new List<ProgressMission> ()) {
 					if (!collectedMissionIds.Contains (mission.id)) {
 						found = true;
 						discard = true;
@@ -690,7 +690,7 @@ namespace ObnoNex.Missions.Data
 					}
 				}
 				if (!discard) {
-					foreach (ExpertMission mission in levelMissions.expertMissions) {
+					foreach (ExpertMission mission in levelMissions.expertMissions ?? new List<ExpertMission> ()) {
 						if (!collectedMissionIds.Contains (mission.id)) {
 							found = true;
 							discard = true;
@@ -699,7 +699,7 @@ namespace ObnoNex.Missions.Data
 					}
 				}
 				if (!discard) {
-					foreach (CollectTileMission mission in levelMissions.collectTileMissions) {
+					foreach (CollectTileMission mission in levelMissions.collectTileMissions ?? new List<CollectTileMission> ()) {
 						if (!collectedMissionIds.Contains (mission.id)) {
 							found = true;
 							discard = true;
