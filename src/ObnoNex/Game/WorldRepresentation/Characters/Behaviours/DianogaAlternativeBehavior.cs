@@ -89,8 +89,8 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
         protected override void Unsubscribe()
         {
             base.Unsubscribe();
-            // Only here is the tentacle handler removed outside HandleOnTentacleEnded, which
-            // covers a tentacle that is still catching when the character unsubscribes or is
+            // Here and in Die the tentacle handler is removed outside HandleOnTentacleEnded, which
+            // covers a tentacle that is still catching when the character unsubscribes, dies or is
             // destroyed.
             DianogaTentacleBehaviour.OnTentacleEnded -= HandleOnTentacleEnded;
             SendSpecificTileToUI.OnSpecificTileReachedUI -= HandleOnSpecificTileReachedUI;
@@ -280,6 +280,7 @@ namespace ObnoNex.Game.WorldRepresentation.Characters.Behaviours
             IsBlockingShuffle = false;
 			SendSpecificTileToUI.ShutDownSpecificTileSenderToUI(this.destroyCondition.tilePair);
 
+            DianogaTentacleBehaviour.OnTentacleEnded -= HandleOnTentacleEnded;
             StartCoroutine(DianogaDeathAnims());
 
             this.actionController.Disable();
