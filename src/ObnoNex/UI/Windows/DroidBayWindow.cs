@@ -1013,7 +1013,7 @@ namespace ObnoNex.UI.Windows
         if (!Singleton<BlackBoard>.Instance.cameFromMap)
         {
           StopCoroutine("UpdateCharacter");
-          StartCoroutine(UpdateCharacter());
+          StartCoroutine("UpdateCharacter");
         }
       }
       else
