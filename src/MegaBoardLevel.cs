@@ -115,7 +115,7 @@ public class MegaBoardLevel : MonoBehaviour
         {
             for (int col = 0; col < boardData.numColumns; col++)
             {
-                if (boardData[row, col].Tile != null)
+                if (boardData[row, col] != null && boardData[row, col].Tile != null)
                 {
 					tempTile = boardData[row, col].Tile;
 
