@@ -66,6 +66,7 @@ namespace ObnoNex.UI.Windows
 
             // Listeners for updating the life counter
 
+            HealthController.OnTimerReachedZero -= UpdateLifeCounter;
             HealthController.OnTimerReachedZero += UpdateLifeCounter;
             UpdateLifeCounter();
 
