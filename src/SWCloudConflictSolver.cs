@@ -158,8 +158,8 @@ public class SWCloudConflictSolver : IConflictSolver
 
         ObnoNex.UI.PopUps.DataConflictPopupInfo info = new DataConflictPopupInfo();
         info.localHardCoins = GetHardCoins(fileSlot1);
-        // GetFarthestLevelFinished already adds one, so the shown level is the summed count plus
-        // two, e.g. 3 finished gives 5.
+        // farthestLevelFinished is an index (levels - 1) and GetFarthestLevelFinished adds one, so
+        // this +1 shows the level being played, e.g. 3 finished gives 4.
         info.localLastLevel = GetFarthestLevelFinished(fileSlot1) + 1;
         info.localDate = Convert.ToDateTime(fileSlot1.date);
         info.cloudHardCoins = GetHardCoins(fileSlot2);
