@@ -170,8 +170,9 @@ public class ScaleToCamera : MonoBehaviour
 
             if (differentPaddingOrientation)
             {
-                // Uses the orientation passed in by the listener rather than the screen aspect, so
-                // only LandscapeLeft gets the landscape padding here.
+                // Uses the orientation passed in by the listener rather than the screen aspect; the
+                // listener reports Landscape (LandscapeLeft) for any wider-than-tall screen, as
+                // DoScale infers.
                 if (newOrientation == ScreenOrientation.LandscapeLeft)
                 {
                     currentScale = currentScale + (currentScale * percentScaleAdded) - (currentScale * landScapePadding);
