@@ -73,7 +73,8 @@ public class SWDestroyEffect_ColorBombBomb : AbstractSWDestroyEffect_ColorBomb
 
         if (tile != null && Match3Manager.IsInstanceValid
             && Match3Manager.Instance.ActiveBoard != null
-            && Match3Manager.Instance.ActiveBoard.boardRenderer != null)
+            && Match3Manager.Instance.ActiveBoard.boardRenderer != null
+            && tile.BoardPiece != null)
         {
             // The new bomb is kept non-destructible and free of gravity until it detonates, so
             // nothing else can set it off or move it early.
