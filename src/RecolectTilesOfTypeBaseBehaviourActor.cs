@@ -99,7 +99,7 @@ public class RecolectTilesOfTypeBaseBehaviourActor : AbstractBaseBehaviourActor
     private IEnumerator RecollectTiles() {
         List<AbstractTile> allTiles = Singleton<Match3Manager>.Instance.boardData.GetAllTilesInBoard();
         // A tile matching several entries of toRecolectTilesData is passed in again each time; the
-        // second call finds its model already reparented and destroyed or destroying.
+        // second call finds it destroying and leaves it.
         foreach (AbstractTile tile in allTiles) {
             foreach (SpecificSenderData data in toRecolectTilesData) {
                 if (data.isByColor) {
@@ -137,7 +137,7 @@ public class RecolectTilesOfTypeBaseBehaviourActor : AbstractBaseBehaviourActor
     }
 
     private void RecollectSpecificTile(AbstractTile tile) {
-        if (tile == null) return;
+        if (tile == null || tile.isDestroying) return;
         // The tile's own model is detached and flown, so it outlives the tile that is destroyed
         // below.
         GameObject fakeTile = tile.tileModelTransform.gameObject;
