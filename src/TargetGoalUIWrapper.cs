@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ElmeNex.Core.Utils;
-using ObnoNex.AppManager;
 using ObnoNex.blackBoard;
 using ObnoNex.Utils;
 using UnityEngine;
