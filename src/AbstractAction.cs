@@ -326,12 +326,14 @@ public abstract class AbstractAction : MonoBehaviour
             canExecute = false;
             switch (data.executeOnEvent)
             {
-                // OnBoardInitiated and OnNewMove subscribe to nothing here, so canExecute stays
-                // false unless a subclass handles them.
                 case AbstractActionData.BoardEvents.OnBoardInitiated:
+                    Match3Logic.OnLevelLoaded += Match3Logic_OnLevelLoaded;
                     break;
                 case AbstractActionData.BoardEvents.OnGameStarted:
                     Match3Logic.OnStartGame += Match3Logic_OnStartGame;
+                    break;
+                case AbstractActionData.BoardEvents.OnNewMove:
+                    Match3TurnDirector.OnNewMove += Match3TurnDirector_OnNewMove;
                     break;
                 default:
                     break;
@@ -361,9 +363,13 @@ public abstract class AbstractAction : MonoBehaviour
                 switch (data.executeOnEvent)
                 {
                     case AbstractActionData.BoardEvents.OnBoardInitiated:
+                        Match3Logic.OnLevelLoaded -= Match3Logic_OnLevelLoaded;
                         break;
                     case AbstractActionData.BoardEvents.OnGameStarted:
                         Match3Logic.OnStartGame -= Match3Logic_OnStartGame;
+                        break;
+                    case AbstractActionData.BoardEvents.OnNewMove:
+                        Match3TurnDirector.OnNewMove -= Match3TurnDirector_OnNewMove;
                         break;
                     default:
                         break;
@@ -428,7 +434,17 @@ public abstract class AbstractAction : MonoBehaviour
         }
     }
 
+    private void Match3Logic_OnLevelLoaded()
+    {
+        canExecute = true;
+    }
+
     private void Match3Logic_OnStartGame(int level)
+    {
+        canExecute = true;
+    }
+
+    private void Match3TurnDirector_OnNewMove(AbstractTile tileA, AbstractTile tileB)
     {
         canExecute = true;
     }
