@@ -12,7 +12,16 @@ public class AutoChargePowerUp : MonoBehaviour
 	public int chargeAmount;
 
 	[Header(" Power Up")]
-	public Dictionary<string, int> PowerUps;
+	public List<PowerUpCharge> PowerUps;
+
+	// A power-up name and the amount charged to it; Unity does not serialize a Dictionary, so the
+	// power-ups are set in the editor as a list of these.
+	[System.Serializable]
+	public struct PowerUpCharge
+	{
+		public string Key;
+		public int Value;
+	}
 
 	protected void Awake()
 	{
@@ -32,7 +41,7 @@ public class AutoChargePowerUp : MonoBehaviour
 		{
 			// Each power-up is registered before it is incremented, so a power-up the save has
 			// never seen can still be charged.
-			foreach (KeyValuePair<string, int> entry in PowerUps)
+			foreach (PowerUpCharge entry in PowerUps)
 			{
 				// add power up steup
 				Singleton<ObnoNex.AppManager.DordaTo>.Instance.memoryCard.items.powerUps.AddPowerUp(entry.Key);
