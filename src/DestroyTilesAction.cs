@@ -73,11 +73,13 @@ public class DestroyTilesAction : AbstractAction
 
     IEnumerator DoWaveDestroy(Vector2 boardPos, Vector2 size)
     {
-        // Waves run one after another. Each wave waits delayBetweenRows before it starts.
+        // Waves run one after another. Each wave waits delayBetweenRows before it starts. The
+        // finish event is raised once, after the last wave.
         for (int i = 0; i < Data.waves; i++)
         {
             yield return StartCoroutine(DestroyTilesAsync(boardPos, size));
         }
+        RaiseOnFinishAction();
     }
 
     IEnumerator DestroyTilesAsync(Vector2 boardPos, Vector2 size)
@@ -115,8 +117,6 @@ public class DestroyTilesAction : AbstractAction
         
         if(Data.updateRender) Match3BoardRenderer.LaunchEventBordersNeedRecalculation();
         Match3Manager.Instance.logic.TryCheckStableBoard();
-        // The finish event is raised once per wave, so it fires waves times.
-        RaiseOnFinishAction();
     }
 
     void DestroyPieceAndTile(AbstractBoardPiece piece)
@@ -228,10 +228,9 @@ public class DestroyTilesAction : AbstractAction
             var data = (Dictionary<string, object>)jsonData;
             this.specificType = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "specificType", false);
             this.tileType = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "tileType", 0);
-            // Missing keys load waves and layersToDestroy as 0, unlike the field defaults of 1.
-            // Zero waves destroy nothing and never finish.
-            this.waves = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "waves", 0);
-            this.layersToDestroy = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "layersToDestroy", 0.0f);
+            // Missing keys load waves and layersToDestroy as 1, the field defaults.
+            this.waves = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "waves", 1);
+            this.layersToDestroy = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "layersToDestroy", 1.0f);
             this.delayBetweenRows = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "delayBetweenRows", 0.0f);
             this.forceFullDestroy = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "forceFullDestroy", false);
             this.updateRender = ObnoNex.Utils.RenneZoUtils.TryGetValue(data, "updateRender", true);

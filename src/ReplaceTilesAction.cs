@@ -68,11 +68,11 @@ public class ReplaceTilesAction : AbstractAction {
 	}
 
 	IEnumerator DoWaveDestroy(Vector2 boardPos, Vector2 size) {
-		// Waves run one after another; each wave raises the finish event, so it is raised once per
-		// wave.
+		// Waves run one after another; the finish event is raised once, after the last wave.
 		for (int i = 0; i < Data.waves; i++) {
 			yield return StartCoroutine(ReplaceTilesAsync(boardPos, size));
 		}
+		RaiseOnFinishAction ();
 	}
 
 	IEnumerator ReplaceTilesAsync(Vector2 boardPos, Vector2 size) {
@@ -99,7 +99,6 @@ public class ReplaceTilesAction : AbstractAction {
 		foreach (AbstractBoardPiece piece in affectedPieces) {
 			ReplaceTile (piece);
 		}
-		RaiseOnFinishAction ();
 	}
 
 	void ReplaceTile(AbstractBoardPiece piece) {
@@ -161,8 +160,8 @@ public class ReplaceTilesAction : AbstractAction {
 			Dictionary<string, object> data = (Dictionary<string, object>) jsonData;
 
 			tileType.Deserialize (data ["tileType"]);
-			// Missing "waves" reads as 0, so no wave runs and the finish event is never raised.
-			waves = data.TryGetValue<int> ("waves", 0);
+			// Missing "waves" reads as 1, the field default.
+			waves = data.TryGetValue<int> ("waves", 1);
 			layersToDestroy = data.TryGetValue<float> ("layersToDestroy", 0f);
 			delayBetweenRows = data.TryGetValue<float> ("delayBetweenRows", 0f);
 			replaceWithPoints = data.TryGetValue<bool> ("replaceWithPoints", true);
