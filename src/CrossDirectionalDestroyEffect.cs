@@ -148,14 +148,15 @@ public class CrossDirectionalDestroyEffect : DestroyEffect
 
 		RequestSFX(0);
 
+		// Activated before the coroutines start, as none can start on an inactive object; the
+		// triggers see tiles only after the scale is set up.
+		gameObject.SetActive(true);
+
 		//Animate our effect, from 0 scale to x amount of tiles of scale.
 		StartCoroutine(ScaleCollider());
 
 		//Stop the animation at the required time to avoid affectig more tiles.
 		StartCoroutine(StopEffect(SWDuration));
-
-		// Activated last so the triggers see tiles only after scale and coroutines are set up.
-		gameObject.SetActive(true);
 	}
 
 	private void PrepareOtherDirectionals(AbstractTile tile, bool isVertical, int rowOrCol)

@@ -109,8 +109,8 @@ public class DirectionalSawDestroy : SWDestroyEffect {
         }
         // Keeps the owner tile in place while the saw runs.
         ownerTile.gravity.AffectsGravity = false;
-        StartCoroutine(StopEffect(animDuration));
         gameObject.SetActive(true);
+        StartCoroutine(StopEffect(animDuration));
     }
 
     IEnumerator StopEffect(float stopTime) {
