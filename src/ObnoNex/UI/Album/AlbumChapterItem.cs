@@ -41,6 +41,8 @@ namespace ObnoNex.UI.Album
 				(aux.transform as RectTransform).sizeDelta = (characterGo.transform as RectTransform).sizeDelta;
 				aux.transform.localScale = (characterGo.transform as RectTransform).localScale;
 				AlbumCharacterItem albumCharacterItem = aux.GetComponent<AlbumCharacterItem>();
+				albumCharacterItem.InitComponent(albumCharacterData, characterGo.transform);
+				albumCharacterData.albumCharacterItem = albumCharacterItem;
 			}
 		}
 	}
