@@ -890,17 +890,17 @@ namespace ObnoNex.UI.Windows
     }
 
     /// <summary>
-    /// The motivator is only marked finished when something is subscribed to OnMotivatorEnded. With
-    /// no listener, isMotivatorWorking stays true and later ShowMotivator calls return false.
+    /// The motivator is marked finished whether or not anything is subscribed to OnMotivatorEnded,
+    /// so later ShowMotivator calls are accepted.
     /// </summary>
     public void MotivatorEnded()
     {
       if (OnMotivatorEnded != null)
       {
         OnMotivatorEnded(motivatorId);
-        isMotivatorWorking = false;
-        motivatorId = string.Empty;
       }
+      isMotivatorWorking = false;
+      motivatorId = string.Empty;
     }
     #endregion
 
