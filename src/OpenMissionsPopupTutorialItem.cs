@@ -124,7 +124,7 @@ public class OpenMissionsPopupTutorialItem : AbstractTutorialItem
 
             for (int index = 0; index < disableCollectRewardMissionIds.Count; index++)
             {
-                missionsWindowLogic.HideMission(disableCollectRewardMissionIds[index]);
+                missionsWindowLogic.DisableCollectRewardMission(disableCollectRewardMissionIds[index]);
             }
         }
     }
