@@ -19,19 +19,19 @@ public class PanelDecorator : MonoBehaviour
     public GameObject[] centerDecorators;
 
     /// <summary>
-    /// Everything is hidden first so only the pieces chosen in Decorate stay visible; decoration
-    /// waits frame by frame until a panel is assigned and reports IsInit.
+    /// Waits frame by frame until a panel is assigned and reports IsInit, as hiding and decorating
+    /// use its renderer; everything is then hidden so only the pieces chosen in Decorate stay visible.
     /// </summary>
     protected virtual IEnumerator Start()
     {
         CagePanel.OnDie += HandleOnDie;
 
-        DisableAll();
-
         while (panel == null || panel.IsInit == false)
         {
             yield return null;
         }
+
+        DisableAll();
 
         Decorate();
     }
