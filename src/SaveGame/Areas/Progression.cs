@@ -154,8 +154,7 @@ namespace SaveGame.Areas
         }
 
         /// <summary>
-        /// Returns true only when a new progression is added; the update event fires only on the
-        /// path where nothing was added.
+        /// Returns true only when a new progression is added; the update event fires on both paths.
         /// </summary>
         public bool AddProgression(string chapter, string progressionKey)
         {
@@ -168,6 +167,10 @@ namespace SaveGame.Areas
             if (!ExistProgression(chapter, progressionKey))
             {
                 slot.progression[chapter].Add(new ProgressionSlot(progressionKey));
+                if (OnUpdatedProgression != null)
+                {
+                    OnUpdatedProgression();
+                }
                 return true;
             }
 

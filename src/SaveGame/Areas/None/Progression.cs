@@ -131,8 +131,8 @@ namespace SaveGame.Areas.None
         }
 
         /// <summary>
-        /// Returns true only when a new progression was added. The update event fires only on the
-        /// path where nothing changed.
+        /// Returns true only when a new progression was added. The update event fires on both
+        /// paths.
         /// </summary>
         public bool AddProgression(string chapter, string progressionKey)
         {
@@ -142,6 +142,8 @@ namespace SaveGame.Areas.None
             if (!ExistProgression(chapter, progressionKey))
             {
                 slot.progression[chapter].Add(new ProgressionSlot(progressionKey));
+                if (OnUpdatedProgression != null)
+                    OnUpdatedProgression();
                 return true;
             }
             else
