@@ -74,11 +74,10 @@ IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     	}
     }
     
-    // When the user releases their mouse button on the same object where they initially pressed. This causes a Tap
+    // When the user releases their mouse button on the same object where they initially pressed. The tap itself comes from OnPointerUp, which ran just before
     // Inherited from IPointerClickHandler
     public virtual void OnPointerClick(PointerEventData eventData)
     {
-        DoTap();
 		if(propagate){
         	PropagateEvent(TypeOfEventHandler.POINTER_CLICK, eventData);
 		}
