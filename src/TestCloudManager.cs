@@ -6,14 +6,19 @@ public class TestCloudManager : MonoBehaviour {
 
 	void Awake()
 	{
+#if UNITY_ANDROID && !UNITY_EDITOR
+		cloudDownloader = new CloudAndroidFileDownloader();
+#else
+		cloudDownloader = new CloudSimulatedFileDownloader();
+#endif
 		Debug.LogError("------DEVTEST. Create cloudDownloader: "+cloudDownloader);
 	}
 
 	public void LoadFromCloud()
 	{
 		Debug.LogError("------DEVTEST. LoadFile");
-		// No code here assigns the downloader, so the test buttons depend on it being set some
-		// other way.
+		// Awake picks the downloader the way CloudManager does: Play Games on a device, the
+		// simulated one elsewhere.
 		StartCoroutine(cloudDownloader.LoadFile("fileTest", HandleLoadFile));
 	}
 
