@@ -261,7 +261,7 @@ public class BlockersRegeneratorController : AbstractBoardController {
                 {
                     if (bd[r, c] != null && bd[r, c].Tile != null)
                     {
-                        if (bd[r, c].Tile is BlockerTile && !checkedTiles.Contains(bd[r, c].Tile as BlockerTile))
+                        if (bd[r, c].Tile is BlockerTile && bd[r, c].Tile.tileType == tileTypeToRegen && !checkedTiles.Contains(bd[r, c].Tile as BlockerTile))
                         {
                             BlockerTilesIsland qs = new BlockerTilesIsland(FindFullIsland(bd[r, c].Tile as BlockerTile));
                             blockerIslands.Add(qs);
