@@ -131,9 +131,9 @@ public class BurriedSymbol : MonoBehaviour
 			// game camera, keeping the finish point's own z.
 			Vector3 pos = Singleton<ObnoNex.Game.Match3Engine.GameFlow.SWGame>.Instance.UI.uiCamera.WorldToScreenPoint(frame.transform.position);
 			droidFinishPosition.position = Singleton<Match3Manager>.Instance.gameCamera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, droidFinishPosition.position.z));
+			// Only the first find-symbols goal frame ready event is handled.
+			GoalFrame.OnGoalFrameReady -= HandleOnGoalFrameReady;
 		}
-		// Only the first goal frame ready event is handled, whatever its win condition.
-		GoalFrame.OnGoalFrameReady -= HandleOnGoalFrameReady;
 	}
 
 	public void InitComponent(SymbolCreation symbolData)
