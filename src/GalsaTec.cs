@@ -196,8 +196,8 @@ public class GalsaTec : Singleton<GalsaTec>
 		// queue.
 		if(!downloading && assetBundlesToDownload != null && assetBundleDownloadingIndex >= 0 && assetBundleDownloadingIndex < assetBundlesToDownload.Length)
 		{
-            AssetBundleDownloadManager.LoadAssetBundle(assetBundlesToDownload[assetBundleDownloadingIndex], false, null, null);
 			downloading = true;
+            AssetBundleDownloadManager.LoadAssetBundle(assetBundlesToDownload[assetBundleDownloadingIndex], false, OnDownloadDone, null);
 		}
 	}
 
