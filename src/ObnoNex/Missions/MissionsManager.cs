@@ -737,10 +737,10 @@ public class MissionsManager : MonoBehaviour {
         // Missions are looked up by the chapter and level on the blackboard, not by the user's
         // current map.
         List<CharacterLevelCollectTileMissionData> missionsDatas = missionsDataController.GetActiveCollectTileMissionDatasForLevel(chapterName, levelNumber);
+        this.activeCollectTileMissionDatas = missionsDatas;
         if (missionsDatas == null || missionsDatas.Count == 0) {
             return;
         }
-        this.activeCollectTileMissionDatas = missionsDatas;
 
         MissionTileData tileData = GenerateFirstMissionTileData(missionsDatas);
         if (tileData == null) {
