@@ -56,6 +56,19 @@ namespace Game.Tests
             Assert.False(covered.CanBeMatched);
             Assert.True(((Match3BoardPiece)scene.Grid[5, 5]).IsBlocked);
 
+            // A panel decorator waits for its panel, then puts its corner decoration on the panel's graphic.
+            PanelDecorator decorator = new GameObject("PanelDecorator").AddComponent<PanelDecorator>();
+            GameObject corner = new GameObject("Corner");
+            corner.AddComponent<MeshRenderer>();
+            corner.transform.SetParent(decorator.transform);
+            decorator.ulDecorators = decorator.urDecorators = decorator.dlDecorators = decorator.drDecorators = new[] { corner };
+            HeadlessHost.Step();
+            decorator.panel = cages[0];
+            HeadlessHost.Step();
+            Assert.Same(cages[0].cagePanelRenderer.graphicTransform.transform, corner.transform.parent);
+            Assert.True(corner.activeSelf);
+            UnityEngine.Object.Destroy(decorator.gameObject);
+
             // Lines made on the row above them hit them: each has one life, and goes, uncovering its cells.
             for (int moves = 0; moves < 6 && (cages.Any(c => c != null) || irregular != null); moves++)
             {
@@ -174,6 +187,27 @@ namespace Game.Tests
             Assert.Single(columns, column => column.Any(t => t == null));
             Assert.Equal(36, scene.Grid.GetAllTilesInBoard().Count);
             Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
+        }
+
+        [Fact]
+        public void FindSymbolsLevelWithACollectGoalFirst_TheSymbolsFinishIsWhereTheFindSymbolsGoalShows()
+        {
+            // Jakku 15 with Jakku 14's collect goal listed before its find-symbols goal: the collect frame is ready first.
+            Scene scene = Scene.Play("Jakku", 15);
+            var goals = Scene.Board.Level.puzzle[0].objectives;
+            var find = goals.Single();
+            var collect = Core.Json.Levels.LevelDataController.GetCoreMemory(Scene.Dorda.gameLevels, "Jakku", 13).puzzle[0].objectives.Single();
+            goals.Clear();
+            goals.Add(collect.Key, collect.Value);
+            goals.Add(find.Key, find.Value);
+            scene.PlayUntilStable();
+
+            BurriedSymbol symbol = Assert.Single(UnityEngine.Object.FindObjectsOfType<BurriedSymbol>());
+            GoalFrame frame = scene.UI.goalFrames.Select(g => g.GetComponent<GoalFrame>()).Single(f => f.winCondition is WinFindSymbols);
+            Vector3 goal = scene.UI.uiCamera.WorldToScreenPoint(frame.transform.position);
+            Vector3 finish = scene.GameCamera.WorldToScreenPoint(symbol.droidFinishPosition.position);
+            Assert.Equal(goal.x, finish.x, 1);
+            Assert.Equal(goal.y, finish.y, 1);
         }
 
         [Fact]

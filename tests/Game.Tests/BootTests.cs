@@ -89,6 +89,44 @@ namespace Game.Tests
             Assert.False(card.progression.IsLockedProgression("Jakku", "coreMemories"));
             Assert.True(card.progression.IsLockedProgression("Takodana", "coreMemories"));
             Assert.Equal(99, card.user.GetAge());
+
+            // A chapter's progression added later (as the bay does for a new chapter) tells the progression's listeners.
+            int updates = 0;
+            Action counted = () => updates++;
+            SaveGame.Areas.Progression.OnUpdatedProgression += counted;
+            try
+            {
+                Assert.True(card.progression.AddProgression("DQar", "coreMemories"));
+            }
+            finally
+            {
+                SaveGame.Areas.Progression.OnUpdatedProgression -= counted;
+            }
+            Assert.Equal(1, updates);
+        }
+
+        [Fact]
+        public void AnAutoChargePowerUpPutInTheGame_ChargesThePowerUpsItsPrefabLists()
+        {
+            Boot();
+            string srcPath = Application.dataPath;
+            Directory.CreateDirectory(Path.Combine(persistent, "Resources"));
+            File.WriteAllText(Path.Combine(persistent, "Resources", "AutoCharge.prefab.json"),
+                "{\"components\": [{\"type\": \"AutoChargePowerUp\", \"fields\": {\"PowerUps\": [{\"Key\": \"Buzzsaw\", \"Value\": 2}]}}]}");
+            HeadlessHost.SetPaths(persistent, null);
+            GameObject prefab;
+            try
+            {
+                prefab = Resources.Load<GameObject>("AutoCharge");
+            }
+            finally
+            {
+                HeadlessHost.SetPaths(srcPath, null);
+            }
+
+            UnityEngine.Object.Instantiate(prefab);
+            HeadlessHost.Step(3);
+            Assert.Equal(4, DordaTo.Instance.itemController.GetPowerUpUsesLeft("Buzzsaw"));
         }
 
         [Fact]

@@ -176,5 +176,30 @@ namespace Game.Tests
             scene.RunUntil(() => scene.Windows.Contains("WinPopup"), "the level was not won");
             LeaveTheLevel(scene, "Continue");
         }
+
+        [Fact]
+        public void ATapReceiverTapped_TapsOnce_AndNotAtAllWhenHeldPastItsMaxDownTime()
+        {
+            TestHost.Fresh();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            Camera camera = new GameObject("Camera").AddComponent<Camera>();
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            camera.gameObject.AddComponent<PhysicsRaycaster>();
+            GameObject button = new GameObject("Button");
+            button.AddComponent<BoxCollider>();
+            TapReceiver receiver = button.AddComponent<TapReceiver>();
+            receiver.appliedCamera = camera;
+            int taps = 0;
+            receiver.OnTap.AddListener(() => taps++);
+
+            Tap(camera, button.transform);
+            Assert.Equal(1, taps);
+
+            // Timed, with no time allowed down: the tap is refused.
+            receiver.typeOfValidation = TapReceiver.TypeOfBehavoir.TIME;
+            receiver.maxDownTime = 0f;
+            Tap(camera, button.transform);
+            Assert.Equal(1, taps);
+        }
     }
 }

@@ -451,6 +451,12 @@ namespace Game.Tests
 			// The cloud copy, once chosen, is what the memory card loads.
 			dordaTo.memoryCard.InitComponent(other);
 			Assert.Equal(250, dordaTo.currencyController.HardCoins);
+
+			// The cloud test buttons load and save through the simulated downloader, as CloudManager picks it here.
+			var tester = new GameObject("TestCloudManager").AddComponent<TestCloudManager>();
+			tester.LoadFromCloud();
+			tester.SaveInCloud();
+			HeadlessHost.Step(2);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
@@ -732,6 +738,12 @@ namespace Game.Tests
 			Click("LeftButton");
 			Assert.Equal("Jakku", dordaTo.memoryCard.user.GetCurrentMap());
 
+			// A motivator with no one listening ends with its animation; the next one is shown.
+			Assert.True(window.ShowMotivator("Go!", ObnoNex.UI.Windows.DroidBayWindow.WindowMotivatorsEnum.LeftToRight, "first"));
+			HeadlessHost.Step(60);
+			Assert.True(window.ShowMotivator("Go!", ObnoNex.UI.Windows.DroidBayWindow.WindowMotivatorsEnum.RightToLeft, "second"));
+			HeadlessHost.Step(60);
+
 			// The album: Unkar's card, locked before his missions; a tap on it opens nothing.
 			Click("AlbumButton");
 			Assert.Equal(WindowId.AlbumPopup, Popup());
@@ -863,6 +875,17 @@ namespace Game.Tests
 			Assert.Equal("0/100", detail.Find("Progress/Counter").GetComponent<UnityEngine.UI.Text>().text);
 			Click("CharacterDetailBackButton");
 			Assert.True(HeadlessHost.RunUntil(() => Popup() == WindowId.AlbumPopup, 300));
+
+			// A chapter item for the album's chapter: its copy of the card is initialised with his data, linked back to it.
+			var chapter = new GameObject("AlbumChapterItem").AddComponent<ObnoNex.UI.Album.AlbumChapterItem>();
+			chapter.backgroundImage = new GameObject("Background").AddComponent<UnityEngine.UI.Image>();
+			chapter.chapterText = new GameObject("Chapter").AddComponent<TMPro.TextMeshProUGUI>();
+			chapter.chapterItems = (RectTransform)new GameObject("Items", typeof(RectTransform)).transform;
+			var info = ((ObnoNex.UI.Album.AlbumPopupWindowLogic)WindowManager.Instance.CurrentPopup.WindowLogic).LoadData().Single();
+			chapter.InitComponent(info, ((ObnoNex.UI.Album.AlbumPopupWindowConfigurator)WindowManager.Instance.CurrentPopup.WindowViewConfigurator).characterGO);
+			HeadlessHost.Step(5);
+			Assert.Same(chapter.chapterItems.GetChild(0).GetComponent<ObnoNex.UI.Album.AlbumCharacterItem>(), info.albumCharacterDataList.Single().albumCharacterItem);
+			Assert.Equal("UNKAR PLUTT", chapter.chapterItems.GetChild(0).Find("Name/Romanic").GetComponent<TMPro.TextMeshProUGUI>().text);
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
@@ -1274,6 +1297,12 @@ namespace Game.Tests
 			LevelPlayTests.Click(WindowId.LosePopup, "Exit");
 			scene.RunUntil(() => scene.Events.Contains("LoseGame") && UnitySceneManager.GetActiveScene().name == DordaTo.DROIDBAY_SCENE, "the level was not lost");
 			Assert.DoesNotContain("WinGame", scene.Events);
+
+			// Back on Jakku's map, level 3, which has no mission: tiles of the mission's type collected there count for none.
+			OnTheMap();
+			LevelPlayTests.Scene.Open("Jakku", 3).PlayUntilStable();
+			dordaTo.missionsManager.CollectTiles(dordaTo.missionsManager.GetCurrentActiveCollectTileMissionDatasForLevel("Jakku", 2).Single().tileTypesToCollect);
+			Assert.Equal(0f, dordaTo.missionsManager.GetCurrentMapActiveMissions().Single().percentageCompleted);
 		}
 
 		[Fact]
@@ -1295,6 +1324,16 @@ namespace Game.Tests
 			OnTheMap();
 			Assert.Equal(WindowId.None, Popup());
 			Assert.True(dordaTo.missionsManager.missionsDataController.IsProcessedActiveMission("unkar_jakku_collect"));
+
+			// A tutorial step opening the missions popup with his mission listed to lose its reward collection: the
+			// mission is shown, its collection disabled.
+			var tutorial = new GameObject("OpenMissions").AddComponent<OpenMissionsPopupTutorialItem>();
+			tutorial.missionIdsToShow = new List<string> { "unkar_jakku_collect" };
+			tutorial.disableCollectRewardMissionIds = new List<string> { "unkar_jakku_collect" };
+			tutorial.PlayTutorial();
+			Assert.True(HeadlessHost.RunUntil(() => !tutorial.IsPlayingTutorial(), 900));
+			var mission = WindowManager.Instance.CurrentPopup.GameObject.transform.Find("Scroll/Content/MissionButton(Clone)").GetComponent<MissionButtonController>();
+			Assert.Equal(new[] { true, false }, new[] { mission.disableCollectReward, mission.hiddenAfterPopupOpened });
 			Assert.Empty(HeadlessHost.Exceptions);
 		}
 
