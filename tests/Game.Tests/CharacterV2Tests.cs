@@ -197,5 +197,65 @@ namespace Game.Tests
             Assert.True(LevelPlayTests.Played(animator.MyAnimator, "Stamp"));
             scene.PlayUntilStable();
         }
+
+        [Fact]
+        public void DestroyAndReplaceTilesActions_OfTwoWaves_FinishOnceAfterTheLastWave_AndDataWithoutWavesOrLayersReadsOneOfEach()
+        {
+            // Takodana 3: a blocker grower of two layers on (6,0). A character's actions: two waves of hits on it, read
+            // without the layers a hit takes, and two waves of scrap on (0,6).
+            Scene scene = Scene.Play("Takodana", 3);
+            scene.PlayUntilStable();
+            BlockerTile blocker = Assert.IsType<BlockerTile>(scene.Tile(6, 0));
+            CharacterActions actions = new GameObject("Actions").AddComponent<CharacterActions>();
+            actions.transform.parent = new GameObject("Character").AddComponent<Character>().transform;
+            actions.Deserialize("[{\"DestroyTilesAction\": {\"keyForManageData\": \"target\", \"forceSizeOne\": true, \"waves\": 2}}, {\"ReplaceTilesAction\": "
+                + "{\"keyForManageData\": \"scrapPlace\", \"forceSizeOne\": true, \"tileType\": {\"tileType\": 16}, \"waves\": 2}}]");
+            actions.InitController();
+            actions.SetTemporalData("target", new Vector2(0, 6));
+            actions.SetTemporalData("scrapPlace", new Vector2(6, 0));
+            int layersAtFinish = -1, finishes = 0;
+            AbstractTile scrapAtFinish = null;
+            actions.actions[0].OnFinishAction += () => { layersAtFinish = blocker.NumLayers; finishes++; };
+            actions.actions[1].OnFinishAction += () => { scrapAtFinish = scene.Tile(0, 6); finishes++; };
+            actions.actions.ForEach(action => action.OnEnter());
+
+            // Each finishes once its second wave is done: the blocker has taken both hits, the second scrap is the one left.
+            scene.RunUntil(() => finishes == 2, "the actions did not finish");
+            HeadlessHost.Advance(1f);
+            Assert.Equal(0, layersAtFinish);
+            Assert.Equal(BlockerGrower, scrapAtFinish.tileType);
+            Assert.Same(scrapAtFinish, scene.Tile(0, 6));
+            scene.PlayUntilStable();
+
+            // Their data read without the waves and layersToDestroy keys: one wave, one layer.
+            var destroyData = new DestroyTilesAction.DestroyTilesActionData();
+            destroyData.Deserialize(new Dictionary<string, object>());
+            var replaceData = new ReplaceTilesAction.ReplaceTilesActionData();
+            replaceData.Deserialize(new Dictionary<string, object> { { "tileType", new Dictionary<string, object>() } });
+            Assert.Equal(new[] { 1f, 1f, 1f }, new[] { destroyData.waves, destroyData.layersToDestroy, replaceData.waves });
+        }
+
+        [Fact]
+        public void AnActionGatedOnTheBoardsStartOrOnANewMove_CanExecuteOnceTheLevelIsLoaded_OrThePlayerHasMoved()
+        {
+            Scene scene = Scene.Play("Jakku", 7);
+            System.Func<AbstractAction.AbstractActionData.BoardEvents, AbstractAction> gated = boardEvent =>
+            {
+                DestroyTilesAction action = new GameObject("Gated").AddComponent<DestroyTilesAction>();
+                action.editorData.executeOnEvent = boardEvent;
+                action.InitComponent();
+                return action;
+            };
+            AbstractAction onBoard = gated(AbstractAction.AbstractActionData.BoardEvents.OnBoardInitiated);
+            AbstractAction onMove = gated(AbstractAction.AbstractActionData.BoardEvents.OnNewMove);
+            Assert.False(onBoard.CanExecute || onMove.CanExecute);
+
+            scene.PlayUntilStable();
+            Assert.True(onBoard.CanExecute);
+            Assert.False(onMove.CanExecute);
+            scene.PlayAMove();
+            scene.PlayUntilStable();
+            Assert.True(onMove.CanExecute);
+        }
     }
 }

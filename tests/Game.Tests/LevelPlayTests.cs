@@ -642,6 +642,12 @@ namespace Game.Tests
             Assert.Equal("1", buzzsaw.transform.Find("Uses").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal(moves, scene.Moves.RemainingMoves);
             Assert.True(scene.Manager.tileSwitchInput.IsInputEnabled());
+
+            // The buzzsaw's saw launched on a tile while inactive still runs its course and goes.
+            DestroyEffect saw = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Effects/DirectionalSawDestroy")).GetComponent<DestroyEffect>();
+            saw.gameObject.SetActive(false);
+            saw.InitAndLaunchEffect(scene.Tile(2, 2), 0f);
+            scene.RunUntil(() => saw == null, "the saw launched inactive was not destroyed", 60);
         }
 
         [Fact]
@@ -672,6 +678,21 @@ namespace Game.Tests
             Assert.Equal(new BlockerTile[] { blocker }, regenerated);
             Assert.Same(blocker, scene.Tile(4, 0));
             Assert.Equal(7, scene.Moves.RemainingMoves);
+
+            // The level again, its regenerator growing back quicksand (type 10) alone (set on the level's prefab as loaded,
+            // which the next boot drops): the metal blocker hit stays at one layer.
+            scene = Scene.Play("Jakku", 7, booted: () => ((GameObject)Resources.Load("Game/Puzzles/Levels/Jakku/Jakku 7"))
+                .GetComponentInChildren<BlockersRegeneratorController>(true).tileTypeToRegen = 10);
+            scene.PlayUntilStable();
+            blocker = Assert.IsType<MetalBlockerTile>(scene.Tile(4, 0));
+            scene.Drag(scene.Tile(3, 3), TileMoveDirection.Bottom);
+            scene.PlayUntilStable();
+            for (int turn = 0; turn < 2; turn++)
+            {
+                scene.Play(scene.FindMoveAwayFrom(new BoardCoord(4, 0)));
+                scene.PlayUntilStable();
+            }
+            Assert.Equal(1, blocker.NumLayers);
         }
 
         [Fact]
