@@ -153,8 +153,8 @@ public class ThrowFakeTileAtBaseBehaviourActor : AbstractBaseBehaviourActor
 		{
 			GameObject trailFakeTile = GameObject.Instantiate(trailFakeTilePrefab);
 
-			trailFakeTile.transform.localPosition = Vector3.zero;
 			trailFakeTile.transform.parent = returnedGameObject.transform;
+			trailFakeTile.transform.localPosition = Vector3.zero;
 			trailFakeTile.layer = returnedGameObject.layer;
 		}
 
