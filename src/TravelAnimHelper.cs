@@ -43,9 +43,7 @@ public class TravelAnimHelper : AnimHelper {
     {
        obj = Object.Instantiate(travellerPrefab);
 
-       // A zero target position is treated as no target; the instantiated traveller is then left
-       // alive and OnFinish is never called.
-       if (obj == null || targetPiecePos.Equals(default(Vector3)))
+       if (obj == null)
        {
 	       return;
        }
