@@ -346,10 +346,13 @@ public class TutorialPowerUp : AbstractTutorial
 				if (boardData[r, c] != null && boardData[r, c].Tile != null &&
 					!allInvolvedTiles.Contains(boardData[r, c].Tile) && boardData[r, c].Tile != auxMatchTile)
 				{
-					originalLockedTiles.Add(new OriginalLockedTileValues(boardData[r, c].Tile, boardData[r, c].Tile.IsUserMoveable, boardData[r, c].Tile.CanBeMatched));
-
-					boardData[r, c].Tile.cachedCollider.enabled = true;
-					boardData[r, c].Tile.CanBeMatched = true;
+					// Only the tiles LockBoard locked are restored, to the values it saved.
+					OriginalLockedTileValues saved = originalLockedTiles.Find(v => v.tile == boardData[r, c].Tile);
+					if (saved != null)
+					{
+						boardData[r, c].Tile.cachedCollider.enabled = true;
+						boardData[r, c].Tile.CanBeMatched = saved.CanBeMatched;
+					}
 				}
 			}
 		}
