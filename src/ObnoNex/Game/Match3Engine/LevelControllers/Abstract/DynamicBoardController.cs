@@ -63,6 +63,8 @@ namespace ObnoNex.Game.Match3Engine.LevelControllers.Abstract
         #region Event Handlers
         protected virtual void HandleOnNewMove(AbstractTile arg1, AbstractTile arg2)
         {
+            // Only a tile spawned by this move is waited for; an earlier move's has landed.
+            wasTileSpawned = false;
             if (enabled)
             {
                 // Reductions are checked after each move rather than in the handler itself. This
