@@ -51,6 +51,11 @@ public class ReplicationGroup
 		return lastSpawnedTile;
 	}
 
+	public void SetLastReplicatedTile (AbstractTile tile)
+	{
+		lastSpawnedTile = tile;
+	}
+
 	public void ResetWasHit ()
 	{
 		wasHit = false;

@@ -176,7 +176,7 @@ public class ReplicatorController : MonoBehaviour
                     if (finalCandidates.Count > 0)
                     {
                         lastCandidatePiece = tileToChain.BoardPiece;
-                        SpawnProcess(finalCandidates[UnityEngine.Random.Range(0, finalCandidates.Count)], repGroup, tileToChain);
+                        repGroup.SetLastReplicatedTile(SpawnProcess(finalCandidates[UnityEngine.Random.Range(0, finalCandidates.Count)], repGroup, tileToChain));
 						Debug.LogError("SPAWN A NEW TILE");
 						return;
                     }
@@ -216,7 +216,7 @@ public class ReplicatorController : MonoBehaviour
                             lastCandidatePiece = tempPiece;
                             // This early return skips RecycleList, so the pooled list is not
                             // handed back on success.
-                            SpawnProcess(finalCandidates[UnityEngine.Random.Range(0, finalCandidates.Count)], repGroup, tilesOfTypeInBoardList[index]);                           
+                            repGroup.SetLastReplicatedTile(SpawnProcess(finalCandidates[UnityEngine.Random.Range(0, finalCandidates.Count)], repGroup, tilesOfTypeInBoardList[index]));
                             return;
                         }
 
