@@ -135,7 +135,12 @@ namespace Game.Tests
             scene.PlayAMove();
             scene.PlayUntilStable();
             Assert.Equal("-ooooo-", row(3));
+            // The move that closes it in again spawns no tile (its spawners held): it closes in all the same.
+            TileSpawnerBehavior[] spawners = UnityEngine.Object.FindObjectsOfType<TileSpawnerBehavior>();
+            Array.ForEach(spawners, s => s.enabled = false);
             scene.PlayAMove();
+            scene.RunUntil(() => walls.Count == 2 && scene.Manager.tileSwitchInput.IsInputEnabled(), "the compactor did not close in");
+            Array.ForEach(spawners, s => s.enabled = true);
             scene.PlayUntilStable();
             Assert.Equal(new[] { 9, 7 }, walls);
             Assert.Equal("--ooo--", row(3));

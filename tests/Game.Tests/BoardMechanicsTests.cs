@@ -224,6 +224,8 @@ namespace Game.Tests
             scene.PlayUntilStable();
             BlockerTile copy = Assert.IsType<BlockerTile>(scene.Tile(4, 0));
             Assert.Equal(1, copy.NumLayers);
+            // The copy is the group's last, which its next spread grows from.
+            Assert.Same(copy, Assert.Single(UnityEngine.Object.FindObjectOfType<ReplicatorController>().replicationGroups).GetLastReplicatedTile());
             Assert.Equal(2, grower.NumLayers);
             Assert.Equal(2, group().Count);
             // Three reds lined up in column 1 beside the copy break it: the group was hit and does not spread.

@@ -66,8 +66,19 @@ namespace Game.Tests
             ActionsGroup attack = (ActionsGroup)tie.CurrentAction;
             PlayMoves(scene, 1);
             Assert.Null(tie.GetTemporalData("TileToAttack"));
+            // The board moved, once the tile is found, so that the cell targeted stands at the world origin: it is
+            // attacked all the same.
+            AbstractAction find = ((ActionsGroup.ActionsGroupData)attack.data).actions.Single(a => a.data.actionName == "FindTarget");
+            Vector3 origin = Vector3.one;
+            find.OnFinishAction += () =>
+            {
+                Vector2 found = (Vector2)tie.GetTemporalData("TileToAttack");
+                scene.Manager.ActiveBoard.transform.position -= scene.Grid[(int)found.y, (int)found.x].transform.position;
+                origin = scene.Grid[(int)found.y, (int)found.x].transform.position;
+            };
             scene.PlayAMove();
             scene.RunUntil(() => attack.CurrentAction.data.actionName == "DestroyTarget", "the tie fighter did not attack");
+            Assert.Equal(Vector3.zero, origin);
             Vector2 cell = (Vector2)tie.GetTemporalData("TileToAttack");
             AbstractTile shot = scene.Tile((int)cell.y, (int)cell.x);
             Assert.True(shot != null);

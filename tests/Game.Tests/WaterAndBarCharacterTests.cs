@@ -110,7 +110,16 @@ namespace Game.Tests
             scene.PlayAMove();
             scene.PlayUntilStable();
             Assert.Empty(targets);
+            // With a trail prefab set, each thrown coin carries its trail.
+            GameObject trail = new GameObject("Trail");
+            List<Transform> trails = new List<Transform>();
+            foreach (ThrowFakeTileAtBaseBehaviourActor thrower in UnityEngine.Object.FindObjectsOfType<ThrowFakeTileAtBaseBehaviourActor>())
+                thrower.trailFakeTilePrefab = trail;
+            AbstractBaseBehaviourActor.OnThrowFakeTile += (actor, piece) => trails.AddRange(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "Trail(Clone)" && !trails.Contains(t)));
             scene.PlayAMove();
+            scene.RunUntil(() => trails.Count > 0, "nothing was thrown");
+            HeadlessHost.Step();
+            Assert.All(trails, t => Assert.True(Vector3.Distance(t.parent.position, t.position) < 0.001f, "a trail was left behind its coin"));
             scene.RunUntil(() => targets.Count == 2, "the bar took no turn");
             scene.PlayUntilStable();
 
